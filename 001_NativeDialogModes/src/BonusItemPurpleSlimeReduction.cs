@@ -1,0 +1,78 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Lowers the share of the multiplier kept after a miss for a fixed time, then restores the earlier
+/// share.
+/// </summary>
+public class BonusItemPurpleSlimeReduction : BonusItem
+{
+    private float m_timer = 0;
+    private float m_previous_ultiplier_to_keep = 0;
+    [SerializeField] private float m_total_multiplier_reduction = 0.5f;
+    [SerializeField] private float m_duration = 3 * 60;
+
+    protected override void activate_bonus_logic()
+    {
+        m_bonus_active = true;
+        renderer.enabled = false;
+
+        foreach (Transform child in transform)
+        {
+            if (child != null)
+            {
+                child.gameObject.active = false;
+            }
+        }
+
+        GamePaplinko paplinko_game = GamePaplinko.get_instance_paplinko();
+        if (paplinko_game != null)
+        {
+            // Captured before it is overwritten, so that expiry can restore it.
+            m_previous_ultiplier_to_keep = paplinko_game.get_multiplier_to_keep_after_a_miss();
+            // With the default 0.5 reduction, half of the multiplier is kept after a miss. The
+            // clamp keeps the share within 0..1.
+            float current_multiplier_to_keep = Mathf.Clamp(1 - m_total_multiplier_reduction, 0f, 1f);
+            paplinko_game.set_multiplier_to_keep_after_a_miss(current_multiplier_to_keep);
+        }
+
+        m_timer = m_duration;
+
+        GameUIManagerPaplinko game_ui_mgr = GameUIManagerPaplinko.get_instance_paplinko();
+        if (game_ui_mgr != null)
+        {
+            game_ui_mgr.addTimer(get_remaining_time, "Purple Slime");
+        }
+
+        StartCoroutine(active_bonus_coroutine());
+    }
+
+
+    protected override IEnumerator active_bonus_coroutine()
+    {
+        while (m_bonus_active)
+        {
+            // This counts down in game time.
+            m_timer -= GameBase.get_in_game_delta_time();
+
+            if (m_timer <= 0)
+            {
+                m_bonus_active = false;
+                GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
+                if (game_paplinko != null)
+                {
+                    // Restores the share captured at activation.
+                    game_paplinko.set_multiplier_to_keep_after_a_miss(m_previous_ultiplier_to_keep);
+                }
+            }
+
+            yield return new WaitForEndOfFrame();
+        }
+    }
+
+    private float get_remaining_time()
+    {
+        return m_timer;
+    }
+
+}

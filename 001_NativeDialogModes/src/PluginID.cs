@@ -1,0 +1,35 @@
+public class PluginID
+{
+	// ad mob
+	public const string ANDROID_AD_MOB_ID = "YOUR_ANDROID_AD_MOB_ID";
+	public const string AMAZON_AD_MOB_ID = "YOUR_AMAZON_AD_MOB_ID";
+	public const string IOS_AD_MOB_ID = "YOUR_IOS_AD_MOB_ID";
+	
+	// chart boost
+	public const string ANDROID_CHART_BOOST_ID = "YOUR_ANDROID_CHART_BOOST_ID";
+	public const string ANDROID_CHART_BOOST_SIGNATURE = "YOUR_ANDROID_CHART_BOOST_SIGNATURE";
+	public const string AMAZON_CHART_BOOST_ID = "YOUR_AMAZON_CHART_BOOST_ID";
+	public const string AMAZON_CHART_BOOST_SIGNATURE = "YOUR_AMAZON_CHART_BOOST_SIGNATURE";
+	public const string IOS_CHART_BOOST_ID = "YOUR_IOS_CHART_BOOST_ID";
+	public const string IOS_CHART_BOOST_SIGNATURE = "YOUR_IOS_CHART_BOOST_SIGNATURE";
+	
+	// flurry
+	public const string ANDROID_FLURRY_API_KEY = "YOUR_ANDROID_FLURRY_API_KEY";
+	public const string AMAZON_FLURRY_API_KEY = "YOUR_AMAZON_FLURRY_API_KEY";
+	public const string IOS_FLURRY_API_KEY = "YOUR_IOS_FLURRY_API_KEY";
+	
+	// tapjoy
+	public const string ANDROID_TAPJOY_APP_ID = "YOUR_ANDROID_TAPJOY_APP_ID";		
+	public const string ANDROID_TAPJOY_SECRET_KEY = "YOUR_ANDROID_TAPJOY_SECRET_KEY";
+	public const string ANDROID_TAPJOY_ACTION_ID = "YOUR_ANDROID_TAPJOY_ACTION_ID";	
+	public const string AMAZON_TAPJOY_APP_ID = "YOUR_AMAZON_TAPJOY_APP_ID";
+	public const string AMAZON_TAPJOY_SECRET_KEY = "YOUR_AMAZON_TAPJOY_SECRET_KEY";
+	public const string AMAZON_TAPJOY_ACTION_ID = "YOUR_AMAZON_TAPJOY_ACTION_ID";
+	public const string IOS_TAPJOY_APP_ID = "YOUR_IOS_TAPJOY_APP_ID";				
+	public const string IOS_TAPJOY_SECRET_KEY = "YOUR_IOS_TAPJOY_SECRET_KEY";
+	public const string IOS_TAPJOY_ACTION_ID = "YOUR_IOS_TAPJOY_ACTION_ID";
+	
+	// facebook
+	public const string FACEBOOK_APP_ID = "YOUR_FACEBOOK_APP_ID";
+	public const string FACEBOOK_APP_SECRET = "YOUR_FACEBOOK_APP_SECRET";		
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+using P31;
+
+/// <summary>
+/// iOS transaction type for IAPPlatformIOS; adds nothing beyond the base info.
+/// </summary>
+public class TransactionInfoIOS : TransactionInfo
+{
+	public TransactionInfoIOS() : base() //constructs standard transaction info
+	{		
+	}
+}
