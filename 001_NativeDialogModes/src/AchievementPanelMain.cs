@@ -57,7 +57,7 @@ public class AchievementPanelMain : MonoBehaviour
             UIBtnChangePanel[] ui_btns = m_achievements_panel.GetComponentsInChildren<UIBtnChangePanel>();
             for (int i = 0; i < ui_btns.Length; i++)
             {
-                ui_btns[i].panel_manager = game_ui_manager.GetComponent(typeof(UIPanelManager)) as UIPanelManager;
+                ui_btns[i].panelManager = game_ui_manager.GetComponent(typeof(UIPanelManager)) as UIPanelManager;
             }
 
             // Sounds are swapped only after the panel is parented, and before the manager is told

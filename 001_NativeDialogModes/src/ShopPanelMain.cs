@@ -74,7 +74,7 @@ public class ShopPanelMain : MonoBehaviour
                 {
                     // Only buttons with no manager yet are filled in, so ones set in the editor
                     // keep theirs.
-                    ui_btns[i].panel_manager = (game_ui_manager as UIPanelManager);
+                    ui_btns[i].panelManager = (game_ui_manager as UIPanelManager);
                 }
             }
 
