@@ -1,4 +1,3 @@
-using Spin;
 /// <summary>
 /// The base class for all incentive rewards (ads, promo codes etc.)
 /// </summary>

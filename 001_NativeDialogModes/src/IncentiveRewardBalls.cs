@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Spin;
 
 /// <summary>
 /// Grants balls from a rewarded video, shows a flying popup and a static popup, and raises

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using mattmc3.Common.Collections;
 
 /// <summary>
 /// Applies the chosen UI depth to this object's render queue when it starts.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using P31;
 
 public class IAPPlatformIOS : IAPPlatformImpl<TransactionInfoIOS>
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using P31;
 
 /// <summary>
 /// iOS transaction type for IAPPlatformIOS; adds nothing beyond the base info.
