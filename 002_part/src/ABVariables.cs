@@ -56,6 +56,12 @@ public class ABVariables
     public static readonly ABVariableBool LEANPLUM_METRICS_ENABLED = new ABVariableBool("SendLeanplumMetrics", true);
     public static readonly ABVariableString LEANPLUM_DISABLED_EVENTS = new ABVariableString("DisabledMetricEvents", String.Empty);
 
+    public static readonly ABVariableBool RATE_US_DONT_ASK_ENABLED = new ABVariableBool("RateUs.DontAskEnabled", false);
+    public static readonly ABVariableInt RATE_US_TIMES_TO_SHOW = new ABVariableInt("RateUs.TimesToShow", -1);
+    public static readonly ABVariableInt RATE_US_ACTIVATE_LEVEL = new ABVariableInt("RateUs.ActivateLevel", 10);
+    public static readonly ABVariableBool MYSTERY_BOX_VIDEO_DOUBLE_ENABLED = new ABVariableBool("MysteryBox.VideoDoubleEnabled", true);
+    public static readonly ABVariableInt MYSTERY_BOX_DISMISS_THRESHOLD = new ABVariableInt("MysteryBox.DismissThreshold", -1);
+
     /// <summary>
     /// A remote 0 or negative value reads as 1; the default 60 passes through unchanged.
     /// </summary>

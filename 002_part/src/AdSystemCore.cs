@@ -627,9 +627,9 @@ public class AdSystemCore : MonoBehaviour
 		// Rewards from a provider whose name contains "Tapjoy" report to AppsFlyer with the
 		// amount. All other providers report a plain video completion.
 		if (info.m_provider_name.Contains("Tapjoy"))
-			AppsFlyer.track_event("OfferCompleted", info.m_reward_amount);
+			GCAppsFlyer.track_event("OfferCompleted", info.m_reward_amount.ToString());
 		else
-			AppsFlyer.track_event("VideoCompleted");
+			GCAppsFlyer.track_event("VideoCompleted", string.Empty);
 	}
 
 	private void track_reward_failure_metrics(ref RewardFailedInfo info)

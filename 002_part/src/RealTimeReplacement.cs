@@ -8,9 +8,9 @@ public class RealTimeReplacement : MonoBehaviour {
 		s_start_date_time = DateTime.Now;
 	}	
 	
-	public static float get_real_time_since_startup() {
+	public static float real_time_since_startup { get {
 		// Before set_start_time runs, the start is DateTime.MinValue, so this returns a huge
 		// value.
 		return (float)DateTime.Now.Subtract(s_start_date_time).TotalSeconds;
-	}
+	} }
 }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TapjoyUnity;
 using UnityEngine;
+namespace TapjoyUnity;
 
 /// <summary>
 /// Offer-wall adapter for Tapjoy. It polls the currency balance, turns new points into rewards by
@@ -42,6 +43,7 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
 	#region Static Properties
 
 	private static Method s_reward_method = Method.MethodOne;
+	public static event System.Action<int> OnTapjoyPointsAwardedEvent;
 	
 	#endregion
 	
@@ -560,6 +562,10 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
 		{
 			this.m_ad_system_object.SendMessage("incentivized_reward_granted_listener", table.to_json());
 			this.m_ad_system_object.SendMessage("track_incentivized_reward_granted_listener", table.to_json());
+		}
+		if (OnTapjoyPointsAwardedEvent != null)
+		{
+			OnTapjoyPointsAwardedEvent(points);
 		}
 		
 		// Reports the seconds of polling since the last show, as summed in the heartbeat.

@@ -1,0 +1,20 @@
+// Stand-in for the project's own ABVariableFloat (absent from the first commit): a number remote variable.
+using System;
+
+/// <summary>
+/// Defined with the SDK under its remote name. If Define throws, the variable keeps its default.
+/// </summary>
+public class ABVariableFloat : ABVariable<float>
+{
+	public ABVariableFloat(string name, float default_value) : base(name, default_value)
+	{
+		try
+		{
+			m_internal_variable = LeanplumSDK.Var.Define(name, default_value);
+			m_internal_variable.ValueChanged += var_value_changed_listener;
+		}
+		catch (Exception)
+		{
+		}
+	}
+}
