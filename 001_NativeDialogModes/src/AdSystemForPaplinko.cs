@@ -25,7 +25,7 @@ public class AdSystemForPaplinko : MonoBehaviour
     public static void refresh_ad_profile()
     {
         string profile = "Paplinko";
-        if (Platforms.platform == Platform.ANDROID)
+        if (Platforms.platform == Platform.Android)
         {
             if (Platforms.IsAmazon)
             {

@@ -364,7 +364,7 @@ public class BonusItemRandom : BonusItem
             ItemBase.DestroyBehavior destroy_behavior = m_bonus_instances[m_current_index].m_bonus.get_destruction_behavior();
             m_bonus_instances[m_current_index].m_bonus.set_destruction_behavior(ItemBase.DestroyBehavior.DO_NOTHING);
             m_bonus_instances[m_current_index].m_bonus.resolve_object(false);
-            if (!m_bonus_instances[m_current_index].m_bonus.has_destination() && destroy_behavior == ItemBase.DestroyBehavior.DESTROY)
+            if (!m_bonus_instances[m_current_index].m_bonus.has_destination() && destroy_behavior == ItemBase.DestroyBehavior.DESTROY_ON_COLLECTION)
                 Destroy(m_bonus_instances[m_current_index].m_bonus.gameObject);
         }
 

@@ -112,7 +112,7 @@ public class BonusItemWithGenericReward : BonusItem
 	public void display_bonus_message(int trade_in_tier)
 	{
 		// only display a message if we're on prize line
-		if(MathHelper.within(trade_in_tier, 0, m_reward_tiers.Length) && get_bonus_type() == BonusTypes.BONUS_PRIZE_LINE)
+		if(MathHelper.within(trade_in_tier, 0, m_reward_tiers.Length) && get_bonus_type() == BonusManagerBase.BonusTypes.BONUS_PRIZE_LINE)
 		{
 			int currency = m_reward_tiers[trade_in_tier].m_currency_amount;
 

@@ -168,7 +168,7 @@ public class CollectionSetManager : MonoBehaviour
     /// Creates and returns a randomly generated prize.
     /// </summary>
     /// <returns>a reference to the newly created prize</returns>
-    public ItemBase create_random_prize(bool use_limit, bool choose_light_items)
+    public ItemBase create_random_prize(bool use_limit = true, bool choose_light_items = false)
     {
         // Determine which prize to make
         ItemBase.ItemDescription prize_description = choose_random_prize();

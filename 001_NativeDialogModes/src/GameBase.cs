@@ -456,7 +456,7 @@ public abstract class GameBase : MonoBehaviour
 		}
 
 		float time_difference = TimeHelper.get_time_difference_in_seconds(logoff_time);
-		float consumable_rate = SaveSystem.GetFloat("scene" + scene + "::consumable_offline_regen_rate", get_default_offline_time_per_consumable());
+		float consumable_rate = SaveSystem.GetFloat("scene_" + scene + "::consumable_offline_regen_rate", get_default_offline_time_per_consumable());
 		consumable_rate = calculate_consumable_rate_in_seconds(consumable_rate, get_offline_time_unit());
 
 		// A negative difference, for example when the clock was set back, is clamped to 0. For

@@ -395,6 +395,27 @@ public abstract class GameUIManager : UIPanelManager
 		return new_text_infos.ToArray();
 	}
 	
+	/// <summary>
+	/// Text from a panel that arrives later joins the scene's hookups, so pulsing by type reaches it
+	/// too.
+	/// </summary>
+	public void add_ui_text_mesh_hookup(TextMesh text_mesh, string prefix, string postfix, TextMeshType text_mesh_type)
+	{
+		TextMeshEnumPair hookup = new TextMeshEnumPair();
+		hookup.text_mesh = text_mesh;
+		hookup.prefix = prefix;
+		hookup.postfix = postfix;
+		hookup.text_mesh_type = text_mesh_type;
+		Array.Resize(ref m_text_mesh_hookups, m_text_mesh_hookups.Length + 1);
+		m_text_mesh_hookups[m_text_mesh_hookups.Length - 1] = hookup;
+		
+		// The pulsing data sets run in parallel with the hookups once init has made them.
+		if (m_type_pulsating_data_set != null)
+		{
+			Array.Resize(ref m_type_pulsating_data_set, m_text_mesh_hookups.Length);
+		}
+	}
+	
 	public void addTimer(float time, string title)
 	{
 		if (m_timer_system)
@@ -1070,6 +1091,27 @@ public abstract class GameUIManager : UIPanelManager
 			return true;
 		}
 		return false;
+	}
+	
+	/// <summary>
+	/// True when the device reports no network; the notice is then shown unless one is up already.
+	/// </summary>
+	public bool check_and_display_no_internet_connection_message()
+	{
+		display_no_internet_connection_message();
+		return Application.internetReachability == NetworkReachability.NotReachable;
+	}
+	
+	/// <summary>
+	/// A panel scene such as "Shop_Panel" holds the panel "ShopPanel". If that panel is already in
+	/// front when its scene arrives, it gets the callbacks a switch to it fires.
+	/// </summary>
+	public void invoke_panel_scene_loaded(string panel_scene_name)
+	{
+		if (curPanel != null && curPanel.name == panel_scene_name.Replace("_", string.Empty))
+		{
+			switched_to_panel(curPanel);
+		}
 	}
 	
 	public void hide_no_internet_connection_message()

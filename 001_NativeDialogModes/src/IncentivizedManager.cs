@@ -1,4 +1,5 @@
 using System;
+using TapjoyUnity;
 using UnityEngine;
 
 public class IncentivizedManager : MonoBehaviour 
@@ -28,6 +29,11 @@ public class IncentivizedManager : MonoBehaviour
         {
             s_supress_input_offer_wall -= value;
         }
+    }
+
+    public static class IncentivizedPlacements
+    {
+        public const string MysteryBoxDouble = "mystery_box_double";
     }
 
     private const int VIDEO_AD_REWARD = 6;

@@ -25,7 +25,7 @@ public abstract class ItemBase : MonoBehaviour
         ITEM_PUZZLE,
 
         //Used to track the size of the enum
-        ITEM_SIZE
+        NUM_OF_ITEM_TYPES
     }
 
     //------------------------------

@@ -44,6 +44,9 @@ public class ItemPaplinko : ItemBase
     [SerializeField]private SoundItem.SoundEnum  m_start_sound      = SoundItem.SoundEnum.SOUND_NONE;
 
     [SerializeField]private PopUpDescriptions.DestinationLocations m_destination = PopUpDescriptions.DestinationLocations.MENU_BUTTON;
+
+    // What the item is called in text shown to the player, e.g. "Coin"; empty when unset.
+    [SerializeField]private string      m_item_descriptor           = string.Empty;
     
     //-------------------------
 
@@ -488,7 +491,7 @@ public class ItemPaplinko : ItemBase
         {
             if(GameUIManagerPaplinko.get_instance_paplinko() != null)
             {
-                GameUIManagerPaplinko.get_instance_paplinko().swap_top_menu_button((m_item_type == ItemType.ITEM_PRIZE ? GameUIManagerPaplinko.TopMenuButtonType.PRIZE : GameUIManagerPaplinko.TopMenuButtonType.PUZZLE), popup);
+                GameUIManagerPaplinko.get_instance_paplinko().swap_top_menu_button((m_item_type == ItemType.ITEM_PRIZE ? GameUIManagerPaplinko.TopMenuButtonType.PRIZES : GameUIManagerPaplinko.TopMenuButtonType.PUZZLES), popup);
             }
             TrailRenderer trail_renderer = gameObject.GetComponentInChildren<TrailRenderer>();
             if(trail_renderer != null)
@@ -568,6 +571,11 @@ public class ItemPaplinko : ItemBase
     public bool has_destination()
     {
         return m_destination != PopUpDescriptions.DestinationLocations.NONE;
+    }
+
+    public string get_item_descriptor()
+    {
+        return m_item_descriptor;
     }
 
     

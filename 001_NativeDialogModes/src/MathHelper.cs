@@ -2,16 +2,17 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 
-public class MathHelper : MonoBehaviour 
+public static class MathHelper
 {
 	const float SECONDS_PER_MINUTE = 60.0f;
+	public const float NUM_SECONDS_IN_A_MINUTE = SECONDS_PER_MINUTE;
 	const float SECONDS_PER_HOUR = 3600.0f;
 	const float DEFAULT_EPSILON = 0.001f;
 	
     /// <summary>
     /// Half-open range: min is included, max excluded, so within(5, 0, 5) is false.
     /// </summary>
-    public static bool within(int index, int min_var, int max_var)
+    public static bool within(this int index, int min_var, int max_var)
     {
         return (index >= min_var && index < max_var);
     }

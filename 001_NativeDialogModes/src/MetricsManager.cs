@@ -9,6 +9,8 @@ using UnityEngine;
 /// </summary>
 public class MetricsManager : MonoBehaviour
 {
+	public const string CATEGORY_PAPLINKO_BUCKS = "PaplinkoBuck";
+
 	/// <summary>
 	/// One running counter for an aggregate event, holding the value name and its count.
 	/// </summary>
@@ -316,6 +318,22 @@ public class MetricsManager : MonoBehaviour
 	public static void enable_flurry_logging()
 	{
 		m_logging_state = LoggingStates.LOG_TO_FLURRY;
+	}
+
+	/// <summary>
+	/// Events of the newer Metrics API join the Flurry queue when their level is within the remote
+	/// MetricsLevel setting.
+	/// </summary>
+	public void track_event(MetricEventData event_data, MetricsLevel level)
+	{
+		if (m_metrics_enabled && m_logging_state == LoggingStates.LOG_TO_FLURRY && level <= ABVariables.MetricsLevel)
+		{
+			QueuedEvent queued_event = new QueuedEvent(event_data.get_event_name(), event_data.get_parameters());
+			lock (m_queue_lock)
+			{
+				m_event_queue.Enqueue(queued_event);
+			}
+		}
 	}
 
 	public static void log_cheating_event()

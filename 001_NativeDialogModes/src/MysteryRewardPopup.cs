@@ -265,8 +265,8 @@ public class MysteryRewardPopup : MonoBehaviour
 		// Destruction is held off while resolving so the object survives resolve_object; it is
 		// destroyed here only if it has no destination and was set to DESTROY.
 		bonus.set_destruction_behavior(ItemBase.DestroyBehavior.DO_NOTHING);
-		bonus.resolve_object(false, ItemBase.ItemCollectSource.MysteryBox);
-		if (!bonus.has_destination() && original_behavior == ItemBase.DestroyBehavior.DESTROY)
+		bonus.resolve_object(false);
+		if (!bonus.has_destination() && original_behavior == ItemBase.DestroyBehavior.DESTROY_ON_COLLECTION)
 		{
 			Destroy(bonus.gameObject);
 		}

@@ -50,6 +50,17 @@ public class NetworkStateManager : MonoBehaviour
 		return s_is_connected;
 	}
 
+	public static bool isConnected
+	{
+		get { return s_is_connected; }
+	}
+
+	public static event Action<bool> OnConnectedEvent
+	{
+		add { s_connected_event += value; }
+		remove { s_connected_event -= value; }
+	}
+
 	public void start_connection_test()
 	{
 		// The device-reported reachability is checked first so no ping is started when there is no

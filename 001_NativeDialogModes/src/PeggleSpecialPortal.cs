@@ -74,7 +74,7 @@ public class PeggleSpecialPortal : PeggleSpecialBase
             {
                 for (int i = 0; i < m_collision_fx_prefabs.Length; ++i)
                 {
-                    if (m_collision_fx_prefabs[i].m_spawn_point == CollisionFX.SpawnPoint.AT_PEGGLE)
+                    if (m_collision_fx_prefabs[i].m_spawn_point == CollisionDescriptions.SpawnPoint.PEGGLE)
                     {
                         ParticleSystemManager.play_one_shot_effect_static(m_collision_fx_prefabs[i].m_collision_fx_prefab, gameObject.transform.localPosition + m_collision_fx_prefabs[i].m_collision_fx_prefab.transform.localPosition, this.transform, true);
                     }

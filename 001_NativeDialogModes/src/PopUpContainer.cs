@@ -100,6 +100,11 @@ public class PopUpContainer : MonoBehaviour
     public WelcomeScreen WelcomeScreenPopup
     { get { return m_welcome_screen_popup; } }
 
+    [SerializeField]
+    private GenericPopup m_generic_popup;
+    public GenericPopup GenericPopup
+    { get { return m_generic_popup; } }
+
     //
     //------------------------------------------------------------
 

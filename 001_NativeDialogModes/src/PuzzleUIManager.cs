@@ -229,7 +229,7 @@ public class PuzzleUIManager : MonoBehaviour
 				return;
 			}
 			
-			if(get_unlock_type_for_reward() == UnlockedShopItem.UnlockTypes.UNLOCK_STATIC_BACKBOARD)
+			if(get_unlock_type_for_reward() == UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND)
 			{
 				m_puzzle_reward_popup.set_description_text("Backboard Reward");
 			}

@@ -31,6 +31,8 @@ public class ScrollListArrows : MonoBehaviour {
 
   [SerializeField]
   private AudioSource m_button_sound;
+  public AudioSource ButtonSound
+  { get { return m_button_sound; } set { m_button_sound = value; } }
 
 	/// <summary>
 	/// Index of the first real page; it moves to 1 when the list has an invisible leading buffer

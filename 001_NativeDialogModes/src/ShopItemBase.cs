@@ -41,6 +41,7 @@ public abstract class ShopItemBase : MonoBehaviour
     public enum CurrencyType
     {
         CURRENCY = 0,
+        BONUS_CURRENCY = CURRENCY,
         PREMIUM_CURRENCY
     }
 

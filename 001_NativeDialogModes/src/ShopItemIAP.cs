@@ -110,4 +110,20 @@ public class ShopItemIAP : ShopItemBase
 				break;
 		}
 	}
+	
+	//-------------------------------------
+	// What one purchase grants, keyed "Balls" or "Bucks"; other purchase types give an empty table.
+	public System.Collections.Generic.Dictionary<string, int> get_consumable_info()
+	{
+		System.Collections.Generic.Dictionary<string, int> consumable_info = new System.Collections.Generic.Dictionary<string, int>();
+		if(m_iap_purchase_type == IAP_purchase_type.IAP_CONSUMABLE)
+		{
+			consumable_info.Add("Balls", m_number_of_items_gained);
+		}
+		else if(m_iap_purchase_type == IAP_purchase_type.IAP_PREMIUM_CURRENCY)
+		{
+			consumable_info.Add("Bucks", m_number_of_items_gained);
+		}
+		return consumable_info;
+	}
 }

@@ -435,7 +435,7 @@ public class ShopScreen : MonoBehaviour {
 		}
 	}
 
-	public void display_item_locked(LockType lock_type, int required_level, string required_name) {
+	public void display_item_locked(LockType lock_type, int required_level = 0, string required_name = "") {
 		if(!m_displaying_pop_ups && m_item_locked_screen) {
 			m_item_locked_screen.display_item_locked(lock_type, required_level, required_name);
 		}

@@ -164,7 +164,7 @@ public abstract class SpawnerBase : MonoBehaviour
 		return null;
 	}
 	
-	public ItemBase spawn_random_item_of_type_using_percent_chance(ItemBase.ItemType item_type, bool uses_spawn_limit, bool uses_type_limit, bool uses_item_limit)
+	public ItemBase spawn_random_item_of_type_using_percent_chance(ItemBase.ItemType item_type, bool uses_spawn_limit = true, bool uses_type_limit = true, bool uses_item_limit = true)
 	{
 		if (MathHelper.within((int)item_type, 0, (int)ItemBase.ItemType.NUM_OF_ITEM_TYPES))
 		{
@@ -196,12 +196,12 @@ public abstract class SpawnerBase : MonoBehaviour
 		game_object.transform.position = this.get_item_spawn_location(ItemBase.ItemType.ITEM_NONE);
 	}
 
-	public ItemBase spawn_item(ItemBase.ItemType item_type, int identifier, bool uses_spawn_limit, bool uses_type_limit, bool uses_item_limit)
+	public ItemBase spawn_item(ItemBase.ItemType item_type, int identifier, bool uses_spawn_limit = true, bool uses_type_limit = false, bool uses_item_limit = false)
 	{
 		return spawn_item(item_type, -1, identifier, uses_spawn_limit, uses_type_limit, uses_item_limit);
 	}
 
-	public ItemBase spawn_item(ItemBase.ItemType item_type, int collection_identifier, int item_identifier, bool uses_spawn_limit, bool uses_type_limit, bool uses_item_limit)
+	public ItemBase spawn_item(ItemBase.ItemType item_type, int collection_identifier, int item_identifier, bool uses_spawn_limit = true, bool uses_type_limit = false, bool uses_item_limit = false)
 	{
 		if (!uses_spawn_limit || get_number_of_spawns() < m_max_num_of_spawns)
 		{

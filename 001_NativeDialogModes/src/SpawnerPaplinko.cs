@@ -510,7 +510,7 @@ public class SpawnerPaplinko : SpawnerBase
 						{
 							// Items whose destruction behavior ranks below DONT_DESTROY free their
 							// bucket. Others stay in place after resolving.
-							if (item.get_destruction_behavior() < ItemBase.ObjectDestructionBehaviorEnum.DONT_DESTROY)
+							if (item.get_destruction_behavior() < ItemBase.DestroyBehavior.DO_NOTHING)
 							{
 								clear_bucket(i);
 							}
@@ -752,6 +752,30 @@ public class SpawnerPaplinko : SpawnerBase
 					if (gameObj != null)
 						gameObj.miss_destroyed();
 				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Melts every slime (miss item) in the buckets, as a slime-destroying ball does, and frees its
+	/// bucket.
+	/// </summary>
+	public void clear_bucket_of_slimes()
+	{
+		for (int i = 0; i < m_spawning_locations.Length; i++)
+		{
+			ItemBase obj = m_spawning_locations[i].get_item();
+			BonusItemMiss miss = obj ? obj.GetComponent<BonusItemMiss>() : null;
+			if (miss != null)
+			{
+				miss.stop_idle_animation();
+				miss.play_miss_destroyed_animation();
+				
+				destroy_object_and_clear_bucket(obj, false);
+				
+				GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
+				if (gameObj != null)
+					gameObj.miss_destroyed();
 			}
 		}
 	}

@@ -873,7 +873,7 @@ public class StarManager : MonoBehaviour
     private void rare_prize_check(ItemBase item)
     {
         ItemPaplinko paplinko_item = item as ItemPaplinko;
-        if (paplinko_item.get_item_identifier() == (int)InventoryItem.ITEM_IDENTIFIER.PRIZE)
+        if (paplinko_item.get_item_identifier() == (int)CollectionSetManager.RarityTypes.VERY_RARE)
         {
             Destinations bucket_destination = get_bucket_from_index(paplinko_item.get_paplinko_bucket());
             // Prizes outside the five buckets queue no event.

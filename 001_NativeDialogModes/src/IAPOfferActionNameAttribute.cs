@@ -1,0 +1,13 @@
+// Stand-in for the project's own IAPOfferActionNameAttribute (absent from the first commit): the name an offer action is known by.
+using System;
+
+[AttributeUsage(AttributeTargets.Class)]
+public class IAPOfferActionNameAttribute : Attribute
+{
+	public IAPOfferActionNameAttribute(string name)
+	{
+		Name = name;
+	}
+
+	public string Name { get; private set; }
+}
