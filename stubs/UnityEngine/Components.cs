@@ -43,6 +43,7 @@ namespace UnityEngine
 		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
 	}
 
+	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component
 	{
 		[SerializeField] string m_text;

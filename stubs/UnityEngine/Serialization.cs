@@ -184,7 +184,10 @@ namespace UnityEngine
 			GameObject go = new GameObject(name);
 			go.m_in_scene = in_scene;
 			if (t == typeof(GameObject))
+			{
+				go.AddComponent<MeshRenderer>();   // art renders, blank here
 				return go;
+			}
 			if (t == typeof(Transform))
 				return go.m_transform;
 			s_placeholder_depth++;

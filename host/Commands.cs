@@ -1,0 +1,195 @@
+// The host's input: each typed line stands in for the device (touches on EZ GUI controls, the Android
+// keys, pause and resume) or for the physics engine (a ball's contact with a peg, a wall or a bucket),
+// or runs frames; `state` prints the player's state.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+public static class Commands
+{
+	private const float MAX_SECONDS_IN_BUCKET = 10f;
+
+	// Balls on the board, oldest first; a contact line uses the newest.
+	private static readonly List<PaplinkoBallBase> s_balls = new List<PaplinkoBallBase>();
+	private static Vector3 s_pointer;
+
+	public static void wait_for_game_scene()
+	{
+		for (int i = 0; i < 900 && !GameBase.get_instance(); i++)
+			step(1);
+		step(2);
+		Console.WriteLine(GameBase.get_instance() ? "game scene ready" : "the game scene did not load");
+	}
+
+	// Runs one line; false when the player quits.
+	public static bool run(string line)
+	{
+		string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		switch (w[0])
+		{
+			case "frames": step(int.Parse(w[1])); break;
+			case "wait": step(Mathf.CeilToInt(number(w[1]) / EngineHost.FrameStep)); break;
+			case "tap":
+				touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true);
+				touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
+				break;
+			case "press": touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true); break;
+			case "drag": touch(w, POINTER_INFO.INPUT_EVENT.DRAG, false); break;
+			case "release": touch(w, POINTER_INFO.INPUT_EVENT.RELEASE, false); break;
+			case "hit": contact(w.Length > 1 ? EngineHost.Find(w[1]) : null, line); break;
+			case "wall": contact(EngineHost.Find("Wall"), line); break;
+			case "bucket": bucket(int.Parse(w[1])); break;
+			case "back": key(KeyCode.Escape); break;
+			case "menu": key(KeyCode.Menu); break;
+			case "pause": EngineHost.Pause(true); break;
+			case "resume": EngineHost.Pause(false); step(1); break;
+			case "state": print_state(); break;
+			case "quit": return false;
+			default: Console.WriteLine("unknown input: " + line); break;
+		}
+		return true;
+	}
+
+	private static float number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	private static void step(int frames)
+	{
+		for (int i = 0; i < frames && !EngineHost.QuitRequested; i++)
+		{
+			EngineHost.Step();
+			track_balls();
+		}
+	}
+
+	private static void track_balls()
+	{
+		s_balls.RemoveAll(b => !b || !b.gameObject.activeInHierarchy);
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			PaplinkoBallBase ball = g.GetComponent<PaplinkoBallBase>();
+			if (ball && g.activeInHierarchy && !s_balls.Contains(ball))
+				s_balls.Add(ball);
+		}
+	}
+
+	private static PaplinkoBallBase newest_ball()
+	{
+		return s_balls.Count > 0 ? s_balls[s_balls.Count - 1] : null;
+	}
+
+	// A touch on the named control, as EZ GUI's input manager would deliver it: `tap NAME [X Y]`,
+	// `press NAME [X Y]`, `drag NAME DX DY`, `release NAME`. A control that is inactive or on a
+	// panel that is not showing cannot be touched.
+	private static void touch(string[] w, POINTER_INFO.INPUT_EVENT evt, bool at_point)
+	{
+		AutoSpriteControlBase control = find_control(w.Length > 1 ? w[1] : "");
+		if (!control)
+		{
+			Console.WriteLine("nothing to touch at " + (w.Length > 1 ? w[1] : "?"));
+			return;
+		}
+		Vector3 delta = Vector3.zero;
+		if (w.Length > 3)
+		{
+			Vector3 v = new Vector3(number(w[2]), number(w[3]), 0f);
+			if (at_point)
+				s_pointer = v;
+			else
+			{
+				delta = v;
+				s_pointer += v;
+			}
+		}
+		else if (at_point)
+		{
+			s_pointer = control.transform.position;
+		}
+		POINTER_INFO ptr = new POINTER_INFO();
+		ptr.evt = evt;
+		ptr.targetObj = control;
+		ptr.hitInfo.point = s_pointer;
+		ptr.inputDelta = delta;
+		ptr.isTap = at_point;
+		ptr.active = evt != POINTER_INFO.INPUT_EVENT.RELEASE && evt != POINTER_INFO.INPUT_EVENT.TAP;
+		control.OnInput(ref ptr);
+		step(1);
+	}
+
+	private static AutoSpriteControlBase find_control(string name)
+	{
+		GameObject g = EngineHost.Find(name);
+		if (!g || !g.activeInHierarchy)
+			return null;
+		for (Transform t = g.transform; t; t = t.parent)
+		{
+			UIPanelBase panel = t.GetComponent<UIPanelBase>();
+			if (panel && !panel.IsShowing)
+				return null;
+		}
+		return g.GetComponent<AutoSpriteControlBase>();
+	}
+
+	// The newest ball's contact with a peg or a wall, as the physics engine reports it: it touches
+	// on one frame and leaves on the next.
+	private static void contact(GameObject other, string line)
+	{
+		PaplinkoBallBase ball = newest_ball();
+		if (!ball || !other || !other.activeInHierarchy)
+		{
+			Console.WriteLine(ball ? "nothing to hit: " + line : "no ball in play");
+			return;
+		}
+		EngineHost.SendCollision(ball.gameObject, other, "OnCollisionEnter");
+		step(1);
+		if (ball && other)
+			EngineHost.SendCollision(ball.gameObject, other, "OnCollisionExit");
+		step(1);
+	}
+
+	// The newest ball falls into bucket N (from 0) and rests there until the game collects it.
+	private static void bucket(int index)
+	{
+		PaplinkoBallBase ball = newest_ball();
+		SpawnerPaplinko spawner = SpawnerPaplinko.get_instance_paplinko();
+		Bucket target = spawner ? spawner.get_bucket(index) : null;
+		Collider trigger = target ? target.GetComponent<Collider>() : null;
+		if (!ball || !trigger)
+		{
+			Console.WriteLine(ball ? "no bucket " + index : "no ball in play");
+			return;
+		}
+		EngineHost.SendTrigger(ball.gameObject, trigger, "OnTriggerEnter");
+		step(1);
+		for (float t = 0f; t < MAX_SECONDS_IN_BUCKET && ball && ball.gameObject.activeInHierarchy; t += EngineHost.FrameStep)
+		{
+			EngineHost.SendTrigger(ball.gameObject, trigger, "OnTriggerStay");
+			step(1);
+		}
+	}
+
+	private static void key(KeyCode code)
+	{
+		EngineHost.PressKey(code);
+		step(1);
+	}
+
+	private static void print_state()
+	{
+		Player player = Player.get_instance();
+		GamePaplinko game = GamePaplinko.get_instance_paplinko();
+		GameUIManager ui = GameUIManager.get_instance();
+		if (!player || !game)
+		{
+			Console.WriteLine("state: no game");
+			return;
+		}
+		UIPanelBase panel = ui ? ui.CurrentPanel : null;
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
+			"state: balls={0}/{1} in-play={2} score={3} high={4} multiplier={5:0.##} coins={6} bucks={7} xp={8:0} level={9} panel={10}",
+			player.get_current_consumable_count(), player.get_max_consumable_limit(), s_balls.Count,
+			game.get_current_score(), game.get_high_score(), game.get_current_score_multiplier(),
+			player.get_current_bonus_currency(), player.get_current_premium_currency(),
+			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none"));
+	}
+}
