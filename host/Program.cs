@@ -8,6 +8,17 @@ public static class HostProgram
 {
 	public static int Main(string[] args)
 	{
+		start(args);
+		string line;
+		while ((line = Console.ReadLine()) != null && run(line))
+		{
+		}
+		leave();
+		return 0;
+	}
+
+	public static void start(string[] args)
+	{
 		int seed = Environment.TickCount;
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
@@ -19,20 +30,22 @@ public static class HostProgram
 		EngineHost.RegisterScene(GameScene.NAME, GameScene.build);
 		EngineHost.LoadScene(LoadingScene.NAME);
 		Commands.wait_for_game_scene();
+	}
 
-		string line;
-		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
-		{
-			line = line.Trim();
-			if (line.Length == 0 || line.StartsWith("#"))
-				continue;
-			Console.WriteLine("> " + line);
-			if (!Commands.run(line))
-				break;
-		}
-		// Leaving, by the quit command, the end of input or the game's own Application.Quit.
+	// One typed line; false once the player quits or the game has asked to quit.
+	public static bool run(string line)
+	{
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#"))
+			return !EngineHost.QuitRequested;
+		Console.WriteLine("> " + line);
+		return Commands.run(line) && !EngineHost.QuitRequested;
+	}
+
+	// Leaving, by the quit line, the end of input or the game's own Application.Quit.
+	public static void leave()
+	{
 		EngineHost.Quit();
 		Console.WriteLine("quit");
-		return 0;
 	}
 }

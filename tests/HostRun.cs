@@ -1,16 +1,23 @@
-// Runs the start (host/) as a player would: a new process with its own data folder, fed typed lines.
+// Runs the start (host/) as a player would, with its own data folder, fed typed lines: as a separate
+// process (Play), or inside this test process in an assembly context of its own (Session), so that a
+// test can also make the calls that only tests may make to the stand-ins.
+using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
 
 public sealed class HostRun
 {
+	private static readonly string s_bin = Path.GetDirectoryName(typeof(HostRun).Assembly.Location);
+	private static readonly object s_console = new object();
+
 	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
 
 	// Starts the game, types the lines, and returns everything it printed.
 	public string Play(params string[] lines)
 	{
-		string host = Path.Combine(Path.GetDirectoryName(typeof(HostRun).Assembly.Location), "host.dll");
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + host + "\" --seed 1")
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(s_bin, "host.dll") + "\" --seed 1")
 		{
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true,
@@ -26,5 +33,81 @@ public sealed class HostRun
 			p.WaitForExit();
 			return output.Result;
 		}
+	}
+
+	// The game in this process, with fresh statics; `call` runs between typed lines and may call the
+	// stand-ins' test-only members through `Invoke`. Returns everything printed.
+	public string Session(Action<Session> script)
+	{
+		lock (s_console)
+		{
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter();
+			string data_dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+			GameContext context = new GameContext();
+			try
+			{
+				Console.SetOut(output);
+				Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+				Session session = new Session(context);
+				session.Invoke("HostProgram", "start", (object)new[] { "--seed", "1" });
+				script(session);
+				session.Invoke("HostProgram", "leave");
+			}
+			finally
+			{
+				Console.SetOut(console);
+				Environment.SetEnvironmentVariable("GAME_DATA_DIR", data_dir);
+				context.Unload();
+			}
+			return output.ToString();
+		}
+	}
+}
+
+// Loads the host, the game and the stand-ins afresh, so each session has its own statics.
+public sealed class GameContext : AssemblyLoadContext
+{
+	public GameContext() : base("game", true)
+	{
+	}
+
+	protected override Assembly Load(AssemblyName name)
+	{
+		string path = Path.Combine(Path.GetDirectoryName(typeof(HostRun).Assembly.Location), name.Name + ".dll");
+		return name.Name == "host" || name.Name == "Game" || name.Name == "Stubs" ? LoadFromAssemblyPath(path) : null;
+	}
+}
+
+public sealed class Session
+{
+	private readonly AssemblyLoadContext m_context;
+
+	public Session(AssemblyLoadContext context)
+	{
+		m_context = context;
+	}
+
+	public void Type(params string[] lines)
+	{
+		foreach (string line in lines)
+			Invoke("HostProgram", "run", line);
+	}
+
+	// A public static method of a type in the host, the game or the stand-ins, in this session.
+	public object Invoke(string type, string method, params object[] args)
+	{
+		foreach (string dll in new[] { "host", "Game", "Stubs" })
+		{
+			Type t = load(dll).GetType(type);
+			if (t != null)
+				return t.GetMethod(method, BindingFlags.Public | BindingFlags.Static).Invoke(null, args);
+		}
+		throw new ArgumentException("No type " + type);
+	}
+
+	private Assembly load(string name)
+	{
+		return m_context.LoadFromAssemblyName(new AssemblyName(name));
 	}
 }
