@@ -1,4 +1,4 @@
-// Stand-in for the project's own AdSystem (absent from the first commit): the static entry to the ad system, AdSystemCore.
+// The project's own AdSystem, absent from the first commit, written from its callers: the static entry to the ad system, AdSystemCore.
 /// <summary>
 /// Each call goes to the one AdSystemCore, which is made on first use if the scene has none.
 /// </summary>

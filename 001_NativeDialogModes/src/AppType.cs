@@ -1,4 +1,4 @@
-// Stand-in for the project's own AppType enum (absent from the first commit): which store listing of the app.
+// The project's own AppType enum, absent from the first commit, written from its callers: which store listing of the app.
 public enum AppType
 {
 	UNIVERSAL

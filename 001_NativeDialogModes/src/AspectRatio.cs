@@ -1,4 +1,4 @@
-// Stand-in for the project's own AspectRatio enum (absent from the first commit): the screen shapes layouts are tuned for.
+// The project's own AspectRatio enum, absent from the first commit, written from its callers: the screen shapes layouts are tuned for.
 public enum AspectRatio
 {
 	AR_480_800,

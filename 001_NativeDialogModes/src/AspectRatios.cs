@@ -1,4 +1,4 @@
-// Stand-in for the project's own AspectRatios (absent from the first commit): the screen's aspect ratio.
+// The project's own AspectRatios, absent from the first commit, written from its callers: the screen's aspect ratio.
 using System;
 using UnityEngine;
 

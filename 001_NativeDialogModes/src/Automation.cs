@@ -1,4 +1,4 @@
-// Stand-in for the project's own Automation (absent from the first commit): whether an automated test run drives the app.
+// The project's own Automation, absent from the first commit, written from its callers: whether an automated test run drives the app.
 using System;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own BonusManagerBase (absent from the first commit): base of the bonus manager.
+// The project's own BonusManagerBase, absent from the first commit, written from its callers: base of the bonus manager.
 using UnityEngine;
 
 /// <summary>

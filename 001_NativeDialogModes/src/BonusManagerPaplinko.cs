@@ -1,4 +1,4 @@
-// Stand-in for the project's own BonusManagerPaplinko (absent from the first commit): the scene's bonus manager.
+// The project's own BonusManagerPaplinko, absent from the first commit, written from its callers: the scene's bonus manager.
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the project's own Bucket component (absent from the first commit): one bucket of the board.
+// The project's own Bucket component, absent from the first commit, written from its callers: one bucket of the board.
 using UnityEngine;
 
 /// <summary>

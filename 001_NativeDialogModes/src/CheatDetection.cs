@@ -1,4 +1,4 @@
-// Stand-in for the project's own CheatDetection (absent from the first commit): checks the device clock against a time server.
+// The project's own CheatDetection, absent from the first commit, written from its callers: checks the device clock against a time server.
 using System;
 using System.Net.Http;
 

@@ -1,4 +1,4 @@
-// Stand-in for the project's own IAPOfferActionConsumable (absent from the first commit): what a bought consumable offer grants.
+// The project's own IAPOfferActionConsumable, absent from the first commit, written from its callers: what a bought consumable offer grants.
 /// <summary>
 /// initialize takes the offer's setting text and returns false when it is unusable;
 /// unlock_from_purchase grants the goods once the purchase has gone through.

@@ -1,4 +1,4 @@
-// Stand-in for the project's own IAPOfferActionNameAttribute (absent from the first commit): the name an offer action is known by.
+// The project's own IAPOfferActionNameAttribute, absent from the first commit, written from its callers: the name an offer action is known by.
 using System;
 
 [AttributeUsage(AttributeTargets.Class)]

@@ -1,4 +1,4 @@
-// Stand-in for the project's own Platform enum (absent from the first commit): the device platform a build runs on.
+// The project's own Platform enum, absent from the first commit, written from its callers: the device platform a build runs on.
 public enum Platform
 {
 	Android,

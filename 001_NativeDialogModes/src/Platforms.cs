@@ -1,4 +1,4 @@
-// Stand-in for the project's own Platforms (absent from the first commit): which platform and store the build targets.
+// The project's own Platforms, absent from the first commit, written from its callers: which platform and store the build targets.
 using System;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own SoundStatusValues (absent from the first commit): SoundManager's saved on/off bits.
+// The project's own SoundStatusValues, absent from the first commit, written from its callers: SoundManager's saved on/off bits.
 [System.Flags]
 public enum SoundStatusValues
 {

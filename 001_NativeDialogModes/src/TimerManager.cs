@@ -1,4 +1,4 @@
-// Stand-in for the project's own CoreTech.TimerManager (absent from the first commit): named countdown timers.
+// The project's own CoreTech.TimerManager, absent from the first commit, written from its callers: named countdown timers.
 using System;
 
 namespace CoreTech

@@ -1,4 +1,4 @@
-// Stand-in for the project's own URLData (absent from the first commit): the app's store page addresses.
+// The project's own URLData, absent from the first commit, written from its callers: the app's store page addresses.
 using UnityEngine;
 
 /// <summary>

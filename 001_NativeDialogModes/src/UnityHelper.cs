@@ -1,4 +1,4 @@
-// Stand-in for the project's own UnityHelper (absent from the first commit): static helpers over the engine.
+// The project's own UnityHelper, absent from the first commit, written from its callers: static helpers over the engine.
 using UnityEngine;
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for the project's own ABVariableArrayString (absent from the first commit): a remote list of texts.
+// The project's own ABVariableArrayString, absent from the first commit, written from its callers: a remote list of texts.
 using System;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own ABVariableBase (absent from the first commit): the name and the registry of every remote variable.
+// The project's own ABVariableBase, absent from the first commit, written from its callers: the name and the registry of every remote variable.
 using System.Collections.Generic;
 
 /// <summary>

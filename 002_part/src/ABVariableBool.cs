@@ -1,4 +1,4 @@
-// Stand-in for the project's own ABVariableBool (absent from the first commit): a true/false remote variable.
+// The project's own ABVariableBool, absent from the first commit, written from its callers: a true/false remote variable.
 using System;
 
 /// <summary>

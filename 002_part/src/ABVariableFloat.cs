@@ -1,4 +1,4 @@
-// Stand-in for the project's own ABVariableFloat (absent from the first commit): a number remote variable.
+// The project's own ABVariableFloat, absent from the first commit, written from its callers: a number remote variable.
 using System;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own ABVariableInt (absent from the first commit): a whole number remote variable.
+// The project's own ABVariableInt, absent from the first commit, written from its callers: a whole number remote variable.
 using System;
 
 /// <summary>

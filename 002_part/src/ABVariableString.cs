@@ -1,4 +1,4 @@
-// Stand-in for the project's own ABVariableString (absent from the first commit): a text remote variable.
+// The project's own ABVariableString, absent from the first commit, written from its callers: a text remote variable.
 using System;
 
 /// <summary>

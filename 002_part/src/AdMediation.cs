@@ -1,4 +1,4 @@
-// Stand-in for the project's own AdMediation (absent from the first commit): the providers to try, in turn, for one ad placement.
+// The project's own AdMediation, absent from the first commit, written from its callers: the providers to try, in turn, for one ad placement.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,4 @@
-// Stand-in for the project's own AdSystemBannerPosition (absent from the first commit): where a banner sits on screen.
+// The project's own AdSystemBannerPosition, absent from the first commit, written from its callers: where a banner sits on screen.
 public enum AdSystemBannerPosition
 {
 	Top

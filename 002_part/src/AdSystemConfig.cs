@@ -1,4 +1,4 @@
-// Stand-in for the project's own AdSystemConfig (absent from the first commit): which ad networks the ad system drives.
+// The project's own AdSystemConfig, absent from the first commit, written from its callers: which ad networks the ad system drives.
 using System.Collections.ObjectModel;
 using TapjoyUnity;
 

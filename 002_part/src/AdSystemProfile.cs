@@ -1,4 +1,4 @@
-// Stand-in for the project's own AdSystemProfile (absent from the first commit): one ad set-up, the mediation of each placement and ad type.
+// The project's own AdSystemProfile, absent from the first commit, written from its callers: one ad set-up, the mediation of each placement and ad type.
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own AdSystemProfileParserJSON (absent from the first commit): reads an ad profile from its JSON text.
+// The project's own AdSystemProfileParserJSON, absent from the first commit, written from its callers: reads an ad profile from its JSON text.
 using System;
 using System.Collections;
 using System.Collections.Generic;

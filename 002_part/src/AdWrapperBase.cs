@@ -1,4 +1,4 @@
-// Stand-in for the project's own AdWrapperBase (absent from the first commit): the base of every ad network adapter.
+// The project's own AdWrapperBase, absent from the first commit, written from its callers: the base of every ad network adapter.
 using System.Collections;
 
 /// <summary>

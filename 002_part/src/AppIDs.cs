@@ -1,4 +1,4 @@
-// Stand-in for the project's own AppIDs (absent from the first commit): the app's ids with the analytics and A/B services.
+// The project's own AppIDs, absent from the first commit, written from its callers: the app's ids with the analytics and A/B services.
 /// <summary>
 /// Placeholders, as in PluginID: the real ids are filled in for a release build.
 /// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own AppInfo (absent from the first commit): facts about the running app.
+// The project's own AppInfo, absent from the first commit, written from its callers: facts about the running app.
 using System.Globalization;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own CoroutineManager (absent from the first commit): runs coroutines for objects that are no MonoBehaviour.
+// The project's own CoroutineManager, absent from the first commit, written from its callers: runs coroutines for objects that are no MonoBehaviour.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

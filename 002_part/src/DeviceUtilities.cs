@@ -1,4 +1,4 @@
-// Stand-in for the project's own DeviceUtilities (absent from the first commit): the device's advertiser id.
+// The project's own DeviceUtilities, absent from the first commit, written from its callers: the device's advertiser id.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the project's own IAPPlatformImpl<T> (absent from the first commit): the base of a store's billing platform.
+// The project's own IAPPlatformImpl<T>, absent from the first commit, written from its callers: the base of a store's billing platform.
 /// <summary>
 /// m_active_transaction is the purchase in progress, null while none is.
 /// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for the project's own IBanner (absent from the first commit): an adapter that shows banner ads.
+// The project's own IBanner, absent from the first commit, written from its callers: an adapter that shows banner ads.
 /// <summary>
 /// enable returns false when the network cannot make a banner, so the next provider is tried.
 /// </summary>

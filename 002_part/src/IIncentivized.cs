@@ -1,4 +1,4 @@
-// Stand-in for the project's own IIncentivized (absent from the first commit): an adapter that shows rewarded ads or offer walls.
+// The project's own IIncentivized, absent from the first commit, written from its callers: an adapter that shows rewarded ads or offer walls.
 public interface IIncentivized
 {
 	void show(string placement_alias);

@@ -1,4 +1,4 @@
-// Stand-in for the project's own IInterstitial (absent from the first commit): an adapter that shows full-screen ads.
+// The project's own IInterstitial, absent from the first commit, written from its callers: an adapter that shows full-screen ads.
 public interface IInterstitial
 {
 	void show(string placement_alias);

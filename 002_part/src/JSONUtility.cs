@@ -1,4 +1,4 @@
-// Stand-in for the project's own JSONUtility (absent from the first commit): JSON text to and from plain collections.
+// The project's own JSONUtility, absent from the first commit, written from its callers: JSON text to and from plain collections.
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.Encodings.Web;

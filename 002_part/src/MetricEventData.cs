@@ -1,4 +1,4 @@
-// Stand-in for the project's own MetricEventData (absent from the first commit): one metrics event with its parameters.
+// The project's own MetricEventData, absent from the first commit, written from its callers: one metrics event with its parameters.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Stand-in for the project's own Metrics (absent from the first commit): the newer metrics API, sent through MetricsManager.
+// The project's own Metrics, absent from the first commit, written from its callers: the newer metrics API, sent through MetricsManager.
 using System;
 using System.Text.Json;
 

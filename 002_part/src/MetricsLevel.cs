@@ -1,4 +1,4 @@
-// Stand-in for the project's own MetricsLevel (absent from the first commit): how important a metrics event is.
+// The project's own MetricsLevel, absent from the first commit, written from its callers: how important a metrics event is.
 /// <summary>
 /// Lower numbers matter more. The remote setting CoreTech.MetricsLevel (default 30, Normal) is the
 /// least important level still sent, so Debug events stay local by default.

@@ -1,4 +1,4 @@
-// Stand-in for the project's own SessionManager (absent from the first commit): tells listeners when the app is paused, resumed or quit.
+// The project's own SessionManager, absent from the first commit, written from its callers: tells listeners when the app is paused, resumed or quit.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the project's own Singleton<T> (absent from the first commit): one shared instance per type, made on first use.
+// The project's own Singleton<T>, absent from the first commit, written from its callers: one shared instance per type, made on first use.
 using System;
 using System.Reflection;
 using UnityEngine;

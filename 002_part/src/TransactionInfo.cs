@@ -1,4 +1,4 @@
-// Stand-in for the project's own TransactionInfo (absent from the first commit): the base of a store's purchase record.
+// The project's own TransactionInfo, absent from the first commit, written from its callers: the base of a store's purchase record.
 public class TransactionInfo
 {
 }
