@@ -37,8 +37,8 @@ public static class Commands
 			case "press": touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true); break;
 			case "drag": touch(w, POINTER_INFO.INPUT_EVENT.DRAG, false); break;
 			case "release": touch(w, POINTER_INFO.INPUT_EVENT.RELEASE, false); break;
-			case "hit": contact(w.Length > 1 ? EngineHost.Find(w[1]) : null, line); break;
-			case "wall": contact(EngineHost.Find("Wall"), line); break;
+			case "hit": contact(w.Length > 1 ? find_active(w[1]) : null, line); break;
+			case "wall": contact(find_active("Wall"), line); break;
 			case "bucket": bucket(int.Parse(w[1])); break;
 			case "back": key(KeyCode.Escape); break;
 			case "menu": key(KeyCode.Menu); break;
@@ -130,6 +130,24 @@ public static class Commands
 		return g.GetComponent<AutoSpriteControlBase>();
 	}
 
+	// The first active scene object of that name or path; a clone answers to its prefab's name too
+	// ("Peg" finds "Peg(Clone)").
+	private static GameObject find_active(string name)
+	{
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			if (!g.activeInHierarchy)
+				continue;
+			string path = g.name;
+			for (Transform t = g.transform.parent; t; t = t.parent)
+				path = t.name + "/" + path;
+			path = path.Replace("(Clone)", "");
+			if (path == name || path.EndsWith("/" + name))
+				return g;
+		}
+		return null;
+	}
+
 	// The newest ball's contact with a peg or a wall, as the physics engine reports it: it touches
 	// on one frame and leaves on the next.
 	private static void contact(GameObject other, string line)
@@ -186,10 +204,23 @@ public static class Commands
 		}
 		UIPanelBase panel = ui ? ui.CurrentPanel : null;
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
-			"state: balls={0}/{1} in-play={2} score={3} high={4} multiplier={5:0.##} coins={6} bucks={7} xp={8:0} level={9} panel={10}",
+			"state: balls={0}/{1} in-play={2} score={3} high={4} multiplier={5:0.##} coins={6} bucks={7} xp={8:0} level={9} panel={10} buckets={11}",
 			player.get_current_consumable_count(), player.get_max_consumable_limit(), s_balls.Count,
 			game.get_current_score(), game.get_high_score(), game.get_current_score_multiplier(),
 			player.get_current_bonus_currency(), player.get_current_premium_currency(),
-			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none"));
+			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none", buckets()));
+	}
+
+	// What each bucket holds, from bucket 0: the item's name, or "-" for an empty bucket.
+	private static string buckets()
+	{
+		SpawnerPaplinko spawner = SpawnerPaplinko.get_instance_paplinko();
+		List<string> items = new List<string>();
+		for (int i = 0; spawner && i < spawner.get_max_number_of_spawns(); i++)
+		{
+			ItemBase item = spawner.get_bucket(i).get_item();
+			items.Add(item ? item.name.Replace("(Clone)", "") : "-");
+		}
+		return string.Join(",", items);
 	}
 }

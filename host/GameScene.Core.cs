@@ -4,7 +4,245 @@ using static SceneBuild;
 
 public static partial class GameScene
 {
+	private const int BUCKETS = 6;
+
+	// One effect prefab for every one-shot effect the core plays (taps, broken pegs, collections).
+	private static GameObject s_sparkle;
+
 	private static void build_core()
 	{
+		s_sparkle = prefab("Sparkle");
+		add<ParticleSystem>(s_sparkle);
+
+		build_board();
+		build_balls();
+		build_buckets();
+		build_items();
+		build_pop_ups();
+	}
+
+	// The camera rig the game's camera sits in (the zoom moves the rig), the board of pegs and its walls.
+	private static void build_board()
+	{
+		GamePaplinko game = manager<GamePaplinko>();
+		GameObject rig = obj("CameraRig");
+		add<Camera>(game.gameObject);
+		set(game, new { m_parent_while_running = rig });
+
+		GameObject peg = prefab("Peg");
+		peg.tag = "Peggle";
+		add<MeshRenderer>(peg);
+		add<Collider>(peg);
+		add<PeggleBase>(peg, new
+		{
+			m_score_value = 100,
+			m_final_hit_score_value = 200,
+			m_multiplier_addition = 0.25f,
+			m_hits_to_disappear = 2,
+			m_peg_disappear_effect = s_sparkle,
+			m_score_font_color = PopUpManager.FontColors.WHITE,
+		});
+
+		// Five rows of six spots; every other spot holds a peg from the start, the rest are where
+		// broken pegs come back and special pegs appear.
+		object[] spots = new object[30];
+		for (int i = 0; i < spots.Length; i++)
+			spots[i] = new { default_peggle = i % 2 == 0, local_position = new Vector3(-5f + 2f * (i % 6), 4f - 2f * (i / 6), 0f) };
+		GameObject board = obj("Board");
+		PeggleBoard peggle_board = add<PeggleBoard>(board, new { m_peggle_descriptions = spots });
+		foreach (float x in new[] { -7f, 7f })
+		{
+			GameObject wall = obj("Wall", board);
+			wall.tag = "Wall";
+			wall.transform.position = new Vector3(x, 0f, 0f);
+			add<Collider>(wall);
+		}
+
+		set(manager<PeggleManager>(), new
+		{
+			m_default_peggle_board = peggle_board,
+			m_default_peggle_prefab = peg.GetComponent<PeggleBase>(),
+		});
+	}
+
+	// The ball prefab and the drop area on the main panel: a tap above the board drops a ball, a
+	// drag from there aims one, a tap lower down places a bubble peg.
+	private static void build_balls()
+	{
+		GameObject ball = prefab("Ball");
+		ball.tag = "Ball";
+		add<MeshRenderer>(ball);
+		add<Rigidbody>(ball);
+		GameObject ball_collider = obj("BallCollider", ball);
+		add<Collider>(ball_collider);
+		add<PaplinkoBallBase>(ball, new { m_ball_collider = ball_collider.GetComponent<Collider>() });
+
+		GameObject drop_area = obj("DropArea", panel("MainPanel"));
+		drop_area.transform.position = new Vector3(0f, 7f, 0f);
+		UIButton button = add<UIButton>(drop_area);
+		GameObject left = obj("Left", drop_area), right = obj("Right", drop_area), bottom = obj("Bottom", drop_area);
+		left.transform.position = new Vector3(-6f, 6f, 0f);
+		right.transform.position = new Vector3(6f, 6f, 0f);
+		bottom.transform.position = new Vector3(0f, 6f, 0f);
+		add<ButtonBoundaries>(drop_area, new
+		{
+			m_boundary_points = new object[]
+			{
+				new { name = "spawn", left = left, right = right, bottom = bottom },
+				new { name = "drag", left = left, right = right, bottom = bottom },
+			},
+		});
+
+		GameObject rope = prefab("Rope");
+		add<RopeDraw>(rope);
+		set(manager<PaplinkoManager>(), new
+		{
+			m_tap_to_spawn_paplinko_button = button,
+			m_tap_particle_emitter = s_sparkle,
+			m_paplinko_balls = new[] { ball.GetComponent<PaplinkoBallBase>() },
+			m_ball_icon_prefabs = new[] { prefab("BallIcon") },
+			m_rope_prefab = rope.GetComponent<RopeDraw>(),
+		});
+	}
+
+	// The buckets under the board, each a trigger the balls fall into and a place for one item.
+	private static void build_buckets()
+	{
+		SpawnerPaplinko spawner = manager<SpawnerPaplinko>();
+		GameObject buckets = obj("Buckets");
+		Bucket[] spots = new Bucket[BUCKETS];
+		for (int i = 0; i < BUCKETS; i++)
+		{
+			GameObject bucket = obj("Bucket" + i, buckets);
+			bucket.tag = "Bucket";
+			bucket.transform.position = new Vector3(-5f + 2f * i, -7f, 0f);
+			add<Collider>(bucket).isTrigger = true;
+			spots[i] = add<Bucket>(bucket);
+		}
+		set(spawner, new
+		{
+			m_consumable_parent = obj("Balls").transform,
+			m_pooled_consumable_parent = obj("BallPool").transform,
+			m_spawning_locations = spots,
+			m_spawning_displacement = new Vector3(0f, 0.5f, 0f),
+		});
+	}
+
+	// The items that appear in the buckets: coins, XP, power-ups and the two slimes (misses).
+	private static void build_items()
+	{
+		ItemPaplinko coin10 = item("Coin10", ItemBase.ItemType.ITEM_CURRENCY, 10, 60, PopUpDescriptions.DestinationLocations.CURRENCY);
+		ItemPaplinko coin25 = item("Coin25", ItemBase.ItemType.ITEM_CURRENCY, 25, 30, PopUpDescriptions.DestinationLocations.CURRENCY);
+		ItemPaplinko coin50 = item("Coin50", ItemBase.ItemType.ITEM_CURRENCY, 50, 10, PopUpDescriptions.DestinationLocations.CURRENCY);
+
+		ItemPaplinko xp = item("XPOrb", ItemBase.ItemType.ITEM_BONUS, 0, 40, PopUpDescriptions.DestinationLocations.XP_BAR);
+		add<BonusItemWithGenericReward>(xp.gameObject, new { m_name = "XP", m_reward_tiers = new object[] { new { m_xp_amount = 25f } } });
+
+		// A timed power-up stays in its bucket, hidden, while its HUD timer runs.
+		ItemPaplinko score_lock = item("ScoreLock", ItemBase.ItemType.ITEM_BONUS, 1, 30, PopUpDescriptions.DestinationLocations.NONE);
+		set(score_lock, new { m_destruction_behavior = ItemBase.DestroyBehavior.REMOVE_FROM_SPAWNER });
+		add<BonusItemScoreLock>(score_lock.gameObject, new { m_name = "Score Lock", m_duration = 60f });
+
+		ItemPaplinko ball_spill = item("BallSpill", ItemBase.ItemType.ITEM_BONUS, 2, 30, PopUpDescriptions.DestinationLocations.CONSUMABLES);
+		add<BonusItemBallSpill>(ball_spill.gameObject, new { m_name = "Ball Spill", m_number_of_balls_to_spill = 3, m_spawn_position = new Vector3(0f, 7f, 0f) });
+
+		// The slimes never come by chance: the game spawns them itself, one at a time.
+		ItemPaplinko green_slime = miss("GreenSlime", 4, BonusItemMiss.MissType.RESET_SCORE);
+		ItemPaplinko purple_slime = miss("PurpleSlime", 5, BonusItemMiss.MissType.RESET_MULTIPLIER);
+
+		set(manager<SpawnerPaplinko>(), new
+		{
+			m_currency_normal = new[] { coin10, coin25, coin50 },
+			m_special_items = new[] { xp, score_lock, ball_spill, green_slime, purple_slime },
+		});
+		set(manager<GamePaplinko>(), new
+		{
+			m_consumable_start = 10,
+			m_consumable_limit = 10,
+			m_time_between_item_spawns = 15f,
+			m_initial_spawns = new ItemBase[] { coin10, xp, coin25 },
+		});
+
+		// Help tips the slimes and special pegs ask for (their texts belong to the help screens).
+		set(s_ui_manager, new { m_help_tip_manager = comp<HelpTipManager>("HelpTips", s_ui_manager.gameObject) });
+	}
+
+	private static ItemPaplinko item(string name, ItemBase.ItemType type, int id, int chance, PopUpDescriptions.DestinationLocations destination)
+	{
+		GameObject g = prefab(name);
+		add<MeshRenderer>(g);
+		return add<ItemPaplinko>(g, new
+		{
+			m_item_type = type,
+			m_collection_identifier = 0,
+			m_item_identifier = id,
+			m_percent_chance = chance,
+			m_destination = destination,
+			m_collection_effect = s_sparkle,
+			m_delayed_collection_effect = (GameObject)null,
+		});
+	}
+
+	private static ItemPaplinko miss(string name, int id, BonusItemMiss.MissType type)
+	{
+		ItemPaplinko slime = item(name, ItemBase.ItemType.ITEM_BONUS, id, 0, PopUpDescriptions.DestinationLocations.NONE);
+		set(slime, new { m_bad_effect_item = true, m_does_let_score_display_on_collect = false, m_limit = 1 });
+		add<BonusItemMiss>(slime.gameObject, new { m_name = name, m_miss_type = type });
+		return slime;
+	}
+
+	// The pop-up manager: the flying score and multiplier texts and the items collected from
+	// buckets go to their places on the HUD.
+	private static void build_pop_ups()
+	{
+		GameObject text = prefab("PopUpText");
+		add<TextMesh>(text);
+
+		GameObject pop_ups = obj("PopUps", s_ui_manager.gameObject);
+		GameObject places = obj("Places", pop_ups);
+		System.Array locations = System.Enum.GetValues(typeof(PopUpDescriptions.DestinationLocations));
+		System.Collections.Generic.List<object> destinations = new System.Collections.Generic.List<object>();
+		System.Collections.Generic.List<object> motions = new System.Collections.Generic.List<object>();
+		foreach (PopUpDescriptions.DestinationLocations location in locations)
+		{
+			if (location == PopUpDescriptions.DestinationLocations.NONE || location == PopUpDescriptions.DestinationLocations.SIZE)
+				continue;
+			destinations.Add(new { m_location_description = location, m_destination_location = obj(location.ToString(), places) });
+			motions.Add(new
+			{
+				motion_type = PopUpDescriptions.PopUpMotions.GOTO_DESTINATION,
+				destination_if_applicable = location,
+				curve_motion = new { m_time_for_motion = 0.5f },
+			});
+		}
+		foreach (PopUpDescriptions.PopUpMotions motion in System.Enum.GetValues(typeof(PopUpDescriptions.PopUpMotions)))
+		{
+			if (motion >= 0 && motion < PopUpDescriptions.PopUpMotions.GOTO_DESTINATION)
+				motions.Add(new { motion_type = motion, curve_motion = new { m_time_for_motion = 0.5f, m_displacement = Vector3.up } });
+		}
+		PopUpManager pop_up_manager = add<PopUpManager>(pop_ups, new
+		{
+			m_text_mesh_prefab = text.GetComponent<TextMesh>(),
+			m_message_parent = obj("Messages", pop_ups),
+			m_pooled_text_mesh_parent = obj("TextPool", pop_ups),
+			m_destinations = destinations.ToArray(),
+			m_pop_up_motion_descriptions = motions.ToArray(),
+			m_font_color_descriptions = new object[]
+			{
+				new { font_color = PopUpManager.FontColors.WHITE },
+				new { font_color = PopUpManager.FontColors.YELLOW },
+				new { font_color = PopUpManager.FontColors.ORANGE },
+				new { font_color = PopUpManager.FontColors.GREEN },
+			},
+		});
+		set(s_ui_manager, new { m_pop_up_manager = pop_up_manager });
+
+		// The rare-prize zoom listens to the pop-ups ending.
+		ZoomManagerPaplinko zoom = comp<ZoomManagerPaplinko>("ZoomManager", s_managers, new
+		{
+			m_popup_mgr = pop_up_manager,
+			m_rare_prize_effect = new { m_zoom_duration = 2f, m_slow_time_scale = 0.5f },
+		});
+		set(manager<GamePaplinko>(), new { m_zoom_manager = zoom });
 	}
 }
