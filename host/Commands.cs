@@ -31,8 +31,8 @@ public static class Commands
 			case "frames": step(int.Parse(w[1])); break;
 			case "wait": step(Mathf.CeilToInt(number(w[1]) / EngineHost.FrameStep)); break;
 			case "tap":
-				touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true);
-				touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
+				if (touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true))
+					touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
 				break;
 			case "press": touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true); break;
 			case "drag": touch(w, POINTER_INFO.INPUT_EVENT.DRAG, false); break;
@@ -81,13 +81,13 @@ public static class Commands
 	// A touch on the named control, as EZ GUI's input manager would deliver it: `tap NAME [X Y]`,
 	// `press NAME [X Y]`, `drag NAME DX DY`, `release NAME`. A control that is inactive or on a
 	// panel that is not showing cannot be touched.
-	private static void touch(string[] w, POINTER_INFO.INPUT_EVENT evt, bool at_point)
+	private static bool touch(string[] w, POINTER_INFO.INPUT_EVENT evt, bool at_point)
 	{
 		AutoSpriteControlBase control = find_control(w.Length > 1 ? w[1] : "");
 		if (!control)
 		{
 			Console.WriteLine("nothing to touch at " + (w.Length > 1 ? w[1] : "?"));
-			return;
+			return false;
 		}
 		Vector3 delta = Vector3.zero;
 		if (w.Length > 3)
@@ -114,6 +114,7 @@ public static class Commands
 		ptr.active = evt != POINTER_INFO.INPUT_EVENT.RELEASE && evt != POINTER_INFO.INPUT_EVENT.TAP;
 		control.OnInput(ref ptr);
 		step(1);
+		return true;
 	}
 
 	private static AutoSpriteControlBase find_control(string name)
@@ -208,7 +209,32 @@ public static class Commands
 			player.get_current_consumable_count(), player.get_max_consumable_limit(), s_balls.Count,
 			game.get_current_score(), game.get_high_score(), game.get_current_score_multiplier(),
 			player.get_current_bonus_currency(), player.get_current_premium_currency(),
-			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none", buckets()));
+			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none", buckets()) + timers() + showing());
+	}
+
+	// The screens up over the board: " showing=WelcomeScreen,...".
+	private static string showing()
+	{
+		List<string> shown = new List<string>();
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()))
+				shown.Add(g.name.Replace("(Clone)", ""));
+		}
+		return shown.Count > 0 ? " showing=" + string.Join(",", shown) : "";
+	}
+
+	// The power-up timers on the HUD, as the player reads them: " timers=Score Lock 00:59,...".
+	private static string timers()
+	{
+		List<string> shown = new List<string>();
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			TimerItem timer = g.GetComponent<TimerItem>();
+			if (timer && g.activeInHierarchy)
+				shown.Add(g.name + " " + ((TextMesh)SceneBuild.get(timer, "m_timer_text_mesh")).text);
+		}
+		return shown.Count > 0 ? " timers=" + string.Join(",", shown) : "";
 	}
 
 	// What each bucket holds, from bucket 0: the item's name, or "-" for an empty bucket.

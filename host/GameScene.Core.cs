@@ -19,6 +19,8 @@ public static partial class GameScene
 		build_buckets();
 		build_items();
 		build_pop_ups();
+		build_hud();
+		build_screens();
 	}
 
 	// The camera rig the game's camera sits in (the zoom moves the rig), the board of pegs and its walls.
@@ -58,11 +60,56 @@ public static partial class GameScene
 			add<Collider>(wall);
 		}
 
+		GameObject shield = prefab("Shield");
+		add<MeshRenderer>(shield);
 		set(manager<PeggleManager>(), new
 		{
 			m_default_peggle_board = peggle_board,
 			m_default_peggle_prefab = peg.GetComponent<PeggleBase>(),
+			m_bubble_peggle_prefab = special_peg<PeggleSpecialBubble>("Bubble", 1, new { m_display_score_on_hit = false }),
+			m_special_peggles_in_scene = 3,
+			m_peggle_prefabs = new object[]
+			{
+				special(special_peg<PeggleSpecialTreasure>("TreasurePeg", 1, new { m_currency_to_give = 5 }), PeggleManager.SpecialPeggleTypes.TREASURE),
+				special(special_peg<PeggleSpecialBase>("MultiplierPeg", 1, new { m_multiplier_addition = 1f }), PeggleManager.SpecialPeggleTypes.MULTIPLIER),
+				special(special_peg<PeggleSpecialShield>("ShieldPeg", 2, new { m_shield_prefab = shield, m_destroy_slime = true }), PeggleManager.SpecialPeggleTypes.SHIELD),
+				special(special_peg<PeggleSpecialChop>("ChopPeg", 2, null), PeggleManager.SpecialPeggleTypes.CHOP),
+				special(special_peg<PeggleSpecialBomb>("BombPeg", 2, new { m_square_hit_radius = 9f }), PeggleManager.SpecialPeggleTypes.BOMB),
+				special(special_peg<PeggleSpecialSlime>("SlimePeg", 3, null), PeggleManager.SpecialPeggleTypes.SPONGE),
+				special(special_peg<PeggleSpecialGravity>("GravityPeg", 3, null), PeggleManager.SpecialPeggleTypes.GRAVITY),
+				special(special_peg<PeggleSpecialPhantom>("PhantomPeg", 3, new { m_wait_for_hit = true }), PeggleManager.SpecialPeggleTypes.PHANTOM),
+				special(special_peg<PeggleSpecialPortal>("PortalPeg", 4, new { m_hits_to_disappear = 3 }), PeggleManager.SpecialPeggleTypes.PORTAL),
+				special(special_peg<PeggleSpecialTurret>("TurretPeg", 4, null), PeggleManager.SpecialPeggleTypes.TURRET),
+				special(special_peg<PeggleSpecialHitOrTimedDisappear>("TimedPeg", 4, new { m_time_to_disappear = 20f }), PeggleManager.SpecialPeggleTypes.BONUS),
+			},
 		});
+	}
+
+	// A special peg prefab, unlocked at the given level; it breaks on its first hit unless its
+	// kind says otherwise.
+	private static T special_peg<T>(string name, int level, object values) where T : PeggleSpecialBase
+	{
+		GameObject g = prefab(name);
+		g.tag = "Peggle";
+		add<MeshRenderer>(g);
+		add<Collider>(g);
+		T peg = add<T>(g, new
+		{
+			m_level_unlocked = level,
+			m_score_value = 250,
+			m_final_hit_score_value = 250,
+			m_hits_to_disappear = 1,
+			m_peg_disappear_effect = s_sparkle,
+			m_score_font_color = PopUpManager.FontColors.YELLOW,
+		});
+		if (values != null)
+			set(peg, values);
+		return peg;
+	}
+
+	private static object special(PeggleSpecialBase prefab, PeggleManager.SpecialPeggleTypes type)
+	{
+		return new { peggle_prefab = prefab, peggle_type = type };
 	}
 
 	// The ball prefab and the drop area on the main panel: a tap above the board drops a ball, a
@@ -163,6 +210,20 @@ public static partial class GameScene
 			m_initial_spawns = new ItemBase[] { coin10, xp, coin25 },
 		});
 
+		// TEMPORARY until the levels (progress) are on main: XP from items needs a level table.
+		set(manager<LevelManager>(), new
+		{
+			m_level_up_info = new object[]
+			{
+				new { level_reward_bonus = LevelManager.LevelUpRewards.CURRENCY, xp_to_next_level = 10f, amount_gained_if_applicable = 50 },
+				new { level_reward_bonus = LevelManager.LevelUpRewards.CONSUMABLES, xp_to_next_level = 20f, amount_gained_if_applicable = 10 },
+				new { level_reward_bonus = LevelManager.LevelUpRewards.MAX_CONSUMABLES, xp_to_next_level = 30f, amount_gained_if_applicable = 5 },
+				new { level_reward_bonus = LevelManager.LevelUpRewards.PREMIUM_CURRENCY, xp_to_next_level = 40f, amount_gained_if_applicable = 2 },
+				new { level_reward_bonus = LevelManager.LevelUpRewards.CURRENCY, xp_to_next_level = 60f, amount_gained_if_applicable = 100 },
+			},
+			m_continuous_repeat_level_index = 4,
+		});
+
 		// Help tips the slimes and special pegs ask for (their texts belong to the help screens).
 		set(s_ui_manager, new { m_help_tip_manager = comp<HelpTipManager>("HelpTips", s_ui_manager.gameObject) });
 	}
@@ -189,6 +250,76 @@ public static partial class GameScene
 		set(slime, new { m_bad_effect_item = true, m_does_let_score_display_on_collect = false, m_limit = 1 });
 		add<BonusItemMiss>(slime.gameObject, new { m_name = name, m_miss_type = type });
 		return slime;
+	}
+
+	// The main panel's HUD: the score, multiplier, coin and ball counts, and the power-up timers.
+	private static void build_hud()
+	{
+		GameObject hud = obj("HUD", panel("MainPanel"));
+		object[] hookups =
+		{
+			hud_text(hud, GameUIManager.TextMeshType.CURRENT_SCORE_COUNT, ""),
+			hud_text(hud, GameUIManager.TextMeshType.HIGH_SCORE_COUNT, ""),
+			hud_text(hud, GameUIManager.TextMeshType.SCORE_MULTIPLIER, "x"),
+			hud_text(hud, GameUIManager.TextMeshType.CURRENCY_COUNT, ""),
+			hud_text(hud, GameUIManager.TextMeshType.PREMIUM_CURRENCY_COUNT, ""),
+			hud_text(hud, GameUIManager.TextMeshType.CONSUMABLE_COUNT, ""),
+			hud_text(hud, GameUIManager.TextMeshType.REGEN_TIMER, ""),
+		};
+
+		GameObject timer = prefab("Timer");
+		add<TimerItemPaplinko>(timer);
+		TimerSystem timers = comp<TimerSystem>("Timers", hud, new
+		{
+			m_timer_prefab = timer.GetComponent<TimerItemPaplinko>(),
+			m_timer_position = obj("TimerPosition", hud).transform,
+		});
+		set(s_ui_manager, new { m_text_mesh_hookups = hookups, m_timer_system = timers });
+	}
+
+	private static object hud_text(GameObject hud, GameUIManager.TextMeshType type, string prefix)
+	{
+		return new { text_mesh_type = type, text_mesh = comp<TextMesh>(type.ToString(), hud), prefix = prefix };
+	}
+
+	// The screens over the board: welcome back, the first run's tutorial, and "oh no" (out of
+	// balls). Each is up only while it shows.
+	private static void build_screens()
+	{
+		GameObject ui = s_ui_manager.gameObject;
+
+		WelcomeScreen welcome = comp<WelcomeScreen>("WelcomeScreen", ui, new { m_consumable_name = "Ball", m_max_consumables = 10 });
+		button("WelcomeClose", welcome.gameObject, welcome, "dismiss_welcome_screen");
+		welcome.gameObject.SetActive(false);
+
+		GameObject tutorial = prefab("StartupTutorial");
+		GameObject close = obj("TutorialClose", tutorial);
+		add<UIButton>(close);
+		add<StartupTutorialPopUp>(tutorial, new { m_close_button = close.GetComponent<UIButton>(), m_time_before_can_close = 10f });
+
+		GameObject oh_no = obj("OhNo", ui);
+		RespawnPopupScreen respawn = add<RespawnPopupScreen>(oh_no, new
+		{
+			m_main_panel_manager = s_ui_manager,
+			m_respawn_timer = comp<TextMesh>("RespawnTimer", oh_no),
+			m_free_consumables_button = button("FreeBalls", oh_no, null, null),
+			m_go_to_shop_button = button("BuyBalls", oh_no, null, null),
+		});
+		set(respawn, new { m_like_us_button = button("LikeUs", oh_no, respawn, "like_us_button") });
+		button("Wait", oh_no, respawn, "dismiss_respawn_popup");
+
+		set(s_ui_manager, new
+		{
+			m_welcome_screen = welcome,
+			m_start_up_tutorial_prefab = tutorial.GetComponent<StartupTutorialPopUp>(),
+			m_respawn_screen = respawn,
+		});
+	}
+
+	// A button that calls the method on the script when tapped.
+	private static UIButton button(string name, GameObject parent, MonoBehaviour script, string method)
+	{
+		return comp<UIButton>(name, parent, new { scriptWithMethodToInvoke = script, methodToInvoke = method ?? "" });
 	}
 
 	// The pop-up manager: the flying score and multiplier texts and the items collected from
