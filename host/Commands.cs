@@ -39,7 +39,7 @@ public static class Commands
 			case "release": touch(w, POINTER_INFO.INPUT_EVENT.RELEASE, false); break;
 			case "hit": contact(w.Length > 1 ? find_active(w[1]) : null, line); break;
 			case "wall": contact(find_active("Wall"), line); break;
-			case "bucket": bucket(int.Parse(w[1])); break;
+			case "bucket": bucket(w.Length > 1 ? w[1] : ""); break;
 			case "back": key(KeyCode.Escape); break;
 			case "menu": key(KeyCode.Menu); break;
 			case "pause": EngineHost.Pause(true); break;
@@ -166,16 +166,23 @@ public static class Commands
 		step(1);
 	}
 
-	// The newest ball falls into bucket N (from 0) and rests there until the game collects it.
-	private static void bucket(int index)
+	// The newest ball falls into bucket N (from 0), or into the bucket holding the named item, and
+	// rests there until the game collects it.
+	private static void bucket(string which)
 	{
 		PaplinkoBallBase ball = newest_ball();
 		SpawnerPaplinko spawner = SpawnerPaplinko.get_instance_paplinko();
-		Bucket target = spawner ? spawner.get_bucket(index) : null;
+		Bucket target = null;
+		for (int i = 0; spawner && i < spawner.get_max_number_of_spawns(); i++)
+		{
+			ItemBase item = spawner.get_bucket(i).get_item();
+			if (which == i.ToString() || (item && item.name.Replace("(Clone)", "") == which))
+				target = spawner.get_bucket(i);
+		}
 		Collider trigger = target ? target.GetComponent<Collider>() : null;
 		if (!ball || !trigger)
 		{
-			Console.WriteLine(ball ? "no bucket " + index : "no ball in play");
+			Console.WriteLine(ball ? "no bucket " + which : "no ball in play");
 			return;
 		}
 		EngineHost.SendTrigger(ball.gameObject, trigger, "OnTriggerEnter");

@@ -207,7 +207,7 @@ public static partial class GameScene
 			m_consumable_start = 10,
 			m_consumable_limit = 10,
 			m_time_between_item_spawns = 15f,
-			m_initial_spawns = new ItemBase[] { coin10, xp, coin25 },
+			m_initial_spawns = new ItemBase[] { coin10, xp, score_lock, ball_spill },
 		});
 
 		// TEMPORARY until the levels (progress) are on main: XP from items needs a level table.

@@ -56,6 +56,9 @@ public class ZoomManagerPaplinko : MonoBehaviour
         {
             m_cam_effect_mgr = cam_effect_mgr;
         }
+        spawner.register_on_ball_enter_bucket_delegate(on_ball_enter_bucket);
+        spawner.register_on_ball_redeemed_delegate(on_ball_redeemed);
+        spawner.register_on_ball_exit_bucket_delegate(on_ball_leave_bucket);
         if (m_popup_mgr != null)
         {
             m_popup_mgr.register_popup_object_destroyed_delegate(new PopUpManager.PopupObjectDestroyed(on_popup_destroyed));

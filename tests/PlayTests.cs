@@ -1,0 +1,101 @@
+// Core play (J6-J15, J48), driven through the host as a player would: taps on the drop area, a
+// ball's contacts with pegs and walls, its fall into a bucket, and time.
+using System.Linq;
+using Xunit;
+
+public class PlayTests
+{
+	// The first run opens with the tutorial; its close button shows after 10 s and starts the game.
+	private static string Play(HostRun run, params string[] lines)
+	{
+		return run.Play(new[] { "wait 10", "tap TutorialClose" }.Concat(lines).ToArray());
+	}
+
+	private static string[] States(string output)
+	{
+		return output.Split('\n').Where(l => l.StartsWith("state: ")).ToArray();
+	}
+
+	[Fact]
+	public void A_tap_on_the_drop_area_drops_a_ball_and_saves_the_count()
+	{
+		HostRun run = new HostRun();
+		Assert.Contains("balls=9/10 in-play=1", Play(run, "tap DropArea", "state"));
+		Assert.Contains("balls=9/10 in-play=0", run.Play("state"));
+	}
+
+	[Fact]
+	public void A_drag_holds_a_ball_that_only_counts_once_flung()
+	{
+		string output = Play(new HostRun(), "press DropArea 0 7", "drag DropArea 1 1", "drag DropArea 1 1", "bucket 0", "state",
+			"release DropArea", "frames 30", "bucket 0", "state");
+		Assert.Contains("balls=9/10 in-play=1", output);
+		Assert.Contains("balls=9/10 in-play=0", output);
+	}
+
+	[Fact]
+	public void A_tap_below_the_drop_area_places_a_bubble_peg_that_pops_when_hit()
+	{
+		string output = Play(new HostRun(), "tap DropArea 0 0", "state", "tap DropArea", "hit Bubble", "hit Bubble");
+		Assert.Contains("balls=10/10 in-play=0", output);
+		Assert.Single(output.Split('\n'), l => l.StartsWith("nothing to hit: hit Bubble"));
+	}
+
+	// Each hit adds 0.25 to the multiplier and scores 100 (200 on the hit that breaks the peg) times
+	// the multiplier; a peg breaks on its second hit and the next hits go to another peg.
+	[Fact]
+	public void Peg_hits_score_raise_the_multiplier_and_break_the_peg()
+	{
+		string output = Play(new HostRun(), "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wall", "state", "bucket 0", "state");
+		Assert.Contains("score=0 high=0 multiplier=2 ", output);
+		Assert.Contains("score=1000 high=1000 multiplier=2 ", output);
+	}
+
+	[Fact]
+	public void Special_pegs_of_the_player_level_appear_and_do_their_effect()
+	{
+		string output = Play(new HostRun(), "tap DropArea", "hit TreasurePeg", "hit MultiplierPeg", "hit ShieldPeg", "state");
+		Assert.Contains("multiplier=2 coins=35", output);
+		Assert.Contains("nothing to hit: hit ShieldPeg", output);
+	}
+
+	[Fact]
+	public void A_ball_in_a_bucket_banks_its_score_and_collects_the_item_and_the_high_score_is_kept()
+	{
+		HostRun run = new HostRun();
+		string[] states = States(Play(run, "wait 21", "state", "tap DropArea", "hit Peg", "bucket Coin10", "state"));
+		Assert.Contains("score=0 high=0 multiplier=1 coins=30 bucks=0 xp=0 ", states[0]);
+		Assert.Contains("Coin10", states[0]);
+		Assert.Contains("score=125 high=125 multiplier=1.25 coins=40 bucks=0 xp=1 ", states[1]);
+		Assert.DoesNotContain("Coin10", states[1]);
+		Assert.Contains("high=125", run.Play("state"));
+	}
+
+	[Fact]
+	public void Items_appear_in_the_buckets_on_their_timer()
+	{
+		string[] states = States(Play(new HostRun(), "wait 4", "state", "wait 2", "state"));
+		Assert.Contains("buckets=-,-,-,-,-,-", states[0]);
+		Assert.Matches("buckets=[-,]*Coin10[-,]*$", states[1]);
+	}
+
+	// The fifth item is a slime; it halves the score, and the ball that lands on it scores nothing.
+	[Fact]
+	public void A_slime_cuts_the_score()
+	{
+		string output = Play(new HostRun(), "wait 66", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket Coin10", "state",
+			"tap DropArea", "hit Peg", "bucket GreenSlime", "state");
+		Assert.Contains("score=600 high=600", output);
+		Assert.Contains("score=300 high=600", output);
+	}
+
+	[Fact]
+	public void Power_ups_in_buckets_take_effect_with_their_hud_timers()
+	{
+		string output = Play(new HostRun(), "wait 41", "tap DropArea", "bucket ScoreLock", "state", "wait 10", "tap DropArea",
+			"bucket BallSpill", "state");
+		Assert.Contains("timers=Score Lock 01:00", output);
+		Assert.Contains("balls=9/10 in-play=3", output);
+		Assert.Contains("timers=Score Lock 00:47", output);
+	}
+}
