@@ -59,6 +59,38 @@ public static class Commands
 		{
 			EngineHost.Step();
 			track_balls();
+			watch_camera();
+		}
+	}
+
+	private static float s_time_scale = 1f;
+	private static bool s_camera_away;
+	private static Transform s_camera_rig;
+	private static Vector3 s_camera_home;
+
+	// What the player sees of the camera: slow motion, and the camera leaving and coming back to
+	// its place over the board.
+	private static void watch_camera()
+	{
+		if (Time.timeScale != s_time_scale)
+		{
+			s_time_scale = Time.timeScale;
+			Console.WriteLine(s_time_scale == 1f ? "slow motion ends" : "slow motion x" + s_time_scale.ToString(CultureInfo.InvariantCulture));
+		}
+		Camera camera = Camera.main;
+		if (!camera)
+			return;
+		Transform rig = camera.transform.parent ? camera.transform.parent : camera.transform;
+		if (rig != s_camera_rig)
+		{
+			s_camera_rig = rig;
+			s_camera_home = rig.position;
+		}
+		bool away = Vector3.Distance(rig.position, s_camera_home) > 0.01f;
+		if (away != s_camera_away)
+		{
+			s_camera_away = away;
+			Console.WriteLine(away ? "camera zooms in" : "camera back");
 		}
 	}
 

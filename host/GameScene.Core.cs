@@ -28,7 +28,8 @@ public static partial class GameScene
 	{
 		GamePaplinko game = manager<GamePaplinko>();
 		GameObject rig = obj("CameraRig");
-		add<Camera>(game.gameObject);
+		rig.transform.position = new Vector3(0f, 0f, -10f);
+		add<Camera>(game.gameObject, new { m_orthographic = true, m_orthographic_size = 13.3f });
 		set(game, new { m_parent_while_running = rig });
 
 		GameObject peg = prefab("Peg");
