@@ -31,8 +31,8 @@ public static class Commands
 			case "frames": step(int.Parse(w[1])); break;
 			case "wait": step(Mathf.CeilToInt(number(w[1]) / EngineHost.FrameStep)); break;
 			case "tap":
-				if (touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true))
-					touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
+				touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true);
+				touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
 				break;
 			case "press": touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true); break;
 			case "drag": touch(w, POINTER_INFO.INPUT_EVENT.DRAG, false); break;
@@ -113,13 +113,13 @@ public static class Commands
 	// A touch on the named control, as EZ GUI's input manager would deliver it: `tap NAME [X Y]`,
 	// `press NAME [X Y]`, `drag NAME DX DY`, `release NAME`. A control that is inactive or on a
 	// panel that is not showing cannot be touched.
-	private static bool touch(string[] w, POINTER_INFO.INPUT_EVENT evt, bool at_point)
+	private static void touch(string[] w, POINTER_INFO.INPUT_EVENT evt, bool at_point)
 	{
 		AutoSpriteControlBase control = find_control(w.Length > 1 ? w[1] : "");
 		if (!control)
 		{
 			Console.WriteLine("nothing to touch at " + (w.Length > 1 ? w[1] : "?"));
-			return false;
+			return;
 		}
 		Vector3 delta = Vector3.zero;
 		if (w.Length > 3)
@@ -146,7 +146,6 @@ public static class Commands
 		ptr.active = evt != POINTER_INFO.INPUT_EVENT.RELEASE && evt != POINTER_INFO.INPUT_EVENT.TAP;
 		control.OnInput(ref ptr);
 		step(1);
-		return true;
 	}
 
 	private static AutoSpriteControlBase find_control(string name)

@@ -68,7 +68,7 @@ public static partial class GameScene
 			m_default_peggle_board = peggle_board,
 			m_default_peggle_prefab = peg.GetComponent<PeggleBase>(),
 			m_bubble_peggle_prefab = special_peg<PeggleSpecialBubble>("Bubble", 1, new { m_display_score_on_hit = false }),
-			m_special_peggles_in_scene = 3,
+			m_special_peggles_in_scene = 5,
 			m_peggle_prefabs = new object[]
 			{
 				special(special_peg<PeggleSpecialTreasure>("TreasurePeg", 1, new { m_currency_to_give = 5 }), PeggleManager.SpecialPeggleTypes.TREASURE),
@@ -315,6 +315,22 @@ public static partial class GameScene
 			m_start_up_tutorial_prefab = tutorial.GetComponent<StartupTutorialPopUp>(),
 			m_respawn_screen = respawn,
 		});
+	}
+
+	// Made once every area is built: the "oh no" pop-up's buy button opens the shop, which it
+	// compares the coins with the cheapest ball pack of.
+	private static void link_core()
+	{
+		ShopScreen shop = (ShopScreen)get(s_ui_manager, "m_shop_screen");
+		ShopButtonHookups hookups = shop ? (ShopButtonHookups)get(shop, "m_shop_button_hookups") : null;
+		ShopItemBase cheapest = null;
+		foreach (object row in hookups ? (System.Array)get(hookups, "m_buy_consumable_buttons") : new object[0])
+		{
+			ShopItemBase item = (ShopItemBase)get(row, "m_shop_item");
+			if (item && (!cheapest || item.get_currency_cost() < cheapest.get_currency_cost()))
+				cheapest = item;
+		}
+		set((RespawnPopupScreen)get(s_ui_manager, "m_respawn_screen"), new { m_shop_screen = shop, m_cheapest_buy_grabs_button = cheapest });
 	}
 
 	// A button that calls the method on the script when tapped.

@@ -8,7 +8,9 @@ public class PlayTests
 	// The first run opens with the tutorial; its close button shows after 10 s and starts the game.
 	private static string Play(HostRun run, params string[] lines)
 	{
-		return run.Play(new[] { "wait 10", "tap TutorialClose" }.Concat(lines).ToArray());
+		string output = run.Play(new[] { "wait 10", "tap TutorialClose" }.Concat(lines).ToArray());
+		Assert.DoesNotContain("[Exception]", output);
+		return output;
 	}
 
 	private static string[] States(string output)
@@ -79,14 +81,29 @@ public class PlayTests
 		Assert.Matches("buckets=[-,]*Coin10[-,]*$", states[1]);
 	}
 
-	// The fifth item is a slime; it halves the score, and the ball that lands on it scores nothing.
+	// After the scripted items comes a slime (a green one while the multiplier is 1); it halves the
+	// score, and the ball that lands on it scores nothing.
 	[Fact]
 	public void A_slime_cuts_the_score()
 	{
-		string output = Play(new HostRun(), "wait 66", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket Coin10", "state",
-			"tap DropArea", "hit Peg", "bucket GreenSlime", "state");
-		Assert.Contains("score=600 high=600", output);
-		Assert.Contains("score=300 high=600", output);
+		string[] states = States(Play(new HostRun(), "wait 81", "state", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket Coin10",
+			"state", "tap DropArea", "hit Peg", "bucket GreenSlime", "state"));
+		Assert.Contains("GreenSlime", states[0]);
+		Assert.Contains("score=600 high=600", states[1]);
+		Assert.Contains("score=300 high=600", states[2]);
+		Assert.DoesNotContain("GreenSlime", states[2]);
+	}
+
+	// Level 2 (from the XP orb) brings the shield peg; a ball it shields melts the slime it lands on
+	// and keeps its score.
+	[Fact]
+	public void A_shielded_ball_melts_a_slime_and_keeps_the_score()
+	{
+		string[] states = States(Play(new HostRun(), "wait 81", "tap DropArea", "bucket XPOrb", "wait 3", "tap DropArea", "hit ShieldPeg",
+			"bucket GreenSlime", "state"));
+		Assert.Contains("score=250 high=250 multiplier=1 ", states[0]);
+		Assert.Contains("level=2 ", states[0]);
+		Assert.DoesNotContain("GreenSlime", states[0]);
 	}
 
 	[Fact]
@@ -97,5 +114,40 @@ public class PlayTests
 		Assert.Contains("timers=Score Lock 01:00", output);
 		Assert.Contains("balls=9/10 in-play=3", output);
 		Assert.Contains("timers=Score Lock 00:47", output);
+	}
+
+	// Ten balls dropped into an empty bucket: the last one collected brings up "oh no".
+	private static readonly string[] RunOutOfBalls = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap DropArea", "bucket 3" }).ToArray();
+
+	[Fact]
+	public void Out_of_balls_the_oh_no_pop_up_offers_free_balls_or_waiting()
+	{
+		string output = Play(new HostRun(), RunOutOfBalls.Concat(new[] { "state", "tap DropArea", "wait 30", "state", "tap DropArea",
+			"bucket 3", "state", "tap FreeBalls", "state" }).ToArray());
+		string[] states = States(output);
+		Assert.Contains("balls=0/10 in-play=0", states[0]);
+		Assert.EndsWith("showing=OhNo", states[0].Trim());
+		Assert.Contains("balls=1/10", states[1]);
+		Assert.DoesNotContain("OhNo", states[1]);
+		Assert.EndsWith("showing=OhNo", states[2].Trim());
+		Assert.Contains("[Tapjoy] showOffers", output);
+		Assert.DoesNotContain("OhNo", states[3]);
+	}
+
+	[Fact]
+	public void The_oh_no_pop_up_buy_button_opens_the_shop()
+	{
+		string output = Play(new HostRun(), RunOutOfBalls.Concat(new[] { "tap BuyBalls", "state" }).ToArray());
+		Assert.Contains("balls=0/10 in-play=0 score=0 high=0 multiplier=1 coins=40 bucks=0 xp=1 level=1 panel=ShopPanel", output);
+	}
+
+	// A ball resting on a very rare prize slows the game and zooms the camera on it until the prize
+	// is collected.
+	[Fact]
+	public void A_rare_prize_zooms_the_camera_on_its_ball()
+	{
+		string output = Play(new HostRun(), "tap CheatMenu", "tap Spawn_Rare_Prize", "wait 2", "tap DropArea", "bucket GemsVeryRare", "wait 2");
+		string zoom = output.Substring(output.IndexOf("> bucket GemsVeryRare"));
+		Assert.Matches("slow motion x0.5\\ncamera zooms in\\n(.*\\n)*slow motion ends\\n(.*\\n)*camera back", zoom);
 	}
 }
