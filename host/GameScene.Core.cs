@@ -47,12 +47,13 @@ public static partial class GameScene
 		});
 
 		// Five rows of six spots; every other spot holds a peg from the start, the rest are where
-		// broken pegs come back and special pegs appear.
+		// broken pegs come back and special pegs appear. A spot just left stays empty for a while:
+		// eight of them, enough for the five special pegs and a second portal.
 		object[] spots = new object[30];
 		for (int i = 0; i < spots.Length; i++)
 			spots[i] = new { default_peggle = i % 2 == 0, local_position = new Vector3(-5f + 2f * (i % 6), 4f - 2f * (i / 6), 0f) };
 		GameObject board = obj("Board");
-		PeggleBoard peggle_board = add<PeggleBoard>(board, new { m_peggle_descriptions = spots });
+		PeggleBoard peggle_board = add<PeggleBoard>(board, new { m_peggle_descriptions = spots, m_do_not_spawn_buffer_size = 8 });
 		foreach (float x in new[] { -7f, 7f })
 		{
 			GameObject wall = obj("Wall", board);
