@@ -276,7 +276,17 @@ public static partial class GameScene
 			m_timer_prefab = timer.GetComponent<TimerItemPaplinko>(),
 			m_timer_position = obj("TimerPosition", hud).transform,
 		});
-		set(s_ui_manager, new { m_text_mesh_hookups = hookups, m_timer_system = timers });
+		// The dial of the next ball's refill, and the dots of the balls ready to drop.
+		PackedSprite[] dots = new PackedSprite[4];
+		for (int i = 0; i < dots.Length; i++)
+			dots[i] = comp<PackedSprite>("SpawnDot" + i, hud);
+		set(s_ui_manager, new
+		{
+			m_text_mesh_hookups = hookups,
+			m_timer_system = timers,
+			m_regen_timer = comp<CircleMesh>("RegenDial", hud),
+			m_available_spawn_dots = dots,
+		});
 	}
 
 	private static object hud_text(GameObject hud, GameUIManager.TextMeshType type, string prefix)

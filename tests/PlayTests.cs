@@ -134,11 +134,19 @@ public class PlayTests
 		Assert.DoesNotContain("OhNo", states[3]);
 	}
 
+	// On later runs an interstitial ad is asked for first; with none to show, the pop-up comes.
 	[Fact]
-	public void The_oh_no_pop_up_buy_button_opens_the_shop()
+	public void On_later_runs_oh_no_follows_an_unfilled_interstitial_and_its_buy_button_opens_the_shop()
 	{
-		string output = Play(new HostRun(), RunOutOfBalls.Concat(new[] { "tap BuyBalls", "state" }).ToArray());
-		Assert.Contains("balls=0/10 in-play=0 score=0 high=0 multiplier=1 coins=40 bucks=0 xp=1 level=1 panel=ShopPanel", output);
+		HostRun run = new HostRun();
+		run.Play("quit");
+		string output = run.Play(new[] { "tap WelcomeClose" }.Concat(RunOutOfBalls).Concat(new[] { "state", "tap BuyBalls", "state" }).ToArray());
+		string[] states = States(output);
+		Assert.Contains("ContentRequest interstitial_ad: no content", output);
+		Assert.EndsWith("showing=OhNo", states[0].Trim());
+		Assert.Contains("balls=0/10 in-play=0", states[1]);
+		Assert.Contains("panel=ShopPanel", states[1]);
+		Assert.DoesNotContain("[Exception]", output);
 	}
 
 	// A ball resting on a very rare prize slows the game and zooms the camera on it until the prize
