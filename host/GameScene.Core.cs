@@ -43,6 +43,7 @@ public static partial class GameScene
 			m_multiplier_addition = 0.25f,
 			m_hits_to_disappear = 2,
 			m_peg_disappear_effect = s_sparkle,
+			m_collision_fx_prefabs = new object[] { new { m_collision_fx_prefab = s_sparkle } },
 			m_score_font_color = PopUpManager.FontColors.WHITE,
 		});
 
@@ -72,17 +73,17 @@ public static partial class GameScene
 			m_special_peggles_in_scene = 5,
 			m_peggle_prefabs = new object[]
 			{
-				special(special_peg<PeggleSpecialTreasure>("TreasurePeg", 1, new { m_currency_to_give = 5 }), PeggleManager.SpecialPeggleTypes.TREASURE),
-				special(special_peg<PeggleSpecialBase>("MultiplierPeg", 1, new { m_multiplier_addition = 1f }), PeggleManager.SpecialPeggleTypes.MULTIPLIER),
+				special(special_peg<PeggleSpecialTreasure>("TreasurePeg", 1, new { m_currency_to_give = 5, m_help_item_type = HelpTipManager.HelpItemTypes.TREASURE_PEG }), PeggleManager.SpecialPeggleTypes.TREASURE),
+				special(special_peg<PeggleSpecialBase>("MultiplierPeg", 1, new { m_multiplier_addition = 1f, m_help_item_type = HelpTipManager.HelpItemTypes.MULTIPLIER_PEG }), PeggleManager.SpecialPeggleTypes.MULTIPLIER),
 				special(special_peg<PeggleSpecialShield>("ShieldPeg", 2, new { m_shield_prefab = shield, m_destroy_slime = true }), PeggleManager.SpecialPeggleTypes.SHIELD),
-				special(special_peg<PeggleSpecialChop>("ChopPeg", 2, null), PeggleManager.SpecialPeggleTypes.CHOP),
-				special(special_peg<PeggleSpecialBomb>("BombPeg", 2, new { m_square_hit_radius = 9f }), PeggleManager.SpecialPeggleTypes.BOMB),
+				special(special_peg<PeggleSpecialChop>("ChopPeg", 2, new { m_help_item_type = HelpTipManager.HelpItemTypes.CHOP_PEG }), PeggleManager.SpecialPeggleTypes.CHOP),
+				special(special_peg<PeggleSpecialBomb>("BombPeg", 2, new { m_square_hit_radius = 9f, m_help_item_type = HelpTipManager.HelpItemTypes.BOMB_PEG }), PeggleManager.SpecialPeggleTypes.BOMB),
 				special(special_peg<PeggleSpecialSlime>("SlimePeg", 3, null), PeggleManager.SpecialPeggleTypes.SPONGE),
-				special(special_peg<PeggleSpecialGravity>("GravityPeg", 3, null), PeggleManager.SpecialPeggleTypes.GRAVITY),
+				special(special_peg<PeggleSpecialGravity>("GravityPeg", 3, new { m_help_item_type = HelpTipManager.HelpItemTypes.GRAVITY_PEG }), PeggleManager.SpecialPeggleTypes.GRAVITY),
 				special(special_peg<PeggleSpecialPhantom>("PhantomPeg", 3, new { m_wait_for_hit = true }), PeggleManager.SpecialPeggleTypes.PHANTOM),
 				special(special_peg<PeggleSpecialPortal>("PortalPeg", 4, new { m_hits_to_disappear = 3 }), PeggleManager.SpecialPeggleTypes.PORTAL),
 				special(special_peg<PeggleSpecialTurret>("TurretPeg", 4, null), PeggleManager.SpecialPeggleTypes.TURRET),
-				special(special_peg<PeggleSpecialHitOrTimedDisappear>("TimedPeg", 4, new { m_time_to_disappear = 20f }), PeggleManager.SpecialPeggleTypes.BONUS),
+				special(special_peg<PeggleSpecialHitOrTimedDisappear>("TimedPeg", 4, new { m_time_to_disappear = 20f, m_help_item_type = HelpTipManager.HelpItemTypes.BONUS_PEG }), PeggleManager.SpecialPeggleTypes.BONUS),
 			},
 		});
 	}
