@@ -329,22 +329,6 @@ public static partial class GameScene
 		});
 	}
 
-	// Made once every area is built: the "oh no" pop-up's buy button opens the shop, which it
-	// compares the coins with the cheapest ball pack of.
-	private static void link_core()
-	{
-		ShopScreen shop = (ShopScreen)get(s_ui_manager, "m_shop_screen");
-		ShopButtonHookups hookups = shop ? (ShopButtonHookups)get(shop, "m_shop_button_hookups") : null;
-		ShopItemBase cheapest = null;
-		foreach (object row in hookups ? (System.Array)get(hookups, "m_buy_consumable_buttons") : new object[0])
-		{
-			ShopItemBase item = (ShopItemBase)get(row, "m_shop_item");
-			if (item && (!cheapest || item.get_currency_cost() < cheapest.get_currency_cost()))
-				cheapest = item;
-		}
-		set((RespawnPopupScreen)get(s_ui_manager, "m_respawn_screen"), new { m_shop_screen = shop, m_cheapest_buy_grabs_button = cheapest });
-	}
-
 	// A button that calls the method on the script when tapped.
 	private static UIButton button(string name, GameObject parent, MonoBehaviour script, string method)
 	{

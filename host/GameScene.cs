@@ -30,7 +30,6 @@ public static partial class GameScene
 		build_collections();
 		build_shop();
 		build_menus();
-		link_core();
 	}
 
 	// The manager of type T, on its own object under "Managers".

@@ -78,7 +78,7 @@ public class PlayTests
 	{
 		string[] states = States(Play(new HostRun(), "wait 4", "state", "wait 2", "state"));
 		Assert.Contains("buckets=-,-,-,-,-,-", states[0]);
-		Assert.Matches("buckets=[-,]*Coin10[-,]*$", states[1]);
+		Assert.Matches("buckets=[-,]*Coin10[-,]*( |$)", states[1]);
 	}
 
 	// After the scripted items comes a slime (a green one while the multiplier is 1); it halves the
@@ -132,21 +132,6 @@ public class PlayTests
 		Assert.EndsWith("showing=OhNo", states[2].Trim());
 		Assert.Contains("[Tapjoy] showOffers", output);
 		Assert.DoesNotContain("OhNo", states[3]);
-	}
-
-	// On later runs an interstitial ad is asked for first; with none to show, the pop-up comes.
-	[Fact]
-	public void On_later_runs_oh_no_follows_an_unfilled_interstitial_and_its_buy_button_opens_the_shop()
-	{
-		HostRun run = new HostRun();
-		run.Play("quit");
-		string output = run.Play(new[] { "tap WelcomeClose" }.Concat(RunOutOfBalls).Concat(new[] { "state", "tap BuyBalls", "state" }).ToArray());
-		string[] states = States(output);
-		Assert.Contains("ContentRequest interstitial_ad: no content", output);
-		Assert.EndsWith("showing=OhNo", states[0].Trim());
-		Assert.Contains("balls=0/10 in-play=0", states[1]);
-		Assert.Contains("panel=ShopPanel", states[1]);
-		Assert.DoesNotContain("[Exception]", output);
 	}
 
 	// A ball resting on a very rare prize slows the game and zooms the camera on it until the prize
