@@ -73,6 +73,9 @@ public class Main : MonoBehaviour
 		if(m_metrics_manager)
 			m_metrics_manager.init();
 
+		if(MessageManager.get_instance())
+			MessageManager.get_instance().init();
+
 		PerformanceMonitor.log_load_time();
 
 		if(m_game_paplinko)
