@@ -65,6 +65,8 @@ public static partial class GameScene
 			m_level_up_achievements = new { achievements = new object[] { new { title_string = "Level 2", amount = 2 }, new { title_string = "Level 5", amount = 5 } } },
 		});
 		set(s_ui_manager, new { m_level_up_hud = comp<LevelUpHUD>("LevelUpHUD", panel("MainPanel")) });
+		// A shop item unlocked at the new level pops up once the star's level-up animation ends.
+		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Item_Unlock, popup_prefab = popup<UIActionBtn>("ItemUnlockPopUp") });
 	}
 
 	// The messages a reward shows, centred on the board.
@@ -123,7 +125,7 @@ public static partial class GameScene
 		if (get(s_ui_manager, "m_welcome_screen") == null)
 		{
 			GameObject welcome = obj("WelcomeScreen", s_ui_manager.gameObject);
-			add<UIButton>(obj("WelcomeCloseButton", welcome), new { scriptWithMethodToInvoke = add<WelcomeScreen>(welcome), methodToInvoke = "dismiss_welcome_screen" });
+			add<UIButton>(obj("WelcomeClose", welcome), new { scriptWithMethodToInvoke = add<WelcomeScreen>(welcome), methodToInvoke = "dismiss_welcome_screen" });
 			set(s_ui_manager, new { m_welcome_screen = welcome.GetComponent<WelcomeScreen>() });
 			welcome.SetActive(false);
 		}

@@ -1,0 +1,68 @@
+// Progression as a player reaches it: XP and levels, missions, achievements, the daily bonus.
+using System.IO;
+using System.Text.Json.Nodes;
+using Xunit;
+
+public class ProgressTests
+{
+	// The first run (tutorial), then a second run whose welcome screen starts the daily bonus clock.
+	private static HostRun two_runs_today()
+	{
+		HostRun run = new HostRun();
+		run.Play("quit");
+		run.Play("tap WelcomeClose");
+		return run;
+	}
+
+	// The device's clock moves on by `days`: the saved next midnight is that much further back.
+	private static void days_pass(HostRun run, int days)
+	{
+		string file = Path.Combine(run.DataDir, "PlayerPrefs.json");
+		JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
+		JsonNode ints = prefs["ints"];
+		long midnight = ((long)(int)ints["midnight_top"] << 32) | (uint)(int)ints["midnight_bot"];
+		midnight -= days * System.TimeSpan.TicksPerDay;
+		ints["midnight_top"] = (int)(midnight >> 32);
+		ints["midnight_bot"] = (int)(uint)midnight;
+		File.WriteAllText(file, prefs.ToJsonString());
+	}
+
+	// J19: the next day, dismissing the welcome screen grants day 1's coins and shows the daily
+	// bonus screen until its close button is tapped.
+	[Fact]
+	public void Daily_bonus_grants_the_days_reward_and_shows_its_screen()
+	{
+		HostRun run = two_runs_today();
+		days_pass(run, 1);
+		string output = run.Play("tap WelcomeClose", "wait 1", "state", "tap CloseDailyBonusButton", "tap CloseDailyBonusButton");
+		Assert.Contains("DailyBonus::ConsecutiveDay {DayNumber=1, Type=Currency 25}", output);
+		Assert.Contains("coins=55 ", output);
+		// Only the second tap finds the screen closed (a tap is a press and a release).
+		Assert.Equal(2, output.Split("nothing to touch at CloseDailyBonusButton").Length - 1);
+	}
+
+	// Only consecutive days count: the same day again gives nothing, a missed day breaks the
+	// streak (and gives nothing), then the next day starts again at day 1; past the fixed days the
+	// loop items come round.
+	[Fact]
+	public void Daily_bonus_counts_only_consecutive_days()
+	{
+		HostRun run = two_runs_today();
+		days_pass(run, 1);
+		run.Play("tap WelcomeClose");
+		string same_day = run.Play("tap WelcomeClose", "wait 1");
+		Assert.DoesNotContain("DailyBonus::", same_day);
+
+		days_pass(run, 3);
+		Assert.DoesNotContain("DailyBonus::", run.Play("tap WelcomeClose", "wait 1"));
+		days_pass(run, 1);
+		Assert.Contains("{DayNumber=1, Type=Currency 25}", run.Play("tap WelcomeClose", "wait 1"));
+
+		string[] days = { "Consumables 10", "XP 15", "Currency 100", "Consumables 20", "Currency 150", "Consumables 20" };
+		for (int i = 0; i < days.Length; i++)
+		{
+			days_pass(run, 1);
+			Assert.Contains("{DayNumber=" + (i + 2) + ", Type=" + days[i] + "}", run.Play("tap WelcomeClose", "wait 1"));
+		}
+	}
+}
