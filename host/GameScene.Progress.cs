@@ -101,6 +101,21 @@ public static partial class GameScene
 			point.transform.localPosition = new Vector3(i < 5 ? i * 2f - 4f : (i == 5 ? -4f : 4f), i < 5 ? -8f : 8f, 0f);
 			waypoints[i] = new { m_destination_location = point, m_location_description = (StarManager.Destinations)i };
 		}
+		// One animation for each event the game sends the star, and where the star goes for it
+		// (NONE: where it stands); the level-up animation's name holds "LevelUp".
+		object[] help_items = new object[(int)StarManager.HelpItemType.SIZE];
+		StarManager.Destinations[] goes_to =
+		{
+			StarManager.Destinations.BUCKET3, StarManager.Destinations.NONE, StarManager.Destinations.BUCKET5, StarManager.Destinations.NONE,
+			StarManager.Destinations.NONE, StarManager.Destinations.NONE, StarManager.Destinations.NONE, StarManager.Destinations.NONE,
+			StarManager.Destinations.TOP_RIGHT, StarManager.Destinations.TOP_LEFT, StarManager.Destinations.TOP_LEFT,
+		};
+		for (int i = 0; i < help_items.Length; i++)
+		{
+			StarManager.HelpItemType type = (StarManager.HelpItemType)i;
+			string name = "Star" + System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(type.ToString().ToLowerInvariant()).Replace("_", "");
+			help_items[i] = new { bonus_type = type, help_animation_prefab = sprite(name), destination = goes_to[i] };
+		}
 		StarManager star = comp<StarManager>("HelperStar", main, new
 		{
 			m_star_button = add<UIButton>(obj("StarButton", main)),
@@ -113,11 +128,7 @@ public static partial class GameScene
 			m_fly_animation_prefab = sprite("StarFly"),
 			m_idle_interrupt_animation_prefabs = new[] { sprite("StarInterrupt") },
 			m_high_score_idle_interrupt_animation_prefabs = new[] { sprite("StarHighScoreInterrupt") },
-			m_help_items = new object[]
-			{
-				new { bonus_type = StarManager.HelpItemType.LEVEL_UP, help_animation_prefab = sprite("StarLevelUp"), destination = StarManager.Destinations.BUCKET5 },
-				new { bonus_type = StarManager.HelpItemType.MISSION_TIP, help_animation_prefab = sprite("StarMissionTip"), destination = StarManager.Destinations.TOP_LEFT },
-			},
+			m_help_items = help_items,
 			m_waypoints = waypoints,
 		});
 		set(s_ui_manager, new { m_star_manager = star });
