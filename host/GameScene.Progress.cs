@@ -21,13 +21,18 @@ public static partial class GameScene
 		return add<PackedSprite>(prefab(name), new { animations = new[] { new UVAnimation { name = name } } });
 	}
 
-	// A prefab whose child "Button" (a UIButton of type T) the game hooks up when it is shown.
-	private static GameObject popup<T>(string name, params string[] children) where T : UIButton
+	// A pop-up prefab whose child "Button" (a UIButton of type T) the game hooks up when it is
+	// shown, with text children; each part renders, as the pop-up manager hides them by renderer.
+	private static GameObject popup<T>(string name, params string[] texts) where T : UIButton
 	{
 		GameObject popup = prefab(name);
+		add<MeshRenderer>(popup);
 		add<T>(obj("Button", popup));
-		foreach (string child in children)
-			add<TextMesh>(obj(child, popup));
+		foreach (string text in texts)
+		{
+			add<TextMesh>(obj(text, popup));
+			add<MeshRenderer>(popup.transform.Find(text).gameObject);
+		}
 		return popup;
 	}
 
@@ -38,7 +43,8 @@ public static partial class GameScene
 		set(s_ui_manager, new { m_event_pop_ups = table.Concat(rows).ToArray() });
 	}
 
-	// Each level's reward and the XP to the next; past the table, levels repeat from level 5.
+	// Each level's reward and the XP to the next (150 XP from level 1 reach level 6 with every
+	// kind of reward); past the table, levels repeat the last two.
 	private static void build_levels()
 	{
 		set(manager<LevelManager>(), new
@@ -85,8 +91,8 @@ public static partial class GameScene
 		});
 	}
 
-	// The help star: its animations (a level-up one among the help items), the waypoints it walks
-	// between and the button effects it turns off.
+	// The help star: its animations (for a level up and the missions' start among the help items;
+	// the help tips add theirs), the waypoints it walks between and the button effects it turns off.
 	private static void build_star()
 	{
 		GameObject main = panel("MainPanel");
@@ -101,21 +107,6 @@ public static partial class GameScene
 			point.transform.localPosition = new Vector3(i < 5 ? i * 2f - 4f : (i == 5 ? -4f : 4f), i < 5 ? -8f : 8f, 0f);
 			waypoints[i] = new { m_destination_location = point, m_location_description = (StarManager.Destinations)i };
 		}
-		// One animation for each event the game sends the star, and where the star goes for it
-		// (NONE: where it stands); the level-up animation's name holds "LevelUp".
-		object[] help_items = new object[(int)StarManager.HelpItemType.SIZE];
-		StarManager.Destinations[] goes_to =
-		{
-			StarManager.Destinations.BUCKET3, StarManager.Destinations.NONE, StarManager.Destinations.BUCKET5, StarManager.Destinations.NONE,
-			StarManager.Destinations.NONE, StarManager.Destinations.NONE, StarManager.Destinations.NONE, StarManager.Destinations.NONE,
-			StarManager.Destinations.TOP_RIGHT, StarManager.Destinations.TOP_LEFT, StarManager.Destinations.TOP_LEFT,
-		};
-		for (int i = 0; i < help_items.Length; i++)
-		{
-			StarManager.HelpItemType type = (StarManager.HelpItemType)i;
-			string name = "Star" + System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(type.ToString().ToLowerInvariant()).Replace("_", "");
-			help_items[i] = new { bonus_type = type, help_animation_prefab = sprite(name), destination = goes_to[i] };
-		}
 		StarManager star = comp<StarManager>("HelperStar", main, new
 		{
 			m_star_button = add<UIButton>(obj("StarButton", main)),
@@ -128,21 +119,17 @@ public static partial class GameScene
 			m_fly_animation_prefab = sprite("StarFly"),
 			m_idle_interrupt_animation_prefabs = new[] { sprite("StarInterrupt") },
 			m_high_score_idle_interrupt_animation_prefabs = new[] { sprite("StarHighScoreInterrupt") },
-			m_help_items = help_items,
+			m_help_items = new object[]
+			{
+				new { bonus_type = StarManager.HelpItemType.LEVEL_UP, help_animation_prefab = sprite("StarLevelUp"), destination = StarManager.Destinations.BUCKET5 },
+				new { bonus_type = StarManager.HelpItemType.MISSION_TIP, help_animation_prefab = sprite("StarMissionTip"), destination = StarManager.Destinations.TOP_LEFT },
+			},
 			m_waypoints = waypoints,
 		});
 		set(s_ui_manager, new { m_star_manager = star });
-		// TEMP until the core area's welcome screen lands: the star is started only with one.
-		if (get(s_ui_manager, "m_welcome_screen") == null)
-		{
-			GameObject welcome = obj("WelcomeScreen", s_ui_manager.gameObject);
-			add<UIButton>(obj("WelcomeClose", welcome), new { scriptWithMethodToInvoke = add<WelcomeScreen>(welcome), methodToInvoke = "dismiss_welcome_screen" });
-			set(s_ui_manager, new { m_welcome_screen = welcome.GetComponent<WelcomeScreen>() });
-			welcome.SetActive(false);
-		}
 	}
 
-	// Achievements by level, coins, high score and missions; each shows on a page of the
+	// Achievements for levels and missions; each shows on a page of the
 	// achievements panel and pops up when unlocked.
 	private static void build_achievements()
 	{
@@ -176,7 +163,7 @@ public static partial class GameScene
 			m_mission_loop = new[] { MissionSystemBase.MissionTypes.Coin, MissionSystemBase.MissionTypes.Peg, MissionSystemBase.MissionTypes.Gimmick },
 			m_mission_descriptions = new object[]
 			{
-				new { mission_type = MissionSystemBase.MissionTypes.Coin, mission_description = "Collect \\total coin(s)", start_completion_amount = 50f, increment_completion_amount = 50f, maximum_completion_amount = 500f, reset_completion_amount = 250f },
+				new { mission_type = MissionSystemBase.MissionTypes.Coin, mission_description = "Collect \\total coin(s)", start_completion_amount = 10f, increment_completion_amount = 10f, maximum_completion_amount = 100f, reset_completion_amount = 50f },
 				new { mission_type = MissionSystemBase.MissionTypes.Peg, mission_description = "Hit \\total peg(s)", start_completion_amount = 5f, increment_completion_amount = 5f, maximum_completion_amount = 50f, reset_completion_amount = 25f },
 			},
 			m_missions_before_skip = 1,
@@ -224,13 +211,13 @@ public static partial class GameScene
 			{
 				new { bonus_type = DailyBonusManager.DailyBonusType.CURRENCY, amount_of_bonus = 25 },
 				new { bonus_type = DailyBonusManager.DailyBonusType.CONSUMABLES, amount_of_bonus = 10 },
-				new { bonus_type = DailyBonusManager.DailyBonusType.XP, amount_of_bonus = 15 },
+				new { bonus_type = DailyBonusManager.DailyBonusType.XP, amount_of_bonus = 150 },
 				new { bonus_type = DailyBonusManager.DailyBonusType.CURRENCY, amount_of_bonus = 100 },
 			},
 			m_daily_bonus_loop_items = new object[]
 			{
 				new { bonus_type = DailyBonusManager.DailyBonusType.CONSUMABLES, amount_of_bonus = 20 },
-				new { bonus_type = DailyBonusManager.DailyBonusType.CURRENCY, amount_of_bonus = 150 },
+				new { bonus_type = DailyBonusManager.DailyBonusType.XP, amount_of_bonus = 60 },
 			},
 			m_previous_bonus_position = positions[0],
 			m_current_bonus_position = positions[1],

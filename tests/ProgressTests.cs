@@ -1,5 +1,6 @@
 // Progression as a player reaches it: XP and levels, missions, achievements, the daily bonus.
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -27,6 +28,11 @@ public class ProgressTests
 		File.WriteAllText(file, prefs.ToJsonString());
 	}
 
+	private static string[] lines(string output, string start)
+	{
+		return output.Split('\n').Where(l => l.StartsWith(start)).ToArray();
+	}
+
 	// J19: the next day, dismissing the welcome screen grants day 1's coins and shows the daily
 	// bonus screen until its close button is tapped.
 	[Fact]
@@ -34,11 +40,10 @@ public class ProgressTests
 	{
 		HostRun run = two_runs_today();
 		days_pass(run, 1);
-		string output = run.Play("tap WelcomeClose", "wait 1", "state", "tap CloseDailyBonusButton", "tap CloseDailyBonusButton");
+		string output = run.Play("tap WelcomeClose", "wait 1", "state", "tap CloseDailyBonusButton", "state");
 		Assert.Contains("DailyBonus::ConsecutiveDay {DayNumber=1, Type=Currency 25}", output);
 		Assert.Contains("coins=55 ", output);
-		// Only the second tap finds the screen closed (a tap is a press and a release).
-		Assert.Equal(2, output.Split("nothing to touch at CloseDailyBonusButton").Length - 1);
+		Assert.Single(lines(output, "state:").Where(l => l.Contains("showing=DailyBonus")));
 	}
 
 	// Only consecutive days count: the same day again gives nothing, a missed day breaks the
@@ -58,11 +63,11 @@ public class ProgressTests
 		days_pass(run, 1);
 		Assert.Contains("{DayNumber=1, Type=Currency 25}", run.Play("tap WelcomeClose", "wait 1"));
 
-		string[] days = { "Consumables 10", "XP 15", "Currency 100", "Consumables 20", "Currency 150", "Consumables 20" };
+		string[] days = { "Consumables 10", "XP 150", "Currency 100", "Consumables 20", "XP 60", "Consumables 20" };
 		for (int i = 0; i < days.Length; i++)
 		{
 			days_pass(run, 1);
-			Assert.Contains("{DayNumber=" + (i + 2) + ", Type=" + days[i] + "}", run.Play("tap WelcomeClose", "wait 1"));
+			Assert.Contains("{DayNumber=" + (i + 2) + ", Type=" + days[i] + "}", run.Play("tap WelcomeClose", "wait 5"));
 		}
 	}
 }
