@@ -6,6 +6,14 @@ using Xunit;
 
 public class ProgressTests
 {
+	// The first run: the tutorial closed, then items in the buckets (an XP orb in bucket 5).
+	private static readonly string[] s_first_run = { "wait 11", "tap TutorialClose", "wait 35" };
+
+	private static string[] first_run(params string[] lines)
+	{
+		return s_first_run.Concat(lines).ToArray();
+	}
+
 	// The first run (tutorial), then a second run whose welcome screen starts the daily bonus clock.
 	private static HostRun two_runs_today()
 	{
@@ -31,6 +39,32 @@ public class ProgressTests
 	private static string[] lines(string output, string start)
 	{
 		return output.Split('\n').Where(l => l.StartsWith(start)).ToArray();
+	}
+
+	// J16: the XP orb from a bucket fills level 1 (10 XP): level 2, with level 1's 50 coins.
+	[Fact]
+	public void Xp_from_a_bucket_levels_up_and_grants_the_levels_reward()
+	{
+		string output = new HostRun().Play(first_run("state", "tap DropArea", "bucket 5", "state", "wait 1"));
+		string[] states = lines(output, "state:");
+		Assert.Contains("coins=30 bucks=0 xp=0 level=1 ", states[0]);
+		Assert.Contains("coins=80 bucks=0 xp=16 level=2 ", states[1]);
+		Assert.Contains("Coins::Gain25 {Type=LevelBonus}", output);
+		Assert.Contains("Levels::LevelUp {CurrentLevel=2}", output);
+	}
+
+	// J18: reaching level 2 unlocks its achievement, whose pop-up opens the achievements panel; the
+	// unlock is saved, so the next run does not unlock it again.
+	[Fact]
+	public void Achievement_unlocks_pops_up_and_stays_unlocked()
+	{
+		HostRun run = new HostRun();
+		string output = run.Play(first_run("tap DropArea", "bucket 5", "tap AchievementPopUp(Clone)/Button", "state"));
+		Assert.Contains("Achievement::Unlocked {AchievementName=Level 2, Level=1}", output);
+		Assert.Contains("panel=AchievementPanel", lines(output, "state:")[0]);
+		string again = run.Play("wait 1", "state");
+		Assert.Contains("level=2 ", again);
+		Assert.DoesNotContain("Achievement::Unlocked", again);
 	}
 
 	// J19: the next day, dismissing the welcome screen grants day 1's coins and shows the daily
