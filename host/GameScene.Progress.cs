@@ -13,6 +13,7 @@ public static partial class GameScene
 		build_achievements();
 		build_missions();
 		build_daily_bonus();
+		hold_event_pop_ups();
 	}
 
 	// A sprite prefab with one animation: with no frames to show it ends on the next frame.
@@ -41,6 +42,24 @@ public static partial class GameScene
 	{
 		PopUpManager.EventPopUp[] table = (PopUpManager.EventPopUp[])get(s_ui_manager, "m_event_pop_ups");
 		set(s_ui_manager, new { m_event_pop_ups = table.Concat(rows).ToArray() });
+	}
+
+	// Event pop-ups (the only ones that go to the centre's event places) wait there long enough
+	// for their button to be tapped.
+	private static void hold_event_pop_ups()
+	{
+		PopUpManager pop_ups = (PopUpManager)get(s_ui_manager, "m_pop_up_manager");
+		if (!pop_ups)
+			return;
+		foreach (PopUpDescriptions.PopUpMotionDescription motion in (PopUpDescriptions.PopUpMotionDescription[])get(pop_ups, "m_pop_up_motion_descriptions"))
+		{
+			if (motion.motion_type != PopUpDescriptions.PopUpMotions.GOTO_DESTINATION)
+				continue;
+			if (motion.destination_if_applicable == PopUpDescriptions.DestinationLocations.CENTER_EVENT)
+				set(motion.curve_motion, new { m_wait_after_completion = 3f });
+			else if (motion.destination_if_applicable == PopUpDescriptions.DestinationLocations.CENTER_EVENT_LONG_WAIT)
+				set(motion.curve_motion, new { m_wait_after_completion = 6f });
+		}
 	}
 
 	// Each level's reward and the XP to the next (150 XP from level 1 reach level 6 with every
