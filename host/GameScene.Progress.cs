@@ -173,13 +173,13 @@ public static partial class GameScene
 		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Achievement_Unlock, popup_prefab = popup<UIButton>("AchievementPopUp", "Title") });
 	}
 
-	// Missions by turn: coins, pegs, then a wall-bounce gimmick; the mission screen shows them.
+	// Missions by turn: a wall-bounce gimmick, coins, then pegs; the mission screen shows them.
 	private static void build_missions()
 	{
 		MissionSystemPaplinko missions = manager<MissionSystemPaplinko>();
 		set(missions, new
 		{
-			m_mission_loop = new[] { MissionSystemBase.MissionTypes.Coin, MissionSystemBase.MissionTypes.Peg, MissionSystemBase.MissionTypes.Gimmick },
+			m_mission_loop = new[] { MissionSystemBase.MissionTypes.Gimmick, MissionSystemBase.MissionTypes.Coin, MissionSystemBase.MissionTypes.Peg },
 			m_mission_descriptions = new object[]
 			{
 				new { mission_type = MissionSystemBase.MissionTypes.Coin, mission_description = "Collect \\total coin(s)", start_completion_amount = 10f, increment_completion_amount = 10f, maximum_completion_amount = 100f, reset_completion_amount = 50f },

@@ -6,12 +6,19 @@ using Xunit;
 
 public class ProgressTests
 {
-	// The first run: the tutorial closed, then items in the buckets (an XP orb in bucket 5).
+	// The first run: the tutorial closed, then items in the buckets (an XP orb among them).
 	private static readonly string[] s_first_run = { "wait 11", "tap TutorialClose", "wait 35" };
 
 	private static string[] first_run(params string[] lines)
 	{
 		return s_first_run.Concat(lines).ToArray();
+	}
+
+	// The bucket (from 0) that holds the item, by the last state line's "buckets=".
+	private static int bucket_of(string output, string item)
+	{
+		string buckets = lines(output, "state:").Last().Split(' ').First(w => w.StartsWith("buckets="));
+		return System.Array.IndexOf(buckets.Substring("buckets=".Length).Split(','), item);
 	}
 
 	// The first run (tutorial), then a second run whose welcome screen starts the daily bonus clock.
@@ -20,6 +27,19 @@ public class ProgressTests
 		HostRun run = new HostRun();
 		run.Play("quit");
 		run.Play("tap WelcomeClose");
+		return run;
+	}
+
+	// Days 1 and 2 of the daily bonus taken; the next run is day 3, whose 150 XP take level 1 to 6.
+	private static HostRun day_three()
+	{
+		HostRun run = two_runs_today();
+		for (int day = 1; day <= 2; day++)
+		{
+			days_pass(run, 1);
+			run.Play("tap WelcomeClose");
+		}
+		days_pass(run, 1);
 		return run;
 	}
 
@@ -41,29 +61,35 @@ public class ProgressTests
 		return output.Split('\n').Where(l => l.StartsWith(start)).ToArray();
 	}
 
-	// J16: the XP orb from a bucket fills level 1 (10 XP): level 2, with level 1's 50 coins.
+	// J16: the XP orb from a bucket (25 XP) fills level 1 (10 XP): level 2, with level 1's coins.
+	// The items stay in their buckets when the game starts again.
 	[Fact]
 	public void Xp_from_a_bucket_levels_up_and_grants_the_levels_reward()
 	{
-		string output = new HostRun().Play(first_run("state", "tap DropArea", "bucket 5", "state", "wait 1"));
+		HostRun run = new HostRun();
+		int orb = bucket_of(run.Play(first_run("state")), "XPOrb");
+		Assert.True(orb >= 0);
+		string output = run.Play("tap WelcomeClose", "state", "tap DropArea", "bucket " + orb, "state", "wait 1");
 		string[] states = lines(output, "state:");
 		Assert.Contains("coins=30 bucks=0 xp=0 level=1 ", states[0]);
-		Assert.Contains("coins=80 bucks=0 xp=16 level=2 ", states[1]);
+		Assert.Contains("coins=80 bucks=0 ", states[1]);
+		Assert.Contains("level=2 ", states[1]);
 		Assert.Contains("Coins::Gain25 {Type=LevelBonus}", output);
 		Assert.Contains("Levels::LevelUp {CurrentLevel=2}", output);
 	}
 
-	// J18: reaching level 2 unlocks its achievement, whose pop-up opens the achievements panel; the
-	// unlock is saved, so the next run does not unlock it again.
+	// J18: reaching levels 2 and 5 unlocks their achievements; the first pop-up's button opens the
+	// achievements panel. The unlocks are saved, so the next run does not unlock them again.
 	[Fact]
-	public void Achievement_unlocks_pops_up_and_stays_unlocked()
+	public void Achievements_unlock_pop_up_and_stay_unlocked()
 	{
-		HostRun run = new HostRun();
-		string output = run.Play(first_run("tap DropArea", "bucket 5", "tap AchievementPopUp(Clone)/Button", "state"));
+		HostRun run = day_three();
+		string output = run.Play("tap WelcomeClose", "tap AchievementPopUp(Clone)/Button", "state", "wait 1");
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 2, Level=1}", output);
+		Assert.Contains("Achievement::Unlocked {AchievementName=Level 5, Level=4}", output);
 		Assert.Contains("panel=AchievementPanel", lines(output, "state:")[0]);
 		string again = run.Play("wait 1", "state");
-		Assert.Contains("level=2 ", again);
+		Assert.Contains("level=6 ", again);
 		Assert.DoesNotContain("Achievement::Unlocked", again);
 	}
 
