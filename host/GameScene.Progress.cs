@@ -31,8 +31,9 @@ public static partial class GameScene
 		add<T>(obj("Button", popup));
 		foreach (string text in texts)
 		{
-			add<TextMesh>(obj(text, popup));
-			add<MeshRenderer>(popup.transform.Find(text).gameObject);
+			GameObject label = obj(text, popup);
+			add<TextMesh>(label);
+			add<MeshRenderer>(label);
 		}
 		return popup;
 	}
@@ -148,8 +149,8 @@ public static partial class GameScene
 		set(s_ui_manager, new { m_star_manager = star });
 	}
 
-	// Achievements for levels and missions; each shows on a page of the
-	// achievements panel and pops up when unlocked.
+	// Achievements for levels and missions; each shows on a page of the achievements panel and pops
+	// up when unlocked.
 	private static void build_achievements()
 	{
 		GameObject page = prefab("AchievementPage");
@@ -191,21 +192,22 @@ public static partial class GameScene
 			m_mission_achievements = new { achievements = new object[] { new { title_string = "First Mission", amount = 1 } } },
 		});
 
+		// The screen is up only while open; the main panel's mission button opens it.
 		GameObject screen = obj("MissionScreen", s_ui_manager.gameObject);
-		add<UIButton>(obj("CloseMissionButton", screen), new { scriptWithMethodToInvoke = add<MissionScreen>(screen), methodToInvoke = "close_mission_screen" });
-		MissionScreen mission_screen = screen.GetComponent<MissionScreen>();
+		MissionScreen mission_screen = add<MissionScreen>(screen);
 		set(mission_screen, new
 		{
 			m_skip_button = add<UIButton>(obj("SkipMissionButton", screen)),
 			m_mission_button = add<UIButton>(obj("MissionButton", panel("MainPanel")), new { scriptWithMethodToInvoke = mission_screen, methodToInvoke = "open_mission_screen" }).gameObject,
 		});
+		add<UIButton>(obj("CloseMissionButton", screen), new { scriptWithMethodToInvoke = mission_screen, methodToInvoke = "close_mission_screen" });
 		screen.SetActive(false);
 		set(s_ui_manager, new { m_mission_screen = mission_screen });
 		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Mission_Completed, popup_prefab = popup<UIButton>("MissionPopUp") });
 	}
 
-	// The daily bonus: a reward for each day in a row, then a loop; the screen shows yesterday's,
-	// today's and tomorrow's.
+	// The daily bonus: a reward for each day in a row, then a loop; the screen (up only while it
+	// shows) holds yesterday's, today's and tomorrow's.
 	private static void build_daily_bonus()
 	{
 		GameObject screen = obj("DailyBonus", s_ui_manager.gameObject);
