@@ -78,6 +78,15 @@ public class ProgressTests
 		Assert.Contains("Levels::LevelUp {CurrentLevel=2}", output);
 	}
 
+	// Below their start level (5 in this group) missions do not run: the walls count for nothing.
+	[Fact]
+	public void Missions_wait_for_their_start_level()
+	{
+		string output = new HostRun().Play(first_run("tap DropArea", "wall", "wall", "wall", "wall", "wait 1"));
+		Assert.Contains("ABTest::Missions {Case=A1}", output);
+		Assert.DoesNotContain("Mission::", output);
+	}
+
 	// J18: reaching levels 2 and 5 unlocks their achievements; the first pop-up's button opens the
 	// achievements panel. The unlocks are saved, so the next run does not unlock them again.
 	[Fact]
