@@ -87,6 +87,20 @@ public class ProgressTests
 		Assert.DoesNotContain("Mission::", output);
 	}
 
+	// One gain crossing levels 1 to 5 grants each level's reward in turn (coins, balls, max balls,
+	// bucks); the level reached is saved.
+	[Fact]
+	public void A_gain_across_levels_grants_each_levels_reward()
+	{
+		HostRun run = day_three();
+		string[] states = lines(run.Play("state", "tap WelcomeClose", "state"), "state:");
+		Assert.Contains("balls=20/10 ", states[0]);
+		Assert.Contains("coins=55 bucks=0 xp=0 level=1 ", states[0]);
+		Assert.Contains("balls=30/15 ", states[1]);
+		Assert.Contains("coins=105 bucks=2 xp=0 level=6 ", states[1]);
+		Assert.Contains("level=6 ", run.Play("state"));
+	}
+
 	// J18: reaching levels 2 and 5 unlocks their achievements; the first pop-up's button opens the
 	// achievements panel. The unlocks are saved, so the next run does not unlock them again.
 	[Fact]
