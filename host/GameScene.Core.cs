@@ -213,20 +213,6 @@ public static partial class GameScene
 			m_initial_spawns = new ItemBase[] { coin10, xp, score_lock, ball_spill },
 		});
 
-		// TEMPORARY until the levels (progress) are on main: XP from items needs a level table.
-		set(manager<LevelManager>(), new
-		{
-			m_level_up_info = new object[]
-			{
-				new { level_reward_bonus = LevelManager.LevelUpRewards.CURRENCY, xp_to_next_level = 10f, amount_gained_if_applicable = 50 },
-				new { level_reward_bonus = LevelManager.LevelUpRewards.CONSUMABLES, xp_to_next_level = 20f, amount_gained_if_applicable = 10 },
-				new { level_reward_bonus = LevelManager.LevelUpRewards.MAX_CONSUMABLES, xp_to_next_level = 30f, amount_gained_if_applicable = 5 },
-				new { level_reward_bonus = LevelManager.LevelUpRewards.PREMIUM_CURRENCY, xp_to_next_level = 40f, amount_gained_if_applicable = 2 },
-				new { level_reward_bonus = LevelManager.LevelUpRewards.CURRENCY, xp_to_next_level = 60f, amount_gained_if_applicable = 100 },
-			},
-			m_continuous_repeat_level_index = 4,
-		});
-
 		// Help tips the slimes and special pegs ask for (their texts belong to the help screens).
 		set(s_ui_manager, new { m_help_tip_manager = comp<HelpTipManager>("HelpTips", s_ui_manager.gameObject) });
 	}
