@@ -118,7 +118,7 @@ public static class Commands
 
 	private static AutoSpriteControlBase find_control(string name)
 	{
-		GameObject g = EngineHost.Find(name);
+		GameObject g = EngineHost.Find(name) ?? labelled(name);
 		if (!g || !g.activeInHierarchy)
 			return null;
 		for (Transform t = g.transform; t; t = t.parent)
@@ -128,6 +128,19 @@ public static class Commands
 				return null;
 		}
 		return g.GetComponent<AutoSpriteControlBase>();
+	}
+
+	// A control known by the text on it, "_" for a space: `tap Add_1000_Coins` taps the list item
+	// labelled "Add 1000 Coins".
+	private static GameObject labelled(string text)
+	{
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			TextMesh label = g.GetComponent<TextMesh>();
+			if (label && g.activeInHierarchy && g.transform.parent && label.text == text.Replace('_', ' '))
+				return g.transform.parent.gameObject;
+		}
+		return null;
 	}
 
 	// The newest ball's contact with a peg or a wall, as the physics engine reports it: it touches

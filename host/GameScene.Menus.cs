@@ -19,20 +19,7 @@ public static partial class GameScene
 			m_exit_popup = build_exit_popup(main),
 			m_social_screen = build_social(main, menu_panel),
 		});
-		build_missing_screens();
-	}
-
-	// TEMPORARY until the other areas' screens are on main: the back and menu keys look at them.
-	private static void build_missing_screens()
-	{
-		if (!(Object)get(s_ui_manager, "m_welcome_screen"))
-			set(s_ui_manager, new { m_welcome_screen = add<WelcomeScreen>(popup("Welcome", panel("MainPanel"))) });
-		if (!(Object)get(s_ui_manager, "m_daily_bonus_manager"))
-			set(s_ui_manager, new { m_daily_bonus_manager = add<DailyBonusManager>(popup("DailyBonus", panel("MainPanel"))) });
-		if (!(Object)get(s_ui_manager, "m_mission_screen"))
-			set(s_ui_manager, new { m_mission_screen = add<MissionScreen>(popup("Missions", panel("MainPanel"))) });
-		if (!(Object)get(s_ui_manager, "m_respawn_screen"))
-			set(s_ui_manager, new { m_respawn_screen = add<RespawnPopupScreen>(popup("Respawn", panel("MainPanel"))) });
+		build_cheat_menu(main);
 	}
 
 	// A button that brings in a panel of the UI manager.
@@ -48,7 +35,7 @@ public static partial class GameScene
 	}
 
 	// A pop-up: in the scene but hidden until the game shows it.
-	private static GameObject popup(string name, GameObject parent)
+	private static GameObject hidden(string name, GameObject parent)
 	{
 		GameObject g = obj(name, parent);
 		g.SetActive(false);
@@ -88,7 +75,7 @@ public static partial class GameScene
 	// The options pop-up, opened from the pop-out menu.
 	private static OptionsScreen build_options(GameObject main, GameObject menu_panel)
 	{
-		GameObject options = popup("Options", main);
+		GameObject options = hidden("Options", main);
 		OptionsScreen screen = add<OptionsScreen>(options, new
 		{
 			m_sound_switch = comp<UIStateToggleBtn>("SoundSwitch", options),
@@ -116,7 +103,7 @@ public static partial class GameScene
 		GameObject social = panel("SocialPanel");
 		GameObject row = prefab("FriendRow");
 		add<UIListItemContainer>(row);
-		GameObject dialog = popup("FacebookDialog", main);
+		GameObject dialog = hidden("FacebookDialog", main);
 		SocialScreen screen = add<SocialScreen>(social, new
 		{
 			m_social_component_prefab = add<SocialComponent>(row),
@@ -140,10 +127,27 @@ public static partial class GameScene
 	// The exit pop-up the back key shows on the main panel.
 	private static ExitPopup build_exit_popup(GameObject main)
 	{
-		GameObject exit = popup("ExitPopup", main);
+		GameObject exit = hidden("ExitPopup", main);
 		ExitPopup exit_popup = add<ExitPopup>(exit);
 		call_button("Yes", exit, exit_popup, "quit_game");
 		call_button("No", exit, exit_popup, "dismiss_popup");
 		return exit_popup;
+	}
+
+	// The developer's cheat menu: its button opens a list whose items call the cheats by name.
+	private static void build_cheat_menu(GameObject main)
+	{
+		GameObject item = prefab("CheatItem");
+		add<UIListItem>(item);
+		add<TextMesh>(obj("Label", item));
+		GameObject threshold_parent = obj("SpawnArea", main);
+		GameObject cheats = obj("CheatMenu", main);
+		add<UIActionBtn>(cheats);
+		add<CheatMenu>(cheats, new
+		{
+			m_scroll_list = comp<UIScrollList>("CheatList", cheats),
+			m_list_item_prefab = item.GetComponent<UIListItem>(),
+			m_spawn_threshold = obj("SpawnThreshold", threshold_parent).transform,
+		});
 	}
 }
