@@ -1,4 +1,5 @@
 // The game scene's pop-out menu, options, help, social, exit pop-up, cheat menu.
+using System.Linq;
 using UnityEngine;
 using static SceneBuild;
 
@@ -10,16 +11,16 @@ public static partial class GameScene
 		GameObject menu_panel;
 		PopOutMenu pop_out = build_pop_out_menu(main, out menu_panel);
 		build_navigation(main);
-		HelpTipManager help_tips = comp<HelpTipManager>("HelpTips", s_ui_manager.gameObject);
 		set(s_ui_manager, new
 		{
 			m_pop_up_menu = pop_out,
-			m_help_tip_manager = help_tips,
-			m_options_screen = build_options(main, menu_panel),
-			m_exit_popup = build_exit_popup(main),
-			m_social_screen = build_social(main, menu_panel),
+			m_help_screen = build_help_screen(),
+			m_help_tip_manager = build_help_tips(),
+			m_options_screen = build_options(menu_panel),
+			m_exit_popup = build_exit_popup(),
+			m_social_screen = build_social(menu_panel),
 		});
-		build_cheat_menu(main);
+		build_cheat_menu();
 	}
 
 	// A button that brings in a panel of the UI manager.
@@ -34,10 +35,11 @@ public static partial class GameScene
 		return comp<UIButton>(name, parent, new { scriptWithMethodToInvoke = script, methodToInvoke = method });
 	}
 
-	// A pop-up: in the scene but hidden until the game shows it.
-	private static GameObject hidden(string name, GameObject parent)
+	// A pop-up: on the UI (outside the panels, which bring in all they hold), hidden until the game
+	// shows it.
+	private static GameObject hidden(string name)
 	{
-		GameObject g = obj(name, parent);
+		GameObject g = obj(name, s_ui_manager.gameObject);
 		g.SetActive(false);
 		return g;
 	}
@@ -73,9 +75,9 @@ public static partial class GameScene
 	}
 
 	// The options pop-up, opened from the pop-out menu.
-	private static OptionsScreen build_options(GameObject main, GameObject menu_panel)
+	private static OptionsScreen build_options(GameObject menu_panel)
 	{
-		GameObject options = hidden("Options", main);
+		GameObject options = hidden("Options");
 		OptionsScreen screen = add<OptionsScreen>(options, new
 		{
 			m_sound_switch = comp<UIStateToggleBtn>("SoundSwitch", options),
@@ -97,13 +99,13 @@ public static partial class GameScene
 	// Facebook: the friends screen on the social panel, the sign-in dialog on the main panel (shown
 	// instead of the friends while signed out), the way in from the pop-out menu; the sign-in
 	// service's object for the score post.
-	private static SocialScreen build_social(GameObject main, GameObject menu_panel)
+	private static SocialScreen build_social(GameObject menu_panel)
 	{
 		add<GCFacebook>(manager<PluginManager>().gameObject);
 		GameObject social = panel("SocialPanel");
 		GameObject row = prefab("FriendRow");
 		add<UIListItemContainer>(row);
-		GameObject dialog = hidden("FacebookDialog", main);
+		GameObject dialog = hidden("FacebookDialog");
 		SocialScreen screen = add<SocialScreen>(social, new
 		{
 			m_social_component_prefab = add<SocialComponent>(row),
@@ -124,10 +126,108 @@ public static partial class GameScene
 		return screen;
 	}
 
-	// The exit pop-up the back key shows on the main panel.
-	private static ExitPopup build_exit_popup(GameObject main)
+	// The help panel: a menu page whose buttons (each marked new until read) lead to the pages of a
+	// scroll list with arrows; the menu button returns to it.
+	private static HelpScreen build_help_screen()
 	{
-		GameObject exit = hidden("ExitPopup", main);
+		GameObject help = panel("HelpPanel");
+		string[] titles = { "Help", "Dropping balls", "Pegs", "Prizes and puzzles" };
+		UIScrollList pages = comp<UIScrollList>("HelpPages", help);
+		UIButton[] page_buttons = new UIButton[titles.Length - 1];
+		for (int i = 0; i < titles.Length; i++)
+		{
+			GameObject page = obj("Page" + i, pages.gameObject);
+			pages.AddItem(add<UIListItemContainer>(page));
+			add<TextMesh>(page).text = titles[i];
+		}
+		string[] names = { "Pg_Balls", "Pg_Pegs", "Pg_Prizes" };
+		for (int i = 0; i < page_buttons.Length; i++)
+		{
+			page_buttons[i] = comp<UIButton>(names[i], pages.GetItem(0).gameObject);
+			add<MeshRenderer>(obj("New", page_buttons[i].gameObject));
+		}
+		ScrollListArrows arrows = add<ScrollListArrows>(pages.gameObject, new
+		{
+			m_scroll_list = pages,
+			m_left_arrow = comp<UIButton>("PageLeft", help),
+			m_right_arrow = comp<UIButton>("PageRight", help),
+			m_page_text_mesh = comp<TextMesh>("PageTitle", help),
+			m_page_title_names = titles,
+		});
+		return add<HelpScreen>(help, new
+		{
+			m_scroll_list_arrow_script = arrows,
+			m_page_buttons = page_buttons,
+			m_menu_button = comp<UIButton>("HelpMenu", help),
+			m_time_for_switch = 0.5f,
+		});
+	}
+
+	// Context help: a tip for each event the game explains, shown where the helper star goes; the
+	// star gets a help animation for each, and for the events it reacts to on its own.
+	private static HelpTipManager build_help_tips()
+	{
+		GameObject tip = prefab("HelpTip");
+		HelpTipItem item = add<HelpTipItem>(tip, new
+		{
+			m_help_text_mesh = comp<TextMesh>("Text", tip),
+			m_dismiss_button = comp<UIButton>("Dismiss", tip),
+		});
+		HelpTipManager manager = comp<HelpTipManager>("HelpTipManager", s_ui_manager.gameObject, new
+		{
+			m_help_tip_prefab = item,
+			m_help_tip_parent = obj("HelpTips", s_ui_manager.gameObject),
+			m_help_items = new object[]
+			{
+				help_tip(HelpTipManager.HelpItemTypes.COMBO_BREAKER, "Green slime resets your score!"),
+				help_tip(HelpTipManager.HelpItemTypes.MULTIPLIER_BREAKER, "Purple slime resets your multiplier!"),
+				help_tip(HelpTipManager.HelpItemTypes.BONUS_APPEARED, "A bonus box! Drop a ball in to open it."),
+				help_tip(HelpTipManager.HelpItemTypes.MULTIPLIER_PEG, "Multiplier pegs raise your multiplier."),
+				help_tip(HelpTipManager.HelpItemTypes.GRAVITY_PEG, "Gravity pegs pull your ball in."),
+				help_tip(HelpTipManager.HelpItemTypes.TREASURE_PEG, "Treasure pegs drop coins."),
+				help_tip(HelpTipManager.HelpItemTypes.CHOP_PEG, "Chop pegs cut through the board."),
+				help_tip(HelpTipManager.HelpItemTypes.BOMB_PEG, "Bomb pegs blow up the pegs around them."),
+				help_tip(HelpTipManager.HelpItemTypes.BONUS_PEG, "Bonus pegs give a bonus."),
+				help_tip(HelpTipManager.HelpItemTypes.NO_INTERNET_CONNECTION, "No internet connection."),
+			},
+		});
+		StarManager star = (StarManager)get(s_ui_manager, "m_star_manager");
+		if (star)
+		{
+			StarManager.HelpItemType[] types =
+			{
+				StarManager.HelpItemType.HELP, StarManager.HelpItemType.HELP_ANIMATION, StarManager.HelpItemType.HIGH_SCORE,
+				StarManager.HelpItemType.HIGH_SCORE_MISS, StarManager.HelpItemType.SCORE_MISS, StarManager.HelpItemType.MULT_MISS,
+				StarManager.HelpItemType.RARE_PRIZE, StarManager.HelpItemType.CONTEXT_SENSITIVE_TIP, StarManager.HelpItemType.SHOP_TIP,
+			};
+			add_star_help_items(star, types);
+		}
+		return manager;
+	}
+
+	private static object help_tip(HelpTipManager.HelpItemTypes type, string text)
+	{
+		return new { help_tip_type = type, help_tip_string = text, star_destination = StarManager.Destinations.BUCKET3 };
+	}
+
+	// The star's animations for these events, after the rows the star already has (a type it has
+	// keeps its row); the "tap here" animation loops until the star is tapped.
+	private static void add_star_help_items(StarManager star, StarManager.HelpItemType[] types)
+	{
+		object[] rows = ((System.Array)get(star, "m_help_items")).Cast<object>().ToArray();
+		foreach (StarManager.HelpItemType type in types.Where(t => !rows.Any(r => get(r, "bonus_type").Equals(t))).ToArray())
+		{
+			UVAnimation animation = new UVAnimation { name = "Star" + type, loopCycles = type == StarManager.HelpItemType.HELP_ANIMATION ? 6 : 0 };
+			PackedSprite sprite = add<PackedSprite>(prefab("Star" + type), new { animations = new[] { animation } });
+			rows = rows.Append(new { bonus_type = type, help_animation_prefab = sprite }).ToArray();
+		}
+		set(star, new { m_help_items = rows });
+	}
+
+	// The exit pop-up the back key shows on the main panel.
+	private static ExitPopup build_exit_popup()
+	{
+		GameObject exit = hidden("ExitPopup");
 		ExitPopup exit_popup = add<ExitPopup>(exit);
 		call_button("Yes", exit, exit_popup, "quit_game");
 		call_button("No", exit, exit_popup, "dismiss_popup");
@@ -135,13 +235,13 @@ public static partial class GameScene
 	}
 
 	// The developer's cheat menu: its button opens a list whose items call the cheats by name.
-	private static void build_cheat_menu(GameObject main)
+	private static void build_cheat_menu()
 	{
 		GameObject item = prefab("CheatItem");
 		add<UIListItem>(item);
 		add<TextMesh>(obj("Label", item));
-		GameObject threshold_parent = obj("SpawnArea", main);
-		GameObject cheats = obj("CheatMenu", main);
+		GameObject threshold_parent = obj("SpawnArea", s_ui_manager.gameObject);
+		GameObject cheats = obj("CheatMenu", s_ui_manager.gameObject);
 		add<UIActionBtn>(cheats);
 		add<CheatMenu>(cheats, new
 		{

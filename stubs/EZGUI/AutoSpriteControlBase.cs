@@ -32,7 +32,8 @@ public abstract class AutoSpriteControlBase : SpriteBase, IUIObject
 	}
 
 	// The one entry point for input (EZ GUI's input manager calls it; here the host does).
-	// A disabled, hidden or inactive control ignores input.
+	// A disabled or hidden control ignores input. (An inactive one gets none: the host does not
+	// deliver it; one that its own tap deactivates, as a panel change may, still finishes the tap.)
 	public virtual void OnInput(ref POINTER_INFO ptr)
 	{
 		if (!TakesInput())
@@ -52,7 +53,7 @@ public abstract class AutoSpriteControlBase : SpriteBase, IUIObject
 
 	protected bool TakesInput()
 	{
-		return m_controlIsEnabled && !IsHidden() && gameObject.activeInHierarchy;
+		return m_controlIsEnabled && !IsHidden();
 	}
 
 	protected virtual void OnTrigger()
