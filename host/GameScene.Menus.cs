@@ -21,6 +21,7 @@ public static partial class GameScene
 			m_social_screen = build_social(menu_panel),
 		});
 		build_cheat_menu();
+		build_device_variants(menu_panel);
 	}
 
 	// A button that brings in a panel of the UI manager.
@@ -92,6 +93,7 @@ public static partial class GameScene
 			m_facebook_logout_button = call_button("FacebookLogout", options, manager<PluginManager>(), "facebook_logout"),
 		});
 		call_button("Close", options, screen, "close_options_menu");
+		add<PlatformText>(comp<TextMesh>("StoreName", options).gameObject, new { m_google_text = "Google Play", m_amazon_text = "Amazon Appstore" });
 		call_button("OptionsButton", menu_panel, screen, "open_options_menu");
 		return screen;
 	}
@@ -133,6 +135,8 @@ public static partial class GameScene
 		GameObject help = panel("HelpPanel");
 		string[] titles = { "Help", "Dropping balls", "Pegs", "Prizes and puzzles" };
 		UIScrollList pages = comp<UIScrollList>("HelpPages", help);
+		ScrollViewResize.ViewableYPerAspectRatio[] heights = { new ScrollViewResize.ViewableYPerAspectRatio(AspectRatio.AR_480_800, 19), new ScrollViewResize.ViewableYPerAspectRatio(AspectRatio.AR_3_4, 16) };
+		add<ScrollViewResize>(pages.gameObject, new { viewableYPerAspectRatio = heights });
 		UIButton[] page_buttons = new UIButton[titles.Length - 1];
 		for (int i = 0; i < titles.Length; i++)
 		{
@@ -249,5 +253,19 @@ public static partial class GameScene
 			m_list_item_prefab = item.GetComponent<UIListItem>(),
 			m_spawn_threshold = obj("SpawnThreshold", threshold_parent).transform,
 		});
+	}
+
+	// Devices and stores: the device models whose saves go to a file as well, no "more games" on the
+	// Amazon store, the camera's size for the screen's aspect ratio.
+	private static void build_device_variants(GameObject menu_panel)
+	{
+		set(manager<DeviceSpecificsManager>(), new { m_save_file_devices = new[] { "GT-I9000", "Kindle Fire" } });
+		GameObject more_games = call_button("MoreGames", menu_panel, manager<PluginManager>(), "show_more_games").gameObject;
+		add<PlatformAmazon>(more_games, new { m_state = 1 });
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			if (g.GetComponent<Camera>())
+				add<OrthoCamSizePerAspectRatio>(g);
+		}
 	}
 }

@@ -26,6 +26,8 @@ public static class HostProgram
 				seed = int.Parse(args[i + 1]);
 		}
 		EngineHost.Seed(seed);
+		// The device's model, a setting of the device the game runs on.
+		SystemInfo.deviceModel = Environment.GetEnvironmentVariable("GAME_DEVICE_MODEL") ?? SystemInfo.deviceModel;
 		EngineHost.RegisterScene(LoadingScene.NAME, LoadingScene.build);
 		EngineHost.RegisterScene(GameScene.NAME, GameScene.build);
 		EngineHost.LoadScene(LoadingScene.NAME);

@@ -14,6 +14,9 @@ public sealed class HostRun
 
 	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
 
+	// Settings of the device and store the game runs on (environment variables of Play's process).
+	public readonly System.Collections.Generic.Dictionary<string, string> Env = new System.Collections.Generic.Dictionary<string, string>();
+
 	// Starts the game, types the lines, and returns everything it printed.
 	public string Play(params string[] lines)
 	{
@@ -24,6 +27,8 @@ public sealed class HostRun
 			UseShellExecute = false,
 		};
 		info.Environment["GAME_DATA_DIR"] = DataDir;
+		foreach (System.Collections.Generic.KeyValuePair<string, string> setting in Env)
+			info.Environment[setting.Key] = setting.Value;
 		using (Process p = Process.Start(info))
 		{
 			System.Threading.Tasks.Task<string> output = p.StandardOutput.ReadToEndAsync();
