@@ -1,0 +1,223 @@
+// Panels and menus, options, help, Facebook, rate-us, the back key, cheats, analytics, device and
+// store variants (J31-J40), played through the host as a player would.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Xunit;
+
+public class MenuTests
+{
+	// A first run opens with the tutorial, whose close button shows after 10 seconds.
+	private static readonly string[] START = { "wait 10", "tap TutorialClose" };
+
+	// A later run opens with the welcome-back screen, then perhaps the daily bonus.
+	private static readonly string[] AGAIN = { "tap WelcomeClose", "tap CloseDailyBonusButton" };
+
+	private static string play(HostRun run, params string[] lines)
+	{
+		return run.Play(START.Concat(lines).ToArray());
+	}
+
+	// The state lines printed, in order.
+	private static string[] states(string output)
+	{
+		return output.Split('\n').Where(l => l.StartsWith("state:")).ToArray();
+	}
+
+	[Fact]
+	public void Panel_buttons_and_the_pop_out_menu_switch_screens_and_pause_the_game()
+	{
+		string[] s = states(play(new HostRun(),
+			"menu", "tap DropArea", "state",
+			"tap PopoutMenuPanel/Achievements", "state", "tap AchievementPanel/Back",
+			"tap Shop", "state", "tap ShopPanel/Back",
+			"tap ContextButtonPrizes", "state", "tap PrizesPanel/Back",
+			"press Menu", "release Menu", "tap HelpButton", "state", "tap HelpPanel/Back",
+			"tap DropArea", "state"));
+		Assert.Contains("in-play=0", s[0]);
+		Assert.Contains("panel=AchievementPanel", s[1]);
+		Assert.Contains("panel=ShopPanel", s[2]);
+		Assert.Contains("panel=PrizesPanel", s[3]);
+		Assert.Contains("panel=HelpPanel", s[4]);
+		Assert.Contains("in-play=1", s[5]);
+		Assert.Contains("panel=MainPanel", s[5]);
+	}
+
+	[Fact]
+	public void Options_toggle_sound_help_tips_and_notifications_and_keep_them()
+	{
+		HostRun run = new HostRun();
+		string[] toggle = { "menu", "tap OptionsButton", "tap SoundSwitch", "tap HelpSwitch", "tap NotificationsSwitch", "tap Close", "wait 1" };
+		string first = play(run, toggle);
+		string second = run.Play(AGAIN.Concat(toggle).ToArray());
+		Assert.Contains("[Flurry] logEvent Options::Sounds {Activated=False}", first);
+		Assert.Contains("[Flurry] logEvent Options::HelperStar {Activated=False}", first);
+		Assert.Contains("[Flurry] logEvent Options::Notifications {Activated=True}", first);
+		Assert.Contains("[Flurry] logEvent Options::Sounds {Activated=True}", second);
+		Assert.Contains("[Flurry] logEvent Options::HelperStar {Activated=True}", second);
+	}
+
+	[Fact]
+	public void Help_pages_open_from_the_menu_and_tips_show_where_the_star_is_tapped()
+	{
+		string output = play(new HostRun(),
+			"menu", "tap HelpButton", "tap Pg_Pegs", "tap HelpMenu", "tap HelpPanel/Back",
+			"tap MULTIPLIER_PEG/Dismiss", "tap StarButton", "tap MULTIPLIER_PEG/Dismiss", "tap MULTIPLIER_PEG/Dismiss", "wait 1");
+		Assert.Contains("[Flurry] logEvent UI::HelpButtonPressed", output);
+		Assert.Contains("[Flurry] logEvent UI::HelpPageRead {PageName=Pg_Pegs}", output);
+		// Waiting for the star, then shown, then gone.
+		Assert.Equal(2, output.Split("nothing to touch at MULTIPLIER_PEG/Dismiss").Length - 1);
+		Assert.True(output.IndexOf("> tap StarButton") < output.LastIndexOf("nothing to touch at MULTIPLIER_PEG"));
+	}
+
+	[Fact]
+	public void Facebook_sign_in_fails_and_the_screens_stay_signed_out()
+	{
+		string output = play(new HostRun(),
+			"menu", "tap SocialButton", "tap Login", "tap Login", "state",
+			"menu", "menu", "tap OptionsButton", "tap FacebookLogout", "tap FacebookLogin", "wait 1");
+		Assert.Equal(2, output.Split("[Facebook] login (publish_actions): failed").Length - 1);
+		Assert.Contains("nothing to touch at Login", output);
+		Assert.Contains("panel=MainPanel", states(output)[0]);
+		Assert.DoesNotContain("[Facebook] logout", output);
+		Assert.Contains("[Flurry] logEvent Social::FacebookLogin {Source=PopUp}", output);
+		Assert.Contains("[Flurry] logEvent Social::FacebookLogin {Source=Options}", output);
+	}
+
+	[Fact]
+	public void The_rate_us_prompt_comes_at_level_ten()
+	{
+		string[] to_level_nine = Enumerable.Repeat("tap Level_Up", 8).ToArray();
+		string output = play(new HostRun(), new[] { "wait 3", "tap StarButton", "tap MULTIPLIER_PEG/Dismiss", "tap CheatMenu" }
+			.Concat(to_level_nine).Concat(new[] { "wait 20", "state", "tap Level_Up", "wait 20", "state" }).ToArray());
+		string[] s = states(output);
+		Assert.Contains("level=9", s[0]);
+		Assert.Contains("level=10", s[1]);
+		int prompt = output.IndexOf("[Etcetera] askForReviewNow");
+		Assert.True(prompt > output.IndexOf(s[0]));
+		Assert.Contains("com.dalratec.Paplinko amazon=False", output);
+	}
+
+	[Fact]
+	public void The_back_key_closes_pop_ups_returns_to_the_main_panel_and_quits_from_the_exit_pop_up()
+	{
+		string output = play(new HostRun(),
+			"tap Shop", "back", "state",
+			"menu", "tap OptionsButton", "back", "tap Close",
+			"back", "tap No", "back", "back", "state");
+		Assert.Contains("panel=MainPanel", states(output)[0]);
+		Assert.Contains("nothing to touch at Close", output);
+		Assert.Contains("[Log] Application.Quit()", output);
+		Assert.Single(states(output));
+	}
+
+	[Fact]
+	public void Cheats_change_what_they_say()
+	{
+		string[] s = states(play(new HostRun(),
+			"tap CheatMenu", "tap Add_1000_Coins", "tap Add_5_Paplinko_Bucks", "tap Increase_Multiplier", "tap Min_Consumables", "state",
+			"tap Level_Up", "tap Max_Consumables", "state", "tap CheatMenu", "tap Level_Up", "state"));
+		Assert.Contains("balls=1/10", s[0]);
+		Assert.Contains("multiplier=2 coins=1030 bucks=5", s[0]);
+		Assert.Contains("balls=10/10", s[1]);
+		Assert.Contains("level=2", s[1]);
+		Assert.Contains("level=2", s[2]);
+	}
+
+	[Fact]
+	public void Analytics_events_go_to_flurry_and_counters_to_a_file()
+	{
+		HostRun run = new HostRun();
+		string output = play(run, "tap Shop", "tap ShopPanel/Back", "pause", "resume", "wait 1");
+		Assert.Contains("[Flurry] logEvent UI::ShopButtonPressed", output);
+		Assert.Contains("[Flurry] logEvent Perf::AverageFramerate", output);
+		Assert.True(File.Exists(Path.Combine(run.DataDir, "AggregateMetrics.dat")));
+	}
+
+	[Fact]
+	public void A_listed_device_model_keeps_progress_in_the_save_file_too()
+	{
+		foreach (string model in new[] { "Samsung GT-I9000", "Stand-in device" })
+		{
+			HostRun run = new HostRun();
+			run.Env["GAME_DEVICE_MODEL"] = model;
+			string first = play(run, "tap CheatMenu", "tap Add_1000_Coins");
+			File.Delete(Path.Combine(run.DataDir, "PlayerPrefs.json"));
+			string second = run.Play(AGAIN.Append("state").ToArray());
+			bool listed = model.Contains("GT-I9000");
+			Assert.Equal(listed, first.Contains("device with possible save file permission corruption detected"));
+			Assert.Contains(listed ? "coins=1030" : "coins=30 ", states(second)[0]);
+		}
+	}
+
+	[Fact]
+	public void A_device_clock_off_from_the_time_server_is_reported_as_cheating()
+	{
+		foreach (int days_off in new[] { 2, 0 })
+		{
+			using (TimeServer server = new TimeServer(DateTime.UtcNow.AddDays(-days_off)))
+			{
+				HostRun run = new HostRun();
+				run.Env["GAME_TIME_SERVER"] = server.Url;
+				string output = play(run, "pause", "resume", "wait 1");
+				Assert.Equal(days_off > 0, output.Contains("[Flurry] logEvent Cheats::TimeForwardCheat"));
+			}
+		}
+	}
+
+	[Fact]
+	public void The_store_picks_its_keys_and_objects()
+	{
+		HostRun amazon = new HostRun();
+		amazon.Env["GAME_STORE"] = "amazon";
+		string on_amazon = play(amazon, "menu", "tap MoreGames");
+		string on_google = play(new HostRun(), "menu", "tap MoreGames");
+		Assert.Contains("[Flurry] onStartSession FLURRY_API_KEY_AMAZON", on_amazon);
+		Assert.Contains("nothing to touch at MoreGames", on_amazon);
+		Assert.Contains("[Flurry] onStartSession FLURRY_API_KEY_GOOGLE", on_google);
+		Assert.Contains("[PlayHaven] ContentRequest more_games", on_google);
+	}
+
+	// A time server on this machine: it answers every request with the given time in its Date header.
+	private sealed class TimeServer : IDisposable
+	{
+		private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
+
+		public TimeServer(DateTime now)
+		{
+			m_listener.Start();
+			Task.Run(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						using (TcpClient client = m_listener.AcceptTcpClient())
+						using (NetworkStream stream = client.GetStream())
+						{
+							stream.Read(new byte[4096], 0, 4096);
+							byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nDate: " + now.ToString("r") + "\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+							stream.Write(answer, 0, answer.Length);
+						}
+					}
+				}
+				catch (SocketException)
+				{
+				}
+			});
+		}
+
+		public string Url
+		{
+			get { return "http://localhost:" + ((IPEndPoint)m_listener.LocalEndpoint).Port + "/"; }
+		}
+
+		public void Dispose()
+		{
+			m_listener.Stop();
+		}
+	}
+}
