@@ -196,6 +196,7 @@ public static partial class GameScene
 			},
 		});
 		set_peg_help_tips();
+		set_first_visit_help();
 		StarManager star = (StarManager)get(s_ui_manager, "m_star_manager");
 		if (star)
 		{
@@ -226,6 +227,32 @@ public static partial class GameScene
 				case PeggleManager.SpecialPeggleTypes.BONUS: set(peg, new { m_help_item_type = HelpTipManager.HelpItemTypes.BONUS_PEG }); break;
 			}
 		}
+	}
+
+	// The pop-ups that explain the prizes screen and the puzzles on the first visit: a star walks
+	// across between two texts, then a tap closes it.
+	private static void set_first_visit_help()
+	{
+		PrizesScreen prizes = (PrizesScreen)get(s_ui_manager, "m_prizes_screen");
+		if (prizes)
+			set(prizes, new { m_prize_screen_tip_prefab = help_pop_up("PrizesHelp", "Prizes you catch go here.", "Fill a line to trade it in!") });
+		PuzzleUIManager puzzles = (PuzzleUIManager)get(s_ui_manager, "m_puzzle_ui_manager");
+		if (puzzles)
+			set(puzzles, new { m_puzzle_help_pop_up = help_pop_up("PuzzleHelp", "Puzzle pieces you catch go here.", "Finish a puzzle for a reward!") });
+	}
+
+	private static HelpPopUp help_pop_up(string name, string first_text, string second_text)
+	{
+		GameObject g = prefab(name);
+		UVAnimation[] star_animations = { new UVAnimation { name = "Wave" }, new UVAnimation { name = "Walk" }, new UVAnimation { name = "Point" } };
+		return add<HelpPopUp>(g, new
+		{
+			m_first_text_object = comp<TextMesh>("FirstText", g, new { m_text = first_text }).gameObject,
+			m_second_text_object = comp<TextMesh>("SecondText", g, new { m_text = second_text }).gameObject,
+			m_star_final_destination = obj("StarDestination", g),
+			m_star_sprite = comp<PackedSprite>("Star", g, new { animations = star_animations }),
+			m_dismiss_button = comp<UIButton>("Dismiss", g),
+		});
 	}
 
 	private static object help_tip(HelpTipManager.HelpItemTypes type, string text)
