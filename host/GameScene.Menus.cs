@@ -284,9 +284,13 @@ public static partial class GameScene
 		return exit_popup;
 	}
 
-	// The developer's cheat menu: its button opens a list whose items call the cheats by name.
+	// The developer's cheat menu: its button opens a list whose items call the cheats by name; four
+	// power-ups it hands out (five balls, a stopper over a miss bucket, double points for 30
+	// seconds, eight special pegs for 30 seconds).
 	private static void build_cheat_menu()
 	{
+		GameObject stopper = prefab("Stopper");
+		add<Stopper>(stopper);
 		GameObject item = prefab("CheatItem");
 		add<UIListItem>(item);
 		add<TextMesh>(obj("Label", item));
@@ -298,7 +302,19 @@ public static partial class GameScene
 			m_scroll_list = comp<UIScrollList>("CheatList", cheats),
 			m_list_item_prefab = item.GetComponent<UIListItem>(),
 			m_spawn_threshold = obj("SpawnThreshold", threshold_parent).transform,
+			m_ball_spill_prefab = add<BonusItemBallSpill>(power_up("CheatBallSpill"), new { m_name = "Ball Spill", m_number_of_balls_to_spill = 5, m_spawn_position = new Vector3(0f, 7f, 0f) }),
+			m_stopper_prefab = add<BonusItemStopper>(power_up("CheatStopper"), new { m_name = "Stopper", m_stopper_prefab = stopper }),
+			m_point_boost_prefab = add<BonusItemPointBoost>(power_up("CheatPointBoost"), new { m_name = "Point Boost", m_point_boost_duration = 30f }),
+			m_peg_explosion_prefab = add<BonusItemPegExplosion>(power_up("CheatPegExplosion"), new { m_name = "Peg Explosion" }),
 		});
+	}
+
+	// A power-up's prefab: its art, blank here.
+	private static GameObject power_up(string name)
+	{
+		GameObject g = prefab(name);
+		add<MeshRenderer>(g);
+		return g;
 	}
 
 	// Devices and stores: the device models whose saves go to a file as well, no "more games" on the

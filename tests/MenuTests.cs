@@ -115,16 +115,21 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Cheats_change_what_they_say()
+	public void Cheats_do_what_they_say()
 	{
-		string[] s = states(play(new HostRun(),
+		HostRun run = new HostRun();
+		string[] s = states(play(run,
 			"tap CheatMenu", "tap Add_1000_Coins", "tap Add_5_Paplinko_Bucks", "tap Increase_Multiplier", "tap Min_Consumables", "state",
-			"tap Level_Up", "tap Max_Consumables", "state", "tap CheatMenu", "tap Level_Up", "state"));
+			"tap Ball_Spill", "tap Point_Boost", "tap Peg_Explosion", "tap Shop", "tap ShopPanel/Back", "state",
+			"tap Max_Consumables", "tap Level_Up", "tap Fake_Save_Corrupt", "state", "tap CheatMenu", "tap Level_Up", "state"));
 		Assert.Contains("balls=1/10", s[0]);
 		Assert.Contains("multiplier=2 coins=1030 bucks=5", s[0]);
-		Assert.Contains("balls=10/10", s[1]);
-		Assert.Contains("level=2", s[1]);
+		Assert.Contains("in-play=5", s[1]);
+		Assert.Contains("timers=Point Boost 00:30,Special Pegs 00:30", s[1]);
+		Assert.Contains("balls=10/10", s[2]);
 		Assert.Contains("level=2", s[2]);
+		Assert.Contains("level=2", s[3]);
+		Assert.Contains("showing=StartupTutorial", states(run.Play("state"))[0]);
 	}
 
 	[Fact]
