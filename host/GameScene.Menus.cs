@@ -180,7 +180,7 @@ public static partial class GameScene
 		HelpTipManager manager = comp<HelpTipManager>("HelpTipManager", s_ui_manager.gameObject, new
 		{
 			m_help_tip_prefab = item,
-			m_help_tip_parent = obj("HelpTips", s_ui_manager.gameObject),
+			m_help_tip_parent = obj("HelpTipParent", s_ui_manager.gameObject),
 			m_help_items = new object[]
 			{
 				help_tip(HelpTipManager.HelpItemTypes.COMBO_BREAKER, "Green slime resets your score!"),

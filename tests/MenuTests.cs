@@ -115,6 +115,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void The_back_key_first_closes_the_welcome_screen_and_the_exit_pop_up_waits_two_seconds()
+	{
+		HostRun run = new HostRun();
+		play(run);
+		string output = run.Play("back", "state", "back", "tap No", "wait 2", "back", "tap No");
+		Assert.DoesNotContain("showing=WelcomeScreen", states(output)[0]);
+		int refused = output.IndexOf("nothing to touch at No");
+		Assert.True(refused > 0 && refused < output.IndexOf("> wait 2"));
+		Assert.Equal(refused, output.LastIndexOf("nothing to touch at No"));
+	}
+
+	[Fact]
 	public void Cheats_do_what_they_say()
 	{
 		HostRun run = new HostRun();
