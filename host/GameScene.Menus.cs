@@ -195,7 +195,6 @@ public static partial class GameScene
 				help_tip(HelpTipManager.HelpItemTypes.NO_INTERNET_CONNECTION, "No internet connection."),
 			},
 		});
-		set_peg_help_tips();
 		set_first_visit_help();
 		StarManager star = (StarManager)get(s_ui_manager, "m_star_manager");
 		if (star)
@@ -209,24 +208,6 @@ public static partial class GameScene
 			add_star_help_items(star, types);
 		}
 		return manager;
-	}
-
-	// The tip each special peg brings up the first time one appears.
-	private static void set_peg_help_tips()
-	{
-		foreach (object row in (System.Array)get(manager<PeggleManager>(), "m_peggle_prefabs"))
-		{
-			PeggleSpecialBase peg = (PeggleSpecialBase)get(row, "peggle_prefab");
-			switch ((PeggleManager.SpecialPeggleTypes)get(row, "peggle_type"))
-			{
-				case PeggleManager.SpecialPeggleTypes.TREASURE: set(peg, new { m_help_item_type = HelpTipManager.HelpItemTypes.TREASURE_PEG }); break;
-				case PeggleManager.SpecialPeggleTypes.MULTIPLIER: set(peg, new { m_help_item_type = HelpTipManager.HelpItemTypes.MULTIPLIER_PEG }); break;
-				case PeggleManager.SpecialPeggleTypes.CHOP: set(peg, new { m_help_item_type = HelpTipManager.HelpItemTypes.CHOP_PEG }); break;
-				case PeggleManager.SpecialPeggleTypes.BOMB: set(peg, new { m_help_item_type = HelpTipManager.HelpItemTypes.BOMB_PEG }); break;
-				case PeggleManager.SpecialPeggleTypes.GRAVITY: set(peg, new { m_help_item_type = HelpTipManager.HelpItemTypes.GRAVITY_PEG }); break;
-				case PeggleManager.SpecialPeggleTypes.BONUS: set(peg, new { m_help_item_type = HelpTipManager.HelpItemTypes.BONUS_PEG }); break;
-			}
-		}
 	}
 
 	// The pop-ups that explain the prizes screen and the puzzles on the first visit: a star walks
