@@ -45,25 +45,31 @@ public static partial class GameScene
 		return g;
 	}
 
-	// The shop and the context button (prizes) on the main panel; a way back on every other panel.
+	// The context button on the main panel (prizes; the puzzles' one is hidden, as the game keeps
+	// it); the way back from the panels the pop-out menu leads to that have none of their own (the
+	// shop, prizes and puzzles have theirs).
 	private static void build_navigation(GameObject main)
 	{
-		nav_button("Shop", main, "ShopPanel");
 		set(s_ui_manager, new
 		{
 			m_top_menu_prize_button = nav_button("ContextButtonPrizes", main, "PrizesPanel"),
 			m_top_menu_puzzle_button = nav_button("ContextButtonPuzzle", main, "PuzzlePanel"),
 		});
-		foreach (string name in PANELS)
-		{
-			if (name != "MainPanel")
-				nav_button("Back", panel(name), "MainPanel");
-		}
+		foreach (string name in new[] { "AchievementPanel", "SocialPanel", "HelpPanel" })
+			nav_button("Back", panel(name), "MainPanel");
 	}
 
-	// The menu button and the menu that slides out of it, with its own panel manager.
+	// The menu button and the menu that slides out of it, with its own panel manager. That manager
+	// wakes first and so becomes UIPanelManager.instance, which EZ GUI's change-panel buttons use
+	// when they name no manager: the scene's buttons that name none get the UI manager.
 	private static PopOutMenu build_pop_out_menu(GameObject main, out GameObject menu_panel)
 	{
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			UIBtnChangePanel button = g.GetComponent<UIBtnChangePanel>();
+			if (button && !button.panelManager)
+				button.panelManager = s_ui_manager;
+		}
 		UIButton menu_button = comp<UIButton>("Menu", main);
 		GameObject menu = obj("PopOutMenu", main);
 		add<UIPanelManager>(menu);
