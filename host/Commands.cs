@@ -231,7 +231,8 @@ public static class Commands
 		List<string> shown = new List<string>();
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{
-			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()))
+			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()
+				|| g.GetComponent<ExitPopup>() || g.GetComponent<OptionsScreen>() || g.GetComponent<HelpTipItem>()))
 				shown.Add(g.name.Replace("(Clone)", ""));
 		}
 		return shown.Count > 0 ? " showing=" + string.Join(",", shown) : "";

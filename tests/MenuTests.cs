@@ -64,13 +64,15 @@ public class MenuTests
 	public void Help_pages_open_from_the_menu_and_tips_show_where_the_star_is_tapped()
 	{
 		string output = play(new HostRun(),
-			"menu", "tap HelpButton", "tap Pg_Pegs", "tap HelpMenu", "tap HelpPanel/Back",
-			"tap MULTIPLIER_PEG/Dismiss", "tap StarButton", "tap MULTIPLIER_PEG/Dismiss", "tap MULTIPLIER_PEG/Dismiss", "wait 1");
+			"menu", "tap HelpButton", "tap Pg_Pegs", "tap HelpMenu", "tap HelpPanel/Back", "wait 1",
+			"state", "tap StarButton", "state", "tap MULTIPLIER_PEG/Dismiss", "tap TREASURE_PEG/Dismiss", "state");
 		Assert.Contains("[Flurry] logEvent UI::HelpButtonPressed", output);
 		Assert.Contains("[Flurry] logEvent UI::HelpPageRead {PageName=Pg_Pegs}", output);
-		// Waiting for the star, then shown, then gone.
-		Assert.Equal(2, output.Split("nothing to touch at MULTIPLIER_PEG/Dismiss").Length - 1);
-		Assert.True(output.IndexOf("> tap StarButton") < output.LastIndexOf("nothing to touch at MULTIPLIER_PEG"));
+		// A special peg's tip waits for the star, shows when it is tapped, and goes when dismissed.
+		string[] s = states(output);
+		Assert.DoesNotContain("_PEG", s[0]);
+		Assert.Matches("showing=.*(TREASURE|MULTIPLIER)_PEG", s[1]);
+		Assert.DoesNotContain("_PEG", s[2]);
 	}
 
 	[Fact]
@@ -90,14 +92,16 @@ public class MenuTests
 	[Fact]
 	public void The_rate_us_prompt_comes_at_level_ten()
 	{
+		// Help tips off, so that the star is free to show each level-up.
+		HostRun run = new HostRun();
+		play(run, "menu", "tap OptionsButton", "tap HelpSwitch", "tap Close");
 		string[] to_level_nine = Enumerable.Repeat("tap Level_Up", 8).ToArray();
-		string output = play(new HostRun(), new[] { "wait 3", "tap StarButton", "tap MULTIPLIER_PEG/Dismiss", "tap CheatMenu" }
-			.Concat(to_level_nine).Concat(new[] { "wait 20", "state", "tap Level_Up", "wait 20", "state" }).ToArray());
+		string output = run.Play(AGAIN.Append("tap CheatMenu").Concat(to_level_nine)
+			.Concat(new[] { "wait 20", "state", "tap Level_Up", "wait 20", "state" }).ToArray());
 		string[] s = states(output);
 		Assert.Contains("level=9", s[0]);
 		Assert.Contains("level=10", s[1]);
-		int prompt = output.IndexOf("[Etcetera] askForReviewNow");
-		Assert.True(prompt > output.IndexOf(s[0]));
+		Assert.True(output.IndexOf("[Etcetera] askForReviewNow") > output.IndexOf(s[0]));
 		Assert.Contains("com.dalratec.Paplinko amazon=False", output);
 	}
 
@@ -106,12 +110,15 @@ public class MenuTests
 	{
 		string output = play(new HostRun(),
 			"tap Shop", "back", "state",
-			"menu", "tap OptionsButton", "back", "tap Close",
-			"back", "tap No", "back", "back", "state");
-		Assert.Contains("panel=MainPanel", states(output)[0]);
-		Assert.Contains("nothing to touch at Close", output);
+			"menu", "tap OptionsButton", "state", "back", "state",
+			"back", "state", "tap No", "back", "back", "state");
+		string[] s = states(output);
+		Assert.Contains("panel=MainPanel", s[0]);
+		Assert.Contains("showing=Options", s[1]);
+		Assert.DoesNotContain("showing", s[2]);
+		Assert.Contains("showing=ExitPopup", s[3]);
 		Assert.Contains("[Log] Application.Quit()", output);
-		Assert.Single(states(output));
+		Assert.Equal(4, s.Length);
 	}
 
 	[Fact]
@@ -119,11 +126,10 @@ public class MenuTests
 	{
 		HostRun run = new HostRun();
 		play(run);
-		string output = run.Play("back", "state", "back", "tap No", "wait 2", "back", "tap No");
-		Assert.DoesNotContain("showing=WelcomeScreen", states(output)[0]);
-		int refused = output.IndexOf("nothing to touch at No");
-		Assert.True(refused > 0 && refused < output.IndexOf("> wait 2"));
-		Assert.Equal(refused, output.LastIndexOf("nothing to touch at No"));
+		string[] s = states(run.Play("back", "state", "back", "state", "wait 2", "back", "state"));
+		Assert.DoesNotContain("WelcomeScreen", s[0]);
+		Assert.DoesNotContain("ExitPopup", s[1]);
+		Assert.Contains("showing=ExitPopup", s[2]);
 	}
 
 	[Fact]
