@@ -34,7 +34,7 @@ public class MenuTests
 			"menu", "tap DropArea", "state",
 			"tap PopoutMenuPanel/Achievements", "state", "tap AchievementPanel/Back",
 			"tap Shop", "state", "back",
-			"tap ContextButtonPrizes", "state", "back",
+			"menu", "tap PrizesButton", "state", "back",
 			"press Menu", "release Menu", "tap HelpButton", "state", "tap HelpPanel/Back",
 			"tap DropArea", "state"));
 		Assert.Contains("in-play=0", s[0]);
@@ -109,7 +109,7 @@ public class MenuTests
 	public void The_back_key_closes_pop_ups_returns_to_the_main_panel_and_quits_from_the_exit_pop_up()
 	{
 		string output = play(new HostRun(),
-			"tap ContextButtonPrizes", "back", "state",
+			"menu", "tap PrizesButton", "back", "state",
 			"menu", "tap OptionsButton", "state", "back", "state",
 			"back", "state", "tap No", "back", "back", "state");
 		string[] s = states(output);
@@ -138,7 +138,7 @@ public class MenuTests
 		HostRun run = new HostRun();
 		string[] s = states(play(run,
 			"tap CheatMenu", "tap Add_1000_Coins", "tap Add_5_Paplinko_Bucks", "tap Increase_Multiplier", "tap Min_Consumables", "state",
-			"tap Ball_Spill", "tap Point_Boost", "tap Peg_Explosion", "tap ContextButtonPrizes", "back", "state",
+			"tap Ball_Spill", "tap Point_Boost", "tap Peg_Explosion", "menu", "tap PrizesButton", "back", "state",
 			"tap Max_Consumables", "tap Level_Up", "tap Fake_Save_Corrupt", "state", "tap CheatMenu", "tap Level_Up", "state"));
 		Assert.Contains("balls=1/10", s[0]);
 		Assert.Contains("multiplier=2 coins=1030 bucks=5", s[0]);
@@ -154,8 +154,8 @@ public class MenuTests
 	public void Analytics_events_go_to_flurry_and_counters_to_a_file()
 	{
 		HostRun run = new HostRun();
-		string output = play(run, "tap ContextButtonPrizes", "back", "pause", "resume", "wait 1");
-		Assert.Contains("[Flurry] logEvent UI::ContextButtonPressed {ButtonType=prize}", output);
+		string output = play(run, "menu", "tap PrizesButton", "back", "pause", "resume", "wait 1");
+		Assert.Contains("[Flurry] logEvent UI::PrizeButtonPressed", output);
 		Assert.Contains("[Flurry] logEvent Perf::AverageFramerate", output);
 		Assert.True(File.Exists(Path.Combine(run.DataDir, "AggregateMetrics.dat")));
 	}
