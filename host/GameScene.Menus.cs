@@ -1,4 +1,5 @@
-// The game scene's pop-out menu, options, help, social, exit pop-up, cheat menu.
+// The game scene's pop-out menu and the ways between panels, options, help pages and help tips,
+// Facebook's screens, the exit pop-up, the cheat menu, and the device and store variants.
 using System.Linq;
 using UnityEngine;
 using static SceneBuild;
@@ -104,9 +105,9 @@ public static partial class GameScene
 		return screen;
 	}
 
-	// Facebook: the friends screen on the social panel, the sign-in dialog on the main panel (shown
-	// instead of the friends while signed out), the way in from the pop-out menu; the sign-in
-	// service's object for the score post.
+	// Facebook: the friends screen on the social panel, the sign-in dialog (shown instead of the
+	// friends while signed out), the way in from the pop-out menu; the sign-in service's object for
+	// the score post.
 	private static SocialScreen build_social(GameObject menu_panel)
 	{
 		add<GCFacebook>(manager<PluginManager>().gameObject);
