@@ -232,6 +232,7 @@ public static class Commands
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{
 			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()
+				|| g.GetComponent<DailyBonusManager>() || g.GetComponent<MissionScreen>()
 				|| g.GetComponent<ExitPopup>() || g.GetComponent<OptionsScreen>() || g.GetComponent<HelpTipItem>()))
 				shown.Add(g.name.Replace("(Clone)", ""));
 		}
