@@ -33,13 +33,13 @@ public class MenuTests
 		string[] s = states(play(new HostRun(),
 			"menu", "tap DropArea", "state",
 			"tap PopoutMenuPanel/Achievements", "state", "tap AchievementPanel/Back",
-			"tap Shop", "state", "back",
+			"menu", "tap PuzzleButton", "state", "back",
 			"menu", "tap PrizesButton", "state", "back",
 			"press Menu", "release Menu", "tap HelpButton", "state", "tap HelpPanel/Back",
 			"tap DropArea", "state"));
 		Assert.Contains("in-play=0", s[0]);
 		Assert.Contains("panel=AchievementPanel", s[1]);
-		Assert.Contains("panel=ShopPanel", s[2]);
+		Assert.Contains("panel=PuzzlePanel", s[2]);
 		Assert.Contains("panel=PrizesPanel", s[3]);
 		Assert.Contains("panel=HelpPanel", s[4]);
 		Assert.Contains("in-play=1", s[5]);
