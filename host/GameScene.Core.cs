@@ -212,9 +212,6 @@ public static partial class GameScene
 			m_time_between_item_spawns = 15f,
 			m_initial_spawns = new ItemBase[] { coin10, xp, score_lock, ball_spill },
 		});
-
-		// Help tips the slimes and special pegs ask for (their texts belong to the help screens).
-		set(s_ui_manager, new { m_help_tip_manager = comp<HelpTipManager>("HelpTips", s_ui_manager.gameObject) });
 	}
 
 	private static ItemPaplinko item(string name, ItemBase.ItemType type, int id, int chance, PopUpDescriptions.DestinationLocations destination)
