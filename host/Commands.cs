@@ -185,11 +185,14 @@ public static class Commands
 			return;
 		}
 		UIPanelBase panel = ui ? ui.CurrentPanel : null;
+		PaplinkoBallBase ball = PaplinkoManager.get_instance() ? PaplinkoManager.get_instance().get_current_prefab() : null;
+		BackgroundManager backboard = BackgroundManager.get_instance();
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
-			"state: balls={0}/{1} in-play={2} score={3} high={4} multiplier={5:0.##} coins={6} bucks={7} xp={8:0} level={9} panel={10}",
+			"state: balls={0}/{1} in-play={2} score={3} high={4} multiplier={5:0.##} coins={6} bucks={7} xp={8:0} level={9} panel={10} ball={11} backboard={12}",
 			player.get_current_consumable_count(), player.get_max_consumable_limit(), s_balls.Count,
 			game.get_current_score(), game.get_high_score(), game.get_current_score_multiplier(),
 			player.get_current_bonus_currency(), player.get_current_premium_currency(),
-			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none"));
+			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none",
+			ball ? ball.name : "none", backboard ? backboard.get_current_index() : -1));
 	}
 }

@@ -23,8 +23,9 @@ public static partial class GameScene
 
 	public static void build()
 	{
-		build_managers();
+		// The UI manager starts before Main, so its current panel is set when Main loads the game.
 		build_ui();
+		build_managers();
 		build_core();
 		build_progress();
 		build_collections();

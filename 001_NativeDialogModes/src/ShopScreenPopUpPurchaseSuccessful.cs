@@ -13,6 +13,7 @@ public class ShopScreenPopUpPurchaseSuccessful : ShopScreenPopUpBase
 
     public void activate_purchase_successful()
     {
+        this.gameObject.SetActiveRecursively(true);
         StartCoroutine(display_purchase_successful());
     }
 
