@@ -1,0 +1,184 @@
+// The shop and monetisation jobs (J25-J30), played through the host as a player would; purchases
+// and offer-wall points that only a test may grant go through HostRun.Session.
+using Xunit;
+
+public class ShopTests
+{
+	private static string[] taps(params string[] controls)
+	{
+		return System.Array.ConvertAll(controls, c => "tap " + c);
+	}
+
+	private static void Touched(string output, params string[] controls)
+	{
+		foreach (string control in controls)
+			Assert.DoesNotContain("nothing to touch at " + control + "\n", output);
+	}
+
+	// J25: the confirm pop-up charges the coins and unlocks the item; the unlock outlives a restart.
+	[Fact]
+	public void Buys_a_ball_character_with_coins_and_the_unlock_is_saved()
+	{
+		HostRun run = new HostRun();
+		string bought = run.Play("tap Shop", "tap Tab_02Characters", "tap EquipRedBall(Clone)", "tap BuyRedBall(Clone)", "tap ConfirmPurchaseButton", "wait 1", "state");
+		Assert.Contains("nothing to touch at EquipRedBall(Clone)", bought);
+		Assert.Contains("Shop::BallCharacterPurchased {Item=Red Ball}", bought);
+		Assert.Contains("coins=10 ", bought);
+
+		string again = run.Play("tap Shop", "tap Tab_02Characters", "tap BuyRedBall(Clone)", "tap EquipRedBall(Clone)", "wait 1");
+		Assert.Contains("nothing to touch at BuyRedBall(Clone)", again);
+		Assert.Contains("Shop::BallCharacterEquipped {Character=Red Ball}", again);
+	}
+
+	// J25: level, puzzle and prize-line locks, too few coins and a cancelled purchase all leave the
+	// coins alone, each with its own pop-up.
+	[Fact]
+	public void Locked_unaffordable_and_cancelled_items_are_not_bought()
+	{
+		string output = new HostRun().Play(
+			"tap Shop", "tap PaplinkoBalls50", "tap CannotAffordOkButton",
+			"tap Tab_02Characters", "tap BuyGoldBall(Clone)", "tap ItemLockedOkButton",
+			"tap BuyPuzzleBall(Clone)", "tap PuzzleLockedOkButton",
+			"tap Tab_03Backboards", "tap BuyPrizeBackboard(Clone)", "tap ItemLockedOkButton",
+			"tap BuyNightBackboard(Clone)", "tap CancelPurchaseButton", "tap ConfirmPurchaseButton", "state");
+		Touched(output, "CannotAffordOkButton", "ItemLockedOkButton", "PuzzleLockedOkButton", "CancelPurchaseButton");
+		Assert.Contains("nothing to touch at ConfirmPurchaseButton", output);
+		Assert.Contains("coins=30 ", output);
+	}
+
+	// J25: balls bought with coins through the shop's button hookups.
+	[Fact]
+	public void Buys_balls_with_coins()
+	{
+		string output = new HostRun().Play("state", "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "state");
+		System.Text.RegularExpressions.MatchCollection balls = System.Text.RegularExpressions.Regex.Matches(output, @"balls=(\d+)/");
+		Assert.Equal(int.Parse(balls[0].Groups[1].Value) + 10, int.Parse(balls[1].Groups[1].Value));
+		Assert.Contains("coins=10 ", output);
+	}
+
+	// J26: an owned ball or backboard is equipped by its button; the choice is saved.
+	[Fact]
+	public void Equips_owned_balls_and_backboards_and_keeps_the_choice()
+	{
+		HostRun run = new HostRun();
+		string output = run.Play("tap Shop", "tap Tab_02Characters", "tap BuyRedBall(Clone)", "tap ConfirmPurchaseButton", "state",
+			"tap EquipDefaultBall(Clone)", "state", "tap EquipRedBall(Clone)",
+			"tap Tab_03Backboards", "tap BuyNightBackboard(Clone)", "tap ConfirmPurchaseButton", "state",
+			"tap EquipNoBackboard(Clone)", "state", "tap EquipNightBackboard(Clone)");
+		Assert.Matches(@"ball=RedBall backboard=-1[\s\S]*ball=(?!RedBall)\S+ backboard=-1[\s\S]*ball=RedBall backboard=0[\s\S]*ball=RedBall backboard=-1", output);
+
+		Assert.Contains("ball=RedBall backboard=0", run.Play("state"));
+	}
+
+	// J27: a power-up costs bucks and starts its cooldown, which runs in game time (not in the shop);
+	// a cooling or unaffordable power shows the locked pop-up instead.
+	[Fact]
+	public void Buys_a_power_up_with_bucks_and_waits_out_its_cooldown()
+	{
+		string output = new HostRun().Session(s =>
+		{
+			s.Type("tap Shop", "tap Tab_07Effects", "tap EffectBuyButton", "tap ItemLockedOkButton", "tap Tab_08IAP");
+			s.Invoke("IABAndroid", "TestApprovePurchases", "bucks_10");
+			s.Type("tap IAP_bucks_10", "wait 1", "tap Tab_07Effects", "tap EffectBuyButton", "wait 1", "state");
+			s.Type("tap EffectBuyButton", "tap ItemLockedOkButton", "wait 31", "state");
+			s.Type("tap ShopBackButton", "wait 31", "tap Shop", "tap Tab_07Effects", "tap EffectBuyButton", "state");
+		});
+		Touched(output, "ItemLockedOkButton");
+		Assert.Matches(@"Shop::PowerPurchased \{Power=Prize Next\}[\s\S]*bucks=5 [\s\S]*bucks=5 [\s\S]*bucks=0 ", output);
+	}
+
+	// J28: billing answers unpaid and the shop takes the next tap again; its can't-afford pop-up
+	// leads to the in-app store.
+	[Fact]
+	public void An_in_app_purchase_is_refused_by_billing()
+	{
+		string output = new HostRun().Play("tap Shop", "tap Tab_03Backboards", "tap BuyBucksBackboard(Clone)", "tap CannotAffordBuyButton",
+			"tap IAP_bucks_10", "wait 1", "tap IAP_bucks_10", "state");
+		Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(output, @"\[IAB\] purchaseProduct bucks_10: failed, not paid\n\[Log\] Purchase Failed").Count);
+		Assert.Contains("bucks=0 ", output);
+	}
+
+	// J28: each approved purchase grants its reward once and is logged as spent.
+	[Fact]
+	public void Approved_purchases_grant_coins_bucks_and_balls()
+	{
+		string output = new HostRun().Session(s =>
+		{
+			s.Type("state", "tap Shop", "tap Tab_08IAP");
+			foreach (string sku in new[] { "coins_500", "bucks_10", "balls_50" })
+			{
+				s.Invoke("IABAndroid", "TestApprovePurchases", sku);
+				s.Type("tap IAP_" + sku, "wait 1");
+			}
+			s.Type("tap IAP_bucks_10", "wait 1", "state");
+		});
+		System.Text.RegularExpressions.MatchCollection balls = System.Text.RegularExpressions.Regex.Matches(output, @"balls=(\d+)/");
+		Assert.Equal(int.Parse(balls[0].Groups[1].Value) + 50, int.Parse(balls[1].Groups[1].Value));
+		Assert.Contains("coins=530 bucks=10 ", output);
+		Assert.Contains("Monetize::IAPCompleted {Item=balls_50, TotalSpentRange=[5-10)}", output);
+		Assert.Contains("purchaseProduct bucks_10: failed, not paid", output);
+	}
+
+	// J28 and J30: removing ads keeps the banner away, in this session and after a restart.
+	[Fact]
+	public void Remove_ads_keeps_the_banner_away_for_good()
+	{
+		string[] banner = taps("InHouseAd_PegQuest", "InHouseAd_BubbleBay");
+		HostRun run = new HostRun();
+		string output = run.Session(s =>
+		{
+			s.Type("tap Shop", "tap Tab_08IAP");
+			s.Invoke("IABAndroid", "TestApprovePurchases", "remove_ads");
+			s.Type("tap IAP_remove_ads", "wait 1", "tap ShopBackButton", "wait 1");
+			s.Type(banner);
+			s.Type("wait 31");
+			s.Type(banner);
+		});
+		Assert.Contains("Purchase Succeeded:remove_ads", output);
+		Assert.Equal(8, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
+
+		string again = run.Play("tap Shop", "tap Tab_08IAP", "tap IAP_remove_ads", "tap ShopBackButton", "wait 1", banner[0], banner[1]);
+		Assert.DoesNotContain("createBanner", again);
+		Assert.DoesNotContain("purchaseProduct", again);
+		Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(again, "nothing to touch at InHouseAd").Count);
+	}
+
+	// J29: the offer wall opens from the shop; its points become balls when the game comes back,
+	// and zero points grant nothing.
+	[Fact]
+	public void Offer_wall_points_become_free_balls()
+	{
+		string output = new HostRun().Session(s =>
+		{
+			s.Type("tap Shop", "state", "tap FREEConsumables", "pause", "resume", "wait 1", "state");
+			s.Invoke("TapjoyAndroid", "TestGrantPoints", 5);
+			s.Type("tap FREEConsumables", "pause", "resume", "wait 1", "state");
+		});
+		Assert.Contains("[Tapjoy] showOffers", output);
+		Assert.Contains("[Tapjoy] spendTapPoints 5, balance 0", output);
+		System.Text.RegularExpressions.MatchCollection balls = System.Text.RegularExpressions.Regex.Matches(output, @"balls=(\d+)/");
+		Assert.Equal(balls[0].Groups[1].Value, balls[1].Groups[1].Value);
+		Assert.Equal(int.Parse(balls[0].Groups[1].Value) + 5, int.Parse(balls[2].Groups[1].Value));
+	}
+
+	// J30: the banner is shown on the main panel (AdMob has no fill, so the in-house banner, whose
+	// ads take turns) and hidden on the others; "more games" asks PlayHaven.
+	[Fact]
+	public void Banner_follows_the_panels_and_the_in_house_ads_take_turns()
+	{
+		string[] banner = taps("InHouseAd_PegQuest", "InHouseAd_BubbleBay");
+		HostRun run = new HostRun();
+		System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string> { "tap Shop", "tap ShopBackButton", "wait 1" };
+		lines.AddRange(banner);
+		lines.Add("wait 31");
+		lines.AddRange(banner);
+		lines.Add("tap Shop");
+		lines.AddRange(banner);
+		lines.AddRange(new[] { "tap ShopBackButton", "tap ContextButtonMoreGames", "wait 1" });
+		string output = run.Play(lines.ToArray());
+		Assert.Contains("[AdMob] createBanner smartBanner: no fill", output);
+		Assert.Matches(@"InternalAds \{GameName=(\w+)\}[\s\S]*InternalAds \{GameName=(?!\1)\w+\}", output);
+		Assert.Equal(2 + 2 + 4, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
+		Assert.Contains("[PlayHaven] ContentRequest more_games", output);
+	}
+}
