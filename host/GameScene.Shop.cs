@@ -193,8 +193,8 @@ public static partial class GameScene
 		return new { shop_item_base = item, unlocked_shop_item = equip };
 	}
 
-	// Appends the shop's balls (and their HUD icons) to PaplinkoManager's list, after the default
-	// ball; returns the index of the first.
+	// Appends the shop's balls (and their HUD icons), made like the default ball, to PaplinkoManager's
+	// list; returns the index of the first.
 	private static int add_balls(params string[] names)
 	{
 		PaplinkoManager balls = manager<PaplinkoManager>();
@@ -203,7 +203,12 @@ public static partial class GameScene
 		int first = prefabs.Count;
 		foreach (string name in names)
 		{
-			prefabs.Add(add<PaplinkoBallBase>(prefab(name)));
+			GameObject ball = prefab(name);
+			ball.tag = "Ball";
+			add<MeshRenderer>(ball);
+			add<Rigidbody>(ball);
+			Collider collider = add<Collider>(obj("BallCollider", ball));
+			prefabs.Add(add<PaplinkoBallBase>(ball, new { m_ball_collider = collider }));
 			icons.Add(prefab(name + "Icon"));
 		}
 		set(balls, new { m_paplinko_balls = prefabs.ToArray(), m_ball_icon_prefabs = icons.ToArray() });
