@@ -113,6 +113,8 @@ public static partial class GameScene
 			m_remove_ads_item = iap_items[3],
 		});
 		set(s_ui_manager, new { m_shop_screen = shop, m_effects_screen = pages[3].GetComponent<EffectsScreen>() });
+		// The "oh no" pop-up's buy button opens the shop on its balls or in-app store tab.
+		set((RespawnPopupScreen)get(s_ui_manager, "m_respawn_screen"), new { m_shop_screen = shop, m_cheapest_buy_grabs_button = balls10 });
 		popup_button("ConfirmPurchaseButton", confirm, confirm_popup, "confirm_purchase_item");
 		popup_button("CancelPurchaseButton", confirm, confirm_popup, "cancel_purchase_item");
 		popup_button("CannotAffordOkButton", cannot_afford, cannot_afford.GetComponent<ShopScreenPopUpCannotAfford>(), "dismiss_screen");

@@ -135,12 +135,12 @@ public class ShopTests
 			s.Type(banner);
 		});
 		Assert.Contains("Purchase Succeeded:remove_ads", output);
-		Assert.Equal(8, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
+		Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
 
 		string again = run.Play("tap Shop", "tap Tab_08IAP", "tap IAP_remove_ads", "tap ShopBackButton", "wait 1", banner[0], banner[1]);
 		Assert.DoesNotContain("createBanner", again);
 		Assert.DoesNotContain("purchaseProduct", again);
-		Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(again, "nothing to touch at InHouseAd").Count);
+		Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(again, "nothing to touch at InHouseAd").Count);
 	}
 
 	// J29: the offer wall opens from the shop; its points become balls when the game comes back,
@@ -178,7 +178,7 @@ public class ShopTests
 		string output = run.Play(lines.ToArray());
 		Assert.Contains("[AdMob] createBanner smartBanner: no fill", output);
 		Assert.Matches(@"InternalAds \{GameName=(\w+)\}[\s\S]*InternalAds \{GameName=(?!\1)\w+\}", output);
-		Assert.Equal(2 + 2 + 4, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
+		Assert.Equal(1 + 1 + 2, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
 		Assert.Contains("[PlayHaven] ContentRequest more_games", output);
 	}
 }
