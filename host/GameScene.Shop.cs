@@ -14,7 +14,8 @@ public static partial class GameScene
 		add<UIBtnChangePanel>(obj("Shop", panel("MainPanel")), new { panelManager = s_ui_manager, panel = "ShopPanel" });
 		add<UIBtnChangePanel>(obj("ShopBackButton", shop_panel), new { panelManager = s_ui_manager, panel = "MainPanel" });
 
-		// The tabs' panel manager wakes when the shop first builds itself, after the UI manager.
+		// The tabs' panel manager wakes when the shop first builds itself, after the UI manager has
+		// become the scene's panel manager (UIPanelManager.instance).
 		GameObject tabs = obj("ShopTabs", shop_panel);
 		tabs.active = false;
 		string[] sub_panels = { "Ball_Panel", "Characters_Panel", "Backboards_Panel", "Effects_Panel", "IAP_Panel" };
