@@ -15,6 +15,20 @@ public class ShopTests
 			Assert.DoesNotContain("nothing to touch at " + control + "\n", output);
 	}
 
+	// For each tap on a control whose name starts with `prefix`, in order: "x" if it was refused
+	// (the control was not there to touch), "o" if it was taken.
+	private static string Refusals(string output, string prefix)
+	{
+		string[] lines = output.Split('\n');
+		string taps = "";
+		for (int i = 0; i + 1 < lines.Length; i++)
+		{
+			if (lines[i].StartsWith("> tap " + prefix))
+				taps += lines[i + 1].StartsWith("nothing to touch at ") ? "x" : "o";
+		}
+		return taps;
+	}
+
 	// J25: the confirm pop-up charges the coins and unlocks the item; the unlock outlives a restart.
 	[Fact]
 	public void Buys_a_ball_character_with_coins_and_the_unlock_is_saved()
@@ -135,12 +149,12 @@ public class ShopTests
 			s.Type(banner);
 		});
 		Assert.Contains("Purchase Succeeded:remove_ads", output);
-		Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
+		Assert.Equal("xxxx", Refusals(output, "InHouseAd"));
 
 		string again = run.Play("tap Shop", "tap Tab_08IAP", "tap IAP_remove_ads", "tap ShopBackButton", "wait 1", banner[0], banner[1]);
 		Assert.DoesNotContain("createBanner", again);
 		Assert.DoesNotContain("purchaseProduct", again);
-		Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(again, "nothing to touch at InHouseAd").Count);
+		Assert.Equal("xx", Refusals(again, "InHouseAd"));
 	}
 
 	// J29: the offer wall opens from the shop; its points become balls when the game comes back,
@@ -178,7 +192,7 @@ public class ShopTests
 		string output = run.Play(lines.ToArray());
 		Assert.Contains("[AdMob] createBanner smartBanner: no fill", output);
 		Assert.Matches(@"InternalAds \{GameName=(\w+)\}[\s\S]*InternalAds \{GameName=(?!\1)\w+\}", output);
-		Assert.Equal(1 + 1 + 2, System.Text.RegularExpressions.Regex.Matches(output, "nothing to touch at InHouseAd").Count);
+		Assert.Matches("^(ox|xo)(ox|xo)xx$", Refusals(output, "InHouseAd"));
 		Assert.Contains("[PlayHaven] ContentRequest more_games", output);
 	}
 
@@ -195,7 +209,7 @@ public class ShopTests
 		lines.AddRange(new[] { "wait 1", "state", "tap BuyBalls", "tap IAP_balls_50" });
 		string output = run.Play(lines.ToArray());
 		Assert.Contains("[PlayHaven] ContentRequest interstitial_ad: no content", output);
-		Assert.Contains("showing=OhNo", output);
+		Assert.Matches("showing=.*OhNo", output);
 		Assert.Contains("[IAB] purchaseProduct balls_50: failed, not paid", output);
 	}
 }

@@ -752,7 +752,7 @@ public class GameUIManagerPaplinko : GameUIManager
 	public void show_ad_banner()
 	{
 		PluginManager plugin_manager = PluginManager.get_instance();
-		if( plugin_manager != null && !are_ads_permanently_removed() )
+		if( plugin_manager != null )
 		{
 			plugin_manager.show_ads();
 		}

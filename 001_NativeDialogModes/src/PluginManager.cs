@@ -107,7 +107,9 @@ public class PluginManager : MonoBehaviour
 	
 	public void show_ads()
 	{
-		m_ad_mob.show();
+		GameUIManager game_ui_manager = GameUIManager.get_instance();
+		if (game_ui_manager == null || !game_ui_manager.are_ads_permanently_removed())
+			m_ad_mob.show();
 	}
 	
 	public void hide_ads()
