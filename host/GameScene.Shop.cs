@@ -180,11 +180,13 @@ public static partial class GameScene
 		});
 	}
 
-	// An unlockable item's prefabs: "Buy<name>" to buy it and "Equip<name>" to equip it once owned.
+	// An unlockable item's prefabs: "Buy<name>" to buy it (with the icon its pop-ups show) and
+	// "Equip<name>" to equip it once owned.
 	// `id` is its bit in the saved unlocks, `index` the ball or backboard it equips.
 	private static object unlockable<T>(string name, UnlockedShopItem.UnlockTypes type, int id, int index, object values, bool is_default = false) where T : ShopItemUnlockable
 	{
 		T item = shop_item<T>(prefab("Buy" + name), values);
+		set(item, new { m_icon_prefab = add<PackedSprite>(prefab(name + "ShopIcon")).gameObject });
 		UnlockedShopItemPaplinko equip = add<UnlockedShopItemPaplinko>(prefab("Equip" + name), new
 		{
 			m_shop_item_id = id,
