@@ -9,10 +9,14 @@ public class ShopTests
 		return System.Array.ConvertAll(controls, c => "tap " + c);
 	}
 
-	private static void Touched(string output, params string[] controls)
+	// The ball counts of the state lines, in order.
+	private static int[] Balls(string output)
 	{
-		foreach (string control in controls)
-			Assert.DoesNotContain("nothing to touch at " + control + "\n", output);
+		System.Text.RegularExpressions.MatchCollection m = System.Text.RegularExpressions.Regex.Matches(output, @"state: balls=(\d+)/");
+		int[] balls = new int[m.Count];
+		for (int i = 0; i < balls.Length; i++)
+			balls[i] = int.Parse(m[i].Groups[1].Value);
+		return balls;
 	}
 
 	// For each tap on a control whose name starts with `prefix`, in order: "x" if it was refused
@@ -55,8 +59,11 @@ public class ShopTests
 			"tap BuyPuzzleBall(Clone)", "tap PuzzleLockedOkButton",
 			"tap Tab_03Backboards", "tap BuyPrizeBackboard(Clone)", "tap ItemLockedOkButton",
 			"tap BuyNightBackboard(Clone)", "tap CancelPurchaseButton", "tap ConfirmPurchaseButton", "state");
-		Touched(output, "CannotAffordOkButton", "ItemLockedOkButton", "PuzzleLockedOkButton", "CancelPurchaseButton");
-		Assert.Contains("nothing to touch at ConfirmPurchaseButton", output);
+		Assert.Equal("o", Refusals(output, "CannotAffordOkButton"));
+		Assert.Equal("oo", Refusals(output, "ItemLockedOkButton"));
+		Assert.Equal("o", Refusals(output, "PuzzleLockedOkButton"));
+		Assert.Equal("o", Refusals(output, "CancelPurchaseButton"));
+		Assert.Equal("x", Refusals(output, "ConfirmPurchaseButton"));
 		Assert.Contains("coins=30 ", output);
 	}
 
@@ -65,8 +72,7 @@ public class ShopTests
 	public void Buys_balls_with_coins()
 	{
 		string output = new HostRun().Play("state", "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "state");
-		System.Text.RegularExpressions.MatchCollection balls = System.Text.RegularExpressions.Regex.Matches(output, @"balls=(\d+)/");
-		Assert.Equal(int.Parse(balls[0].Groups[1].Value) + 10, int.Parse(balls[1].Groups[1].Value));
+		Assert.Equal(Balls(output)[0] + 10, Balls(output)[1]);
 		Assert.Contains("coins=10 ", output);
 	}
 
@@ -97,7 +103,7 @@ public class ShopTests
 			s.Type("tap EffectBuyButton", "tap ItemLockedOkButton", "wait 31", "state");
 			s.Type("tap ShopBackButton", "wait 31", "tap Shop", "tap Tab_07Effects", "tap EffectBuyButton", "state");
 		});
-		Touched(output, "ItemLockedOkButton");
+		Assert.Equal("oo", Refusals(output, "ItemLockedOkButton"));
 		Assert.Matches(@"Shop::PowerPurchased \{Power=Prize Next\}[\s\S]*bucks=5 [\s\S]*bucks=5 [\s\S]*bucks=0 ", output);
 	}
 
@@ -126,8 +132,7 @@ public class ShopTests
 			}
 			s.Type("tap IAP_bucks_10", "wait 1", "state");
 		});
-		System.Text.RegularExpressions.MatchCollection balls = System.Text.RegularExpressions.Regex.Matches(output, @"balls=(\d+)/");
-		Assert.Equal(int.Parse(balls[0].Groups[1].Value) + 50, int.Parse(balls[1].Groups[1].Value));
+		Assert.Equal(Balls(output)[0] + 50, Balls(output)[1]);
 		Assert.Contains("coins=530 bucks=10 ", output);
 		Assert.Contains("Monetize::IAPCompleted {Item=balls_50, TotalSpentRange=[5-10)}", output);
 		Assert.Contains("purchaseProduct bucks_10: failed, not paid", output);
@@ -170,9 +175,9 @@ public class ShopTests
 		});
 		Assert.Contains("[Tapjoy] showOffers", output);
 		Assert.Contains("[Tapjoy] spendTapPoints 5, balance 0", output);
-		System.Text.RegularExpressions.MatchCollection balls = System.Text.RegularExpressions.Regex.Matches(output, @"balls=(\d+)/");
-		Assert.Equal(balls[0].Groups[1].Value, balls[1].Groups[1].Value);
-		Assert.Equal(int.Parse(balls[0].Groups[1].Value) + 5, int.Parse(balls[2].Groups[1].Value));
+		int[] balls = Balls(output);
+		Assert.Equal(balls[0], balls[1]);
+		Assert.Equal(balls[0] + 5, balls[2]);
 	}
 
 	// J30: the banner is shown on the main panel (AdMob has no fill, so the in-house banner, whose
