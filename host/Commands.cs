@@ -119,7 +119,7 @@ public static class Commands
 
 	private static AutoSpriteControlBase find_control(string name)
 	{
-		GameObject g = EngineHost.Find(name);
+		GameObject g = EngineHost.Find(name) ?? labelled(name);
 		if (!g || !g.activeInHierarchy)
 			return null;
 		for (Transform t = g.transform; t; t = t.parent)
@@ -129,6 +129,19 @@ public static class Commands
 				return null;
 		}
 		return g.GetComponent<AutoSpriteControlBase>();
+	}
+
+	// A control known by the text on it, "_" for a space: `tap Add_1000_Coins` taps the list item
+	// labelled "Add 1000 Coins".
+	private static GameObject labelled(string text)
+	{
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			TextMesh label = g.GetComponent<TextMesh>();
+			if (label && g.activeInHierarchy && g.transform.parent && label.text == text.Replace('_', ' '))
+				return g.transform.parent.gameObject;
+		}
+		return null;
 	}
 
 	// The first active scene object of that name or path; a clone answers to its prefab's name too
@@ -222,7 +235,8 @@ public static class Commands
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{
 			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()
-				|| g.GetComponent<DailyBonusManager>() || g.GetComponent<MissionScreen>()))
+				|| g.GetComponent<DailyBonusManager>() || g.GetComponent<MissionScreen>()
+				|| g.GetComponent<ExitPopup>() || g.GetComponent<OptionsScreen>() || g.GetComponent<HelpTipItem>()))
 				shown.Add(g.name.Replace("(Clone)", ""));
 		}
 		return shown.Count > 0 ? " showing=" + string.Join(",", shown) : "";
