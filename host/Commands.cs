@@ -116,9 +116,11 @@ public static class Commands
 		step(1);
 	}
 
+	// NAME#N is the N-th (from 1) object that NAME names, in scene order (as in a list of like rows).
 	private static AutoSpriteControlBase find_control(string name)
 	{
-		GameObject g = EngineHost.Find(name);
+		int hash = name.LastIndexOf('#'), nth;
+		GameObject g = hash > 0 && int.TryParse(name.Substring(hash + 1), out nth) ? find_nth(name.Substring(0, hash), nth) : EngineHost.Find(name);
 		if (!g || !g.activeInHierarchy)
 			return null;
 		for (Transform t = g.transform; t; t = t.parent)
@@ -128,6 +130,19 @@ public static class Commands
 				return null;
 		}
 		return g.GetComponent<AutoSpriteControlBase>();
+	}
+
+	private static GameObject find_nth(string name, int nth)
+	{
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			string path = g.name;
+			for (Transform t = g.transform.parent; t; t = t.parent)
+				path = t.name + "/" + path;
+			if ((path == name || path.EndsWith("/" + name)) && --nth == 0)
+				return g;
+		}
+		return null;
 	}
 
 	// The newest ball's contact with a peg or a wall, as the physics engine reports it: it touches
@@ -191,5 +206,6 @@ public static class Commands
 			game.get_current_score(), game.get_high_score(), game.get_current_score_multiplier(),
 			player.get_current_bonus_currency(), player.get_current_premium_currency(),
 			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none"));
+		Console.WriteLine(GameScene.collections_state());
 	}
 }

@@ -304,6 +304,7 @@ using System.Runtime.CompilerServices;
      
      public void set_puzzle_materials(Material empty_material)
      {
+         m_puzzle_view_active = false;
          for (int i = 0; i < m_puzzle_piece_list.Length; i++)
          {
              if (m_pieces_collected[i])
