@@ -11,6 +11,7 @@ public static partial class GameScene
 {
 	private const int PUZZLE_PIECES = 4;
 	private static readonly string[] PRIZE_LINES = { "Gems", "Fossils" };
+	private static readonly string[] RARITY_NAMES = { "Common", "Normal", "Rare", "VeryRare" };
 	private static readonly string[] RANK_NAMES = { "Novice", "Collector", "Expert" };
 
 	private static Puzzle[] s_puzzles;
@@ -86,7 +87,9 @@ public static partial class GameScene
 		}
 		set(puzzle_manager, new { m_puzzle_parent = board, m_puzzles = s_puzzles });
 
-		ItemPaplinko piece = add<ItemPaplinko>(prefab("PuzzlePiece"), new
+		GameObject piece_item = prefab("PuzzlePiece");
+		add<MeshRenderer>(piece_item);
+		ItemPaplinko piece = add<ItemPaplinko>(piece_item, new
 		{
 			m_item_type = ItemBase.ItemType.ITEM_PUZZLE,
 			m_item_identifier = 0,
@@ -107,8 +110,10 @@ public static partial class GameScene
 			GameObject line = obj(PRIZE_LINES[set_id], collection_set_manager.gameObject);
 			for (int rarity = 0; rarity < 4; rarity++)
 			{
-				string name = PRIZE_LINES[set_id] + " " + ((CollectionSetManager.RarityTypes)rarity).ToString().ToLowerInvariant();
-				ItemPaplinko item = add<ItemPaplinko>(prefab(name), new
+				string name = PRIZE_LINES[set_id] + RARITY_NAMES[rarity];
+				GameObject prize = prefab(name);
+				add<MeshRenderer>(prize);
+				ItemPaplinko item = add<ItemPaplinko>(prize, new
 				{
 					m_item_type = ItemBase.ItemType.ITEM_PRIZE,
 					m_collection_identifier = set_id,
