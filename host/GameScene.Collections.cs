@@ -14,12 +14,15 @@ public static partial class GameScene
 	private static readonly string[] RARITY_NAMES = { "Common", "Normal", "Rare", "VeryRare" };
 	private static readonly string[] RANK_NAMES = { "Novice", "Collector", "Expert" };
 
-	private static Puzzle[] s_puzzles;
-	private static GameObject s_popups;
+	private static Puzzle[] s_puzzle_prefabs;
+	private static GameObject s_col_popups;
+	private static GameObject s_col_effect;
 
 	private static void build_collections()
 	{
-		s_popups = obj("Popups", s_ui_manager.gameObject);
+		s_col_popups = obj("Popups", s_ui_manager.gameObject);
+		s_col_effect = prefab("CollectedSparkle");
+		add<ParticleSystem>(s_col_effect);
 		build_reward_icons();
 		build_puzzles();
 		build_prize_lines();
@@ -27,15 +30,26 @@ public static partial class GameScene
 		build_puzzle_screens();
 
 		List<PopUpManager.EventPopUp> rows = new List<PopUpManager.EventPopUp>((PopUpManager.EventPopUp[])get(s_ui_manager, "m_event_pop_ups"));
-		rows.Add(event_pop_up(PopUpManager.PopUpEvent.Prize_Line_Complete, "PrizeLineComplete"));
-		rows.Add(event_pop_up(PopUpManager.PopUpEvent.Puzzle_Complete, "PuzzleComplete"));
+		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Prize_Line_Complete, "PrizeLineComplete"));
+		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Puzzle_Complete, "PuzzleComplete"));
 		set(s_ui_manager, new { m_event_pop_ups = rows.ToArray() });
+
+		// An event pop-up waits in the middle of the screen long enough to be read and tapped.
+		PopUpManager pop_ups = (PopUpManager)get(s_ui_manager, "m_pop_up_manager");
+		foreach (PopUpDescriptions.PopUpMotionDescription motion in pop_ups ? (PopUpDescriptions.PopUpMotionDescription[])get(pop_ups, "m_pop_up_motion_descriptions") : new PopUpDescriptions.PopUpMotionDescription[0])
+		{
+			if (motion.destination_if_applicable == PopUpDescriptions.DestinationLocations.CENTER_EVENT)
+				set(motion.curve_motion, new { m_wait_after_completion = 4f });
+			else if (motion.destination_if_applicable == PopUpDescriptions.DestinationLocations.CENTER_EVENT_LONG_WAIT)
+				set(motion.curve_motion, new { m_wait_after_completion = 8f });
+		}
 	}
 
 	// An event pop-up prefab whose "Button" child the game hooks up when it shows it.
-	private static PopUpManager.EventPopUp event_pop_up(PopUpManager.PopUpEvent popup_event, string name)
+	private static PopUpManager.EventPopUp col_event_pop_up(PopUpManager.PopUpEvent popup_event, string name)
 	{
 		GameObject popup = prefab(name);
+		add<MeshRenderer>(popup);
 		add<UIActionBtn>(obj("Button", popup));
 		return new PopUpManager.EventPopUp { popup_event = popup_event, popup_prefab = popup };
 	}
@@ -53,7 +67,7 @@ public static partial class GameScene
 		set(manager<BonusManagerPaplinko>(), new { m_reward_type_icons = icons });
 	}
 
-	private static BonusItemWithGenericReward reward(string name, params int[] coins)
+	private static BonusItemWithGenericReward col_reward(string name, params int[] coins)
 	{
 		object[] tiers = new object[coins.Length];
 		for (int i = 0; i < coins.Length; i++)
@@ -71,21 +85,21 @@ public static partial class GameScene
 		for (int i = 0; i < PUZZLE_PIECES; i++)
 			add<MeshRenderer>(obj("Piece" + i.ToString("00"), board));
 
-		s_puzzles = new Puzzle[3];
-		for (int i = 0; i < s_puzzles.Length; i++)
+		s_puzzle_prefabs = new Puzzle[3];
+		for (int i = 0; i < s_puzzle_prefabs.Length; i++)
 		{
-			s_puzzles[i] = add<Puzzle>(prefab("Puzzle" + i), new
+			s_puzzle_prefabs[i] = add<Puzzle>(prefab("Puzzle" + i), new
 			{
 				m_puzzle_id = i,
 				m_puzzle_name = "Puzzle 1-" + (i + 1),
 				m_story_number = 1,
-				m_puzzle_completion_bonus = reward("PuzzleReward" + i, 100 * (i + 1), 200 * (i + 1)),
-				m_puzzle_to_check_for_lock = i > 0 ? s_puzzles[i - 1] : null,
+				m_puzzle_completion_bonus = col_reward("PuzzleReward" + i, 100 * (i + 1), 200 * (i + 1)),
+				m_puzzle_to_check_for_lock = i > 0 ? s_puzzle_prefabs[i - 1] : null,
 				m_puzzle_scene_number_text = "Scene " + (i + 1),
-				m_final_puzzle_in_story = i == s_puzzles.Length - 1,
+				m_final_puzzle_in_story = i == s_puzzle_prefabs.Length - 1,
 			});
 		}
-		set(puzzle_manager, new { m_puzzle_parent = board, m_puzzles = s_puzzles });
+		set(puzzle_manager, new { m_puzzle_parent = board, m_puzzles = s_puzzle_prefabs });
 
 		GameObject piece_item = prefab("PuzzlePiece");
 		add<MeshRenderer>(piece_item);
@@ -94,16 +108,18 @@ public static partial class GameScene
 			m_item_type = ItemBase.ItemType.ITEM_PUZZLE,
 			m_item_identifier = 0,
 			m_limit = 1,
+			m_collection_effect = s_col_effect,
+			m_delayed_collection_effect = (GameObject)null,
 		});
 		set(manager<SpawnerPaplinko>(), new { m_puzzle_pieces = new ItemBase[] { piece } });
-		set(manager<GamePaplinko>(), new { m_time_between_puzzle_spawns = 20f, m_puzzle_spawn_chance = 50, m_spawns_before_puzzle_piece = 1 });
+		set(manager<GamePaplinko>(), new { m_time_between_puzzle_spawns = 60f, m_puzzle_spawn_chance = 50, m_spawns_before_puzzle_piece = 1 });
 	}
 
-	// Two prize lines of one prize per rarity; the second is locked until the first puzzle is done.
+	// Two prize lines of one prize per rarity; the second is locked until story 1's puzzles are done.
 	private static void build_prize_lines()
 	{
 		CollectionSetManager collection_set_manager = manager<CollectionSetManager>();
-		set(collection_set_manager, new { m_rank_trade_in_tiers = new[] { 1, 2, 3 } });
+		set(collection_set_manager, new { m_rank_trade_in_tiers = new[] { 1, 2, 3 }, m_chance_to_spawn_prizes = new[] { 25, 25, 25, 25 }, m_prize_weight_factor = 100f });
 		List<ItemBase> items = new List<ItemBase>();
 		for (int set_id = 0; set_id < PRIZE_LINES.Length; set_id++)
 		{
@@ -118,6 +134,8 @@ public static partial class GameScene
 					m_item_type = ItemBase.ItemType.ITEM_PRIZE,
 					m_collection_identifier = set_id,
 					m_item_identifier = rarity,
+					m_collection_effect = s_col_effect,
+					m_delayed_collection_effect = (GameObject)null,
 				});
 				items.Add(item);
 				comp<Prize>("Prize" + rarity, line, new { m_rarity = (CollectionSetManager.RarityTypes)rarity, m_name = name, m_item_base = item });
@@ -126,9 +144,9 @@ public static partial class GameScene
 			{
 				m_name = PRIZE_LINES[set_id],
 				m_identifier = set_id,
-				m_associated_bonus = reward(PRIZE_LINES[set_id] + "Trade", 50, 100, 150),
+				m_associated_bonus = col_reward(PRIZE_LINES[set_id] + "Trade", 50, 100, 150),
 				m_trade_in_rank_names = RANK_NAMES,
-				m_puzzle_to_check_for_lock = set_id > 0 ? s_puzzles[0] : null,
+				m_puzzle_to_check_for_lock = set_id > 0 ? s_puzzle_prefabs[s_puzzle_prefabs.Length - 1] : null,
 				m_locked_by_default = set_id > 0,
 			});
 		}
@@ -136,20 +154,20 @@ public static partial class GameScene
 	}
 
 	// A button that calls `method` on `target` when tapped.
-	private static T button<T>(string name, GameObject parent, MonoBehaviour target, string method) where T : UIButton
+	private static T col_button<T>(string name, GameObject parent, MonoBehaviour target, string method) where T : UIButton
 	{
 		return comp<T>(name, parent, new { scriptWithMethodToInvoke = target, methodToInvoke = method });
 	}
 
-	private static TextMesh text(string name, GameObject parent)
+	private static TextMesh col_text(string name, GameObject parent)
 	{
 		return comp<TextMesh>(name, parent);
 	}
 
 	// A pop-up that waits hidden until the game shows it.
-	private static T popup<T>(string name) where T : Component
+	private static T col_popup<T>(string name) where T : Component
 	{
-		GameObject g = obj(name, s_popups);
+		GameObject g = obj(name, s_col_popups);
 		g.SetActive(false);
 		return add<T>(g);
 	}
@@ -164,37 +182,37 @@ public static partial class GameScene
 		for (int rarity = 0; rarity < slots.Length; rarity++)
 		{
 			UIButton prize_button = comp<UIButton>("Slot" + rarity, line);
-			slots[rarity] = new { m_prize_rarity = (CollectionSetManager.RarityTypes)rarity, m_button_parent = prize_button, m_text_mesh = text("Count", prize_button.gameObject) };
+			slots[rarity] = new { m_prize_rarity = (CollectionSetManager.RarityTypes)rarity, m_button_parent = prize_button, m_text_mesh = col_text("Count", prize_button.gameObject) };
 		}
 		UIButton trade_button = comp<UIButton>("TradeButton", line);
 		set(line_component, new
 		{
-			m_prizeline_title_text_mesh = text("Title", line),
-			m_prizeline_rank_text_mesh = text("Rank", line),
-			m_prizeline_number_level_text_mesh = text("Level", obj("RankNumber", line)),
+			m_prizeline_title_text_mesh = col_text("Title", line),
+			m_prizeline_rank_text_mesh = col_text("Rank", line),
+			m_prizeline_number_level_text_mesh = col_text("Level", obj("RankNumber", line)),
 			m_prize_text_meshes = slots,
 			m_reward_position = obj("Reward", line),
-			m_trade_button_description = new { m_trade_button = trade_button, m_trade_text = text("Label", trade_button.gameObject) },
+			m_trade_button_description = new { m_trade_button = trade_button, m_trade_text = col_text("Label", trade_button.gameObject) },
 			m_text_mesh_prefix = "x",
 		});
 
 		PrizeTradeInScreen prize_trade_in = comp<PrizeTradeInScreen>("PrizeTradeIn", prizes_panel);
 		GameObject confirm = obj("Confirm", prize_trade_in.gameObject);
-		button<UIButton>("YesButton", confirm, prize_trade_in, "trade_in");
-		button<UIButton>("NoButton", confirm, prize_trade_in, "hide_confirm");
-		button<UIButton>("CloseButton", prize_trade_in.gameObject, prize_trade_in, "dismiss_screen");
+		col_button<UIButton>("YesButton", confirm, prize_trade_in, "trade_in");
+		col_button<UIButton>("NoButton", confirm, prize_trade_in, "hide_confirm");
+		col_button<UIButton>("CloseButton", prize_trade_in.gameObject, prize_trade_in, "dismiss_screen");
 		set(prize_trade_in, new
 		{
-			m_trade_in_button = button<UIButton>("TradeInButton", prize_trade_in.gameObject, prize_trade_in, "display_confirm"),
+			m_trade_in_button = col_button<UIButton>("TradeInButton", prize_trade_in.gameObject, prize_trade_in, "display_confirm"),
 			m_prize_icon_location = obj("Icon", prize_trade_in.gameObject),
-			m_number_text_mesh = text("Count", prize_trade_in.gameObject),
+			m_number_text_mesh = col_text("Count", prize_trade_in.gameObject),
 			m_confirmation_screen = confirm,
 		});
 
 		PrizelineTradeInScreen prizeline_trade_in = comp<PrizelineTradeInScreen>("PrizelineTradeIn", prizes_panel);
-		UIButton line_trade_button = button<UIButton>("TradeInButton", prizeline_trade_in.gameObject, prizeline_trade_in, "trade_in");
-		text("Label", line_trade_button.gameObject);
-		button<UIButton>("CloseButton", prizeline_trade_in.gameObject, prizeline_trade_in, "dismiss_screen");
+		UIButton line_trade_button = col_button<UIButton>("TradeInButton", prizeline_trade_in.gameObject, prizeline_trade_in, "trade_in");
+		col_text("Label", line_trade_button.gameObject);
+		col_button<UIButton>("CloseButton", prizeline_trade_in.gameObject, prizeline_trade_in, "dismiss_screen");
 		GameObject[] icon_locations = new GameObject[4];
 		for (int i = 0; i < icon_locations.Length; i++)
 			icon_locations[i] = obj("Icon" + i, prizeline_trade_in.gameObject);
@@ -205,9 +223,9 @@ public static partial class GameScene
 			m_trade_in_icon_location = obj("Reward", prizeline_trade_in.gameObject),
 		});
 
-		PrizeLineTradeInLockedScreen locked = popup<PrizeLineTradeInLockedScreen>("PrizelineLockedPopup");
-		button<UIButton>("CloseButton", locked.gameObject, locked, "dismiss_screen");
-		set(locked, new { m_scene_parent = obj("Scene", locked.gameObject), m_scene_text = text("SceneText", locked.gameObject) });
+		PrizeLineTradeInLockedScreen locked = col_popup<PrizeLineTradeInLockedScreen>("PrizelineLockedPopup");
+		col_button<UIButton>("CloseButton", locked.gameObject, locked, "dismiss_screen");
+		set(locked, new { m_scene_parent = obj("Scene", locked.gameObject), m_scene_text = col_text("SceneText", locked.gameObject) });
 
 		GameObject page = prefab("PrizesPage");
 		add<UIListItemContainer>(page);
@@ -223,11 +241,7 @@ public static partial class GameScene
 		});
 		comp<UIBtnChangePanel>("CloseButton", prizes_panel, new { panel = "MainPanel" });
 
-		set(s_ui_manager, new
-		{
-			m_prizes_screen = prizes_screen,
-			m_top_menu_prize_button = comp<UIBtnChangePanel>("PrizesButton", panel("MainPanel"), new { panel = "PrizesPanel" }),
-		});
+		set(s_ui_manager, new { m_prizes_screen = prizes_screen });
 	}
 
 	private static void build_puzzle_screens()
@@ -236,18 +250,18 @@ public static partial class GameScene
 		GameObject menu_panel = panel("PuzzleMenuPanel");
 		PuzzleUIManager puzzle_ui = add<PuzzleUIManager>(puzzle_panel);
 
-		PuzzleResetPopup reset_popup = popup<PuzzleResetPopup>("PuzzleResetPopup");
-		button<UIButton>("YesButton", reset_popup.gameObject, reset_popup, "reset_display_puzzle");
-		button<UIButton>("NoButton", reset_popup.gameObject, reset_popup, "dismiss_popup");
-		PuzzleResetPopup complete_popup = popup<PuzzleResetPopup>("PuzzleCompletePopup");
-		button<UIButton>("ReplayButton", complete_popup.gameObject, complete_popup, "reset_current_puzzle");
-		button<UIButton>("NextButton", complete_popup.gameObject, complete_popup, "set_previous_selected_puzzle");
-		PuzzleRewardPopup reward_popup = popup<PuzzleRewardPopup>("PuzzleRewardPopup");
-		button<UIButton>("CloseButton", reward_popup.gameObject, reward_popup, "dismiss_popup");
+		PuzzleResetPopup reset_popup = col_popup<PuzzleResetPopup>("PuzzleResetPopup");
+		col_button<UIButton>("YesButton", reset_popup.gameObject, reset_popup, "reset_display_puzzle");
+		col_button<UIButton>("NoButton", reset_popup.gameObject, reset_popup, "dismiss_popup");
+		PuzzleResetPopup complete_popup = col_popup<PuzzleResetPopup>("PuzzleCompletePopup");
+		col_button<UIButton>("ReplayButton", complete_popup.gameObject, complete_popup, "reset_current_puzzle");
+		col_button<UIButton>("NextButton", complete_popup.gameObject, complete_popup, "set_previous_selected_puzzle");
+		PuzzleRewardPopup reward_popup = col_popup<PuzzleRewardPopup>("PuzzleRewardPopup");
+		col_button<UIButton>("CloseButton", reward_popup.gameObject, reward_popup, "dismiss_popup");
 		set(reward_popup, new
 		{
-			m_description_text = text("Description", reward_popup.gameObject),
-			m_progress_text = text("Progress", reward_popup.gameObject),
+			m_description_text = col_text("Description", reward_popup.gameObject),
+			m_progress_text = col_text("Progress", reward_popup.gameObject),
 			m_reward_icon = comp<PackedSprite>("Icon", reward_popup.gameObject),
 		});
 
@@ -260,13 +274,13 @@ public static partial class GameScene
 			{
 				puzzle_button = comp<UIButton>("Puzzle" + (i + 1), story),
 				progress_circle = comp<CircleMesh>("Progress" + (i + 1), story),
-				progress_text = text("Percent" + (i + 1), story),
+				progress_text = col_text("Percent" + (i + 1), story),
 			};
 		}
 		set(story_component, new
 		{
-			m_view_button = button<UIButton>("ViewButton", story, story_component, "view_current_puzzle"),
-			m_button_text = text("Label", story),
+			m_view_button = col_button<UIButton>("ViewButton", story, story_component, "view_current_puzzle"),
+			m_button_text = col_text("Label", story),
 			m_puzzle_views = views,
 		});
 		GameObject page = prefab("PuzzleMenuPage");
@@ -276,37 +290,37 @@ public static partial class GameScene
 			m_menu_component_prefab = story_component,
 			m_puzzle_menu_scroll_list = comp<UIScrollList>("StoryList", menu_panel),
 		});
-		button<UIButton>("CloseButton", menu_panel, puzzle_ui, "close_puzzle_menu");
+		col_button<UIButton>("CloseButton", menu_panel, puzzle_ui, "close_puzzle_menu");
 
 		UIProgressBar progress_bar = comp<UIProgressBar>("ProgressBar", puzzle_panel);
-		text("Percent", progress_bar.gameObject);
+		col_text("Percent", progress_bar.gameObject);
 		set(puzzle_ui, new
 		{
 			m_selected_button = comp<UIButton>("SelectButton", puzzle_panel),
 			m_view_button = comp<UIButton>("ViewButton", puzzle_panel),
 			m_background_button = comp<UIButton>("Background", puzzle_panel),
 			m_progress_bar = progress_bar,
-			m_reset_puzzle_button = button<UIButton>("ResetButton", puzzle_panel, puzzle_ui, "show_puzzle_reset_popup"),
+			m_reset_puzzle_button = col_button<UIButton>("ResetButton", puzzle_panel, puzzle_ui, "show_puzzle_reset_popup"),
 			m_puzzle_reset_popup = reset_popup,
 			m_puzzle_complete_popup = complete_popup,
 			m_puzzle_reward_popup = reward_popup,
 			m_puzzle_menu_screen = menu_screen,
 		});
-		button<UIButton>("RewardButton", puzzle_panel, puzzle_ui, "show_puzzle_reward_popup");
-		button<UIButton>("MenuButton", puzzle_panel, puzzle_ui, "open_puzzle_menu");
-		button<UIButton>("CloseButton", puzzle_panel, puzzle_ui, "close_puzzle");
+		col_button<UIButton>("RewardButton", puzzle_panel, puzzle_ui, "show_puzzle_reward_popup");
+		col_button<UIButton>("MenuButton", puzzle_panel, puzzle_ui, "open_puzzle_menu");
+		col_button<UIButton>("CloseButton", puzzle_panel, puzzle_ui, "close_puzzle");
 
 		set(manager<PuzzleManager>(), new { m_puzzle_ui_manager = puzzle_ui });
 		set(s_ui_manager, new
 		{
 			m_puzzle_ui_manager = puzzle_ui,
 			m_puzzle_menu_screen = menu_screen,
-			m_top_menu_puzzle_button = button<UIBtnChangePanel>("PuzzleButton", panel("MainPanel"), puzzle_ui, "open_puzzle"),
 		});
 	}
 
 	// The `state` line's collections part: each prize line's counts by rarity with its rank and
-	// trade-in level (or that it is locked), and the current and shown puzzles with their progress.
+	// trade-in level (or that it is locked), the current and shown puzzles with their progress, and
+	// the collections' screens that are up.
 	public static string collections_state()
 	{
 		CollectionSetManager sets = CollectionSetManager.get_instance();
@@ -326,6 +340,13 @@ public static partial class GameScene
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "puzzle={0} {1:0%} done={2} shown={3}{4}", current.get_name(),
 			current.get_completion_ratio(), current.get_times_completed_puzzle(), puzzles.get_display_puzzle_name(),
 			puzzles.is_viewing_display_puzzle() ? " viewing" : ""));
-		return "collections: " + string.Join(", ", parts.ToArray());
+		List<string> up = new List<string>();
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			if (g.activeInHierarchy && (g.GetComponent<PrizeTradeInScreen>() || g.GetComponent<PrizelineTradeInScreen>() || g.GetComponent<PrizeLineTradeInLockedScreen>()
+				|| g.GetComponent<PuzzleResetPopup>() || g.GetComponent<PuzzleRewardPopup>() || g.name == "Confirm"))
+				up.Add(g.name);
+		}
+		return "collections: " + string.Join(", ", parts.ToArray()) + (up.Count > 0 ? " up=" + string.Join(",", up.ToArray()) : "");
 	}
 }

@@ -1,0 +1,121 @@
+// Collections (J20-J24), played through the host: prizes and puzzle pieces land in buckets, the
+// prize lines and puzzles fill, and the prizes and puzzle screens trade, browse and reset them.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class CollectionTests
+{
+	private static readonly string[] WANTED =
+	{
+		"PuzzlePiece", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare", "FossilsCommon", "FossilsNormal", "FossilsRare", "FossilsVeryRare",
+	};
+
+	// The first run's tutorial is closed, then each minute (a ball comes back each minute) a ball
+	// drops into the bucket holding a prize or a puzzle piece, else into the next bucket in turn.
+	// `after` runs right after each ball lands, once the pop-ups a collection brings have come up;
+	// taps in it reach only the screen that is up.
+	private static string[] Rounds(int count, params string[] after)
+	{
+		List<string> lines = new List<string> { "wait 10", "tap TutorialClose" };
+		for (int i = 0; i < count; i++)
+		{
+			lines.Add("wait 60");
+			lines.Add("tap DropArea");
+			lines.AddRange(WANTED.Select(item => "bucket " + item));
+			lines.Add("bucket " + i % 6);
+			lines.Add("wait 2");
+			lines.AddRange(after);
+			lines.Add("tap PrizesPanel/CloseButton");
+			lines.Add("tap PuzzlePanel/CloseButton");
+		}
+		return lines.ToArray();
+	}
+
+	private static string[] Lines(string output, string start)
+	{
+		return output.Split('\n').Where(l => l.StartsWith(start)).ToArray();
+	}
+
+	// "coins=N collections: ..." for each state printed while the given panel was up.
+	private static string[] On(string output, string panel)
+	{
+		string[] lines = output.Split('\n');
+		return Enumerable.Range(1, lines.Length - 1).Where(i => lines[i].StartsWith("collections: ") && lines[i - 1].Contains("panel=" + panel))
+			.Select(i => Regex.Match(lines[i - 1], "coins=\\d+").Value + " " + lines[i]).ToArray();
+	}
+
+	[Fact]
+	public void J20_prizes_from_buckets_fill_a_line_whose_pop_up_opens_the_prizes_screen()
+	{
+		string[] shown = On(new HostRun().Play(Rounds(60, "tap PrizeLineComplete(Clone)/Button", "state")), "PrizesPanel");
+		Assert.Single(shown);
+		Assert.Contains("Gems=1/1/1/1 rank=Novice level=0, Fossils=0/0/0/0 locked", shown[0]);
+	}
+
+	// The last copy asks first (no coins yet), then trades for its rarity's value and the screen
+	// closes; a prize of a locked line opens the locked screen instead of the trade screen.
+	[Fact]
+	public void J21_a_prize_trades_for_coins_after_a_confirmation_for_the_last_copy_and_a_locked_line_refuses()
+	{
+		string[] shown = On(new HostRun().Play(Rounds(60, "tap PrizeLineComplete(Clone)/Button", "state", "tap Slot0", "tap PrizeTradeIn/TradeInButton", "state",
+			"tap PrizeTradeIn/Confirm/YesButton", "state", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton")), "PrizesPanel");
+		Assert.Equal(4, shown.Length);
+		int coins = int.Parse(shown[0].Substring(6, shown[0].IndexOf(' ') - 6));
+		Assert.StartsWith("coins=" + coins + " collections: Gems=1/1/1/1 ", shown[1]);
+		Assert.EndsWith(" up=PrizeTradeIn,Confirm", shown[1]);
+		Assert.StartsWith("coins=" + (coins + 1) + " collections: Gems=0/1/1/1 ", shown[2]);
+		Assert.DoesNotContain(" up=", shown[2]);
+		Assert.EndsWith(" up=PrizelineLockedPopup", shown[3]);
+	}
+
+	// A full line trades for its first bonus tier, takes one of each prize and moves up a rank;
+	// without a full line the trade button does nothing; the rank and level are saved.
+	[Fact]
+	public void J22_a_complete_line_trades_for_its_bonus_and_the_rank_is_kept()
+	{
+		HostRun run = new HostRun();
+		string[] shown = On(run.Play(Rounds(60, "tap PrizeLineComplete(Clone)/Button", "state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
+			"tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state", "tap PrizelineTradeIn/CloseButton")), "PrizesPanel");
+		Assert.Equal(3, shown.Length);
+		int coins = int.Parse(shown[0].Substring(6, shown[0].IndexOf(' ') - 6));
+		Assert.StartsWith("coins=" + (coins + 50) + " collections: Gems=0/0/0/0 rank=Collector level=1,", shown[1]);
+		Assert.StartsWith("coins=" + (coins + 50) + " collections: Gems=0/0/0/0 rank=Collector level=1,", shown[2]);
+		Assert.Contains(" rank=Collector level=1, Fossils", run.Play("state"));
+	}
+
+	// Puzzle 1-1's four pieces finish it: its pop-up opens the puzzle screen, and the next puzzle,
+	// locked until then, is the one being played; the progress is saved.
+	[Fact]
+	public void J23_puzzle_pieces_from_buckets_complete_a_puzzle_and_the_next_one_starts()
+	{
+		HostRun run = new HostRun();
+		string output = run.Play(Rounds(16, "wait 5", "state"));
+		Assert.Contains("puzzle=Puzzle 1-1 75% done=0 ", output);
+		string[] shown = On(output, "PuzzlePanel");
+		Assert.Single(shown);
+		Assert.Contains(" puzzle=Puzzle 1-2 0% done=0 ", shown[0]);
+		Assert.Contains(" puzzle=Puzzle 1-2 ", run.Play("state"));
+	}
+
+	// On the puzzle screen after finishing puzzle 1-1: a swipe shows it again, its finished picture
+	// is viewed and put away, it is reset and selected; in the puzzle menu the locked puzzle 1-3
+	// cannot be chosen and puzzle 1-2 can.
+	[Fact]
+	public void J24_puzzles_are_browsed_viewed_reset_and_selected()
+	{
+		string[] shown = On(new HostRun().Play(Rounds(16, "wait 5", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
+			"tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ResetButton", "state",
+			"tap PuzzleResetPopup/YesButton", "state", "tap PuzzlePanel/SelectButton", "state", "tap PuzzlePanel/MenuButton",
+			"tap Story(Clone)/Puzzle3", "tap Story(Clone)/Puzzle2", "state", "tap PuzzleMenuPanel/CloseButton")), "Puzzle");
+		Assert.Equal(8, shown.Length);
+		Assert.Contains(" shown=Puzzle 1-2", shown[0]);
+		Assert.EndsWith(" shown=Puzzle 1-1", shown[1]);
+		Assert.EndsWith(" shown=Puzzle 1-1 viewing", shown[2]);
+		Assert.EndsWith(" shown=Puzzle 1-1", shown[3]);
+		Assert.EndsWith(" up=PuzzleResetPopup", shown[4]);
+		Assert.Contains(" puzzle=Puzzle 1-1 0% done=1 ", shown[6]);
+		Assert.Contains(" puzzle=Puzzle 1-2 0% done=0 shown=Puzzle 1-2", shown[7]);
+	}
+}
