@@ -1,7 +1,7 @@
 // The game scene's collections: prize lines and their prizes (the items the spawner puts in buckets),
 // puzzles (the piece board and the puzzle prefabs with their rewards), the prizes screen with its
-// trade-in screens, the puzzle and puzzle-menu screens with their pop-ups, the top-menu prize and
-// puzzle buttons, and the prize-line-complete and puzzle-complete event pop-ups.
+// trade-in screens, the puzzle and puzzle-menu screens with their pop-ups (on the UI, outside the
+// panels), and the prize-line-complete and puzzle-complete event pop-ups.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -20,7 +20,7 @@ public static partial class GameScene
 
 	private static void build_collections()
 	{
-		s_col_popups = obj("Popups", s_ui_manager.gameObject);
+		s_col_popups = obj("CollectionPopups", s_ui_manager.gameObject);
 		s_col_effect = prefab("CollectedSparkle");
 		add<ParticleSystem>(s_col_effect);
 		build_reward_icons();
