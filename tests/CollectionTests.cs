@@ -108,14 +108,15 @@ public class CollectionTests
 		string[] shown = On(new HostRun().Play(Rounds(16, "wait 5", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
 			"tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ResetButton", "state",
 			"tap PuzzleResetPopup/YesButton", "state", "tap PuzzlePanel/SelectButton", "state", "tap PuzzlePanel/MenuButton",
-			"tap Story(Clone)/Puzzle3", "tap Story(Clone)/Puzzle2", "state", "tap PuzzleMenuPanel/CloseButton")), "Puzzle");
-		Assert.Equal(8, shown.Length);
+			"tap Story(Clone)/Puzzle3", "state", "tap Story(Clone)/Puzzle2", "state", "tap PuzzleMenuPanel/CloseButton")), "Puzzle");
+		Assert.Equal(9, shown.Length);
 		Assert.Contains(" shown=Puzzle 1-2", shown[0]);
 		Assert.EndsWith(" shown=Puzzle 1-1", shown[1]);
 		Assert.EndsWith(" shown=Puzzle 1-1 viewing", shown[2]);
 		Assert.EndsWith(" shown=Puzzle 1-1", shown[3]);
 		Assert.EndsWith(" up=PuzzleResetPopup", shown[4]);
 		Assert.Contains(" puzzle=Puzzle 1-1 0% done=1 ", shown[6]);
-		Assert.Contains(" puzzle=Puzzle 1-2 0% done=0 shown=Puzzle 1-2", shown[7]);
+		Assert.Contains(" puzzle=Puzzle 1-1 0% done=1 ", shown[7]);
+		Assert.Contains(" puzzle=Puzzle 1-2 0% done=0 shown=Puzzle 1-2", shown[8]);
 	}
 }
