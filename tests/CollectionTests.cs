@@ -14,8 +14,8 @@ public class CollectionTests
 
 	// The first run's tutorial is closed, then each minute (a ball comes back each minute) a ball
 	// drops into the bucket holding a prize or a puzzle piece, else into the next bucket in turn.
-	// `after` runs right after each ball lands, once the pop-ups a collection brings have come up;
-	// taps in it reach only the screen that is up.
+	// `after` runs right after each ball lands; its taps reach only the screen that is up, and each
+	// round ends back on the main panel.
 	private static string[] Rounds(int count, params string[] after)
 	{
 		List<string> lines = new List<string> { "wait 10", "tap TutorialClose" };
@@ -25,7 +25,6 @@ public class CollectionTests
 			lines.Add("tap DropArea");
 			lines.AddRange(WANTED.Select(item => "bucket " + item));
 			lines.Add("bucket " + i % 6);
-			lines.Add("wait 2");
 			lines.AddRange(after);
 			lines.Add("tap PrizesPanel/CloseButton");
 			lines.Add("tap PuzzlePanel/CloseButton");
@@ -33,9 +32,12 @@ public class CollectionTests
 		return lines.ToArray();
 	}
 
-	private static string[] Lines(string output, string start)
+	// The prize-line-complete pop-up's button, tapped as soon as the pop-up is up (it may wait its
+	// turn behind other pop-ups), then `then`.
+	private static string[] OnLineComplete(params string[] then)
 	{
-		return output.Split('\n').Where(l => l.StartsWith(start)).ToArray();
+		string tap = "tap PrizeLineComplete(Clone)/Button";
+		return new[] { "wait 1", tap, "wait 2", tap, "wait 4", tap }.Concat(then).ToArray();
 	}
 
 	// "coins=N collections: ..." for each state printed while the given panel was up.
@@ -49,7 +51,7 @@ public class CollectionTests
 	[Fact]
 	public void J20_prizes_from_buckets_fill_a_line_whose_pop_up_opens_the_prizes_screen()
 	{
-		string[] shown = On(new HostRun().Play(Rounds(60, "tap PrizeLineComplete(Clone)/Button", "state")), "PrizesPanel");
+		string[] shown = On(new HostRun().Play(Rounds(60, OnLineComplete("state"))), "PrizesPanel");
 		Assert.Single(shown);
 		Assert.Contains("Gems=1/1/1/1 rank=Novice level=0, Fossils=0/0/0/0 locked", shown[0]);
 	}
@@ -59,8 +61,8 @@ public class CollectionTests
 	[Fact]
 	public void J21_a_prize_trades_for_coins_after_a_confirmation_for_the_last_copy_and_a_locked_line_refuses()
 	{
-		string[] shown = On(new HostRun().Play(Rounds(60, "tap PrizeLineComplete(Clone)/Button", "state", "tap Slot0", "tap PrizeTradeIn/TradeInButton", "state",
-			"tap PrizeTradeIn/Confirm/YesButton", "state", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton")), "PrizesPanel");
+		string[] shown = On(new HostRun().Play(Rounds(60, OnLineComplete("state", "tap Slot0", "tap PrizeTradeIn/TradeInButton", "state",
+			"tap PrizeTradeIn/Confirm/YesButton", "state", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton"))), "PrizesPanel");
 		Assert.Equal(4, shown.Length);
 		int coins = int.Parse(shown[0].Substring(6, shown[0].IndexOf(' ') - 6));
 		Assert.StartsWith("coins=" + coins + " collections: Gems=1/1/1/1 ", shown[1]);
@@ -76,8 +78,8 @@ public class CollectionTests
 	public void J22_a_complete_line_trades_for_its_bonus_and_the_rank_is_kept()
 	{
 		HostRun run = new HostRun();
-		string[] shown = On(run.Play(Rounds(60, "tap PrizeLineComplete(Clone)/Button", "state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
-			"tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state", "tap PrizelineTradeIn/CloseButton")), "PrizesPanel");
+		string[] shown = On(run.Play(Rounds(60, OnLineComplete("state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
+			"tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state", "tap PrizelineTradeIn/CloseButton"))), "PrizesPanel");
 		Assert.Equal(3, shown.Length);
 		int coins = int.Parse(shown[0].Substring(6, shown[0].IndexOf(' ') - 6));
 		Assert.StartsWith("coins=" + (coins + 50) + " collections: Gems=0/0/0/0 rank=Collector level=1,", shown[1]);
@@ -91,7 +93,7 @@ public class CollectionTests
 	public void J23_puzzle_pieces_from_buckets_complete_a_puzzle_and_the_next_one_starts()
 	{
 		HostRun run = new HostRun();
-		string output = run.Play(Rounds(16, "wait 5", "state"));
+		string output = run.Play(Rounds(16, "wait 15", "state"));
 		Assert.Contains("puzzle=Puzzle 1-1 75% done=0 ", output);
 		string[] shown = On(output, "PuzzlePanel");
 		Assert.Single(shown);
@@ -105,7 +107,7 @@ public class CollectionTests
 	[Fact]
 	public void J24_puzzles_are_browsed_viewed_reset_and_selected()
 	{
-		string[] shown = On(new HostRun().Play(Rounds(16, "wait 5", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
+		string[] shown = On(new HostRun().Play(Rounds(16, "wait 15", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
 			"tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ResetButton", "state",
 			"tap PuzzleResetPopup/YesButton", "state", "tap PuzzlePanel/SelectButton", "state", "tap PuzzlePanel/MenuButton",
 			"tap Story(Clone)/Puzzle3", "state", "tap Story(Clone)/Puzzle2", "state", "tap PuzzleMenuPanel/CloseButton")), "Puzzle");
