@@ -33,16 +33,6 @@ public static partial class GameScene
 		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Prize_Line_Complete, "PrizeLineComplete"));
 		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Puzzle_Complete, "PuzzleComplete"));
 		set(s_ui_manager, new { m_event_pop_ups = rows.ToArray() });
-
-		// An event pop-up waits in the middle of the screen long enough to be read and tapped.
-		PopUpManager pop_ups = (PopUpManager)get(s_ui_manager, "m_pop_up_manager");
-		foreach (PopUpDescriptions.PopUpMotionDescription motion in pop_ups ? (PopUpDescriptions.PopUpMotionDescription[])get(pop_ups, "m_pop_up_motion_descriptions") : new PopUpDescriptions.PopUpMotionDescription[0])
-		{
-			if (motion.destination_if_applicable == PopUpDescriptions.DestinationLocations.CENTER_EVENT)
-				set(motion.curve_motion, new { m_wait_after_completion = 4f });
-			else if (motion.destination_if_applicable == PopUpDescriptions.DestinationLocations.CENTER_EVENT_LONG_WAIT)
-				set(motion.curve_motion, new { m_wait_after_completion = 8f });
-		}
 	}
 
 	// An event pop-up prefab whose "Button" child the game hooks up when it shows it.
@@ -197,7 +187,8 @@ public static partial class GameScene
 		});
 
 		PrizeTradeInScreen prize_trade_in = comp<PrizeTradeInScreen>("PrizeTradeIn", prizes_panel);
-		GameObject confirm = obj("Confirm", prize_trade_in.gameObject);
+		GameObject confirm = obj("PrizeTradeInConfirm", s_col_popups);
+		confirm.SetActive(false);
 		col_button<UIButton>("YesButton", confirm, prize_trade_in, "trade_in");
 		col_button<UIButton>("NoButton", confirm, prize_trade_in, "hide_confirm");
 		col_button<UIButton>("CloseButton", prize_trade_in.gameObject, prize_trade_in, "dismiss_screen");
@@ -344,7 +335,7 @@ public static partial class GameScene
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{
 			if (g.activeInHierarchy && (g.GetComponent<PrizeTradeInScreen>() || g.GetComponent<PrizelineTradeInScreen>() || g.GetComponent<PrizeLineTradeInLockedScreen>()
-				|| g.GetComponent<PuzzleResetPopup>() || g.GetComponent<PuzzleRewardPopup>() || g.name == "Confirm"))
+				|| g.GetComponent<PuzzleResetPopup>() || g.GetComponent<PuzzleRewardPopup>() || g.name == "PrizeTradeInConfirm"))
 				up.Add(g.name);
 		}
 		return "collections: " + string.Join(", ", parts.ToArray()) + (up.Count > 0 ? " up=" + string.Join(",", up.ToArray()) : "");

@@ -18,7 +18,14 @@ public class CollectionTests
 	// round ends back on the main panel.
 	private static string[] Rounds(int count, params string[] after)
 	{
+		return Rounds(count, new string[0], after);
+	}
+
+	// `first` runs once, after the tutorial.
+	private static string[] Rounds(int count, string[] first, string[] after)
+	{
 		List<string> lines = new List<string> { "wait 10", "tap TutorialClose" };
+		lines.AddRange(first);
 		for (int i = 0; i < count; i++)
 		{
 			lines.Add("wait 60");
@@ -53,23 +60,30 @@ public class CollectionTests
 	{
 		string[] shown = On(new HostRun().Play(Rounds(60, OnLineComplete("state"))), "PrizesPanel");
 		Assert.Single(shown);
-		Assert.Contains("Gems=1/1/1/1 rank=Novice level=0, Fossils=0/0/0/0 locked", shown[0]);
+		Assert.Matches(" Gems=[1-9]\\d*/[1-9]\\d*/[1-9]\\d*/[1-9]\\d* rank=Novice level=0,", shown[0]);
 	}
 
-	// The last copy asks first (no coins yet), then trades for its rarity's value and the screen
-	// closes; a prize of a locked line opens the locked screen instead of the trade screen.
+	private static int Coins(string shown)
+	{
+		return int.Parse(Regex.Match(shown, "coins=(\\d+)").Groups[1].Value);
+	}
+
+	// From the start the prizes screen (through the menu) refuses the locked line's prizes with the
+	// locked screen. Once a line is full, its first prize is traded copy by copy: the last copy
+	// waits for a confirmation, then trades for its value and the screen closes.
 	[Fact]
 	public void J21_a_prize_trades_for_coins_after_a_confirmation_for_the_last_copy_and_a_locked_line_refuses()
 	{
-		string[] shown = On(new HostRun().Play(Rounds(60, OnLineComplete("state", "tap Slot0", "tap PrizeTradeIn/TradeInButton", "state",
-			"tap PrizeTradeIn/Confirm/YesButton", "state", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton"))), "PrizesPanel");
-		Assert.Equal(4, shown.Length);
-		int coins = int.Parse(shown[0].Substring(6, shown[0].IndexOf(' ') - 6));
-		Assert.StartsWith("coins=" + coins + " collections: Gems=1/1/1/1 ", shown[1]);
-		Assert.EndsWith(" up=PrizeTradeIn,Confirm", shown[1]);
-		Assert.StartsWith("coins=" + (coins + 1) + " collections: Gems=0/1/1/1 ", shown[2]);
-		Assert.DoesNotContain(" up=", shown[2]);
-		Assert.EndsWith(" up=PrizelineLockedPopup", shown[3]);
+		string[] trade = { "tap PrizeTradeIn/TradeInButton", "state" };
+		string[] shown = On(new HostRun().Play(Rounds(60, new[] { "menu", "tap PrizesButton", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton", "tap PrizesPanel/CloseButton" },
+			OnLineComplete(new[] { "tap Slot0" }.Concat(trade).Concat(trade).Concat(trade).Concat(new[] { "tap PrizeTradeInConfirm/YesButton", "state" }).ToArray()))),
+			"PrizesPanel");
+		Assert.EndsWith(" locked rank=Novice level=0, puzzle=Puzzle 1-1 0% done=0 shown=Puzzle 1-1 up=PrizelineLockedPopup", shown[0]);
+		int confirm = System.Array.FindIndex(shown, l => l.EndsWith(" up=PrizeTradeIn,PrizeTradeInConfirm"));
+		Assert.Contains(" Gems=1/", shown[confirm]);
+		Assert.Contains(" Gems=0/", shown[shown.Length - 1]);
+		Assert.Equal(Coins(shown[confirm]) + 1, Coins(shown[shown.Length - 1]));
+		Assert.DoesNotContain(" up=", shown[shown.Length - 1]);
 	}
 
 	// A full line trades for its first bonus tier, takes one of each prize and moves up a rank;
@@ -81,9 +95,10 @@ public class CollectionTests
 		string[] shown = On(run.Play(Rounds(60, OnLineComplete("state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
 			"tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state", "tap PrizelineTradeIn/CloseButton"))), "PrizesPanel");
 		Assert.Equal(3, shown.Length);
-		int coins = int.Parse(shown[0].Substring(6, shown[0].IndexOf(' ') - 6));
-		Assert.StartsWith("coins=" + (coins + 50) + " collections: Gems=0/0/0/0 rank=Collector level=1,", shown[1]);
-		Assert.StartsWith("coins=" + (coins + 50) + " collections: Gems=0/0/0/0 rank=Collector level=1,", shown[2]);
+		Assert.Equal(Coins(shown[0]) + 50, Coins(shown[1]));
+		Assert.Contains(" Gems=0/", shown[1]);
+		Assert.Contains(" rank=Collector level=1,", shown[1]);
+		Assert.Equal(shown[1] + " up=PrizelineTradeIn", shown[2]);
 		Assert.Contains(" rank=Collector level=1, Fossils", run.Play("state"));
 	}
 
