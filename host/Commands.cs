@@ -121,7 +121,7 @@ public static class Commands
 	private static AutoSpriteControlBase find_control(string name)
 	{
 		int hash = name.LastIndexOf('#'), nth;
-		GameObject g = hash > 0 && int.TryParse(name.Substring(hash + 1), out nth) ? find_nth(name.Substring(0, hash), nth) : EngineHost.Find(name);
+		GameObject g = hash > 0 && int.TryParse(name.Substring(hash + 1), out nth) ? find_nth(name.Substring(0, hash), nth) : EngineHost.Find(name) ?? labelled(name);
 		if (!g || !g.activeInHierarchy)
 			return null;
 		for (Transform t = g.transform; t; t = t.parent)
@@ -131,6 +131,19 @@ public static class Commands
 				return null;
 		}
 		return g.GetComponent<AutoSpriteControlBase>();
+	}
+
+	// A control known by the text on it, "_" for a space: `tap Add_1000_Coins` taps the list item
+	// labelled "Add 1000 Coins".
+	private static GameObject labelled(string text)
+	{
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			TextMesh label = g.GetComponent<TextMesh>();
+			if (label && g.activeInHierarchy && g.transform.parent && label.text == text.Replace('_', ' '))
+				return g.transform.parent.gameObject;
+		}
+		return null;
 	}
 
 	private static GameObject find_nth(string name, int nth)
@@ -234,7 +247,9 @@ public static class Commands
 		List<string> shown = new List<string>();
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{
-			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()))
+			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()
+				|| g.GetComponent<DailyBonusManager>() || g.GetComponent<MissionScreen>()
+				|| g.GetComponent<ExitPopup>() || g.GetComponent<OptionsScreen>() || g.GetComponent<HelpTipItem>()))
 				shown.Add(g.name.Replace("(Clone)", ""));
 		}
 		return shown.Count > 0 ? " showing=" + string.Join(",", shown) : "";
