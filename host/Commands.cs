@@ -148,9 +148,11 @@ public static class Commands
 		step(1);
 	}
 
+	// NAME#N is the N-th (from 1) object that NAME names, in scene order (as in a list of like rows).
 	private static AutoSpriteControlBase find_control(string name)
 	{
-		GameObject g = EngineHost.Find(name) ?? labelled(name);
+		int hash = name.LastIndexOf('#'), nth;
+		GameObject g = hash > 0 && int.TryParse(name.Substring(hash + 1), out nth) ? find_nth(name.Substring(0, hash), nth) : EngineHost.Find(name) ?? labelled(name);
 		if (!g || !g.activeInHierarchy)
 			return null;
 		for (Transform t = g.transform; t; t = t.parent)
@@ -171,6 +173,19 @@ public static class Commands
 			TextMesh label = g.GetComponent<TextMesh>();
 			if (label && g.activeInHierarchy && g.transform.parent && label.text == text.Replace('_', ' '))
 				return g.transform.parent.gameObject;
+		}
+		return null;
+	}
+
+	private static GameObject find_nth(string name, int nth)
+	{
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			string path = g.name;
+			for (Transform t = g.transform.parent; t; t = t.parent)
+				path = t.name + "/" + path;
+			if ((path == name || path.EndsWith("/" + name)) && --nth == 0)
+				return g;
 		}
 		return null;
 	}
@@ -264,6 +279,7 @@ public static class Commands
 			player.get_current_bonus_currency(), player.get_current_premium_currency(),
 			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none", buckets(),
 			ball ? ball.name : "none", backboard ? backboard.get_current_index() : -1) + timers() + showing());
+		Console.WriteLine(GameScene.collections_state());
 	}
 
 	// The screens up over the board: " showing=WelcomeScreen,...".
