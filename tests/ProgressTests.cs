@@ -78,6 +78,57 @@ public class ProgressTests
 		Assert.Contains("Levels::LevelUp {CurrentLevel=2}", output);
 	}
 
+	// One gain crossing levels 1 to 5 grants each level's reward in turn (coins, balls, max balls,
+	// bucks); when the star's level-up reaches level 3 the shop item unlocked there pops up, and its
+	// button opens the shop. The level is saved.
+	[Fact]
+	public void A_gain_across_levels_grants_each_reward_and_pops_up_the_shop_unlock()
+	{
+		HostRun run = day_three();
+		string output = run.Play("state", "tap WelcomeClose", "state", "tap CloseDailyBonusButton", "wait 12.5",
+			"tap ItemUnlockPopUp(Clone)/Button", "state", "wait 1");
+		string[] states = lines(output, "state:");
+		Assert.Contains("balls=20/10 ", states[0]);
+		Assert.Contains("coins=55 bucks=0 xp=0 level=1 ", states[0]);
+		Assert.Contains("balls=30/15 ", states[1]);
+		Assert.Contains("coins=105 bucks=2 xp=0 level=6 ", states[1]);
+		Assert.Contains("Shop::BallCharacterUnlocked {Character=Gold Ball}", output);
+		Assert.Contains("panel=ShopPanel", states[2]);
+		Assert.Contains("level=6 ", run.Play("state"));
+	}
+
+	// Day 3's run up to the missions: level 6, the level-up pop-ups over, the mission screen opened
+	// and closed before any mission is done (its skip button hidden).
+	private static readonly string[] s_missions_started =
+	{
+		"tap WelcomeClose", "tap CloseDailyBonusButton", "tap MissionButton", "tap SkipMissionButton", "state",
+		"tap CloseMissionButton", "wait 30",
+	};
+
+	// Three wall bounces complete the first mission; its pop-up (after the achievement's) opens
+	// the mission screen, whose skip button now skips the coin mission.
+	private static readonly string[] s_first_mission =
+	{
+		"tap DropArea", "wall", "wall", "wall", "wait 4", "tap MissionPopUp(Clone)/Button", "state", "tap SkipMissionButton",
+		"wait 1", "tap CloseMissionButton", "state",
+	};
+
+	// J17: at level 5 the missions start; the first completes, pops up, opens the mission screen,
+	// and the next one is skipped (the skip button shows only after a completion).
+	[Fact]
+	public void Missions_start_at_their_level_complete_and_can_be_skipped()
+	{
+		string output = day_three().Play(s_missions_started.Concat(s_first_mission).ToArray());
+		string[] states = lines(output, "state:");
+		Assert.Contains("HelperStar::MissionButtonPoint", output);
+		Assert.Contains("showing=MissionScreen", states[0]);
+		Assert.Contains("Mission::MissionCompleted {MissionType=Gimmick}", output);
+		Assert.Contains("showing=MissionScreen", states[1]);
+		Assert.Single(lines(output, "[Log] [Flurry] logEvent Mission::MissionSkipped"));
+		Assert.Contains("Mission::MissionSkipped {MissionType=Coin}", output);
+		Assert.DoesNotContain("showing=", states[2]);
+	}
+
 	// Below their start level (5 in this group) missions do not run: the walls count for nothing.
 	[Fact]
 	public void Missions_wait_for_their_start_level()
@@ -87,18 +138,17 @@ public class ProgressTests
 		Assert.DoesNotContain("Mission::", output);
 	}
 
-	// One gain crossing levels 1 to 5 grants each level's reward in turn (coins, balls, max balls,
-	// bucks); the level reached is saved.
+	// Every second mission point is a buck, and then the mission screen opens by itself; the
+	// mission reached and the points are saved, so the peg mission goes on after a restart.
 	[Fact]
-	public void A_gain_across_levels_grants_each_levels_reward()
+	public void Two_missions_make_a_buck_and_missions_resume_after_a_restart()
 	{
 		HostRun run = day_three();
-		string[] states = lines(run.Play("state", "tap WelcomeClose", "state"), "state:");
-		Assert.Contains("balls=20/10 ", states[0]);
-		Assert.Contains("coins=55 bucks=0 xp=0 level=1 ", states[0]);
-		Assert.Contains("balls=30/15 ", states[1]);
-		Assert.Contains("coins=105 bucks=2 xp=0 level=6 ", states[1]);
-		Assert.Contains("level=6 ", run.Play("state"));
+		Assert.Contains("bucks=2 ", lines(run.Play(s_missions_started.Concat(s_first_mission).ToArray()), "state:")[2]);
+		string output = run.Play("tap WelcomeClose", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wait 1", "state");
+		Assert.Contains("Mission::MissionCompleted {MissionType=Peg}", output);
+		Assert.Contains("bucks=3 ", lines(output, "state:")[0]);
+		Assert.Contains("showing=MissionScreen", lines(output, "state:")[0]);
 	}
 
 	// J18: reaching levels 2 and 5 unlocks their achievements; the first pop-up's button opens the
@@ -126,7 +176,7 @@ public class ProgressTests
 		string output = run.Play("tap WelcomeClose", "wait 1", "state", "tap CloseDailyBonusButton", "state");
 		Assert.Contains("DailyBonus::ConsecutiveDay {DayNumber=1, Type=Currency 25}", output);
 		Assert.Contains("coins=55 ", output);
-		Assert.Single(lines(output, "state:").Where(l => l.Contains("showing=DailyBonus")));
+		Assert.Single(lines(output, "state:"), l => l.Contains("showing=DailyBonus"));
 	}
 
 	// Only consecutive days count: the same day again gives nothing, a missed day breaks the
