@@ -28,8 +28,8 @@ public static class Commands
 		string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 		switch (w[0])
 		{
-			case "frames": step(int.Parse(w[1])); break;
-			case "wait": step(Mathf.CeilToInt(number(w[1]) / EngineHost.FrameStep)); break;
+			case "frames": step(w.Length > 1 ? (int)number(w[1]) : 1); break;
+			case "wait": step(Mathf.CeilToInt((w.Length > 1 ? number(w[1]) : 1f) / EngineHost.FrameStep)); break;
 			case "tap":
 				touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true);
 				touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
@@ -51,7 +51,11 @@ public static class Commands
 		return true;
 	}
 
-	private static float number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+	private static float number(string s)
+	{
+		float value;
+		return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0f;
+	}
 
 	private static void step(int frames)
 	{
@@ -144,7 +148,15 @@ public static class Commands
 		ptr.inputDelta = delta;
 		ptr.isTap = at_point;
 		ptr.active = evt != POINTER_INFO.INPUT_EVENT.RELEASE && evt != POINTER_INFO.INPUT_EVENT.TAP;
-		control.OnInput(ref ptr);
+		try
+		{
+			control.OnInput(ref ptr);
+		}
+		catch (Exception e)
+		{
+			// EZ GUI's input manager runs in a frame: Unity logs the exception and the game goes on.
+			Debug.LogException(e);
+		}
 		step(1);
 	}
 

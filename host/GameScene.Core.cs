@@ -186,7 +186,7 @@ public static partial class GameScene
 		ItemPaplinko coin50 = item("Coin50", ItemBase.ItemType.ITEM_CURRENCY, 50, 10, PopUpDescriptions.DestinationLocations.CURRENCY);
 
 		ItemPaplinko xp = item("XPOrb", ItemBase.ItemType.ITEM_BONUS, 0, 40, PopUpDescriptions.DestinationLocations.XP_BAR);
-		add<BonusItemWithGenericReward>(xp.gameObject, new { m_name = "XP", m_reward_tiers = new object[] { new { m_xp_amount = 25f } } });
+		add<BonusItemWithGenericReward>(xp.gameObject, new { m_name = "XP", m_reward_tiers = new object[] { new { m_xp_amount = 25f, m_spawn_item_type = ItemBase.ItemType.ITEM_NONE } } });
 
 		// A timed power-up stays in its bucket, hidden, while its HUD timer runs.
 		ItemPaplinko score_lock = item("ScoreLock", ItemBase.ItemType.ITEM_BONUS, 1, 30, PopUpDescriptions.DestinationLocations.NONE);
