@@ -491,15 +491,7 @@ public class SpawnerPaplinko : SpawnerBase
 							//if it is supposed to destroy the slime on collection, do it
 							if (consumable.does_destroy_slime())
 							{
-								miss.stop_idle_animation();
-								miss.play_miss_destroyed_animation();
-								
-								destroy_object_and_clear_bucket(item, false);
-								
-								//update visuals
-								GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
-								if (gameObj != null)
-									gameObj.miss_destroyed();
+								melt_slime(item, miss);
 							}
 							else
 							{
@@ -768,16 +760,23 @@ public class SpawnerPaplinko : SpawnerBase
 			BonusItemMiss miss = obj ? obj.GetComponent<BonusItemMiss>() : null;
 			if (miss != null)
 			{
-				miss.stop_idle_animation();
-				miss.play_miss_destroyed_animation();
-				
-				destroy_object_and_clear_bucket(obj, false);
-				
-				GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
-				if (gameObj != null)
-					gameObj.miss_destroyed();
+				melt_slime(obj, miss);
 			}
 		}
+	}
+	
+	// A slime melts: its animation plays, its bucket is freed and the game is told (visuals).
+	private void melt_slime(ItemBase item, BonusItemMiss miss)
+	{
+		miss.stop_idle_animation();
+		miss.play_miss_destroyed_animation();
+		
+		destroy_object_and_clear_bucket(item, false);
+		
+		//update visuals
+		GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
+		if (gameObj != null)
+			gameObj.miss_destroyed();
 	}
 	
 	public void destroy_object_and_clear_bucket(ItemBase item, bool destroy)
