@@ -285,10 +285,13 @@ public static partial class GameScene
 
 		UIProgressBar progress_bar = comp<UIProgressBar>("ProgressBar", puzzle_panel);
 		col_text("Percent", progress_bar.gameObject);
+		// The view button shows (and takes taps) once the shown puzzle is finished.
+		UIButton view_button = comp<UIButton>("ViewButton", puzzle_panel);
+		view_button.renderer.enabled = false;
 		set(puzzle_ui, new
 		{
 			m_selected_button = comp<UIButton>("SelectButton", puzzle_panel),
-			m_view_button = comp<UIButton>("ViewButton", puzzle_panel),
+			m_view_button = view_button,
 			m_background_button = comp<UIButton>("Background", puzzle_panel),
 			m_progress_bar = progress_bar,
 			m_reset_puzzle_button = col_button<UIButton>("ResetButton", puzzle_panel, puzzle_ui, "show_puzzle_reset_popup"),

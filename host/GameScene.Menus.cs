@@ -76,8 +76,8 @@ public static partial class GameScene
 		add<UIPanelManager>(menu);
 		menu_panel = add<UIPanel>(obj("PopoutMenuPanel", menu)).gameObject;
 		nav_button("PrizesButton", menu_panel, "PrizesPanel");
-		// The puzzle button also asks the puzzle screen to open, for its first-visit help.
-		set(nav_button("PuzzleButton", menu_panel, "PuzzlePanel"), new { scriptWithMethodToInvoke = get(s_ui_manager, "m_puzzle_ui_manager"), methodToInvoke = "open_puzzle" });
+		// The puzzle screen opens itself, once a piece is found, with its first-visit help.
+		call_button("PuzzleButton", menu_panel, (PuzzleUIManager)get(s_ui_manager, "m_puzzle_ui_manager"), "open_puzzle");
 		nav_button("Achievements", menu_panel, "AchievementPanel");
 		nav_button("HelpButton", menu_panel, "HelpPanel");
 		return add<PopOutMenu>(menu, new { m_main_panel_manager = (UIPanelManager)s_ui_manager, m_button = menu_button });

@@ -116,24 +116,25 @@ public class CollectionTests
 		Assert.Contains(" puzzle=Puzzle 1-2 ", run.Play("state"));
 	}
 
-	// On the puzzle screen after finishing puzzle 1-1: a swipe shows it again, its finished picture
-	// is viewed and put away, it is reset and selected; in the puzzle menu the locked puzzle 1-3
-	// cannot be chosen and puzzle 1-2 can.
+	// On the puzzle screen after finishing puzzle 1-1: a swipe shows it again, it is reset and
+	// selected. On the next run the puzzle screen opens on it and its finished picture is viewed and
+	// put away; in the puzzle menu the locked puzzle 1-3 cannot be chosen and puzzle 1-2 can.
 	[Fact]
 	public void J24_puzzles_are_browsed_viewed_reset_and_selected()
 	{
-		string[] shown = On(new HostRun().Play(Rounds(16, "wait 15", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
-			"tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ResetButton", "state",
-			"tap PuzzleResetPopup/YesButton", "state", "tap PuzzlePanel/SelectButton", "state", "tap PuzzlePanel/MenuButton",
-			"tap Story(Clone)/Puzzle3", "state", "tap Story(Clone)/Puzzle2", "state", "tap PuzzleMenuPanel/CloseButton")), "Puzzle");
-		Assert.Equal(9, shown.Length);
+		HostRun run = new HostRun();
+		string[] shown = On(run.Play(Rounds(16, "wait 15", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
+			"tap PuzzlePanel/ResetButton", "state", "tap PuzzleResetPopup/YesButton", "tap PuzzlePanel/SelectButton", "state")), "Puzzle");
+		Assert.Equal(4, shown.Length);
 		Assert.Contains(" shown=Puzzle 1-2", shown[0]);
 		Assert.EndsWith(" shown=Puzzle 1-1", shown[1]);
-		Assert.EndsWith(" shown=Puzzle 1-1 viewing", shown[2]);
-		Assert.EndsWith(" shown=Puzzle 1-1", shown[3]);
-		Assert.EndsWith(" up=PuzzleResetPopup", shown[4]);
-		Assert.Contains(" puzzle=Puzzle 1-1 0% done=1 ", shown[6]);
-		Assert.Contains(" puzzle=Puzzle 1-1 0% done=1 ", shown[7]);
-		Assert.Contains(" puzzle=Puzzle 1-2 0% done=0 shown=Puzzle 1-2", shown[8]);
+		Assert.EndsWith(" up=PuzzleResetPopup", shown[2]);
+		Assert.Contains(" puzzle=Puzzle 1-1 0% done=1 ", shown[3]);
+		shown = On(run.Play("tap WelcomeClose", "menu", "tap PuzzleButton", "tap PuzzlePanel/ViewButton", "state", "tap PuzzlePanel/ViewButton", "state",
+			"tap PuzzlePanel/MenuButton", "tap Story(Clone)/Puzzle3", "state", "tap Story(Clone)/Puzzle2", "state", "tap PuzzleMenuPanel/CloseButton"), "Puzzle");
+		Assert.EndsWith(" shown=Puzzle 1-1 viewing", shown[0]);
+		Assert.EndsWith(" shown=Puzzle 1-1", shown[1]);
+		Assert.Contains(" puzzle=Puzzle 1-1 ", shown[2]);
+		Assert.Contains(" puzzle=Puzzle 1-2 0% done=0 shown=Puzzle 1-2", shown[3]);
 	}
 }

@@ -27,23 +27,28 @@ public class MenuTests
 		return output.Split('\n').Where(l => l.StartsWith("state:")).ToArray();
 	}
 
+	// The puzzle screen opens once a puzzle piece is found, with its first-visit help.
 	[Fact]
 	public void Panel_buttons_and_the_pop_out_menu_switch_screens_and_pause_the_game()
 	{
-		string[] s = states(play(new HostRun(),
+		string output = play(new HostRun(),
 			"menu", "tap DropArea", "state",
 			"tap PopoutMenuPanel/Achievements", "state", "tap AchievementPanel/Back",
-			"menu", "tap PuzzleButton", "state", "back",
+			"menu", "tap PuzzleButton", "state", "menu", "tap CheatMenu", "tap Add_Puzzle_Piece", "tap CheatMenu",
+			"menu", "tap PuzzleButton", "state", "tap PuzzleHelp(Clone)/Dismiss", "back",
 			"menu", "tap PrizesButton", "state", "back",
 			"press Menu", "release Menu", "tap HelpButton", "state", "tap HelpPanel/Back",
-			"tap DropArea", "state"));
+			"tap DropArea", "state");
+		string[] s = states(output);
 		Assert.Contains("in-play=0", s[0]);
 		Assert.Contains("panel=AchievementPanel", s[1]);
-		Assert.Contains("panel=PuzzlePanel", s[2]);
-		Assert.Contains("panel=PrizesPanel", s[3]);
-		Assert.Contains("panel=HelpPanel", s[4]);
-		Assert.Contains("in-play=1", s[5]);
-		Assert.Contains("panel=MainPanel", s[5]);
+		Assert.Contains("panel=MainPanel", s[2]);
+		Assert.Contains("panel=PuzzlePanel", s[3]);
+		Assert.DoesNotContain("nothing to touch at PuzzleHelp", output);
+		Assert.Contains("panel=PrizesPanel", s[4]);
+		Assert.Contains("panel=HelpPanel", s[5]);
+		Assert.Contains("in-play=1", s[6]);
+		Assert.Contains("panel=MainPanel", s[6]);
 	}
 
 	[Fact]
