@@ -201,20 +201,24 @@ public class ShopTests
 		Assert.Contains("[PlayHaven] ContentRequest more_games", output);
 	}
 
-	// J30: out of balls on a later run, the game asks PlayHaven for an interstitial; with none, the
-	// "oh no" pop-up's buy button opens the shop's in-app store.
+	// J30: out of balls on a later run, the game asks PlayHaven for an interstitial (not on Amazon);
+	// with none, the "oh no" pop-up's buy button opens the shop's in-app store.
 	[Fact]
 	public void Out_of_balls_asks_for_an_interstitial_and_leads_to_the_in_app_store()
 	{
-		HostRun run = new HostRun();
-		run.Play("wait 10", "tap TutorialClose", "pause");
-		System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
-		for (int i = 0; i < 10; i++)
-			lines.AddRange(new[] { "tap DropArea", "bucket 3" });
-		lines.AddRange(new[] { "wait 1", "state", "tap BuyBalls", "tap IAP_balls_50" });
-		string output = run.Play(lines.ToArray());
-		Assert.Contains("[PlayHaven] ContentRequest interstitial_ad: no content", output);
-		Assert.Matches("showing=.*OhNo", output);
-		Assert.Contains("[IAB] purchaseProduct balls_50: failed, not paid", output);
+		foreach (string store in new[] { "google", "amazon" })
+		{
+			HostRun run = new HostRun();
+			run.Env["GAME_STORE"] = store;
+			run.Play("wait 10", "tap TutorialClose", "pause");
+			System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+			for (int i = 0; i < 10; i++)
+				lines.AddRange(new[] { "tap DropArea", "bucket 3" });
+			lines.AddRange(new[] { "wait 1", "state", "tap BuyBalls", "tap IAP_balls_50" });
+			string output = run.Play(lines.ToArray());
+			Assert.Equal(store == "google", output.Contains("[PlayHaven] ContentRequest interstitial_ad: no content"));
+			Assert.Matches("showing=.*OhNo", output);
+			Assert.Contains(store == "google" ? "[IAB] purchaseProduct balls_50: failed" : "[AmazonIAP] initiatePurchaseRequest balls_50: failed", output);
+		}
 	}
 }

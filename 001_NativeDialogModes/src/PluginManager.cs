@@ -127,6 +127,10 @@ public class PluginManager : MonoBehaviour
 		{
 			PlayHavenManager.instance.ContentRequest("interstitial_ad");
 		}
+		else
+		{
+			Invoke("interstitial_not_requested", 0f);
+		}
 	}
 	
 	public void show_interstitial(Action interstitial_successful_callback, Action interstitial_failed_callback, Action interstitial_dismissed_callback)
@@ -212,6 +216,11 @@ public class PluginManager : MonoBehaviour
 		}
 
 		m_more_games_enabled = true;
+	}
+	
+	private void interstitial_not_requested()
+	{
+		interstitial_failed(0, null);
 	}
 	
 	private void interstitial_dismissed(int requestId, PlayHaven.DismissType dismissType)
