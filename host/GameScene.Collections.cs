@@ -4,13 +4,16 @@
 // panels), and the prize-line-complete and puzzle-complete event pop-ups.
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using static SceneBuild;
 
 public static partial class GameScene
 {
 	private const int PUZZLE_PIECES = 4;
-	private static readonly string[] PRIZE_LINES = { "Gems", "Fossils" };
+	// The last line is the Amazon build's own (PrizesScreen adds it on that store).
+	private static readonly string[] PRIZE_LINES = { "Gems", "Fossils", "Shells" };
+	private const int AMAZON_LINE = 2;
 	private static readonly string[] RARITY_NAMES = { "Common", "Normal", "Rare", "VeryRare" };
 	private static readonly string[] RANK_NAMES = { "Novice", "Collector", "Expert" };
 
@@ -105,7 +108,8 @@ public static partial class GameScene
 		set(manager<GamePaplinko>(), new { m_time_between_puzzle_spawns = 60f, m_puzzle_spawn_chance = 50, m_spawns_before_puzzle_piece = 1 });
 	}
 
-	// Two prize lines of one prize per rarity; the second is locked until story 1's puzzles are done.
+	// Prize lines of one prize per rarity; the second is locked until story 1's puzzles are done, the
+	// Amazon line stays locked and out of the spawner's prizes unless the store adds it.
 	private static void build_prize_lines()
 	{
 		CollectionSetManager collection_set_manager = manager<CollectionSetManager>();
@@ -127,7 +131,8 @@ public static partial class GameScene
 					m_collection_effect = s_col_effect,
 					m_delayed_collection_effect = (GameObject)null,
 				});
-				items.Add(item);
+				if (set_id != AMAZON_LINE)
+					items.Add(item);
 				comp<Prize>("Prize" + rarity, line, new { m_rarity = (CollectionSetManager.RarityTypes)rarity, m_name = name, m_item_base = item });
 			}
 			add<CollectionSet>(line, new
@@ -136,7 +141,7 @@ public static partial class GameScene
 				m_identifier = set_id,
 				m_associated_bonus = col_reward(PRIZE_LINES[set_id] + "Trade", 50, 100, 150),
 				m_trade_in_rank_names = RANK_NAMES,
-				m_puzzle_to_check_for_lock = set_id > 0 ? s_puzzle_prefabs[s_puzzle_prefabs.Length - 1] : null,
+				m_puzzle_to_check_for_lock = set_id == 1 ? s_puzzle_prefabs[s_puzzle_prefabs.Length - 1] : null,
 				m_locked_by_default = set_id > 0,
 			});
 		}
@@ -220,12 +225,14 @@ public static partial class GameScene
 
 		GameObject page = prefab("PrizesPage");
 		add<UIListItemContainer>(page);
+		CollectionSet[] lines = manager<CollectionSetManager>().GetComponentsInChildren<CollectionSet>();
 		PrizesScreen prizes_screen = add<PrizesScreen>(prizes_panel, new
 		{
 			m_page_prefab = page.GetComponent<UIListItemContainer>(),
 			m_prize_component_prefab = line_component,
 			m_prize_screen_scroll_list = comp<UIScrollList>("PrizesList", prizes_panel),
-			m_collection_sets = manager<CollectionSetManager>().GetComponentsInChildren<CollectionSet>(),
+			m_collection_sets = lines.Take(AMAZON_LINE).ToArray(),
+			m_amazon_collection_sets = new[] { lines[AMAZON_LINE] },
 			m_prize_trade_in_screen = prize_trade_in,
 			m_prizeline_trade_in_screen = prizeline_trade_in,
 			m_prizeline_trade_in_locked_screen = locked,

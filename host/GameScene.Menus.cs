@@ -60,9 +60,9 @@ public static partial class GameScene
 			nav_button("Back", panel(name), "MainPanel");
 	}
 
-	// The menu button and the menu that slides out of it, with its own panel manager. That manager
-	// wakes first and so becomes UIPanelManager.instance, which EZ GUI's change-panel buttons use
-	// when they name no manager: the scene's buttons that name none get the UI manager.
+	// The menu button and the menu that slides out of it, with its own panel manager. The shop tabs'
+	// manager wakes first and so becomes UIPanelManager.instance, which EZ GUI's change-panel buttons
+	// use when they name no manager: the scene's buttons that name none get the UI manager.
 	private static PopOutMenu build_pop_out_menu(GameObject main, out GameObject menu_panel)
 	{
 		foreach (GameObject g in EngineHost.SceneObjects)

@@ -14,10 +14,9 @@ public static partial class GameScene
 		add<UIBtnChangePanel>(obj("Shop", panel("MainPanel")), new { panelManager = s_ui_manager, panel = "ShopPanel" });
 		add<UIBtnChangePanel>(obj("ShopBackButton", shop_panel), new { panelManager = s_ui_manager, panel = "MainPanel" });
 
-		// The tabs' panel manager wakes when the shop first builds itself, after the UI manager has
-		// become the scene's panel manager (UIPanelManager.instance).
+		// The tabs, with the in-app store whose products the purchase manager reads at the start;
+		// the shop hides them when it builds itself.
 		GameObject tabs = obj("ShopTabs", shop_panel);
-		tabs.active = false;
 		string[] sub_panels = { "Ball_Panel", "Characters_Panel", "Backboards_Panel", "Effects_Panel", "IAP_Panel" };
 		string[] tab_names = { "Tab_01Balls", "Tab_02Characters", "Tab_03Backboards", "Tab_07Effects", "Tab_08IAP" };
 		GameObject[] pages = new GameObject[sub_panels.Length];
@@ -34,14 +33,19 @@ public static partial class GameScene
 		GameObject free = obj("FREEConsumables", pages[0]);
 		add<UIButton>(free, new { scriptWithMethodToInvoke = add<FreeConsumablesButton>(free), methodToInvoke = "show_free_consumables" });
 
-		// Ball characters: the default ball, one for coins, one locked by level, one by a puzzle.
-		int balls = add_balls("RedBall", "GoldBall", "PuzzleBall");
+		// Ball characters: the default ball, one for coins, one locked by level, one by a puzzle; and
+		// one for coins that the Amazon build adds.
+		int balls = add_balls("RedBall", "GoldBall", "PuzzleBall", "SilverBall");
 		Puzzle[] puzzles = (Puzzle[])get(manager<PuzzleManager>(), "m_puzzles");
 		shop_tab(pages[1], "CharacterList",
 			unlockable<ShopItemUnlockable>("DefaultBall", UnlockedShopItem.UnlockTypes.UNLOCK_CONSUMABLE, 0, 0, new { m_product_name = "Classic Ball" }, true),
 			unlockable<ShopItemUnlockable>("RedBall", UnlockedShopItem.UnlockTypes.UNLOCK_CONSUMABLE, 1, balls, new { m_product_name = "Red Ball", m_currency_cost = 20 }),
 			unlockable<ShopItemUnlockable>("GoldBall", UnlockedShopItem.UnlockTypes.UNLOCK_CONSUMABLE, 2, balls + 1, new { m_product_name = "Gold Ball", m_currency_cost = 100, m_level_item_unlocks = 3 }),
 			unlockable<ShopItemPuzzleLock>("PuzzleBall", UnlockedShopItem.UnlockTypes.UNLOCK_CONSUMABLE, 3, balls + 2, new { m_product_name = "Puzzle Ball", m_currency_cost = 50, m_puzzle_to_check_for_lock = puzzles[0] }));
+		set(pages[1].GetComponent<ShopScreenPanel>(), new
+		{
+			m_amazon_shop_panel_items = new[] { unlockable<ShopItemUnlockable>("SilverBall", UnlockedShopItem.UnlockTypes.UNLOCK_CONSUMABLE, 4, balls + 3, new { m_product_name = "Silver Ball", m_currency_cost = 20 }) },
+		});
 
 		// Backboards: none (the default), one for coins, one locked by a prize line, one for bucks.
 		GameObject[] boards = { prefab("NightBackboard"), prefab("PrizeBackboard"), prefab("BucksBackboard") };

@@ -196,17 +196,24 @@ public class MenuTests
 		}
 	}
 
+	// The Amazon build also names its products to the store, and adds a prize line and a ball.
 	[Fact]
 	public void The_store_picks_its_keys_and_objects()
 	{
+		string[] lines = { "menu", "tap MoreGames", "menu", "state", "tap Shop", "tap Tab_02Characters", "tap BuySilverBall(Clone)" };
 		HostRun amazon = new HostRun();
 		amazon.Env["GAME_STORE"] = "amazon";
-		string on_amazon = play(amazon, "menu", "tap MoreGames");
-		string on_google = play(new HostRun(), "menu", "tap MoreGames");
+		string on_amazon = play(amazon, lines);
+		string on_google = play(new HostRun(), lines);
 		Assert.Contains("[Flurry] onStartSession FLURRY_API_KEY_AMAZON", on_amazon);
 		Assert.Contains("nothing to touch at MoreGames", on_amazon);
+		Assert.Contains("[AmazonIAP] initiateItemDataRequest coins_500,bucks_10,balls_50,remove_ads", on_amazon);
+		Assert.Contains(" Shells=0/0/0/0 rank=Novice", on_amazon);
+		Assert.DoesNotContain("nothing to touch at BuySilverBall", on_amazon);
 		Assert.Contains("[Flurry] onStartSession FLURRY_API_KEY_GOOGLE", on_google);
 		Assert.Contains("[PlayHaven] ContentRequest more_games", on_google);
+		Assert.Contains(" Shells=0/0/0/0 locked", on_google);
+		Assert.Contains("nothing to touch at BuySilverBall", on_google);
 	}
 
 	// A time server on this machine: it answers every request with the given time in its Date header.
