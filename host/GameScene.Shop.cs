@@ -131,7 +131,8 @@ public static partial class GameScene
 	}
 
 	// The banner: AdMob's, and the in-house banner (ads that take turns) until an AdMob ad loads;
-	// shown on the main panel, hidden on the others. And the "more games" button.
+	// shown on the main panel of the tall screens (none on the squarer ones, where the board fills
+	// the screen), hidden on the other panels. And the "more games" button.
 	private static void build_ads(GameObject ui)
 	{
 		GameObject banner = obj("InHouseBanner", ui);
@@ -148,7 +149,7 @@ public static partial class GameScene
 		GameObject more_games = obj("ContextButtonMoreGames", panel("MainPanel"));
 		set(s_ui_manager, new
 		{
-			m_main_panel_ad_aspect_ratios = new[] { AspectRatios.GetAspectRatio() },
+			m_main_panel_ad_aspect_ratios = new[] { AspectRatio.AR_480_800, AspectRatio.AR_9_16, AspectRatio.AR_600_1024 },
 			m_panels_to_hide_ads = new[]
 			{
 				GameUIManager.PanelChange.PANEL_SHOP, GameUIManager.PanelChange.PANEL_PRIZE, GameUIManager.PanelChange.PANEL_PUZZLE,

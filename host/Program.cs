@@ -28,6 +28,13 @@ public static class HostProgram
 		EngineHost.Seed(seed);
 		// The device's model, a setting of the device the game runs on.
 		SystemInfo.deviceModel = Environment.GetEnvironmentVariable("GAME_DEVICE_MODEL") ?? SystemInfo.deviceModel;
+		// Its screen's size in pixels, WIDTHxHEIGHT.
+		string[] size = (Environment.GetEnvironmentVariable("GAME_SCREEN_SIZE") ?? "").Split('x');
+		if (size.Length == 2)
+		{
+			Screen.width = int.Parse(size[0]);
+			Screen.height = int.Parse(size[1]);
+		}
 		EngineHost.RegisterScene(LoadingScene.NAME, LoadingScene.build);
 		EngineHost.RegisterScene(GameScene.NAME, GameScene.build);
 		EngineHost.LoadScene(LoadingScene.NAME);

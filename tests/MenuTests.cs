@@ -216,6 +216,17 @@ public class MenuTests
 		Assert.Contains("nothing to touch at BuySilverBall", on_google);
 	}
 
+	[Fact]
+	public void A_squarer_screen_has_no_banner_on_the_main_panel()
+	{
+		HostRun run = new HostRun();
+		run.Env["GAME_SCREEN_SIZE"] = "768x1024";
+		string output = play(run, "wait 1", "tap InHouseAd_PegQuest", "tap InHouseAd_BubbleBay");
+		Assert.DoesNotContain("[AdMob] createBanner", output);
+		Assert.Contains("nothing to touch at InHouseAd_PegQuest", output);
+		Assert.Contains("nothing to touch at InHouseAd_BubbleBay", output);
+	}
+
 	// A time server on this machine: it answers every request with the given time in its Date header.
 	private sealed class TimeServer : IDisposable
 	{

@@ -95,10 +95,11 @@ namespace UnityEngine
 		public TouchPhase phase { get; }
 	}
 
+	// The size is settable by the host.
 	public static class Screen
 	{
-		public static int width { get { return 480; } }
-		public static int height { get { return 800; } }
+		public static int width { get; set; } = 480;
+		public static int height { get; set; } = 800;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 	}
 
