@@ -31,8 +31,8 @@ public static class Commands
 			case "frames": step(w.Length > 1 ? (int)number(w[1]) : 1); break;
 			case "wait": step(Mathf.CeilToInt((w.Length > 1 ? number(w[1]) : 1f) / EngineHost.FrameStep)); break;
 			case "tap":
-				touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true);
-				touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
+				if (touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true))
+					touch(w, POINTER_INFO.INPUT_EVENT.TAP, true);
 				break;
 			case "press": touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true); break;
 			case "drag": touch(w, POINTER_INFO.INPUT_EVENT.DRAG, false); break;
@@ -115,15 +115,16 @@ public static class Commands
 	}
 
 	// A touch on the named control, as EZ GUI's input manager would deliver it: `tap NAME [X Y]`,
-	// `press NAME [X Y]`, `drag NAME DX DY`, `release NAME`. A control that is inactive or on a
-	// panel that is not showing cannot be touched.
-	private static void touch(string[] w, POINTER_INFO.INPUT_EVENT evt, bool at_point)
+	// `press NAME [X Y]`, `drag NAME DX DY`, `release NAME`. A control that is inactive, hidden,
+	// disabled or on a panel that is not showing cannot be touched. False when there was nothing to
+	// touch.
+	private static bool touch(string[] w, POINTER_INFO.INPUT_EVENT evt, bool at_point)
 	{
 		AutoSpriteControlBase control = find_control(w.Length > 1 ? w[1] : "");
-		if (!control)
+		if (!control || !control.controlIsEnabled || control.IsHidden())
 		{
 			Console.WriteLine("nothing to touch at " + (w.Length > 1 ? w[1] : "?"));
-			return;
+			return false;
 		}
 		Vector3 delta = Vector3.zero;
 		if (w.Length > 3)
@@ -158,6 +159,7 @@ public static class Commands
 			Debug.LogException(e);
 		}
 		step(1);
+		return true;
 	}
 
 	// NAME#N is the N-th (from 1) object that NAME names, in scene order (as in a list of like rows).

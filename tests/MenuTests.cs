@@ -155,12 +155,15 @@ public class MenuTests
 		Assert.Contains("showing=StartupTutorial", states(run.Play("state"))[0]);
 	}
 
+	// A shop tab disables itself when chosen: its press is logged, a second tap is refused.
 	[Fact]
 	public void Analytics_events_go_to_flurry_and_counters_to_a_file()
 	{
 		HostRun run = new HostRun();
-		string output = play(run, "menu", "tap PrizesButton", "back", "pause", "resume", "wait 1");
+		string output = play(run, "menu", "tap PrizesButton", "back", "tap Shop", "tap Tab_07Effects", "tap Tab_07Effects", "pause", "resume", "wait 1");
 		Assert.Contains("[Flurry] logEvent UI::PrizeButtonPressed", output);
+		Assert.Single(output.Split('\n'), l => l.Contains("UI::PowerButtonPressed"));
+		Assert.Single(output.Split('\n'), l => l == "nothing to touch at Tab_07Effects");
 		Assert.Contains("[Flurry] logEvent Perf::AverageFramerate", output);
 		Assert.True(File.Exists(Path.Combine(run.DataDir, "AggregateMetrics.dat")));
 	}

@@ -1,6 +1,7 @@
 // Replaces EZ GUI's UIButton and UIActionBtn: a small working replacement written for this project.
 // register_button_pressed_delegate is this project's own addition to EZ GUI's button: the
-// registered delegates hear of every button that triggers.
+// registered delegates hear of every trigger event a button takes, even when its own input delegate
+// then disables it (as a shop tab does when it is chosen).
 using UnityEngine;
 
 public class UIButton : AutoSpriteControlBase
@@ -47,6 +48,16 @@ public class UIButton : AutoSpriteControlBase
 		m_ctrlState = s;
 	}
 
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		bool takes_input = TakesInput();
+		base.OnInput(ref ptr);
+		if (takes_input && ptr.evt == whenToInvoke && s_buttonPressedDelegate != null)
+		{
+			s_buttonPressedDelegate(gameObject);
+		}
+	}
+
 	protected override void OnTrigger()
 	{
 		if (soundOnClick != null)
@@ -54,10 +65,6 @@ public class UIButton : AutoSpriteControlBase
 			soundOnClick.Play();
 		}
 		base.OnTrigger();
-		if (s_buttonPressedDelegate != null)
-		{
-			s_buttonPressedDelegate(gameObject);
-		}
 	}
 }
 
