@@ -1413,9 +1413,9 @@ public class GamePaplinko : GameBase
 		{
 			float delta = m_score_target_val - m_display_score;
 			// The loop ends once rounding the display value toward the target, down when falling
-			// and up when rising, lands exactly on the target.
-			if ( ( Mathf.Sign(delta) < 0f && Mathf.FloorToInt(m_display_score) == m_score_target_val ) ||
-				( Mathf.Sign(delta) > 0f && Mathf.CeilToInt(m_display_score) == m_score_target_val ) )
+			// and up when rising, lands on the target rounded the same way.
+			if ( ( Mathf.Sign(delta) < 0f && Mathf.FloorToInt(m_display_score) == Mathf.FloorToInt(m_score_target_val) ) ||
+				( Mathf.Sign(delta) > 0f && Mathf.CeilToInt(m_display_score) == Mathf.CeilToInt(m_score_target_val) ) )
 			{
 				break;
 			}
