@@ -260,7 +260,8 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_other; } }
 		public Transform transform { get { return m_other.transform; } }
-		public Collider collider { get { return m_other.GetComponent<Collider>(); } }
+		// The collider hit: the object's own, or one on a child (a ball's collider is on a child of its body).
+		public Collider collider { get { return m_other.GetComponentInChildren<Collider>(); } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
 	}
 
