@@ -292,20 +292,61 @@ public static class Commands
 			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none", buckets(),
 			ball ? ball.name : "none", backboard ? backboard.get_current_index() : -1) + timers() + showing());
 		Console.WriteLine(GameScene.collections_state());
+		string said = texts(panel);
+		if (said.Length > 0)
+			Console.WriteLine("texts:" + said);
 	}
 
-	// The screens up over the board: " showing=WelcomeScreen,...".
-	private static string showing()
+	// The screens up over the board, in scene order.
+	private static List<GameObject> screens()
 	{
-		List<string> shown = new List<string>();
+		List<GameObject> shown = new List<GameObject>();
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{
 			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()
 				|| g.GetComponent<DailyBonusManager>() || g.GetComponent<MissionScreen>()
 				|| g.GetComponent<ExitPopup>() || g.GetComponent<OptionsScreen>() || g.GetComponent<HelpTipItem>()))
-				shown.Add(g.name.Replace("(Clone)", ""));
+				shown.Add(g);
 		}
+		return shown;
+	}
+
+	// " showing=WelcomeScreen,...".
+	private static string showing()
+	{
+		List<string> shown = screens().ConvertAll(g => g.name.Replace("(Clone)", ""));
 		return shown.Count > 0 ? " showing=" + string.Join(",", shown) : "";
+	}
+
+	// What the current panel (other than the main one, whose counts the state line gives), the
+	// screens and the event pop-ups up say: " AchievementPanel: Title=\"Level 2\" ...; ...".
+	private static string texts(UIPanelBase panel)
+	{
+		List<GameObject> up = screens();
+		if (panel && panel.name != "MainPanel")
+			up.Insert(0, panel.gameObject);
+		GameUIManager ui = GameUIManager.get_instance();
+		foreach (PopUpManager.EventPopUp row in ui ? (PopUpManager.EventPopUp[])SceneBuild.get(ui, "m_event_pop_ups") : new PopUpManager.EventPopUp[0])
+		{
+			foreach (GameObject g in EngineHost.SceneObjects)
+			{
+				if (g.activeInHierarchy && g.name == row.popup_prefab.name + "(Clone)")
+					up.Add(g);
+			}
+		}
+		List<string> said = new List<string>();
+		foreach (GameObject screen in up)
+		{
+			List<string> lines = new List<string>();
+			foreach (TextMesh text in screen.GetComponentsInChildren<TextMesh>())
+			{
+				if (!string.IsNullOrEmpty(text.text))
+					lines.Add(text.name + "=\"" + text.text.Replace('\n', ' ') + "\"");
+			}
+			if (lines.Count > 0)
+				said.Add(" " + screen.name.Replace("(Clone)", "") + ": " + string.Join(" ", lines));
+		}
+		return string.Join(";", said);
 	}
 
 	// The power-up timers on the HUD, as the player reads them: " timers=Score Lock 00:59,...".

@@ -278,13 +278,20 @@ public static partial class GameScene
 		return new { text_mesh_type = type, text_mesh = comp<TextMesh>(type.ToString(), hud), prefix = prefix };
 	}
 
-	// The screens over the board: welcome back, the first run's tutorial, and "oh no" (out of
-	// balls). Each is up only while it shows.
+	// The screens over the board: welcome back (the balls refilled while away and the refill rates),
+	// the first run's tutorial, and "oh no" (out of balls). Each is up only while it shows.
 	private static void build_screens()
 	{
 		GameObject ui = s_ui_manager.gameObject;
 
 		WelcomeScreen welcome = comp<WelcomeScreen>("WelcomeScreen", ui, new { m_consumable_name = "Ball", m_max_consumables = 10 });
+		set(welcome, new
+		{
+			m_text_consumable_regen_display = comp<TextMesh>("BallCount", welcome.gameObject),
+			m_text_consumable_max_display = comp<TextMesh>("BallLimit", welcome.gameObject),
+			m_text_consumable_regen_rate_offline_display = comp<TextMesh>("OfflineRefill", welcome.gameObject),
+			m_text_consumable_regen_rate_online_display = comp<TextMesh>("OnlineRefill", welcome.gameObject),
+		});
 		button("WelcomeClose", welcome.gameObject, welcome, "dismiss_welcome_screen");
 		welcome.gameObject.SetActive(false);
 

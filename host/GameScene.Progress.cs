@@ -149,54 +149,158 @@ public static partial class GameScene
 		set(s_ui_manager, new { m_star_manager = star });
 	}
 
-	// Achievements for levels and missions; each shows on a page of the achievements panel and pops
-	// up when unlocked.
+	// An achievement of each kind the game counts; each shows on a page of the achievements panel
+	// (three a page: title, description, points and progress) and pops up when unlocked. The top
+	// menu's achievements button, shown after an unlock, goes to the latest one.
 	private static void build_achievements()
 	{
 		GameObject page = prefab("AchievementPage");
 		add<UIListItemContainer>(page);
-		AchievementUIComponent ui = add<AchievementUIComponent>(prefab("AchievementUI"));
+		GameObject row = prefab("AchievementUI");
+		AchievementUIComponent ui = add<AchievementUIComponent>(row, new
+		{
+			m_title_text_mesh = comp<TextMesh>("Title", row),
+			m_description_text_mesh = comp<TextMesh>("Description", row),
+			m_value_text_mesh = comp<TextMesh>("Points", row),
+			m_percent_text_mesh = comp<TextMesh>("Percent", row),
+		});
 		UIScrollList list = comp<UIScrollList>("AchievementList", panel("AchievementPanel"));
 		add<ScrollListArrows>(list.gameObject, new { m_scroll_list = list });
+		// Kinds: 0 level, 1 coins, 2 pegs, 3 prizes, 4 puzzles, 5 score, 6 balls, 7 multiplier, 8 missions.
 		AchievementSystem achievements = comp<AchievementSystem>("Achievements", s_managers, new
 		{
-			m_achievement_descriptions = new object[]
+			m_achievement_descriptions = new[]
 			{
-				new { title_string = "Level 2", pre_unlock_description = "Reach level 2", post_unlock_description = "Reached level 2", achievement_type = 0, page_number = 0 },
-				new { title_string = "Level 5", pre_unlock_description = "Reach level 5", post_unlock_description = "Reached level 5", achievement_type = 0, page_number = 0 },
-				new { title_string = "First Mission", pre_unlock_description = "Complete a mission", post_unlock_description = "Completed a mission", achievement_type = 8, page_number = 1 },
+				achievement("Level 2", "Reach level 2", "Reached level 2", 0, 0),
+				achievement("Level 5", "Reach level 5", "Reached level 5", 0, 0),
+				achievement("First Mission", "Complete a mission", "Completed a mission", 8, 1),
+				achievement("Coin Collector", "Collect 200 coins", "Collected 200 coins", 1, 1),
+				achievement("High Score", "Beat your high score", "Beat the high score", 5, 1),
+				achievement("1000 Points", "Reach a high score of 1000", "Reached a high score of 1000", 5, 2),
+				achievement("Multiplier Record", "Beat your best multiplier", "Beat the best multiplier", 7, 2),
+				achievement("Dropper", "Drop 4 balls", "Dropped 4 balls", 6, 2),
+				achievement("Flinger", "Fling a ball", "Flung a ball", 6, 3),
+				achievement("Player", "Play 5 balls", "Played 5 balls", 6, 3),
+				achievement("Treasure Hunter", "Break a treasure peg", "Broke a treasure peg", 2, 3),
+				achievement("First Prize", "Collect a prize", "Collected a prize", 3, 4),
+				achievement("Prize Trader", "Trade in a prize", "Traded in a prize", 3, 4),
+				achievement("Line Trader", "Trade in a prize line", "Traded in a prize line", 3, 4),
+				achievement("Expert", "Reach the top rank", "Reached the top rank", 3, 5),
+				achievement("Puzzler", "Finish 3 puzzles", "Finished 3 puzzles", 4, 5),
+				achievement("Storyteller", "Finish a story", "Finished a story", 4, 5),
 			},
-			m_achievement_ui_prefab_hookups = new object[] { new { achievement_type = 0, achievement_ui_prefab = ui }, new { achievement_type = 8, achievement_ui_prefab = ui } },
+			m_achievement_ui_prefab_hookups = Enumerable.Range(0, 9).Select(type => new { achievement_type = type, achievement_ui_prefab = ui }).ToArray(),
 			m_page_prefab = page.GetComponent<UIListItemContainer>(),
 			m_achievement_scroll_list = list,
+			m_achievement_text_mesh = comp<TextMesh>("TotalPoints", panel("AchievementPanel")),
 		});
-		set(manager<GamePaplinko>(), new { m_achievement_manager = achievements });
-		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Achievement_Unlock, popup_prefab = popup<UIButton>("AchievementPopUp", "Title") });
+		set(manager<GamePaplinko>(), new
+		{
+			m_achievement_manager = achievements,
+			m_high_score_achievements = unlocks("High Score", 1),
+			m_high_score_point_value_achievements = unlocks("1000 Points", 1000),
+			m_high_multiplier_achievements = unlocks("Multiplier Record", 1),
+		});
+		set(manager<Player>(), new { m_coin_achievements = unlocks("Coin Collector", 200) });
+		set(manager<PaplinkoManager>(), new
+		{
+			m_ball_dropped_achievements = unlocks("Dropper", 4),
+			m_ball_flung_achievements = unlocks("Flinger", 1),
+			m_total_balls_played_achievements = unlocks("Player", 5),
+		});
+		set(manager<PeggleManager>(), new { m_peggle_achievements = new[] { new { achievement_description = unlocks("Treasure Hunter", 1), peggle_type = PeggleManager.SpecialPeggleTypes.TREASURE } } });
+		set(manager<CollectionSetManager>(), new
+		{
+			m_prizes_collected_achievements = unlocks("First Prize", 1),
+			m_prizes_traded_achievements = unlocks("Prize Trader", 1),
+			m_prizelines_traded_achievements = unlocks("Line Trader", 1),
+			m_collection_tier_maxed_achievements = unlocks("Expert", 1),
+		});
+		set(manager<PuzzleManager>(), new
+		{
+			m_puzzle_completion_achievements = unlocks("Puzzler", 3),
+			m_puzzle_stories_completed_achievements = unlocks("Storyteller", 1),
+		});
+		set(s_ui_manager, new
+		{
+			m_top_menu_achievement_button = comp<UIButton>("ContextButtonAchievements", panel("MainPanel"), new { scriptWithMethodToInvoke = achievements, methodToInvoke = "go_to_latest_achievement_and_open_panel_prefab" }),
+		});
+		GameObject high_score = popup<UIButton>("HighScorePopUp", "Title");
+		high_score.transform.Find("Title").GetComponent<TextMesh>().text = "New high score!";
+		add_event_pop_ups(
+			new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Achievement_Unlock, popup_prefab = popup<UIButton>("AchievementPopUp", "Title") },
+			new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.High_Score, popup_prefab = high_score });
 	}
 
-	// Missions by turn: a wall-bounce gimmick, coins, then pegs; the mission screen shows them.
+	private static object achievement(string title, string to_do, string done, int type, int page)
+	{
+		return new { title_string = title, pre_unlock_description = to_do, post_unlock_description = done, achievement_type = type, page_number = page };
+	}
+
+	// The achievement a counter unlocks at the amount.
+	private static object unlocks(string title, int amount)
+	{
+		return new { achievements = new[] { new { title_string = title, amount = amount } } };
+	}
+
+	// Missions by turn: each mission type, and between them the gimmicks in turn (wall bounces, the
+	// mission peg, special pegs with one ball, balls bouncing off each other, drops); the
+	// mission screen shows them, with what is done of the current one and how many of each type
+	// are done.
 	private static void build_missions()
 	{
 		MissionSystemPaplinko missions = manager<MissionSystemPaplinko>();
+		MissionSystemBase.MissionTypes gimmick = MissionSystemBase.MissionTypes.Gimmick;
 		set(missions, new
 		{
-			m_mission_loop = new[] { MissionSystemBase.MissionTypes.Gimmick, MissionSystemBase.MissionTypes.Coin, MissionSystemBase.MissionTypes.Peg },
-			m_mission_descriptions = new object[]
+			m_mission_loop = new[]
 			{
-				new { mission_type = MissionSystemBase.MissionTypes.Coin, mission_description = "Collect \\total coin(s)", start_completion_amount = 10f, increment_completion_amount = 10f, maximum_completion_amount = 100f, reset_completion_amount = 50f },
-				new { mission_type = MissionSystemBase.MissionTypes.Peg, mission_description = "Hit \\total peg(s)", start_completion_amount = 5f, increment_completion_amount = 5f, maximum_completion_amount = 50f, reset_completion_amount = 25f },
+				gimmick, MissionSystemBase.MissionTypes.Coin, MissionSystemBase.MissionTypes.Peg, MissionSystemBase.MissionTypes.Multiplier,
+				MissionSystemBase.MissionTypes.Score, gimmick, gimmick, MissionSystemBase.MissionTypes.Ball_Score, MissionSystemBase.MissionTypes.Ball_Hit,
+				MissionSystemBase.MissionTypes.Prize, MissionSystemBase.MissionTypes.Point, gimmick, gimmick,
+			},
+			m_mission_descriptions = new[]
+			{
+				mission(MissionSystemBase.MissionTypes.Ball_Score, "Score \\total with one ball", 500f, 500f),
+				mission(MissionSystemBase.MissionTypes.Ball_Hit, "Hit \\total pegs with one ball", 3f, 1f),
+				mission(MissionSystemBase.MissionTypes.Coin, "Collect \\total coin(s)", 5f, 5f),
+				mission(MissionSystemBase.MissionTypes.Multiplier, "Reach a x\\total multiplier", 3f, 1f),
+				mission(MissionSystemBase.MissionTypes.Peg, "Hit \\total peg(s)", 5f, 5f),
+				mission(MissionSystemBase.MissionTypes.Prize, "Collect \\total prize(s)", 1f, 1f),
+				mission(MissionSystemBase.MissionTypes.Point, "Score \\total points", 1000f, 1000f),
+				mission(MissionSystemBase.MissionTypes.Score, "Reach a score of \\total", 2000f, 2000f),
 			},
 			m_missions_before_skip = 1,
 			m_mission_points_per_paplinko_bucks = 2,
-			m_gimmick_missions = new { m_gimmick_mission_list = new[] { add<MissionHitWall>(obj("HitWallMission", missions.gameObject), new { m_gimmick_mission_id = 0, m_mission_description = "Bounce off the walls \\total times", m_completion_amount = 3 }) } },
-			m_mission_achievements = new { achievements = new object[] { new { title_string = "First Mission", amount = 1 } } },
+			m_gimmick_missions = new
+			{
+				m_gimmick_mission_list = new MissionGimmickBase[]
+				{
+					gimmick_mission<MissionHitWall>("HitWallMission", 0, "Bounce off the walls \\total times", 3),
+					// The mission peg takes a peg's place; the mission's target is its hits (two).
+					set(gimmick_mission<MissionDestroySpecificPeg>("MissionPegMission", 1, "Break the mission peg", 1),
+						new { m_mission_peg_prefab = special_peg<PeggleSpecialMission>("MissionPeg", 1, new { m_hits_to_disappear = 2 }) }),
+					gimmick_mission<MissionSpecialPegWithOneBall>("SpecialPegMission", 2, "Hit \\total special pegs with one ball", 2),
+					gimmick_mission<MissionBallBounce>("BallBounceMission", 3, "Bounce balls off each other \\total times", 2),
+					gimmick_mission<MissionDropBalls>("DropBallsMission", 4, "Drop \\total balls", 3),
+				},
+			},
+			m_mission_achievements = unlocks("First Mission", 1),
 		});
 
 		// The screen is up only while open; the main panel's mission button opens it.
 		GameObject screen = obj("MissionScreen", s_ui_manager.gameObject);
 		MissionScreen mission_screen = add<MissionScreen>(screen);
+		MissionSystemBase.MissionTypes[] types = System.Enum.GetValues(typeof(MissionSystemBase.MissionTypes)).Cast<MissionSystemBase.MissionTypes>()
+			.Where(type => type < MissionSystemBase.MissionTypes.NON_GIMMICK_SIZE || type == gimmick).ToArray();
 		set(mission_screen, new
 		{
+			m_mission_description_text_mesh = comp<TextMesh>("Description", screen),
+			m_progress_text_mesh = comp<TextMesh>("Progress", screen),
+			m_paplinko_bucks_text_mesh = comp<TextMesh>("Bucks", screen),
+			m_mission_point_progress_text_mesh = comp<TextMesh>("PointsToBuck", screen),
+			m_total_missions_text_mesh = comp<TextMesh>("Completed", screen),
+			m_times_missions_completed_text_meshes = types.Select(type => new { mission_text_mesh = comp<TextMesh>(type + "Done", screen), mission_type = type }).ToArray(),
 			m_skip_button = add<UIButton>(obj("SkipMissionButton", screen)),
 			m_mission_button = add<UIButton>(obj("MissionButton", panel("MainPanel")), new { scriptWithMethodToInvoke = mission_screen, methodToInvoke = "open_mission_screen" }).gameObject,
 		});
@@ -204,6 +308,20 @@ public static partial class GameScene
 		screen.SetActive(false);
 		set(s_ui_manager, new { m_mission_screen = mission_screen });
 		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Mission_Completed, popup_prefab = popup<UIButton>("MissionPopUp") });
+	}
+
+	// A mission type's text and its target: the first, and the step each completion adds (ten
+	// targets, then from the fifth again).
+	private static object mission(MissionSystemBase.MissionTypes type, string text, float start, float step)
+	{
+		return new { mission_type = type, mission_description = text, start_completion_amount = start, increment_completion_amount = step, maximum_completion_amount = start + 9 * step, reset_completion_amount = start + 4 * step };
+	}
+
+	// A gimmick mission on its own object under the mission system: its id (the key of its saved
+	// progress), text and target.
+	private static MissionGimmickBase gimmick_mission<T>(string name, int id, string text, int amount) where T : MissionGimmickBase
+	{
+		return comp<T>(name, manager<MissionSystemPaplinko>().gameObject, new { m_gimmick_mission_id = id, m_mission_description = text, m_completion_amount = amount });
 	}
 
 	// The daily bonus: a reward for each day in a row, then a loop; the screen (up only while it

@@ -82,16 +82,20 @@ public class PlayTests
 	}
 
 	// After the scripted items comes a slime (a green one while the multiplier is 1); it halves the
-	// score, and the ball that lands on it scores nothing.
+	// score (425 to 212.5), and the ball that lands on it scores nothing. The score shown still counts
+	// up to the next high score, and then the high-score pop-up comes.
 	[Fact]
-	public void A_slime_cuts_the_score()
+	public void A_slime_halves_the_score_and_the_next_high_score_pops_up()
 	{
-		string[] states = States(Play(new HostRun(), "wait 81", "state", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket Coin10",
-			"state", "tap DropArea", "hit Peg", "bucket GreenSlime", "state"));
+		string output = Play(new HostRun(), "wait 81", "state", "tap DropArea", "hit Peg", "hit Peg", "bucket Coin10", "state",
+			"tap DropArea", "hit Peg", "bucket GreenSlime", "state", "tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 8", "state");
+		string[] states = States(output);
 		Assert.Contains("GreenSlime", states[0]);
-		Assert.Contains("score=600 high=600", states[1]);
-		Assert.Contains("score=300 high=600", states[2]);
+		Assert.Contains("score=425 high=425", states[1]);
+		Assert.Contains("score=212 high=425", states[2]);
 		Assert.DoesNotContain("GreenSlime", states[2]);
+		Assert.Contains("score=837 high=837", states[3]);
+		Assert.Contains("texts: HighScorePopUp: Title=\"New high score!\"", output);
 	}
 
 	// Level 2 (from the XP orb) brings the shield peg; a ball it shields melts the slime it lands on

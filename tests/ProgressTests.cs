@@ -113,20 +113,42 @@ public class ProgressTests
 		"wait 1", "tap CloseMissionButton", "state",
 	};
 
-	// J17: at level 5 the missions start; the first completes, pops up, opens the mission screen,
-	// and the next one is skipped (the skip button shows only after a completion).
+	// J17: at level 5 the missions start and come in turn, each type and gimmick once, the mission
+	// screen showing the current one: walls, a treasure peg's coins, pegs, the multiplier, the score,
+	// the mission peg, two special pegs with one ball, a ball's score, a ball's pegs, a prize,
+	// points, balls bouncing off each other, drops. The first one's pop-up opens the screen, as does
+	// every second completion (a buck); the skip button, hidden until a completion, skips the walls
+	// when they come round again.
 	[Fact]
-	public void Missions_start_at_their_level_complete_and_can_be_skipped()
+	public void Missions_of_each_type_and_gimmick_come_in_turn_complete_and_can_be_skipped()
 	{
-		string output = day_three().Play(s_missions_started.Concat(s_first_mission).ToArray());
-		string[] states = lines(output, "state:");
+		string[] play =
+		{
+			"tap DropArea", "wall", "wall", "wall", "wait 4", "tap MissionPopUp(Clone)/Button", "state", "tap CloseMissionButton",
+			"hit TreasurePeg", "wait 1", "state", "tap CloseMissionButton",
+			"hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wait 1", "hit Peg", "hit Peg", "hit Peg", "wait 1", "state", "tap CloseMissionButton",
+			"bucket 3", "tap DropArea", "hit MissionPeg", "hit MissionPeg", "wait 1", "state", "tap CloseMissionButton", "bucket 3",
+			"tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 1", "state", "tap CloseMissionButton",
+			"tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket 3", "tap DropArea", "bucket GemsCommon", "wait 1", "state", "tap CloseMissionButton",
+			"tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 1", "tap DropArea", "tap DropArea", "hit Ball", "hit Ball", "wait 1", "state",
+			"tap CloseMissionButton", "bucket 3", "bucket 3", "tap DropArea", "tap DropArea", "tap DropArea", "wait 1",
+			"tap MissionButton", "tap SkipMissionButton", "wait 1", "state",
+		};
+		string output = day_three().Play(s_missions_started.Concat(play).ToArray());
+		Assert.DoesNotContain("[Exception]", output);
 		Assert.Contains("HelperStar::MissionButtonPoint", output);
-		Assert.Contains("showing=MissionScreen", states[0]);
-		Assert.Contains("Mission::MissionCompleted {MissionType=Gimmick}", output);
-		Assert.Contains("showing=MissionScreen", states[1]);
+		string[] done = lines(output, "[Log] [Flurry] logEvent Mission::MissionCompleted").Select(l => l.Split('=')[1].TrimEnd('}')).ToArray();
+		Assert.Equal(new[] { "Gimmick", "Coin", "Peg", "Multiplier", "Score", "Gimmick", "Gimmick", "Ball_Score", "Ball_Hit", "Prize", "Point", "Gimmick", "Gimmick" }, done);
+		string[] shown = lines(output, "texts: MissionScreen: ");
+		string[] missions =
+		{
+			"Bounce off the walls 3 times", "Collect 5 coins", "Hit 5 pegs", "Reach a score of 2000", "Hit 2 special pegs with one ball",
+			"Hit 3 pegs with one ball", "Score 1000 points", "Drop 3 balls", "Collect 10 coins",
+		};
+		Assert.Equal(missions, shown.Select(l => l.Split('"')[1]).ToArray());
+		Assert.Contains("Completed=\"13\" Ball_ScoreDone=\"1\" Ball_HitDone=\"1\" CoinDone=\"1\" MultiplierDone=\"1\" PegDone=\"1\" PrizeDone=\"1\" PointDone=\"1\" ScoreDone=\"1\" GimmickDone=\"5\"", shown.Last());
+		Assert.Single(lines(output, "[Log] [Flurry] logEvent Mission::MissionSkipped {MissionType=Gimmick}"));
 		Assert.Single(lines(output, "[Log] [Flurry] logEvent Mission::MissionSkipped"));
-		Assert.Contains("Mission::MissionSkipped {MissionType=Coin}", output);
-		Assert.DoesNotContain("showing=", states[2]);
 	}
 
 	// Below their start level (5 in this group) missions do not run: the walls count for nothing.
@@ -151,16 +173,32 @@ public class ProgressTests
 		Assert.Contains("showing=MissionScreen", lines(output, "state:")[0]);
 	}
 
-	// J18: reaching levels 2 and 5 unlocks their achievements; the first pop-up's button opens the
-	// achievements panel. The unlocks are saved, so the next run does not unlock them again.
+	// J18: each kind of achievement unlocks as play counts it: levels, a mission, coins, the high
+	// score and its value, the multiplier, drops, a fling, balls played, a treasure peg, a prize
+	// collected and traded, prize lines traded up to the top rank and a story's puzzles finished
+	// (from the cheat menu). The first pop-up's button opens the achievements panel, which shows
+	// each one's progress; the top menu's achievements button, up after the pop-ups, goes back to it
+	// with all unlocked. The unlocks are saved, so the next run does not unlock them again.
 	[Fact]
-	public void Achievements_unlock_pop_up_and_stay_unlocked()
+	public void Achievements_of_each_kind_unlock_pop_up_and_stay_unlocked()
 	{
 		HostRun run = day_three();
-		string output = run.Play("tap WelcomeClose", "tap AchievementPopUp(Clone)/Button", "state", "wait 1");
+		string output = run.Play("tap WelcomeClose", "tap AchievementPopUp(Clone)/Button", "state", "back", "wait 30",
+			"press DropArea 0 7", "drag DropArea 1 1", "drag DropArea 1 1", "release DropArea", "frames 30", "hit TreasurePeg",
+			"hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wall", "wall", "wall", "bucket GemsCommon",
+			"tap DropArea", "tap DropArea", "tap DropArea", "tap DropArea",
+			"menu", "tap PrizesButton", "tap Slot0", "tap PrizeTradeIn/TradeInButton", "tap PrizeTradeInConfirm/YesButton", "tap PrizesPanel/CloseButton",
+			"tap CheatMenu", "tap Trade_In_Prizeline_1", "tap Trade_In_Prizeline_1", "tap Trade_In_Prizeline_1",
+			"tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap CheatMenu", "tap ContextButtonAchievements", "state");
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 2, Level=1}", output);
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 5, Level=4}", output);
-		Assert.Contains("panel=AchievementPanel", lines(output, "state:")[0]);
+		string[] panel = lines(output, "texts: AchievementPanel: ");
+		Assert.Contains("Title=\"Level 2\" Description=\"Reached level 2\" Points=\"5\"", panel[0]);
+		Assert.Contains("Title=\"Coin Collector\" Description=\"Collect 200 coins\" Points=\"5\" Percent=\"52%\"", panel[0]);
+		Assert.Contains("TotalPoints=\"10\"", panel[0]);
+		Assert.Contains("panel=AchievementPanel", lines(output, "state:")[1]);
+		Assert.Contains("Title=\"Storyteller\" Description=\"Finished a story\"", panel[1]);
+		Assert.Contains("TotalPoints=\"85\"", panel[1]);
 		string again = run.Play("wait 1", "state");
 		Assert.Contains("level=6 ", again);
 		Assert.DoesNotContain("Achievement::Unlocked", again);
