@@ -220,12 +220,12 @@ public static class Commands
 		return null;
 	}
 
-	// The newest ball's contact with a peg or a wall, as the physics engine reports it: it touches
-	// on one frame and leaves on the next.
+	// The newest ball's contact with a peg, a wall or a stopper, as the physics engine reports it: it
+	// touches on one frame and leaves on the next. Only an object with a collider is touched.
 	private static void contact(GameObject other, string line)
 	{
 		PaplinkoBallBase ball = newest_ball();
-		if (!ball || !other || !other.activeInHierarchy)
+		if (!ball || !other || !other.activeInHierarchy || !other.GetComponent<Collider>())
 		{
 			Console.WriteLine(ball ? "nothing to hit: " + line : "no ball in play");
 			return;
@@ -237,8 +237,8 @@ public static class Commands
 		step(1);
 	}
 
-	// The newest ball falls into bucket N (from 0), or into the bucket holding the named item, and
-	// rests there until the game collects it.
+	// The newest ball falls into bucket N (from 0, left to right), or into the bucket holding the
+	// named item, and rests there until the game collects it. A stopper over the bucket keeps it out.
 	private static void bucket(string which)
 	{
 		PaplinkoBallBase ball = newest_ball();
@@ -254,6 +254,11 @@ public static class Commands
 		if (!ball || !trigger)
 		{
 			Console.WriteLine(ball ? "no bucket " + which : "no ball in play");
+			return;
+		}
+		if (target.GetComponentInChildren<Stopper>())
+		{
+			Console.WriteLine("a stopper covers " + target.name);
 			return;
 		}
 		EngineHost.SendTrigger(ball.gameObject, trigger, "OnTriggerEnter");
@@ -290,7 +295,7 @@ public static class Commands
 			game.get_current_score(), game.get_high_score(), game.get_current_score_multiplier(),
 			player.get_current_bonus_currency(), player.get_current_premium_currency(),
 			player.get_current_xp(), player.get_current_level(), panel ? panel.name : "none", buckets(),
-			ball ? ball.name : "none", backboard ? backboard.get_current_index() : -1) + timers() + showing());
+			ball ? ball.name : "none", backboard ? backboard.get_current_index() : -1) + power_ups() + timers() + showing());
 		Console.WriteLine(GameScene.collections_state());
 	}
 
@@ -308,6 +313,32 @@ public static class Commands
 		return shown.Count > 0 ? " showing=" + string.Join(",", shown) : "";
 	}
 
+	// The power-ups at work (" power-ups=Shield,Rapid Fire") and what the newest ball in play carries
+	// (" newest-ball=Shield,kinematic": its shields, and kinematic when physics does not move it).
+	private static string power_ups()
+	{
+		List<string> active = new List<string>();
+		foreach (GameObject g in EngineHost.SceneObjects)
+		{
+			BonusItem bonus = g.GetComponent<BonusItem>();
+			if (bonus && (bool)SceneBuild.get(bonus, "m_bonus_active"))
+				active.Add(bonus.get_name());
+		}
+		List<string> marks = new List<string>();
+		PaplinkoBallBase ball = newest_ball();
+		if (ball)
+		{
+			foreach (Transform child in ball.transform)
+			{
+				if (child.name.Contains("Shield"))
+					marks.Add(child.name.Replace("(Clone)", ""));
+			}
+			if (ball.rigidbody.isKinematic)
+				marks.Add("kinematic");
+		}
+		return (active.Count > 0 ? " power-ups=" + string.Join(",", active) : "") + (marks.Count > 0 ? " newest-ball=" + string.Join(",", marks) : "");
+	}
+
 	// The power-up timers on the HUD, as the player reads them: " timers=Score Lock 00:59,...".
 	private static string timers()
 	{
@@ -321,7 +352,8 @@ public static class Commands
 		return shown.Count > 0 ? " timers=" + string.Join(",", shown) : "";
 	}
 
-	// What each bucket holds, from bucket 0: the item's name, or "-" for an empty bucket.
+	// What each bucket holds, from bucket 0: the item's name, or "-" for an empty bucket; "+Stopper"
+	// when a stopper covers it.
 	private static string buckets()
 	{
 		SpawnerPaplinko spawner = SpawnerPaplinko.get_instance_paplinko();
@@ -329,7 +361,7 @@ public static class Commands
 		for (int i = 0; spawner && i < spawner.get_max_number_of_spawns(); i++)
 		{
 			ItemBase item = spawner.get_bucket(i).get_item();
-			items.Add(item ? item.name.Replace("(Clone)", "") : "-");
+			items.Add((item ? item.name.Replace("(Clone)", "") : "-") + (spawner.get_bucket(i).GetComponentInChildren<Stopper>() ? "+Stopper" : ""));
 		}
 		return string.Join(",", items);
 	}

@@ -4,10 +4,19 @@ using static SceneBuild;
 
 public static partial class GameScene
 {
-	private const int BUCKETS = 6;
+	// Five buckets: the helper star walks five bucket places (StarManager.Destinations BUCKET1 to
+	// BUCKET5), the mystery box maps its bucket's number (1 to 5, from the name) onto them, and the
+	// cheat menu collects from buckets 0 to 4.
+	private const int BUCKETS = 5;
 
 	// One effect prefab for every one-shot effect the core plays (taps, broken pegs, collections).
 	private static GameObject s_sparkle;
+
+	// The blocker a stopper power-up puts over a slime's bucket (the cheat menu's too).
+	private static GameObject s_stopper;
+
+	// The shield a shield peg or power-up puts on a ball.
+	private static GameObject s_shield;
 
 	private static void build_core()
 	{
@@ -47,14 +56,15 @@ public static partial class GameScene
 			m_score_font_color = PopUpManager.FontColors.WHITE,
 		});
 
-		// Five rows of six spots; every other spot holds a peg from the start, the rest are where
-		// broken pegs come back and special pegs appear. A spot just left stays empty for a while:
-		// eight of them, enough for the five special pegs and a second portal.
-		object[] spots = new object[30];
+		// Six rows of six spots; every other spot of the top five rows holds a peg from the start, the
+		// rest are where broken pegs come back and special pegs appear. A spot just left stays empty
+		// for a while: fourteen of them, enough for a peg explosion's special pegs (with those that
+		// come back meanwhile) and a second portal.
+		object[] spots = new object[36];
 		for (int i = 0; i < spots.Length; i++)
-			spots[i] = new { default_peggle = i % 2 == 0, local_position = new Vector3(-5f + 2f * (i % 6), 4f - 2f * (i / 6), 0f) };
+			spots[i] = new { default_peggle = i % 2 == 0 && i < 30, local_position = new Vector3(-5f + 2f * (i % 6), 4f - 2f * (i / 6), 0f) };
 		GameObject board = obj("Board");
-		PeggleBoard peggle_board = add<PeggleBoard>(board, new { m_peggle_descriptions = spots, m_do_not_spawn_buffer_size = 8 });
+		PeggleBoard peggle_board = add<PeggleBoard>(board, new { m_peggle_descriptions = spots, m_do_not_spawn_buffer_size = 14 });
 		foreach (float x in new[] { -7f, 7f })
 		{
 			GameObject wall = obj("Wall", board);
@@ -63,8 +73,8 @@ public static partial class GameScene
 			add<Collider>(wall);
 		}
 
-		GameObject shield = prefab("Shield");
-		add<MeshRenderer>(shield);
+		s_shield = prefab("Shield");
+		add<MeshRenderer>(s_shield);
 		set(manager<PeggleManager>(), new
 		{
 			m_default_peggle_board = peggle_board,
@@ -75,7 +85,7 @@ public static partial class GameScene
 			{
 				special(special_peg<PeggleSpecialTreasure>("TreasurePeg", 1, new { m_currency_to_give = 5, m_help_item_type = HelpTipManager.HelpItemTypes.TREASURE_PEG }), PeggleManager.SpecialPeggleTypes.TREASURE),
 				special(special_peg<PeggleSpecialBase>("MultiplierPeg", 1, new { m_multiplier_addition = 1f, m_help_item_type = HelpTipManager.HelpItemTypes.MULTIPLIER_PEG }), PeggleManager.SpecialPeggleTypes.MULTIPLIER),
-				special(special_peg<PeggleSpecialShield>("ShieldPeg", 2, new { m_shield_prefab = shield, m_destroy_slime = true }), PeggleManager.SpecialPeggleTypes.SHIELD),
+				special(special_peg<PeggleSpecialShield>("ShieldPeg", 2, new { m_shield_prefab = s_shield, m_destroy_slime = true }), PeggleManager.SpecialPeggleTypes.SHIELD),
 				special(special_peg<PeggleSpecialChop>("ChopPeg", 2, new { m_help_item_type = HelpTipManager.HelpItemTypes.CHOP_PEG }), PeggleManager.SpecialPeggleTypes.CHOP),
 				special(special_peg<PeggleSpecialBomb>("BombPeg", 2, new { m_square_hit_radius = 9f, m_help_item_type = HelpTipManager.HelpItemTypes.BOMB_PEG }), PeggleManager.SpecialPeggleTypes.BOMB),
 				special(special_peg<PeggleSpecialSlime>("SlimePeg", 3, null), PeggleManager.SpecialPeggleTypes.SPONGE),
@@ -163,9 +173,10 @@ public static partial class GameScene
 		Bucket[] spots = new Bucket[BUCKETS];
 		for (int i = 0; i < BUCKETS; i++)
 		{
-			GameObject bucket = obj("Bucket" + i, buckets);
+			// Named from 1, as the mystery box reads them ("Bucket" and the number).
+			GameObject bucket = obj("Bucket" + (i + 1), buckets);
 			bucket.tag = "Bucket";
-			bucket.transform.position = new Vector3(-5f + 2f * i, -7f, 0f);
+			bucket.transform.position = new Vector3(-4f + 2f * i, -7f, 0f);
 			add<Collider>(bucket).isTrigger = true;
 			spots[i] = add<Bucket>(bucket);
 		}
@@ -178,7 +189,7 @@ public static partial class GameScene
 		});
 	}
 
-	// The items that appear in the buckets: coins, XP, power-ups and the two slimes (misses).
+	// The items that appear in the buckets: coins, XP, the power-ups and the two slimes (misses).
 	private static void build_items()
 	{
 		ItemPaplinko coin10 = item("Coin10", ItemBase.ItemType.ITEM_CURRENCY, 10, 60, PopUpDescriptions.DestinationLocations.CURRENCY);
@@ -200,10 +211,52 @@ public static partial class GameScene
 		ItemPaplinko green_slime = miss("GreenSlime", 4, BonusItemMiss.MissType.RESET_SCORE);
 		ItemPaplinko purple_slime = miss("PurpleSlime", 5, BonusItemMiss.MissType.RESET_MULTIPLIER);
 
+		ItemPaplinko multiplier_bonus = item("MultiplierBonus", ItemBase.ItemType.ITEM_BONUS, 3, 30, PopUpDescriptions.DestinationLocations.MULTIPLIER);
+		add<BonusItemMultiplierBonus>(multiplier_bonus.gameObject, new { m_name = "Multiplier Bonus" });
+		ItemPaplinko bonus_bonus = item("BonusBonus", ItemBase.ItemType.ITEM_BONUS, 11, 30, PopUpDescriptions.DestinationLocations.MULTIPLIER);
+		add<BonusItemBonusBonus>(bonus_bonus.gameObject, new { m_name = "Bonus Bonus" });
+		ItemPaplinko homing = item("HomingBall", ItemBase.ItemType.ITEM_BONUS, 15, 30, PopUpDescriptions.DestinationLocations.NONE);
+		add<BonusItemHomingBall>(homing.gameObject, new { m_name = "Homing Ball" });
+
+		// The mystery box opens into one of these (its first one into the ball spill); the next item
+		// power-up brings a box.
+		ItemPaplinko random_box = item("RandomBox", ItemBase.ItemType.ITEM_BONUS, 8, 30, PopUpDescriptions.DestinationLocations.NONE);
+		set(random_box, new { m_destruction_behavior = ItemBase.DestroyBehavior.DO_NOTHING });
+		add<PackedSprite>(random_box.gameObject);
+		add<BonusItemRandom>(random_box.gameObject, new
+		{
+			m_name = "Mystery Box",
+			m_possible_bonuses = new object[]
+			{
+				new { m_bonus = ball_spill, m_percent_chance = 40 },
+				new { m_bonus = coin50, m_percent_chance = 30 },
+				new { m_bonus = xp, m_percent_chance = 30 },
+			},
+		});
+		ItemPaplinko random_box_next = item("NextMysteryBox", ItemBase.ItemType.ITEM_BONUS, 19, 30, PopUpDescriptions.DestinationLocations.NONE);
+		add<BonusItemSpawnUniqueItemNext>(random_box_next.gameObject, new { m_name = "Mystery Box Next", m_unique_item_prefab = random_box });
+
+		s_stopper = prefab("Stopper");
+		add<Collider>(s_stopper);
+		add<Stopper>(s_stopper);
 		set(manager<SpawnerPaplinko>(), new
 		{
 			m_currency_normal = new[] { coin10, coin25, coin50 },
-			m_special_items = new[] { xp, score_lock, ball_spill, green_slime, purple_slime },
+			m_special_items = new[]
+			{
+				xp, score_lock, ball_spill, green_slime, purple_slime, multiplier_bonus, bonus_bonus, homing, random_box, random_box_next,
+				lasting<BonusItemPointBoost>("PointBoost", 6, new { m_name = "Point Boost", m_point_boost_duration = 30f, m_destroy_if_active = true }),
+				lasting<BonusItemPegExplosion>("PegExplosion", 7, new { m_name = "Peg Explosion", m_destroy_if_active = true }),
+				lasting<BonusItemStopper>("StopperBonus", 9, new { m_name = "Stopper", m_stopper_prefab = s_stopper }),
+				lasting<BonusItemAntiGrav>("AntiGrav", 10, new { m_name = "Anti Gravity" }),
+				lasting<BonusItemFirePower>("FirePower", 12, new { m_name = "Fire Power", m_shield_prefab = power_up("FireShield"), m_destroy_if_active = true }),
+				lasting<BonusItemGreenSlimeReduction>("GreenSlimeReduction", 13, new { m_name = "Green Slime Reduction" }),
+				lasting<BonusItemPurpleSlimeReduction>("PurpleSlimeReduction", 14, new { m_name = "Purple Slime Reduction" }),
+				lasting<BonusItemMultiplierLock>("MultiplierLock", 16, new { m_name = "Multiplier Lock" }),
+				lasting<BonusItemRapidFire>("RapidFire", 17, new { m_name = "Rapid Fire" }),
+				lasting<BonusItemShield>("ShieldBonus", 18, new { m_name = "Shield", m_shield_prefab = s_shield }),
+				lasting<BonusItemTimedBonus>("TimedBonus", 20, new { m_name = "Timed Bonus", m_duration = 30f, m_destroy_if_active = true }),
+			},
 		});
 		set(manager<GamePaplinko>(), new
 		{
@@ -230,6 +283,15 @@ public static partial class GameScene
 		});
 	}
 
+	// A power-up whose effect lasts: it stays in its bucket, hidden, while the effect runs.
+	private static ItemPaplinko lasting<T>(string name, int id, object values) where T : BonusItem
+	{
+		ItemPaplinko bonus = item(name, ItemBase.ItemType.ITEM_BONUS, id, 30, PopUpDescriptions.DestinationLocations.NONE);
+		set(bonus, new { m_destruction_behavior = ItemBase.DestroyBehavior.REMOVE_FROM_SPAWNER });
+		add<T>(bonus.gameObject, values);
+		return bonus;
+	}
+
 	private static ItemPaplinko miss(string name, int id, BonusItemMiss.MissType type)
 	{
 		ItemPaplinko slime = item(name, ItemBase.ItemType.ITEM_BONUS, id, 0, PopUpDescriptions.DestinationLocations.NONE);
@@ -253,8 +315,9 @@ public static partial class GameScene
 			hud_text(hud, GameUIManager.TextMeshType.REGEN_TIMER, ""),
 		};
 
+		// Each timer has its own texts: its title and the time left.
 		GameObject timer = prefab("Timer");
-		add<TimerItemPaplinko>(timer);
+		add<TimerItemPaplinko>(timer, new { m_name_text_mesh = comp<TextMesh>("Title", timer), m_timer_text_mesh = comp<TextMesh>("TimeLeft", timer) });
 		TimerSystem timers = comp<TimerSystem>("Timers", hud, new
 		{
 			m_timer_prefab = timer.GetComponent<TimerItemPaplinko>(),

@@ -278,8 +278,6 @@ public static partial class GameScene
 	// seconds, eight special pegs for 30 seconds).
 	private static void build_cheat_menu()
 	{
-		GameObject stopper = prefab("Stopper");
-		add<Stopper>(stopper);
 		GameObject item = prefab("CheatItem");
 		add<UIListItem>(item);
 		add<TextMesh>(obj("Label", item));
@@ -292,7 +290,7 @@ public static partial class GameScene
 			m_list_item_prefab = item.GetComponent<UIListItem>(),
 			m_spawn_threshold = obj("SpawnThreshold", threshold_parent).transform,
 			m_ball_spill_prefab = add<BonusItemBallSpill>(power_up("CheatBallSpill"), new { m_name = "Ball Spill", m_number_of_balls_to_spill = 5, m_spawn_position = new Vector3(0f, 7f, 0f) }),
-			m_stopper_prefab = add<BonusItemStopper>(power_up("CheatStopper"), new { m_name = "Stopper", m_stopper_prefab = stopper }),
+			m_stopper_prefab = add<BonusItemStopper>(power_up("CheatStopper"), new { m_name = "Stopper", m_stopper_prefab = s_stopper }),
 			m_point_boost_prefab = add<BonusItemPointBoost>(power_up("CheatPointBoost"), new { m_name = "Point Boost", m_point_boost_duration = 30f }),
 			m_peg_explosion_prefab = add<BonusItemPegExplosion>(power_up("CheatPegExplosion"), new { m_name = "Peg Explosion" }),
 		});

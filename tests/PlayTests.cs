@@ -1,6 +1,8 @@
 // Core play (J6-J15, J48), driven through the host as a player would: taps on the drop area, a
 // ball's contacts with pegs and walls, its fall into a bucket, and time.
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class PlayTests
@@ -77,19 +79,19 @@ public class PlayTests
 	public void Items_appear_in_the_buckets_on_their_timer()
 	{
 		string[] states = States(Play(new HostRun(), "wait 4", "state", "wait 2", "state"));
-		Assert.Contains("buckets=-,-,-,-,-,-", states[0]);
+		Assert.Contains("buckets=-,-,-,-,- ", states[0]);
 		Assert.Matches("buckets=[-,]*Coin10[-,]*( |$)", states[1]);
 	}
 
-	// After the scripted items comes a slime (a green one while the multiplier is 1); it halves the
-	// score, and the ball that lands on it scores nothing.
+	// The scripted items and a puzzle piece fill the buckets; the next free one gets a slime (green
+	// here); it halves the score, and the ball that lands on it scores nothing.
 	[Fact]
 	public void A_slime_cuts_the_score()
 	{
-		string[] states = States(Play(new HostRun(), "wait 81", "state", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket Coin10",
-			"state", "tap DropArea", "hit Peg", "bucket GreenSlime", "state"));
-		Assert.Contains("GreenSlime", states[0]);
-		Assert.Contains("score=600 high=600", states[1]);
+		string[] states = States(Play(new HostRun(), "wait 81", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket Coin10", "state",
+			"wait 15", "state", "tap DropArea", "hit Peg", "bucket GreenSlime", "state"));
+		Assert.Contains("score=600 high=600", states[0]);
+		Assert.Contains("GreenSlime", states[1]);
 		Assert.Contains("score=300 high=600", states[2]);
 		Assert.DoesNotContain("GreenSlime", states[2]);
 	}
@@ -99,7 +101,7 @@ public class PlayTests
 	[Fact]
 	public void A_shielded_ball_melts_a_slime_and_keeps_the_score()
 	{
-		string[] states = States(Play(new HostRun(), "wait 81", "tap DropArea", "bucket XPOrb", "wait 3", "tap DropArea", "hit ShieldPeg",
+		string[] states = States(Play(new HostRun(), "wait 81", "tap DropArea", "bucket XPOrb", "wait 15", "tap DropArea", "hit ShieldPeg",
 			"bucket GreenSlime", "state"));
 		Assert.Contains("score=250 high=250 multiplier=1 ", states[0]);
 		Assert.Contains("level=2 ", states[0]);
@@ -116,14 +118,56 @@ public class PlayTests
 		Assert.Contains("timers=Score Lock 00:47", output);
 	}
 
+	// What each power-up shows once a ball lands on it: in the state line, the HUD timers or the log.
+	// The short ones (rapid fire, anti-gravity) come last, so the state right after shows them.
+	private static readonly Dictionary<string, string> PowerUps = new Dictionary<string, string>
+	{
+		["HomingBall"] = "newest-ball=[^=]*kinematic",
+		["MultiplierBonus"] = "multiplier=[2-9]",
+		["BonusBonus"] = "multiplier=[2-9]",
+		["NextMysteryBox"] = "buckets=\\S*RandomBox",
+		["RandomBox"] = "Bonus::BoxCollected",
+		["StopperBonus"] = "\\+Stopper|power-ups=[^=]*Stopper",
+		["ShieldBonus"] = "power-ups=[^=]*Shield",
+		["FirePower"] = "timers=[^=]*Fire Power",
+		["GreenSlimeReduction"] = "timers=[^=]*Green Slime",
+		["PurpleSlimeReduction"] = "timers=[^=]*Purple Slime",
+		["MultiplierLock"] = "timers=[^=]*Multi Lock",
+		["PointBoost"] = "timers=[^=]*Point Boost",
+		["PegExplosion"] = "timers=[^=]*Special Pegs",
+		["TimedBonus"] = "power-ups=[^=]*Timed Bonus",
+		["AntiGrav"] = "power-ups=[^=]*Anti Gravity",
+		["RapidFire"] = "power-ups=[^=]*Rapid Fire",
+	};
+
+	// Twenty minutes of play: every 15 s a ball lands on what the game's own spawns brought
+	// (a power-up first; never the puzzle piece), and every minute the player buys balls with coins
+	// in the shop, whose visit also brings in the power-ups that wait for the main panel.
+	[Fact]
+	public void Power_ups_that_come_to_the_buckets_show_their_effects()
+	{
+		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin10", "Coin25", "Coin50", "GreenSlime", "PurpleSlime", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
+		string[] shop = { "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "tap CannotAffordOkButton", "back" };
+		string output = Play(new HostRun(), Enumerable.Range(0, 80).SelectMany(i => new[] { "wait 15", "tap DropArea", "state" }
+			.Concat(PowerUps.Keys.Select(p => "bucket " + p)).Append("state").Concat(others.Select(o => "bucket " + o))
+			.Concat(i % 4 == 3 ? shop : new string[0])).ToArray());
+		HashSet<string> landed = new HashSet<string>();
+		foreach (Match m in Regex.Matches(output, "> bucket (\\w+)\\n(?!no |a stopper)"))
+		{
+			if (PowerUps.ContainsKey(m.Groups[1].Value) && landed.Add(m.Groups[1].Value))
+				Assert.Matches(PowerUps[m.Groups[1].Value], output.Substring(m.Index));
+		}
+		Assert.True(landed.Count >= 3, string.Join(",", landed));
+	}
+
 	// Ten balls dropped into an empty bucket: the last one collected brings up "oh no".
-	private static readonly string[] RunOutOfBalls = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap DropArea", "bucket 3" }).ToArray();
+	private static readonly string[] RunOutOfBalls = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap DropArea", "bucket 1" }).ToArray();
 
 	[Fact]
 	public void Out_of_balls_the_oh_no_pop_up_offers_free_balls_or_waiting()
 	{
 		string output = Play(new HostRun(), RunOutOfBalls.Concat(new[] { "state", "tap DropArea", "wait 30", "state", "tap DropArea",
-			"bucket 3", "state", "tap FreeBalls", "state" }).ToArray());
+			"bucket 1", "state", "tap FreeBalls", "state" }).ToArray());
 		string[] states = States(output);
 		Assert.Contains("balls=0/10 in-play=0", states[0]);
 		Assert.EndsWith("showing=OhNo", states[0].Trim());
