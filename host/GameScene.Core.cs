@@ -199,10 +199,7 @@ public static partial class GameScene
 		ItemPaplinko xp = item("XPOrb", ItemBase.ItemType.ITEM_BONUS, 0, 40, PopUpDescriptions.DestinationLocations.XP_BAR);
 		add<BonusItemWithGenericReward>(xp.gameObject, new { m_name = "XP", m_reward_tiers = new object[] { new { m_xp_amount = 25f, m_spawn_item_type = ItemBase.ItemType.ITEM_NONE } } });
 
-		// A timed power-up stays in its bucket, hidden, while its HUD timer runs.
-		ItemPaplinko score_lock = item("ScoreLock", ItemBase.ItemType.ITEM_BONUS, 1, 30, PopUpDescriptions.DestinationLocations.NONE);
-		set(score_lock, new { m_destruction_behavior = ItemBase.DestroyBehavior.REMOVE_FROM_SPAWNER });
-		add<BonusItemScoreLock>(score_lock.gameObject, new { m_name = "Score Lock", m_duration = 60f });
+		ItemPaplinko score_lock = lasting<BonusItemScoreLock>("ScoreLock", 1, new { m_name = "Score Lock", m_duration = 60f });
 
 		ItemPaplinko ball_spill = item("BallSpill", ItemBase.ItemType.ITEM_BONUS, 2, 30, PopUpDescriptions.DestinationLocations.CONSUMABLES);
 		add<BonusItemBallSpill>(ball_spill.gameObject, new { m_name = "Ball Spill", m_number_of_balls_to_spill = 3, m_spawn_position = new Vector3(0f, 7f, 0f) });
@@ -283,7 +280,8 @@ public static partial class GameScene
 		});
 	}
 
-	// A power-up whose effect lasts: it stays in its bucket, hidden, while the effect runs.
+	// A power-up whose effect lasts (a timed one, or one waiting for its turn): it stays in its bucket,
+	// hidden, while the effect runs.
 	private static ItemPaplinko lasting<T>(string name, int id, object values) where T : BonusItem
 	{
 		ItemPaplinko bonus = item(name, ItemBase.ItemType.ITEM_BONUS, id, 30, PopUpDescriptions.DestinationLocations.NONE);
