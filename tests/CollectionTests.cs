@@ -58,7 +58,7 @@ public class CollectionTests
 	[Fact]
 	public void J20_prizes_from_buckets_fill_a_line_whose_pop_up_opens_the_prizes_screen()
 	{
-		string[] shown = On(new HostRun().Play(Rounds(70, OnLineComplete("state"))), "PrizesPanel");
+		string[] shown = On(new HostRun().Play(Rounds(98, OnLineComplete("state"))), "PrizesPanel");
 		Assert.Single(shown);
 		Assert.Matches(" Gems=[1-9]\\d*/[1-9]\\d*/[1-9]\\d*/[1-9]\\d* rank=Novice level=0,", shown[0]);
 	}
@@ -75,7 +75,7 @@ public class CollectionTests
 	public void J21_a_prize_trades_for_coins_after_a_confirmation_for_the_last_copy_and_a_locked_line_refuses()
 	{
 		string[] trade = { "tap PrizeTradeIn/TradeInButton", "state" };
-		string[] shown = On(new HostRun().Play(Rounds(70, new[] { "menu", "tap PrizesButton", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton", "tap PrizesPanel/CloseButton" },
+		string[] shown = On(new HostRun().Play(Rounds(98, new[] { "menu", "tap PrizesButton", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton", "tap PrizesPanel/CloseButton" },
 			OnLineComplete(new[] { "tap Slot0" }.Concat(trade).Concat(trade).Concat(trade).Concat(new[] { "tap PrizeTradeInConfirm/YesButton", "state" }).ToArray()))),
 			"PrizesPanel");
 		Assert.EndsWith(" locked rank=Novice level=0, puzzle=Puzzle 1-1 0% done=0 shown=Puzzle 1-1 up=PrizelineLockedPopup", shown[0]);
@@ -92,7 +92,7 @@ public class CollectionTests
 	public void J22_a_complete_line_trades_for_its_bonus_and_the_rank_is_kept()
 	{
 		HostRun run = new HostRun();
-		string[] shown = On(run.Play(Rounds(70, OnLineComplete("state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
+		string[] shown = On(run.Play(Rounds(98, OnLineComplete("state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
 			"tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state", "tap PrizelineTradeIn/CloseButton"))), "PrizesPanel");
 		Assert.Equal(3, shown.Length);
 		Assert.Equal(Coins(shown[0]) + 50, Coins(shown[1]));
