@@ -148,23 +148,15 @@ public static partial class GameScene
 		set(manager<SpawnerPaplinko>(), new { m_prizes_normal = items.ToArray() });
 	}
 
-	// A button that calls `method` on `target` when tapped.
-	private static T col_button<T>(string name, GameObject parent, MonoBehaviour target, string method) where T : UIButton
-	{
-		return comp<T>(name, parent, new { scriptWithMethodToInvoke = target, methodToInvoke = method });
-	}
-
 	private static TextMesh col_text(string name, GameObject parent)
 	{
 		return comp<TextMesh>(name, parent);
 	}
 
-	// A pop-up that waits hidden until the game shows it.
+	// A pop-up of the collections that waits hidden until the game shows it.
 	private static T col_popup<T>(string name) where T : Component
 	{
-		GameObject g = obj(name, s_col_popups);
-		g.SetActive(false);
-		return add<T>(g);
+		return add<T>(hidden(name, s_col_popups));
 	}
 
 	private static void build_prizes_screen()
@@ -192,23 +184,22 @@ public static partial class GameScene
 		});
 
 		PrizeTradeInScreen prize_trade_in = comp<PrizeTradeInScreen>("PrizeTradeIn", prizes_panel);
-		GameObject confirm = obj("PrizeTradeInConfirm", s_col_popups);
-		confirm.SetActive(false);
-		col_button<UIButton>("YesButton", confirm, prize_trade_in, "trade_in");
-		col_button<UIButton>("NoButton", confirm, prize_trade_in, "hide_confirm");
-		col_button<UIButton>("CloseButton", prize_trade_in.gameObject, prize_trade_in, "dismiss_screen");
+		GameObject confirm = hidden("PrizeTradeInConfirm", s_col_popups);
+		button("YesButton", confirm, prize_trade_in, "trade_in");
+		button("NoButton", confirm, prize_trade_in, "hide_confirm");
+		button("CloseButton", prize_trade_in.gameObject, prize_trade_in, "dismiss_screen");
 		set(prize_trade_in, new
 		{
-			m_trade_in_button = col_button<UIButton>("TradeInButton", prize_trade_in.gameObject, prize_trade_in, "display_confirm"),
+			m_trade_in_button = button("TradeInButton", prize_trade_in.gameObject, prize_trade_in, "display_confirm"),
 			m_prize_icon_location = obj("Icon", prize_trade_in.gameObject),
 			m_number_text_mesh = col_text("Count", prize_trade_in.gameObject),
 			m_confirmation_screen = confirm,
 		});
 
 		PrizelineTradeInScreen prizeline_trade_in = comp<PrizelineTradeInScreen>("PrizelineTradeIn", prizes_panel);
-		UIButton line_trade_button = col_button<UIButton>("TradeInButton", prizeline_trade_in.gameObject, prizeline_trade_in, "trade_in");
+		UIButton line_trade_button = button("TradeInButton", prizeline_trade_in.gameObject, prizeline_trade_in, "trade_in");
 		col_text("Label", line_trade_button.gameObject);
-		col_button<UIButton>("CloseButton", prizeline_trade_in.gameObject, prizeline_trade_in, "dismiss_screen");
+		button("CloseButton", prizeline_trade_in.gameObject, prizeline_trade_in, "dismiss_screen");
 		GameObject[] icon_locations = new GameObject[4];
 		for (int i = 0; i < icon_locations.Length; i++)
 			icon_locations[i] = obj("Icon" + i, prizeline_trade_in.gameObject);
@@ -220,7 +211,7 @@ public static partial class GameScene
 		});
 
 		PrizeLineTradeInLockedScreen locked = col_popup<PrizeLineTradeInLockedScreen>("PrizelineLockedPopup");
-		col_button<UIButton>("CloseButton", locked.gameObject, locked, "dismiss_screen");
+		button("CloseButton", locked.gameObject, locked, "dismiss_screen");
 		set(locked, new { m_scene_parent = obj("Scene", locked.gameObject), m_scene_text = col_text("SceneText", locked.gameObject) });
 
 		GameObject page = prefab("PrizesPage");
@@ -249,13 +240,13 @@ public static partial class GameScene
 		PuzzleUIManager puzzle_ui = add<PuzzleUIManager>(puzzle_panel);
 
 		PuzzleResetPopup reset_popup = col_popup<PuzzleResetPopup>("PuzzleResetPopup");
-		col_button<UIButton>("YesButton", reset_popup.gameObject, reset_popup, "reset_display_puzzle");
-		col_button<UIButton>("NoButton", reset_popup.gameObject, reset_popup, "dismiss_popup");
+		button("YesButton", reset_popup.gameObject, reset_popup, "reset_display_puzzle");
+		button("NoButton", reset_popup.gameObject, reset_popup, "dismiss_popup");
 		PuzzleResetPopup complete_popup = col_popup<PuzzleResetPopup>("PuzzleCompletePopup");
-		col_button<UIButton>("ReplayButton", complete_popup.gameObject, complete_popup, "reset_current_puzzle");
-		col_button<UIButton>("NextButton", complete_popup.gameObject, complete_popup, "set_previous_selected_puzzle");
+		button("ReplayButton", complete_popup.gameObject, complete_popup, "reset_current_puzzle");
+		button("NextButton", complete_popup.gameObject, complete_popup, "set_previous_selected_puzzle");
 		PuzzleRewardPopup reward_popup = col_popup<PuzzleRewardPopup>("PuzzleRewardPopup");
-		col_button<UIButton>("CloseButton", reward_popup.gameObject, reward_popup, "dismiss_popup");
+		button("CloseButton", reward_popup.gameObject, reward_popup, "dismiss_popup");
 		set(reward_popup, new
 		{
 			m_description_text = col_text("Description", reward_popup.gameObject),
@@ -277,7 +268,7 @@ public static partial class GameScene
 		}
 		set(story_component, new
 		{
-			m_view_button = col_button<UIButton>("ViewButton", story, story_component, "view_current_puzzle"),
+			m_view_button = button("ViewButton", story, story_component, "view_current_puzzle"),
 			m_button_text = col_text("Label", story),
 			m_puzzle_views = views,
 		});
@@ -288,7 +279,7 @@ public static partial class GameScene
 			m_menu_component_prefab = story_component,
 			m_puzzle_menu_scroll_list = comp<UIScrollList>("StoryList", menu_panel),
 		});
-		col_button<UIButton>("CloseButton", menu_panel, puzzle_ui, "close_puzzle_menu");
+		button("CloseButton", menu_panel, puzzle_ui, "close_puzzle_menu");
 
 		UIProgressBar progress_bar = comp<UIProgressBar>("ProgressBar", puzzle_panel);
 		col_text("Percent", progress_bar.gameObject);
@@ -301,15 +292,15 @@ public static partial class GameScene
 			m_view_button = view_button,
 			m_background_button = comp<UIButton>("Background", puzzle_panel),
 			m_progress_bar = progress_bar,
-			m_reset_puzzle_button = col_button<UIButton>("ResetButton", puzzle_panel, puzzle_ui, "show_puzzle_reset_popup"),
+			m_reset_puzzle_button = button("ResetButton", puzzle_panel, puzzle_ui, "show_puzzle_reset_popup"),
 			m_puzzle_reset_popup = reset_popup,
 			m_puzzle_complete_popup = complete_popup,
 			m_puzzle_reward_popup = reward_popup,
 			m_puzzle_menu_screen = menu_screen,
 		});
-		col_button<UIButton>("RewardButton", puzzle_panel, puzzle_ui, "show_puzzle_reward_popup");
-		col_button<UIButton>("MenuButton", puzzle_panel, puzzle_ui, "open_puzzle_menu");
-		col_button<UIButton>("CloseButton", puzzle_panel, puzzle_ui, "close_puzzle");
+		button("RewardButton", puzzle_panel, puzzle_ui, "show_puzzle_reward_popup");
+		button("MenuButton", puzzle_panel, puzzle_ui, "open_puzzle_menu");
+		button("CloseButton", puzzle_panel, puzzle_ui, "close_puzzle");
 
 		set(manager<PuzzleManager>(), new { m_puzzle_ui_manager = puzzle_ui });
 		set(s_ui_manager, new

@@ -380,12 +380,6 @@ public static partial class GameScene
 		});
 	}
 
-	// A button that calls the method on the script when tapped.
-	private static UIButton button(string name, GameObject parent, MonoBehaviour script, string method)
-	{
-		return comp<UIButton>(name, parent, new { scriptWithMethodToInvoke = script, methodToInvoke = method ?? "" });
-	}
-
 	// The pop-up manager: the flying score and multiplier texts and the items collected from
 	// buckets go to their places on the HUD.
 	private static void build_pop_ups()

@@ -31,21 +31,6 @@ public static partial class GameScene
 		return comp<UIBtnChangePanel>(name, parent, new { panelManager = (UIPanelManager)s_ui_manager, panel = target });
 	}
 
-	// A button that calls a method of a screen by name, as the scene's buttons do.
-	private static UIButton call_button(string name, GameObject parent, MonoBehaviour script, string method)
-	{
-		return comp<UIButton>(name, parent, new { scriptWithMethodToInvoke = script, methodToInvoke = method });
-	}
-
-	// A pop-up: on the UI (outside the panels, which bring in all they hold), hidden until the game
-	// shows it.
-	private static GameObject hidden(string name)
-	{
-		GameObject g = obj(name, s_ui_manager.gameObject);
-		g.SetActive(false);
-		return g;
-	}
-
 	// The context button on the main panel (prizes; the puzzles' one is hidden, as the game keeps
 	// it); the way back from the panels the pop-out menu leads to that have none of their own (the
 	// shop, prizes and puzzles have theirs).
@@ -77,7 +62,7 @@ public static partial class GameScene
 		menu_panel = add<UIPanel>(obj("PopoutMenuPanel", menu)).gameObject;
 		nav_button("PrizesButton", menu_panel, "PrizesPanel");
 		// The puzzle screen opens itself, once a piece is found, with its first-visit help.
-		call_button("PuzzleButton", menu_panel, (PuzzleUIManager)get(s_ui_manager, "m_puzzle_ui_manager"), "open_puzzle");
+		button("PuzzleButton", menu_panel, (PuzzleUIManager)get(s_ui_manager, "m_puzzle_ui_manager"), "open_puzzle");
 		nav_button("Achievements", menu_panel, "AchievementPanel");
 		nav_button("HelpButton", menu_panel, "HelpPanel");
 		return add<PopOutMenu>(menu, new { m_main_panel_manager = (UIPanelManager)s_ui_manager, m_button = menu_button });
@@ -86,7 +71,7 @@ public static partial class GameScene
 	// The options pop-up, opened from the pop-out menu.
 	private static OptionsScreen build_options(GameObject menu_panel)
 	{
-		GameObject options = hidden("Options");
+		GameObject options = hidden("Options", s_ui_manager.gameObject);
 		OptionsScreen screen = add<OptionsScreen>(options, new
 		{
 			m_sound_switch = comp<UIStateToggleBtn>("SoundSwitch", options),
@@ -97,12 +82,12 @@ public static partial class GameScene
 		set(get(screen, "m_music_switch"), new { scriptWithMethodToInvoke = screen, methodToInvoke = "toggle_music_on_off" });
 		set(screen, new
 		{
-			m_facebook_login_button = call_button("FacebookLogin", options, screen, "facebook_login"),
-			m_facebook_logout_button = call_button("FacebookLogout", options, manager<PluginManager>(), "facebook_logout"),
+			m_facebook_login_button = button("FacebookLogin", options, screen, "facebook_login"),
+			m_facebook_logout_button = button("FacebookLogout", options, manager<PluginManager>(), "facebook_logout"),
 		});
-		call_button("Close", options, screen, "close_options_menu");
+		button("Close", options, screen, "close_options_menu");
 		add<PlatformText>(comp<TextMesh>("StoreName", options).gameObject, new { m_google_text = "Google Play", m_amazon_text = "Amazon Appstore" });
-		call_button("OptionsButton", menu_panel, screen, "open_options_menu");
+		button("OptionsButton", menu_panel, screen, "open_options_menu");
 		return screen;
 	}
 
@@ -115,7 +100,7 @@ public static partial class GameScene
 		GameObject social = panel("SocialPanel");
 		GameObject row = prefab("FriendRow");
 		add<UIListItemContainer>(row);
-		GameObject dialog = hidden("FacebookDialog");
+		GameObject dialog = hidden("FacebookDialog", s_ui_manager.gameObject);
 		SocialScreen screen = add<SocialScreen>(social, new
 		{
 			m_social_component_prefab = add<SocialComponent>(row),
@@ -126,13 +111,13 @@ public static partial class GameScene
 		});
 		set(screen, new
 		{
-			m_social_button = call_button("PlayingFriends", social, screen, "social_button"),
-			m_invite_button = call_button("InviteFriends", social, screen, "invite_button"),
+			m_social_button = button("PlayingFriends", social, screen, "social_button"),
+			m_invite_button = button("InviteFriends", social, screen, "invite_button"),
 		});
-		call_button("Share", social, screen, "share_button");
-		call_button("Login", dialog, screen, "login_and_hide_dialog");
-		call_button("NotNow", dialog, screen, "hide_facebook_dialog");
-		call_button("SocialButton", menu_panel, screen, "display_panel");
+		button("Share", social, screen, "share_button");
+		button("Login", dialog, screen, "login_and_hide_dialog");
+		button("NotNow", dialog, screen, "hide_facebook_dialog");
+		button("SocialButton", menu_panel, screen, "display_panel");
 		return screen;
 	}
 
@@ -266,10 +251,10 @@ public static partial class GameScene
 	// The exit pop-up the back key shows on the main panel.
 	private static ExitPopup build_exit_popup()
 	{
-		GameObject exit = hidden("ExitPopup");
+		GameObject exit = hidden("ExitPopup", s_ui_manager.gameObject);
 		ExitPopup exit_popup = add<ExitPopup>(exit);
-		call_button("Yes", exit, exit_popup, "quit_game");
-		call_button("No", exit, exit_popup, "dismiss_popup");
+		button("Yes", exit, exit_popup, "quit_game");
+		button("No", exit, exit_popup, "dismiss_popup");
 		return exit_popup;
 	}
 
@@ -309,7 +294,7 @@ public static partial class GameScene
 	private static void build_device_variants(GameObject menu_panel)
 	{
 		set(manager<DeviceSpecificsManager>(), new { m_save_file_devices = new[] { "GT-I9000", "Kindle Fire" } });
-		GameObject more_games = call_button("MoreGames", menu_panel, manager<PluginManager>(), "show_more_games").gameObject;
+		GameObject more_games = button("MoreGames", menu_panel, manager<PluginManager>(), "show_more_games").gameObject;
 		add<PlatformAmazon>(more_games, new { m_state = 1 });
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{

@@ -223,7 +223,7 @@ public static partial class GameScene
 		});
 		set(s_ui_manager, new
 		{
-			m_top_menu_achievement_button = comp<UIButton>("ContextButtonAchievements", panel("MainPanel"), new { scriptWithMethodToInvoke = achievements, methodToInvoke = "go_to_latest_achievement_and_open_panel_prefab" }),
+			m_top_menu_achievement_button = button("ContextButtonAchievements", panel("MainPanel"), achievements, "go_to_latest_achievement_and_open_panel_prefab"),
 		});
 		GameObject high_score = popup<UIButton>("HighScorePopUp", "Title");
 		high_score.transform.Find("Title").GetComponent<TextMesh>().text = "New high score!";
@@ -302,9 +302,9 @@ public static partial class GameScene
 			m_total_missions_text_mesh = comp<TextMesh>("Completed", screen),
 			m_times_missions_completed_text_meshes = types.Select(type => new { mission_text_mesh = comp<TextMesh>(type + "Done", screen), mission_type = type }).ToArray(),
 			m_skip_button = add<UIButton>(obj("SkipMissionButton", screen)),
-			m_mission_button = add<UIButton>(obj("MissionButton", panel("MainPanel")), new { scriptWithMethodToInvoke = mission_screen, methodToInvoke = "open_mission_screen" }).gameObject,
+			m_mission_button = button("MissionButton", panel("MainPanel"), mission_screen, "open_mission_screen").gameObject,
 		});
-		add<UIButton>(obj("CloseMissionButton", screen), new { scriptWithMethodToInvoke = mission_screen, methodToInvoke = "close_mission_screen" });
+		button("CloseMissionButton", screen, mission_screen, "close_mission_screen");
 		screen.SetActive(false);
 		set(s_ui_manager, new { m_mission_screen = mission_screen });
 		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Mission_Completed, popup_prefab = popup<UIButton>("MissionPopUp") });
@@ -362,7 +362,7 @@ public static partial class GameScene
 			m_current_bonus_position = positions[1],
 			m_next_bonus_position = positions[2],
 		});
-		add<UIButton>(obj("CloseDailyBonusButton", screen), new { scriptWithMethodToInvoke = bonus, methodToInvoke = "hide_daily_bonus_manager" });
+		button("CloseDailyBonusButton", screen, bonus, "hide_daily_bonus_manager");
 		screen.SetActive(false);
 		set(s_ui_manager, new { m_daily_bonus_manager = bonus });
 	}

@@ -120,12 +120,12 @@ public static partial class GameScene
 		set(s_ui_manager, new { m_shop_screen = shop, m_effects_screen = pages[3].GetComponent<EffectsScreen>() });
 		// The "oh no" pop-up's buy button opens the shop on its balls or in-app store tab.
 		set((RespawnPopupScreen)get(s_ui_manager, "m_respawn_screen"), new { m_shop_screen = shop, m_cheapest_buy_grabs_button = balls10 });
-		popup_button("ConfirmPurchaseButton", confirm, confirm_popup, "confirm_purchase_item");
-		popup_button("CancelPurchaseButton", confirm, confirm_popup, "cancel_purchase_item");
-		popup_button("CannotAffordOkButton", cannot_afford, cannot_afford.GetComponent<ShopScreenPopUpCannotAfford>(), "dismiss_screen");
-		popup_button("CannotAffordBuyButton", cannot_afford, shop, "switch_to_iap_panel");
-		popup_button("ItemLockedOkButton", locked, locked.GetComponent<ShopScreenPopUpItemLocked>(), "dismiss_screen");
-		popup_button("PuzzleLockedOkButton", puzzle_locked, puzzle_locked.GetComponent<PrizeLineTradeInLockedScreen>(), "dismiss_screen");
+		button("ConfirmPurchaseButton", confirm, confirm_popup, "confirm_purchase_item");
+		button("CancelPurchaseButton", confirm, confirm_popup, "cancel_purchase_item");
+		button("CannotAffordOkButton", cannot_afford, cannot_afford.GetComponent<ShopScreenPopUpCannotAfford>(), "dismiss_screen");
+		button("CannotAffordBuyButton", cannot_afford, shop, "switch_to_iap_panel");
+		button("ItemLockedOkButton", locked, locked.GetComponent<ShopScreenPopUpItemLocked>(), "dismiss_screen");
+		button("PuzzleLockedOkButton", puzzle_locked, puzzle_locked.GetComponent<PrizeLineTradeInLockedScreen>(), "dismiss_screen");
 
 		build_ads(ui);
 	}
@@ -146,7 +146,6 @@ public static partial class GameScene
 		banner.active = false;
 		set(manager<PluginManager>().GetComponent<AdMob>(), new { m_in_house_banner = banner });
 
-		GameObject more_games = obj("ContextButtonMoreGames", panel("MainPanel"));
 		set(s_ui_manager, new
 		{
 			m_main_panel_ad_aspect_ratios = new[] { AspectRatio.AR_480_800, AspectRatio.AR_9_16, AspectRatio.AR_600_1024 },
@@ -156,7 +155,7 @@ public static partial class GameScene
 				GameUIManager.PanelChange.PANEL_PUZZLE_MENU, GameUIManager.PanelChange.PANEL_HELP, GameUIManager.PanelChange.PANEL_ACHIEVEMENTS,
 				GameUIManager.PanelChange.PANEL_SOCIAL, GameUIManager.PanelChange.PANEL_OPTIONS,
 			},
-			m_top_menu_more_games_button = add<UIButton>(more_games, new { scriptWithMethodToInvoke = manager<PluginManager>(), methodToInvoke = "show_more_games" }),
+			m_top_menu_more_games_button = button("ContextButtonMoreGames", panel("MainPanel"), manager<PluginManager>(), "show_more_games"),
 		});
 	}
 
@@ -165,11 +164,6 @@ public static partial class GameScene
 	{
 		add<UIButton>(g);
 		return add<T>(g, values);
-	}
-
-	private static void popup_button(string name, GameObject popup, MonoBehaviour target, string method)
-	{
-		add<UIButton>(obj(name, popup), new { scriptWithMethodToInvoke = target, methodToInvoke = method });
 	}
 
 	// A tab that builds its pages of unlockable items from prefabs (two a page).

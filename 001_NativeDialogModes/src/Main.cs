@@ -73,8 +73,9 @@ public class Main : MonoBehaviour
 		if(m_metrics_manager)
 			m_metrics_manager.init();
 
-		if(MessageManager.get_instance())
-			MessageManager.get_instance().init();
+		MessageManager message_manager = MessageManager.get_instance();
+		if(message_manager)
+			message_manager.init();
 
 		PerformanceMonitor.log_load_time();
 

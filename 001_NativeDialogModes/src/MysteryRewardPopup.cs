@@ -263,7 +263,7 @@ public class MysteryRewardPopup : MonoBehaviour
 
 		ItemBase.DestroyBehavior original_behavior = bonus.get_destruction_behavior();
 		// Destruction is held off while resolving so the object survives resolve_object; it is
-		// destroyed here only if it has no destination and was set to DESTROY.
+		// destroyed here only if it has no destination and was set to DESTROY_ON_COLLECTION.
 		bonus.set_destruction_behavior(ItemBase.DestroyBehavior.DO_NOTHING);
 		bonus.resolve_object(false);
 		if (!bonus.has_destination() && original_behavior == ItemBase.DestroyBehavior.DESTROY_ON_COLLECTION)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 //==============================
@@ -113,9 +114,9 @@ public class ShopItemIAP : ShopItemBase
 	
 	//-------------------------------------
 	// What one purchase grants, keyed "Balls" or "Bucks"; other purchase types give an empty table.
-	public System.Collections.Generic.Dictionary<string, int> get_consumable_info()
+	public Dictionary<string, int> get_consumable_info()
 	{
-		System.Collections.Generic.Dictionary<string, int> consumable_info = new System.Collections.Generic.Dictionary<string, int>();
+		Dictionary<string, int> consumable_info = new Dictionary<string, int>();
 		if(m_iap_purchase_type == IAP_purchase_type.IAP_CONSUMABLE)
 		{
 			consumable_info.Add("Balls", m_number_of_items_gained);

@@ -49,7 +49,6 @@ public class StartupTutorialPopUp : MonoBehaviour
 			{
 				// The game start and main panel are brought in here only when the popup really
 				// closes.
-				m_game_ui_manager.set_consider_main_panel_active(true);
 				m_game_ui_manager.BringIn ("MainPanel"); // there was no main panel since there was no num runs panel
 			}
 			

@@ -8,18 +8,18 @@ using System.Collections.Generic;
 /// </summary>
 public abstract class ABVariableBase
 {
-	private static Dictionary<string, ABVariableBase> s_variables = new Dictionary<string, ABVariableBase>();
+    private static Dictionary<string, ABVariableBase> s_variables = new Dictionary<string, ABVariableBase>();
 
-	public string Name { get; protected set; }
+    public string Name { get; protected set; }
 
-	public static void add(ABVariableBase variable)
-	{
-		s_variables[variable.Name] = variable;
-	}
+    public static void add(ABVariableBase variable)
+    {
+        s_variables[variable.Name] = variable;
+    }
 
-	public static ABVariableBase find(string name)
-	{
-		ABVariableBase variable;
-		return s_variables.TryGetValue(name, out variable) ? variable : null;
-	}
+    public static ABVariableBase find(string name)
+    {
+        ABVariableBase variable;
+        return s_variables.TryGetValue(name, out variable) ? variable : null;
+    }
 }

@@ -6,15 +6,15 @@ using System;
 /// </summary>
 public class ABVariableFloat : ABVariable<float>
 {
-	public ABVariableFloat(string name, float default_value) : base(name, default_value)
-	{
-		try
-		{
-			m_internal_variable = LeanplumSDK.Var.Define(name, default_value);
-			m_internal_variable.ValueChanged += var_value_changed_listener;
-		}
-		catch (Exception)
-		{
-		}
-	}
+    public ABVariableFloat(string name, float default_value) : base(name, default_value)
+    {
+        try
+        {
+            m_internal_variable = LeanplumSDK.Var.Define(name, default_value);
+            m_internal_variable.ValueChanged += var_value_changed_listener;
+        }
+        catch (Exception)
+        {
+        }
+    }
 }

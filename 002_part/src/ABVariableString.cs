@@ -6,15 +6,15 @@ using System;
 /// </summary>
 public class ABVariableString : ABVariable<string>
 {
-	public ABVariableString(string name, string default_value) : base(name, default_value)
-	{
-		try
-		{
-			m_internal_variable = LeanplumSDK.Var.Define(name, default_value);
-			m_internal_variable.ValueChanged += var_value_changed_listener;
-		}
-		catch (Exception)
-		{
-		}
-	}
+    public ABVariableString(string name, string default_value) : base(name, default_value)
+    {
+        try
+        {
+            m_internal_variable = LeanplumSDK.Var.Define(name, default_value);
+            m_internal_variable.ValueChanged += var_value_changed_listener;
+        }
+        catch (Exception)
+        {
+        }
+    }
 }

@@ -27,11 +27,6 @@ public class UIButton : AutoSpriteControlBase
 		s_buttonPressedDelegate += del;
 	}
 
-	public CONTROL_STATE controlState
-	{
-		get { return m_ctrlState; }
-	}
-
 	public override bool controlIsEnabled
 	{
 		get { return m_controlIsEnabled; }

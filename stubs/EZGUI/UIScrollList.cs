@@ -64,11 +64,6 @@ public class UIScrollList : MonoBehaviour
 		get { return m_snappedItem; }
 	}
 
-	public IUIListObject SelectedItem
-	{
-		get { return m_selectedItem; }
-	}
-
 	public void AddItem(IUIListObject item)
 	{
 		InsertItem(item, m_items.Count);

@@ -50,11 +50,9 @@ namespace UnityEngine
 		public void RecalculateNormals() { }
 	}
 
-	// Its text is set by the host (EngineHost.SetField(asset, "m_text", ...)) before AddResource.
+	// A text asset; none are in this build (Resources holds nothing).
 	public class TextAsset : Object
 	{
-		internal string m_text = "";
-
-		public string text { get { return m_text; } }
+		public string text { get { return ""; } }
 	}
 }

@@ -51,9 +51,6 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { EngineHost.add_invoke(this, methodName, time, 0f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.add_invoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineHost.cancel_invokes(this, null); }
-		public void CancelInvoke(string methodName) { EngineHost.cancel_invokes(this, methodName); }
-		public bool IsInvoking(string methodName) { return EngineHost.is_invoking(this, methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -31,7 +31,6 @@ namespace UnityEngine
 		static readonly List<Object> s_pending_destroys = new List<Object>();
 		static readonly List<AsyncOperation> s_pending_loads = new List<AsyncOperation>();
 		static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
-		static readonly List<KeyValuePair<string, Object>> s_resources = new List<KeyValuePair<string, Object>>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static HashSet<KeyCode> s_keys_pressed = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> s_keys_down = new HashSet<KeyCode>();
@@ -164,28 +163,6 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) { s_keys_pressed.Add(key); }
 
-		// Any field, any access level, declared on the object's class or a base class.
-		public static void SetField(object target, string field, object value)
-		{
-			FieldInfo f = find_field(target, field);
-			if (value != null && !f.FieldType.IsInstanceOfType(value))
-				value = f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, value) : Convert.ChangeType(value, f.FieldType);
-			f.SetValue(target, value);
-		}
-
-		public static T GetField<T>(object target, string field) { return (T)find_field(target, field).GetValue(target); }
-
-		static FieldInfo find_field(object target, string name)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-					return f;
-			}
-			throw new ArgumentException("No field '" + name + "' on " + target.GetType());
-		}
-
 		// Unity's defaults for the unset serialized fields, as AddComponent gives them (data rows too).
 		public static void ApplyDefaults(object o)
 		{
@@ -194,47 +171,7 @@ namespace UnityEngine
 			Serialization.apply_defaults(o, owner, c is null || c.m_game_object.m_in_scene, 0);
 		}
 
-		public static void AddResource(string folder, Object asset) { s_resources.Add(new KeyValuePair<string, Object>(folder, asset)); }
-
-		internal static Object[] load_resources(string path, Type type)
-		{
-			List<Object> found = new List<Object>();
-			foreach (KeyValuePair<string, Object> r in s_resources)
-				if (r.Key == path && type.IsInstanceOfType(r.Value))
-					found.Add(r.Value);
-			return found.ToArray();
-		}
-
 		public static void Seed(int seed) { s_random = new System.Random(seed); }
-
-		// An empty world at time 0 with PlayerPrefs reloaded from the file; registered scenes,
-		// resources, Reachability and SystemInfo values are kept.
-		public static void Reset()
-		{
-			foreach (GameObject g in s_objects)
-			{
-				g.m_destroyed = true;
-				foreach (Component c in g.m_components)
-					c.m_destroyed = true;
-			}
-			s_objects.Clear();
-			s_behaviours.Clear();
-			s_coroutines.Clear();
-			s_invokes.Clear();
-			s_pending_destroys.Clear();
-			s_pending_loads.Clear();
-			s_keys_pressed.Clear();
-			s_keys_down.Clear();
-			s_loading = s_in_frame = false;
-			Time.s_time = Time.s_real = 0;
-			Time.s_delta = 0f;
-			Time.s_time_scale = 1f;
-			Time.s_frame = 0;
-			QuitRequested = false;
-			Physics.gravity = Physics.DEFAULT_GRAVITY;
-			s_random = new System.Random(DEFAULT_SEED);
-			PlayerPrefs.reload();
-		}
 
 		// OnCollisionEnter/OnCollisionExit (the message given) to both objects' scripts, each with a
 		// Collision describing the other.
@@ -404,7 +341,7 @@ namespace UnityEngine
 			if (b.m_awoken)
 				send(b, "OnDestroy");
 			stop_coroutines(b, x => true);
-			cancel_invokes(b, null);
+			cancel_invokes(b);
 			remove(s_behaviours, b);
 		}
 
@@ -528,16 +465,11 @@ namespace UnityEngine
 			s_invokes.Add(i);
 		}
 
-		internal static void cancel_invokes(MonoBehaviour owner, string method)
+		static void cancel_invokes(MonoBehaviour owner)
 		{
 			foreach (Invocation i in s_invokes)
-				if (ReferenceEquals(i.m_owner, owner) && (method == null || i.m_method == method))
+				if (ReferenceEquals(i.m_owner, owner))
 					i.m_cancelled = true;
-		}
-
-		internal static bool is_invoking(MonoBehaviour owner, string method)
-		{
-			return s_invokes.Exists(i => !i.m_cancelled && ReferenceEquals(i.m_owner, owner) && i.m_method == method);
 		}
 
 		static void run_invokes()

@@ -33,8 +33,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public bool CompareTag(string tag) { return m_tag == tag; }
 
-		public bool activeSelf { get { return m_active_self; } }
-
 		public bool activeInHierarchy
 		{
 			get { return m_active_self && (m_transform.m_parent is null || m_transform.m_parent.m_game_object.activeInHierarchy); }

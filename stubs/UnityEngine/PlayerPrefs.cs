@@ -38,9 +38,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Drops unsaved values; the file is read again on next use.
-		internal static void reload() { s_store = null; }
-
 		public static void SetInt(string key, int value) { DeleteKey(key); store.ints[key] = value; }
 		public static void SetFloat(string key, float value) { DeleteKey(key); store.floats[key] = value; }
 		public static void SetString(string key, string value) { DeleteKey(key); store.strings[key] = value; }
@@ -73,8 +70,6 @@ namespace UnityEngine
 			store.floats.Remove(key);
 			store.strings.Remove(key);
 		}
-
-		public static void DeleteAll() { s_store = new Store(); }
 
 		public static void Save() { File.WriteAllText(file, JsonSerializer.Serialize(store, s_json)); }
 	}

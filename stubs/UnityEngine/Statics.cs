@@ -125,10 +125,10 @@ namespace UnityEngine
 		public static uint usedHeapSize { get { return (uint)Math.Min(GC.GetTotalMemory(false), uint.MaxValue); } }
 	}
 
-	// What the host registered with EngineHost.AddResource.
+	// No resources are in this build: a folder holds nothing.
 	public static class Resources
 	{
-		public static Object[] LoadAll(string path, Type systemTypeInstance) { return EngineHost.load_resources(path, systemTypeInstance); }
+		public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
 	}
 
 	public sealed class TouchScreenKeyboard
