@@ -114,24 +114,24 @@ public class ProgressTests
 	};
 
 	// J17: at level 5 the missions start and come in turn, each type and gimmick once, the mission
-	// screen showing the current one: walls, a treasure peg's coins, pegs, the multiplier, the score,
-	// the mission peg, two special pegs with one ball, a ball's score, a ball's pegs, a prize,
-	// points, balls bouncing off each other, drops. The first one's pop-up opens the screen, as does
-	// every second completion (a buck); the skip button, hidden until a completion, skips the walls
-	// when they come round again.
+	// screen showing the current one: walls, a treasure peg's coins (it comes when a chop peg breaks),
+	// pegs, the multiplier, the score, the mission peg, two special pegs with one ball, a ball's
+	// score, a ball's pegs, a prize, points, balls bouncing off each other, drops. The first one's
+	// pop-up opens the screen, as does every second completion (a buck); the skip button, hidden
+	// until a completion, skips the walls when they come round again.
 	[Fact]
 	public void Missions_of_each_type_and_gimmick_come_in_turn_complete_and_can_be_skipped()
 	{
 		string[] play =
 		{
 			"tap DropArea", "wall", "wall", "wall", "wait 4", "tap MissionPopUp(Clone)/Button", "state", "tap CloseMissionButton",
-			"hit TreasurePeg", "wait 1", "state", "tap CloseMissionButton",
+			"hit ChopPeg", "wait 1", "hit TreasurePeg", "wait 1", "state", "tap CloseMissionButton",
 			"hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wait 1", "hit Peg", "hit Peg", "hit Peg", "wait 1", "state", "tap CloseMissionButton",
-			"bucket 3", "tap DropArea", "hit MissionPeg", "hit MissionPeg", "wait 1", "state", "tap CloseMissionButton", "bucket 3",
-			"tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 1", "state", "tap CloseMissionButton",
-			"tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket 3", "tap DropArea", "bucket GemsCommon", "wait 1", "state", "tap CloseMissionButton",
-			"tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 1", "tap DropArea", "tap DropArea", "hit Ball", "hit Ball", "wait 1", "state",
-			"tap CloseMissionButton", "bucket 3", "bucket 3", "tap DropArea", "tap DropArea", "tap DropArea", "wait 1",
+			"bucket 0", "tap DropArea", "hit MissionPeg", "hit MissionPeg", "wait 1", "state", "tap CloseMissionButton", "bucket 0",
+			"tap DropArea", "hit Peg", "hit Peg", "bucket 0", "wait 1", "state", "tap CloseMissionButton",
+			"tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket 0", "tap DropArea", "bucket GemsNormal", "wait 1", "state", "tap CloseMissionButton",
+			"tap DropArea", "hit Peg", "hit Peg", "bucket 0", "wait 1", "tap DropArea", "tap DropArea", "hit Ball", "hit Ball", "wait 1", "state",
+			"tap CloseMissionButton", "bucket 0", "bucket 0", "tap DropArea", "tap DropArea", "tap DropArea", "wait 1",
 			"tap MissionButton", "tap SkipMissionButton", "wait 1", "state",
 		};
 		string output = day_three().Play(s_missions_started.Concat(play).ToArray());
@@ -184,10 +184,10 @@ public class ProgressTests
 	{
 		HostRun run = day_three();
 		string output = run.Play("tap WelcomeClose", "tap AchievementPopUp(Clone)/Button", "state", "back", "wait 30",
-			"press DropArea 0 7", "drag DropArea 1 1", "drag DropArea 1 1", "release DropArea", "frames 30", "hit TreasurePeg",
-			"hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wall", "wall", "wall", "bucket GemsCommon",
-			"tap DropArea", "tap DropArea", "tap DropArea", "tap DropArea",
-			"menu", "tap PrizesButton", "tap Slot0", "tap PrizeTradeIn/TradeInButton", "tap PrizeTradeInConfirm/YesButton", "tap PrizesPanel/CloseButton",
+			"tap DropArea", "hit ChopPeg", "wait 1", "hit TreasurePeg",
+			"hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wall", "wall", "wall", "bucket GemsNormal",
+			"press DropArea 0 7", "drag DropArea 1 1", "drag DropArea 1 1", "release DropArea", "frames 30", "tap DropArea", "tap DropArea", "tap DropArea",
+			"menu", "tap PrizesButton", "tap Slot1", "tap PrizeTradeIn/TradeInButton", "tap PrizeTradeInConfirm/YesButton", "tap PrizesPanel/CloseButton",
 			"tap CheatMenu", "tap Trade_In_Prizeline_1", "tap Trade_In_Prizeline_1", "tap Trade_In_Prizeline_1",
 			"tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap CheatMenu", "tap ContextButtonAchievements", "state");
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 2, Level=1}", output);
