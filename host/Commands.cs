@@ -222,12 +222,13 @@ public static class Commands
 		return null;
 	}
 
-	// The newest ball's contact with a peg, a wall or a stopper, as the physics engine reports it: it
-	// touches on one frame and leaves on the next. Only an object with a collider is touched.
+	// The newest ball's contact with a peg, a wall, a stopper or a ball, as the physics engine reports
+	// it: it touches on one frame and leaves on the next. Only an object with a collider (its own, or
+	// a child's as a ball has) is touched.
 	private static void contact(GameObject other, string line)
 	{
 		PaplinkoBallBase ball = newest_ball();
-		if (!ball || !other || !other.activeInHierarchy || !other.GetComponent<Collider>())
+		if (!ball || !other || !other.activeInHierarchy || !other.GetComponentInChildren<Collider>())
 		{
 			Console.WriteLine(ball ? "nothing to hit: " + line : "no ball in play");
 			return;
