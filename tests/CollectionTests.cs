@@ -24,8 +24,7 @@ public class CollectionTests
 	// `first` runs once, after the tutorial.
 	private static string[] Rounds(int count, string[] first, string[] after)
 	{
-		List<string> lines = new List<string> { "wait 10", "tap TutorialClose" };
-		lines.AddRange(first);
+		List<string> lines = new List<string>(HostRun.FirstRun(first));
 		for (int i = 0; i < count; i++)
 		{
 			lines.Add("wait 60");
@@ -50,9 +49,9 @@ public class CollectionTests
 	// "coins=N collections: ..." for each state printed while the given panel was up.
 	private static string[] On(string output, string panel)
 	{
-		string[] lines = output.Split('\n');
-		return Enumerable.Range(1, lines.Length - 1).Where(i => lines[i].StartsWith("collections: ") && lines[i - 1].Contains("panel=" + panel))
-			.Select(i => Regex.Match(lines[i - 1], "coins=\\d+").Value + " " + lines[i]).ToArray();
+		string[] states = HostRun.Lines(output, "state: "), collections = HostRun.Lines(output, "collections: ");
+		return Enumerable.Range(0, states.Length).Where(i => states[i].Contains("panel=" + panel))
+			.Select(i => Regex.Match(states[i], "coins=\\d+").Value + " " + collections[i]).ToArray();
 	}
 
 	[Fact]

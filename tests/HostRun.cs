@@ -4,8 +4,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.Json.Nodes;
 
 public sealed class HostRun
 {
@@ -16,6 +18,31 @@ public sealed class HostRun
 
 	// Settings of the device and store the game runs on (environment variables of Play's process).
 	public readonly System.Collections.Generic.Dictionary<string, string> Env = new System.Collections.Generic.Dictionary<string, string>();
+
+	// A first run's lines: the tutorial, whose close button shows after 10 s, is closed first.
+	public static string[] FirstRun(params string[] lines)
+	{
+		return new[] { "wait 10", "tap TutorialClose" }.Concat(lines).ToArray();
+	}
+
+	// The lines printed that start with `start` ("state: " for the state lines), in order.
+	public static string[] Lines(string output, string start)
+	{
+		return output.Split('\n').Where(l => l.StartsWith(start)).ToArray();
+	}
+
+	// The device's clock moves on: a time the game saved (as `key`_top and `key`_bot) is moved back.
+	public void TimePasses(string key, TimeSpan time)
+	{
+		string file = Path.Combine(DataDir, "PlayerPrefs.json");
+		JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
+		JsonNode ints = prefs["ints"];
+		long saved = ((long)(int)ints[key + "_top"] << 32) | (uint)(int)ints[key + "_bot"];
+		saved -= time.Ticks;
+		ints[key + "_top"] = (int)(saved >> 32);
+		ints[key + "_bot"] = (int)(uint)saved;
+		File.WriteAllText(file, prefs.ToJsonString());
+	}
 
 	// Starts the game, types the lines, and returns everything it printed.
 	public string Play(params string[] lines)

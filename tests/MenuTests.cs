@@ -10,36 +10,22 @@ using Xunit;
 
 public class MenuTests
 {
-	// A first run opens with the tutorial, whose close button shows after 10 seconds.
-	private static readonly string[] START = { "wait 10", "tap TutorialClose" };
-
 	// A later run opens with the welcome-back screen, then perhaps the daily bonus.
 	private static readonly string[] AGAIN = { "tap WelcomeClose", "tap CloseDailyBonusButton" };
-
-	private static string play(HostRun run, params string[] lines)
-	{
-		return run.Play(START.Concat(lines).ToArray());
-	}
-
-	// The state lines printed, in order.
-	private static string[] states(string output)
-	{
-		return output.Split('\n').Where(l => l.StartsWith("state:")).ToArray();
-	}
 
 	// The puzzle screen opens once a puzzle piece is found, with its first-visit help.
 	[Fact]
 	public void Panel_buttons_and_the_pop_out_menu_switch_screens_and_pause_the_game()
 	{
-		string output = play(new HostRun(),
+		string output = new HostRun().Play(HostRun.FirstRun(
 			"menu", "tap DropArea", "state",
 			"tap PopoutMenuPanel/Achievements", "state", "tap AchievementPanel/Back",
 			"menu", "tap PuzzleButton", "state", "menu", "tap CheatMenu", "tap Add_Puzzle_Piece", "tap CheatMenu",
 			"menu", "tap PuzzleButton", "state", "tap PuzzleHelp(Clone)/Dismiss", "back",
 			"menu", "tap PrizesButton", "state", "back",
 			"press Menu", "release Menu", "tap HelpButton", "state", "tap HelpPanel/Back",
-			"tap DropArea", "state");
-		string[] s = states(output);
+			"tap DropArea", "state"));
+		string[] s = HostRun.Lines(output, "state: ");
 		Assert.Contains("in-play=0", s[0]);
 		Assert.Contains("panel=AchievementPanel", s[1]);
 		Assert.Contains("panel=MainPanel", s[2]);
@@ -56,7 +42,7 @@ public class MenuTests
 	{
 		HostRun run = new HostRun();
 		string[] toggle = { "menu", "tap OptionsButton", "tap SoundSwitch", "tap HelpSwitch", "tap NotificationsSwitch", "tap Close", "wait 1" };
-		string first = play(run, toggle);
+		string first = run.Play(HostRun.FirstRun(toggle));
 		string second = run.Play(AGAIN.Concat(toggle).ToArray());
 		Assert.Contains("[Flurry] logEvent Options::Sounds {Activated=False}", first);
 		Assert.Contains("[Flurry] logEvent Options::HelperStar {Activated=False}", first);
@@ -68,13 +54,13 @@ public class MenuTests
 	[Fact]
 	public void Help_pages_open_from_the_menu_and_tips_show_where_the_star_is_tapped()
 	{
-		string output = play(new HostRun(),
+		string output = new HostRun().Play(HostRun.FirstRun(
 			"menu", "tap HelpButton", "tap Pg_Pegs", "tap HelpMenu", "tap HelpPanel/Back", "wait 1",
-			"state", "tap StarButton", "state", "tap MULTIPLIER_PEG/Dismiss", "tap TREASURE_PEG/Dismiss", "state");
+			"state", "tap StarButton", "state", "tap MULTIPLIER_PEG/Dismiss", "tap TREASURE_PEG/Dismiss", "state"));
 		Assert.Contains("[Flurry] logEvent UI::HelpButtonPressed", output);
 		Assert.Contains("[Flurry] logEvent UI::HelpPageRead {PageName=Pg_Pegs}", output);
 		// A special peg's tip waits for the star, shows when it is tapped, and goes when dismissed.
-		string[] s = states(output);
+		string[] s = HostRun.Lines(output, "state: ");
 		Assert.DoesNotContain("_PEG", s[0]);
 		Assert.Matches("showing=.*(TREASURE|MULTIPLIER)_PEG", s[1]);
 		Assert.DoesNotContain("_PEG", s[2]);
@@ -83,12 +69,12 @@ public class MenuTests
 	[Fact]
 	public void Facebook_sign_in_fails_and_the_screens_stay_signed_out()
 	{
-		string output = play(new HostRun(),
+		string output = new HostRun().Play(HostRun.FirstRun(
 			"menu", "tap SocialButton", "tap Login", "tap Login", "state",
-			"menu", "menu", "tap OptionsButton", "tap FacebookLogout", "tap FacebookLogin", "wait 1");
+			"menu", "menu", "tap OptionsButton", "tap FacebookLogout", "tap FacebookLogin", "wait 1"));
 		Assert.Equal(2, output.Split("[Facebook] login (publish_actions): failed").Length - 1);
 		Assert.Contains("nothing to touch at Login", output);
-		Assert.Contains("panel=MainPanel", states(output)[0]);
+		Assert.Contains("panel=MainPanel", HostRun.Lines(output, "state: ")[0]);
 		Assert.DoesNotContain("[Facebook] logout", output);
 		Assert.Contains("[Flurry] logEvent Social::FacebookLogin {Source=PopUp}", output);
 		Assert.Contains("[Flurry] logEvent Social::FacebookLogin {Source=Options}", output);
@@ -99,11 +85,11 @@ public class MenuTests
 	{
 		// Help tips off, so that the star is free to show each level-up.
 		HostRun run = new HostRun();
-		play(run, "menu", "tap OptionsButton", "tap HelpSwitch", "tap Close");
+		run.Play(HostRun.FirstRun("menu", "tap OptionsButton", "tap HelpSwitch", "tap Close"));
 		string[] to_level_nine = Enumerable.Repeat("tap Level_Up", 8).ToArray();
 		string output = run.Play(AGAIN.Append("tap CheatMenu").Concat(to_level_nine)
 			.Concat(new[] { "wait 20", "state", "tap Level_Up", "wait 20", "state" }).ToArray());
-		string[] s = states(output);
+		string[] s = HostRun.Lines(output, "state: ");
 		Assert.Contains("level=9", s[0]);
 		Assert.Contains("level=10", s[1]);
 		Assert.True(output.IndexOf("[Etcetera] askForReviewNow") > output.IndexOf(s[0]));
@@ -113,11 +99,11 @@ public class MenuTests
 	[Fact]
 	public void The_back_key_closes_pop_ups_returns_to_the_main_panel_and_quits_from_the_exit_pop_up()
 	{
-		string output = play(new HostRun(),
+		string output = new HostRun().Play(HostRun.FirstRun(
 			"menu", "tap PrizesButton", "back", "state",
 			"menu", "tap OptionsButton", "state", "back", "state",
-			"back", "state", "tap No", "back", "back", "state");
-		string[] s = states(output);
+			"back", "state", "tap No", "back", "back", "state"));
+		string[] s = HostRun.Lines(output, "state: ");
 		Assert.Contains("panel=MainPanel", s[0]);
 		Assert.Contains("showing=Options", s[1]);
 		Assert.DoesNotContain("showing", s[2]);
@@ -130,8 +116,8 @@ public class MenuTests
 	public void The_back_key_first_closes_the_welcome_screen_and_the_exit_pop_up_waits_two_seconds()
 	{
 		HostRun run = new HostRun();
-		play(run);
-		string[] s = states(run.Play("back", "state", "back", "state", "wait 2", "back", "state"));
+		run.Play(HostRun.FirstRun());
+		string[] s = HostRun.Lines(run.Play("back", "state", "back", "state", "wait 2", "back", "state"), "state: ");
 		Assert.DoesNotContain("WelcomeScreen", s[0]);
 		Assert.DoesNotContain("ExitPopup", s[1]);
 		Assert.Contains("showing=ExitPopup", s[2]);
@@ -141,10 +127,10 @@ public class MenuTests
 	public void Cheats_do_what_they_say()
 	{
 		HostRun run = new HostRun();
-		string[] s = states(play(run,
+		string[] s = HostRun.Lines(run.Play(HostRun.FirstRun(
 			"tap CheatMenu", "tap Add_1000_Coins", "tap Add_5_Paplinko_Bucks", "tap Increase_Multiplier", "tap Min_Consumables", "state",
 			"tap Ball_Spill", "tap Point_Boost", "tap Peg_Explosion", "menu", "tap PrizesButton", "back", "state",
-			"tap Max_Consumables", "tap Level_Up", "tap Fake_Save_Corrupt", "state", "tap CheatMenu", "tap Level_Up", "state"));
+			"tap Max_Consumables", "tap Level_Up", "tap Fake_Save_Corrupt", "state", "tap CheatMenu", "tap Level_Up", "state")), "state: ");
 		Assert.Contains("balls=1/10", s[0]);
 		Assert.Contains("multiplier=2 coins=1030 bucks=5", s[0]);
 		Assert.Contains("in-play=5", s[1]);
@@ -152,7 +138,7 @@ public class MenuTests
 		Assert.Contains("balls=10/10", s[2]);
 		Assert.Contains("level=2", s[2]);
 		Assert.Contains("level=2", s[3]);
-		Assert.Contains("showing=StartupTutorial", states(run.Play("state"))[0]);
+		Assert.Contains("showing=StartupTutorial", HostRun.Lines(run.Play("state"), "state: ")[0]);
 	}
 
 	// A shop tab disables itself when chosen: its press is logged, a second tap is refused.
@@ -160,7 +146,7 @@ public class MenuTests
 	public void Analytics_events_go_to_flurry_and_counters_to_a_file()
 	{
 		HostRun run = new HostRun();
-		string output = play(run, "menu", "tap PrizesButton", "back", "tap Shop", "tap Tab_07Effects", "tap Tab_07Effects", "pause", "resume", "wait 1");
+		string output = run.Play(HostRun.FirstRun("menu", "tap PrizesButton", "back", "tap Shop", "tap Tab_07Effects", "tap Tab_07Effects", "pause", "resume", "wait 1"));
 		Assert.Contains("[Flurry] logEvent UI::PrizeButtonPressed", output);
 		Assert.Single(output.Split('\n'), l => l.Contains("UI::PowerButtonPressed"));
 		Assert.Single(output.Split('\n'), l => l == "nothing to touch at Tab_07Effects");
@@ -175,12 +161,12 @@ public class MenuTests
 		{
 			HostRun run = new HostRun();
 			run.Env["GAME_DEVICE_MODEL"] = model;
-			string first = play(run, "tap CheatMenu", "tap Add_1000_Coins");
+			string first = run.Play(HostRun.FirstRun("tap CheatMenu", "tap Add_1000_Coins"));
 			File.Delete(Path.Combine(run.DataDir, "PlayerPrefs.json"));
 			string second = run.Play(AGAIN.Append("state").ToArray());
 			bool listed = model.Contains("GT-I9000");
 			Assert.Equal(listed, first.Contains("device with possible save file permission corruption detected"));
-			Assert.Contains(listed ? "coins=1030" : "coins=30 ", states(second)[0]);
+			Assert.Contains(listed ? "coins=1030" : "coins=30 ", HostRun.Lines(second, "state: ")[0]);
 		}
 	}
 
@@ -193,7 +179,7 @@ public class MenuTests
 			{
 				HostRun run = new HostRun();
 				run.Env["GAME_TIME_SERVER"] = server.Url;
-				string output = play(run, "pause", "resume", "wait 1");
+				string output = run.Play(HostRun.FirstRun("pause", "resume", "wait 1"));
 				Assert.Equal(days_off > 0, output.Contains("[Flurry] logEvent Cheats::TimeForwardCheat"));
 			}
 		}
@@ -206,8 +192,8 @@ public class MenuTests
 		string[] lines = { "menu", "tap MoreGames", "menu", "state", "tap Shop", "tap Tab_02Characters", "tap BuySilverBall(Clone)" };
 		HostRun amazon = new HostRun();
 		amazon.Env["GAME_STORE"] = "amazon";
-		string on_amazon = play(amazon, lines);
-		string on_google = play(new HostRun(), lines);
+		string on_amazon = amazon.Play(HostRun.FirstRun(lines));
+		string on_google = new HostRun().Play(HostRun.FirstRun(lines));
 		Assert.Contains("[Flurry] onStartSession FLURRY_API_KEY_AMAZON", on_amazon);
 		Assert.Contains("nothing to touch at MoreGames", on_amazon);
 		Assert.Contains("[AmazonIAP] initiateItemDataRequest coins_500,bucks_10,balls_50,remove_ads", on_amazon);
@@ -224,7 +210,7 @@ public class MenuTests
 	{
 		HostRun run = new HostRun();
 		run.Env["GAME_SCREEN_SIZE"] = "768x1024";
-		string output = play(run, "wait 1", "tap InHouseAd_PegQuest", "tap InHouseAd_BubbleBay");
+		string output = run.Play(HostRun.FirstRun("wait 1", "tap InHouseAd_PegQuest", "tap InHouseAd_BubbleBay"));
 		Assert.DoesNotContain("[AdMob] createBanner", output);
 		Assert.Contains("nothing to touch at InHouseAd_PegQuest", output);
 		Assert.Contains("nothing to touch at InHouseAd_BubbleBay", output);

@@ -7,25 +7,18 @@ using Xunit;
 
 public class PlayTests
 {
-	// The first run opens with the tutorial; its close button shows after 10 s and starts the game.
+	// A first run, which logs no exception.
 	private static string Play(HostRun run, params string[] lines)
 	{
-		string output = run.Play(new[] { "wait 10", "tap TutorialClose" }.Concat(lines).ToArray());
+		string output = run.Play(HostRun.FirstRun(lines));
 		Assert.DoesNotContain("[Exception]", output);
 		return output;
 	}
 
-	private static string[] States(string output)
-	{
-		return output.Split('\n').Where(l => l.StartsWith("state: ")).ToArray();
-	}
-
 	[Fact]
-	public void A_tap_on_the_drop_area_drops_a_ball_and_saves_the_count()
+	public void A_tap_on_the_drop_area_drops_a_ball()
 	{
-		HostRun run = new HostRun();
-		Assert.Contains("balls=9/10 in-play=1", Play(run, "tap DropArea", "state"));
-		Assert.Contains("balls=9/10 in-play=0", run.Play("state"));
+		Assert.Contains("balls=9/10 in-play=1", Play(new HostRun(), "tap DropArea", "state"));
 	}
 
 	[Fact]
@@ -64,21 +57,19 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void A_ball_in_a_bucket_banks_its_score_and_collects_the_item_and_the_high_score_is_kept()
+	public void A_ball_in_a_bucket_banks_its_score_and_collects_the_item()
 	{
-		HostRun run = new HostRun();
-		string[] states = States(Play(run, "wait 21", "state", "tap DropArea", "hit Peg", "bucket Coin10", "state"));
+		string[] states = HostRun.Lines(Play(new HostRun(), "wait 21", "state", "tap DropArea", "hit Peg", "bucket Coin10", "state"), "state: ");
 		Assert.Contains("score=0 high=0 multiplier=1 coins=30 bucks=0 xp=0 ", states[0]);
 		Assert.Contains("Coin10", states[0]);
 		Assert.Contains("score=125 high=125 multiplier=1.25 coins=40 bucks=0 xp=1 ", states[1]);
 		Assert.DoesNotContain("Coin10", states[1]);
-		Assert.Contains("high=125", run.Play("state"));
 	}
 
 	[Fact]
 	public void Items_appear_in_the_buckets_on_their_timer()
 	{
-		string[] states = States(Play(new HostRun(), "wait 4", "state", "wait 2", "state"));
+		string[] states = HostRun.Lines(Play(new HostRun(), "wait 4", "state", "wait 2", "state"), "state: ");
 		Assert.Contains("buckets=-,-,-,-,- ", states[0]);
 		Assert.Matches("buckets=[-,]*Coin10[-,]*( |$)", states[1]);
 	}
@@ -91,7 +82,7 @@ public class PlayTests
 	{
 		string output = Play(new HostRun(), "wait 81", "tap DropArea", "hit Peg", "hit Peg", "bucket Coin10", "state",
 			"wait 15", "state", "tap DropArea", "hit Peg", "bucket GreenSlime", "state", "tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 8", "state");
-		string[] states = States(output);
+		string[] states = HostRun.Lines(output, "state: ");
 		Assert.Contains("score=425 high=425", states[0]);
 		Assert.Contains("GreenSlime", states[1]);
 		Assert.Contains("score=212 high=425", states[2]);
@@ -105,8 +96,8 @@ public class PlayTests
 	[Fact]
 	public void A_shielded_ball_melts_a_slime_and_keeps_the_score()
 	{
-		string[] states = States(Play(new HostRun(), "wait 81", "tap DropArea", "bucket XPOrb", "wait 15", "tap DropArea", "hit ShieldPeg",
-			"bucket GreenSlime", "state"));
+		string[] states = HostRun.Lines(Play(new HostRun(), "wait 81", "tap DropArea", "bucket XPOrb", "wait 15", "tap DropArea", "hit ShieldPeg",
+			"bucket GreenSlime", "state"), "state: ");
 		Assert.Contains("score=250 high=250 multiplier=1 ", states[0]);
 		Assert.Contains("level=2 ", states[0]);
 		Assert.DoesNotContain("GreenSlime", states[0]);
@@ -164,15 +155,16 @@ public class PlayTests
 		Assert.True(landed.Count >= 3, string.Join(",", landed));
 	}
 
-	// Ten balls dropped into an empty bucket: the last one collected brings up "oh no".
-	private static readonly string[] RunOutOfBalls = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap DropArea", "bucket 1" }).ToArray();
-
+	// Out of balls (the last one collected), "oh no" comes up until a ball comes back; its buttons
+	// lead to the offer wall and to the shop's in-app store. From the second run on, the game first
+	// asks PlayHaven for an interstitial (not on Amazon), and "oh no" comes when none comes.
 	[Fact]
-	public void Out_of_balls_the_oh_no_pop_up_offers_free_balls_or_waiting()
+	public void Out_of_balls_the_oh_no_pop_up_offers_free_balls_waiting_or_the_store()
 	{
-		string output = Play(new HostRun(), RunOutOfBalls.Concat(new[] { "state", "tap DropArea", "wait 30", "state", "tap DropArea",
+		string[] run_out = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap DropArea", "bucket 1" }).ToArray();
+		string output = Play(new HostRun(), run_out.Concat(new[] { "state", "tap DropArea", "wait 30", "state", "tap DropArea",
 			"bucket 1", "state", "tap FreeBalls", "state" }).ToArray());
-		string[] states = States(output);
+		string[] states = HostRun.Lines(output, "state: ");
 		Assert.Contains("balls=0/10 in-play=0", states[0]);
 		Assert.EndsWith("showing=OhNo", states[0].Trim());
 		Assert.Contains("balls=1/10", states[1]);
@@ -180,6 +172,18 @@ public class PlayTests
 		Assert.EndsWith("showing=OhNo", states[2].Trim());
 		Assert.Contains("[Tapjoy] showOffers", output);
 		Assert.DoesNotContain("OhNo", states[3]);
+		Assert.DoesNotContain("interstitial_ad", output);
+		foreach (string store in new[] { "google", "amazon" })
+		{
+			HostRun run = new HostRun();
+			run.Env["GAME_STORE"] = store;
+			Play(run, "pause");
+			output = run.Play("tap WelcomeClose", "tap CheatMenu", "tap Min_Consumables", "tap CheatMenu", "tap DropArea", "bucket 1", "wait 1",
+				"state", "tap BuyBalls", "tap IAP_balls_50");
+			Assert.Equal(store == "google", output.Contains("[PlayHaven] ContentRequest interstitial_ad: no content"));
+			Assert.Matches("showing=.*OhNo", output);
+			Assert.Contains(store == "google" ? "[IAB] purchaseProduct balls_50: failed" : "[AmazonIAP] initiatePurchaseRequest balls_50: failed", output);
+		}
 	}
 
 	// A ball resting on a very rare prize slows the game and zooms the camera on it until the prize

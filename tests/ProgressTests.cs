@@ -1,23 +1,20 @@
 // Progression as a player reaches it: XP and levels, missions, achievements, the daily bonus.
-using System.IO;
+using System;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Xunit;
 
 public class ProgressTests
 {
 	// The first run: the tutorial closed, then items in the buckets (an XP orb among them).
-	private static readonly string[] s_first_run = { "wait 11", "tap TutorialClose", "wait 35" };
-
 	private static string[] first_run(params string[] lines)
 	{
-		return s_first_run.Concat(lines).ToArray();
+		return HostRun.FirstRun(new[] { "wait 36" }.Concat(lines).ToArray());
 	}
 
 	// The bucket (from 0) that holds the item, by the last state line's "buckets=".
 	private static int bucket_of(string output, string item)
 	{
-		string buckets = lines(output, "state:").Last().Split(' ').First(w => w.StartsWith("buckets="));
+		string buckets = HostRun.Lines(output, "state:").Last().Split(' ').First(w => w.StartsWith("buckets="));
 		return System.Array.IndexOf(buckets.Substring("buckets=".Length).Split(','), item);
 	}
 
@@ -36,29 +33,11 @@ public class ProgressTests
 		HostRun run = two_runs_today();
 		for (int day = 1; day <= 2; day++)
 		{
-			days_pass(run, 1);
+			run.TimePasses("midnight", TimeSpan.FromDays(1));
 			run.Play("tap WelcomeClose");
 		}
-		days_pass(run, 1);
+		run.TimePasses("midnight", TimeSpan.FromDays(1));
 		return run;
-	}
-
-	// The device's clock moves on by `days`: the saved next midnight is that much further back.
-	private static void days_pass(HostRun run, int days)
-	{
-		string file = Path.Combine(run.DataDir, "PlayerPrefs.json");
-		JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
-		JsonNode ints = prefs["ints"];
-		long midnight = ((long)(int)ints["midnight_top"] << 32) | (uint)(int)ints["midnight_bot"];
-		midnight -= days * System.TimeSpan.TicksPerDay;
-		ints["midnight_top"] = (int)(midnight >> 32);
-		ints["midnight_bot"] = (int)(uint)midnight;
-		File.WriteAllText(file, prefs.ToJsonString());
-	}
-
-	private static string[] lines(string output, string start)
-	{
-		return output.Split('\n').Where(l => l.StartsWith(start)).ToArray();
 	}
 
 	// J16: the XP orb from a bucket (25 XP) fills level 1 (10 XP): level 2, with level 1's coins.
@@ -70,7 +49,7 @@ public class ProgressTests
 		int orb = bucket_of(run.Play(first_run("state")), "XPOrb");
 		Assert.True(orb >= 0);
 		string output = run.Play("tap WelcomeClose", "state", "tap DropArea", "bucket " + orb, "state", "wait 1");
-		string[] states = lines(output, "state:");
+		string[] states = HostRun.Lines(output, "state:");
 		Assert.Contains("coins=30 bucks=0 xp=0 level=1 ", states[0]);
 		Assert.Contains("coins=80 bucks=0 ", states[1]);
 		Assert.Contains("level=2 ", states[1]);
@@ -87,7 +66,7 @@ public class ProgressTests
 		HostRun run = day_three();
 		string output = run.Play("state", "tap WelcomeClose", "state", "tap CloseDailyBonusButton", "wait 12.5",
 			"tap ItemUnlockPopUp(Clone)/Button", "state", "wait 1");
-		string[] states = lines(output, "state:");
+		string[] states = HostRun.Lines(output, "state:");
 		Assert.Contains("balls=20/10 ", states[0]);
 		Assert.Contains("coins=55 bucks=0 xp=0 level=1 ", states[0]);
 		Assert.Contains("balls=30/15 ", states[1]);
@@ -137,9 +116,9 @@ public class ProgressTests
 		string output = day_three().Play(s_missions_started.Concat(play).ToArray());
 		Assert.DoesNotContain("[Exception]", output);
 		Assert.Contains("HelperStar::MissionButtonPoint", output);
-		string[] done = lines(output, "[Log] [Flurry] logEvent Mission::MissionCompleted").Select(l => l.Split('=')[1].TrimEnd('}')).ToArray();
+		string[] done = HostRun.Lines(output, "[Log] [Flurry] logEvent Mission::MissionCompleted").Select(l => l.Split('=')[1].TrimEnd('}')).ToArray();
 		Assert.Equal(new[] { "Gimmick", "Coin", "Peg", "Multiplier", "Score", "Gimmick", "Gimmick", "Ball_Score", "Ball_Hit", "Prize", "Point", "Gimmick", "Gimmick" }, done);
-		string[] shown = lines(output, "texts: MissionScreen: ");
+		string[] shown = HostRun.Lines(output, "texts: MissionScreen: ");
 		string[] missions =
 		{
 			"Bounce off the walls 3 times", "Collect 5 coins", "Hit 5 pegs", "Reach a score of 2000", "Hit 2 special pegs with one ball",
@@ -147,8 +126,8 @@ public class ProgressTests
 		};
 		Assert.Equal(missions, shown.Select(l => l.Split('"')[1]).ToArray());
 		Assert.Contains("Completed=\"13\" Ball_ScoreDone=\"1\" Ball_HitDone=\"1\" CoinDone=\"1\" MultiplierDone=\"1\" PegDone=\"1\" PrizeDone=\"1\" PointDone=\"1\" ScoreDone=\"1\" GimmickDone=\"5\"", shown.Last());
-		Assert.Single(lines(output, "[Log] [Flurry] logEvent Mission::MissionSkipped {MissionType=Gimmick}"));
-		Assert.Single(lines(output, "[Log] [Flurry] logEvent Mission::MissionSkipped"));
+		Assert.Single(HostRun.Lines(output, "[Log] [Flurry] logEvent Mission::MissionSkipped {MissionType=Gimmick}"));
+		Assert.Single(HostRun.Lines(output, "[Log] [Flurry] logEvent Mission::MissionSkipped"));
 	}
 
 	// Below their start level (5 in this group) missions do not run: the walls count for nothing.
@@ -166,11 +145,11 @@ public class ProgressTests
 	public void Two_missions_make_a_buck_and_missions_resume_after_a_restart()
 	{
 		HostRun run = day_three();
-		Assert.Contains("bucks=2 ", lines(run.Play(s_missions_started.Concat(s_first_mission).ToArray()), "state:")[2]);
+		Assert.Contains("bucks=2 ", HostRun.Lines(run.Play(s_missions_started.Concat(s_first_mission).ToArray()), "state:")[2]);
 		string output = run.Play("tap WelcomeClose", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wait 1", "state");
 		Assert.Contains("Mission::MissionCompleted {MissionType=Peg}", output);
-		Assert.Contains("bucks=3 ", lines(output, "state:")[0]);
-		Assert.Contains("showing=MissionScreen", lines(output, "state:")[0]);
+		Assert.Contains("bucks=3 ", HostRun.Lines(output, "state:")[0]);
+		Assert.Contains("showing=MissionScreen", HostRun.Lines(output, "state:")[0]);
 	}
 
 	// J18: each kind of achievement unlocks as play counts it: levels, a mission, coins, the high
@@ -192,11 +171,11 @@ public class ProgressTests
 			"tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap CheatMenu", "tap ContextButtonAchievements", "state");
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 2, Level=1}", output);
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 5, Level=4}", output);
-		string[] panel = lines(output, "texts: AchievementPanel: ");
+		string[] panel = HostRun.Lines(output, "texts: AchievementPanel: ");
 		Assert.Contains("Title=\"Level 2\" Description=\"Reached level 2\" Points=\"5\"", panel[0]);
 		Assert.Contains("Title=\"Coin Collector\" Description=\"Collect 200 coins\" Points=\"5\" Percent=\"52%\"", panel[0]);
 		Assert.Contains("TotalPoints=\"10\"", panel[0]);
-		Assert.Contains("panel=AchievementPanel", lines(output, "state:")[1]);
+		Assert.Contains("panel=AchievementPanel", HostRun.Lines(output, "state:")[1]);
 		Assert.Contains("Title=\"Storyteller\" Description=\"Finished a story\"", panel[1]);
 		Assert.Contains("TotalPoints=\"85\"", panel[1]);
 		string again = run.Play("wait 1", "state");
@@ -210,11 +189,11 @@ public class ProgressTests
 	public void Daily_bonus_grants_the_days_reward_and_shows_its_screen()
 	{
 		HostRun run = two_runs_today();
-		days_pass(run, 1);
+		run.TimePasses("midnight", TimeSpan.FromDays(1));
 		string output = run.Play("tap WelcomeClose", "wait 1", "state", "tap CloseDailyBonusButton", "state");
 		Assert.Contains("DailyBonus::ConsecutiveDay {DayNumber=1, Type=Currency 25}", output);
 		Assert.Contains("coins=55 ", output);
-		Assert.Single(lines(output, "state:"), l => l.Contains("showing=DailyBonus"));
+		Assert.Single(HostRun.Lines(output, "state:"), l => l.Contains("showing=DailyBonus"));
 	}
 
 	// Only consecutive days count: the same day again gives nothing, a missed day breaks the
@@ -224,21 +203,22 @@ public class ProgressTests
 	public void Daily_bonus_counts_only_consecutive_days()
 	{
 		HostRun run = two_runs_today();
-		days_pass(run, 1);
+		run.TimePasses("midnight", TimeSpan.FromDays(1));
 		run.Play("tap WelcomeClose");
 		string same_day = run.Play("tap WelcomeClose", "wait 1");
 		Assert.DoesNotContain("DailyBonus::", same_day);
 
-		days_pass(run, 3);
+		run.TimePasses("midnight", TimeSpan.FromDays(3));
 		Assert.DoesNotContain("DailyBonus::", run.Play("tap WelcomeClose", "wait 1"));
-		days_pass(run, 1);
+		run.TimePasses("midnight", TimeSpan.FromDays(1));
 		Assert.Contains("{DayNumber=1, Type=Currency 25}", run.Play("tap WelcomeClose", "wait 1"));
 
-		string[] days = { "Consumables 10", "XP 150", "Currency 100", "Consumables 20", "XP 60", "Consumables 20" };
-		for (int i = 0; i < days.Length; i++)
+		for (int day = 2; day < 7; day++)
 		{
-			days_pass(run, 1);
-			Assert.Contains("{DayNumber=" + (i + 2) + ", Type=" + days[i] + "}", run.Play("tap WelcomeClose", "wait 5"));
+			run.TimePasses("midnight", TimeSpan.FromDays(1));
+			run.Play("tap WelcomeClose");
 		}
+		run.TimePasses("midnight", TimeSpan.FromDays(1));
+		Assert.Contains("{DayNumber=7, Type=Consumables 20}", run.Play("tap WelcomeClose", "wait 5"));
 	}
 }

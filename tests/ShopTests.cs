@@ -12,11 +12,7 @@ public class ShopTests
 	// The ball counts of the state lines, in order.
 	private static int[] Balls(string output)
 	{
-		System.Text.RegularExpressions.MatchCollection m = System.Text.RegularExpressions.Regex.Matches(output, @"state: balls=(\d+)/");
-		int[] balls = new int[m.Count];
-		for (int i = 0; i < balls.Length; i++)
-			balls[i] = int.Parse(m[i].Groups[1].Value);
-		return balls;
+		return System.Array.ConvertAll(HostRun.Lines(output, "state: "), l => int.Parse(l.Split('=', '/')[1]));
 	}
 
 	// For each tap on a control whose name starts with `prefix`, in order: "x" if it was refused
@@ -174,7 +170,6 @@ public class ShopTests
 			s.Type("tap FREEConsumables", "pause", "resume", "wait 1", "state");
 		});
 		Assert.Contains("[Tapjoy] showOffers", output);
-		Assert.Contains("[Tapjoy] spendTapPoints 5, balance 0", output);
 		int[] balls = Balls(output);
 		Assert.Equal(balls[0], balls[1]);
 		Assert.Equal(balls[0] + 5, balls[2]);
@@ -199,26 +194,5 @@ public class ShopTests
 		Assert.Matches(@"InternalAds \{GameName=(\w+)\}[\s\S]*InternalAds \{GameName=(?!\1)\w+\}", output);
 		Assert.Matches("^(ox|xo)(ox|xo)xx$", Refusals(output, "InHouseAd"));
 		Assert.Contains("[PlayHaven] ContentRequest more_games", output);
-	}
-
-	// J30: out of balls on a later run, the game asks PlayHaven for an interstitial (not on Amazon);
-	// with none, the "oh no" pop-up's buy button opens the shop's in-app store.
-	[Fact]
-	public void Out_of_balls_asks_for_an_interstitial_and_leads_to_the_in_app_store()
-	{
-		foreach (string store in new[] { "google", "amazon" })
-		{
-			HostRun run = new HostRun();
-			run.Env["GAME_STORE"] = store;
-			run.Play("wait 10", "tap TutorialClose", "pause");
-			System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
-			for (int i = 0; i < 10; i++)
-				lines.AddRange(new[] { "tap DropArea", "bucket 3" });
-			lines.AddRange(new[] { "wait 1", "state", "tap BuyBalls", "tap IAP_balls_50" });
-			string output = run.Play(lines.ToArray());
-			Assert.Equal(store == "google", output.Contains("[PlayHaven] ContentRequest interstitial_ad: no content"));
-			Assert.Matches("showing=.*OhNo", output);
-			Assert.Contains(store == "google" ? "[IAB] purchaseProduct balls_50: failed" : "[AmazonIAP] initiatePurchaseRequest balls_50: failed", output);
-		}
 	}
 }

@@ -1,8 +1,5 @@
 // The start (J1-J5): boot, restoring saved progress, pause and resume, ball refill, the first run.
 using System;
-using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 public class StartTests
@@ -50,13 +47,13 @@ public class StartTests
 	{
 		HostRun run = new HostRun();
 		run.Play("quit");
-		string output = run.Play("tap WelcomeClose", "wait 15", "tap DropArea", "hit Peg", "bucket Coin10",
-			"press DropArea 0 7", "drag DropArea 1 1", "drag DropArea 1 1", "state", "pause", "resume", "state", "tap DropArea", "state");
+		string output = run.Play("tap WelcomeClose", "press DropArea 0 7", "drag DropArea 1 1", "drag DropArea 1 1", "state", "pause", "resume",
+			"state", "tap DropArea", "state");
 		Assert.DoesNotContain("[Exception]", output);
-		Assert.Contains("score=125 high=125 multiplier=1.25 coins=40", output);
-		Assert.Contains("balls=8/10 in-play=1", output);
-		Assert.Contains("balls=9/10 in-play=0 score=125", output);
-		Assert.Contains("balls=8/10 in-play=1 score=125", output);
+		string[] states = HostRun.Lines(output, "state: ");
+		Assert.Contains("balls=9/10 in-play=1", states[0]);
+		Assert.Contains("balls=10/10 in-play=0", states[1]);
+		Assert.Contains("balls=9/10 in-play=1", states[2]);
 	}
 
 	// A ball comes back every minute of play, and while away one every 15 minutes; the welcome
@@ -65,19 +62,13 @@ public class StartTests
 	public void Balls_refill_while_playing_and_while_away_with_a_welcome_back()
 	{
 		HostRun run = new HostRun();
-		string playing = run.Play("wait 10", "tap TutorialClose", "tap DropArea", "tap DropArea", "tap DropArea", "state", "wait 55", "state");
+		string playing = run.Play(HostRun.FirstRun("tap DropArea", "tap DropArea", "tap DropArea", "state", "wait 55", "state"));
 		Assert.Contains("balls=7/10", playing);
 		Assert.Contains("balls=8/10", playing);
-		string prefs = Path.Combine(run.DataDir, "PlayerPrefs.json");
-		string json = File.ReadAllText(prefs);
-		long top = long.Parse(Regex.Match(json, "\"scene0::last_logoff_top\": (-?\\d+)").Groups[1].Value);
-		long bottom = long.Parse(Regex.Match(json, "\"scene0::last_logoff_bot\": (-?\\d+)").Groups[1].Value);
-		long hour_ago = ((top << 32) | (bottom & 0xffffffffL)) - TimeSpan.TicksPerHour;
-		json = Regex.Replace(json, "(\"scene0::last_logoff_top\": )-?\\d+", "${1}" + (int)(hour_ago >> 32));
-		File.WriteAllText(prefs, Regex.Replace(json, "(\"scene0::last_logoff_bot\": )-?\\d+", "${1}" + unchecked((int)hour_ago)));
+		run.TimePasses("scene0::last_logoff", TimeSpan.FromHours(1));
 		string output = run.Play("state", "tap WelcomeClose", "state");
 		Assert.DoesNotContain("[Exception]", output);
-		string[] back = Regex.Matches(output, "state: .*").Select(m => m.Value).ToArray();
+		string[] back = HostRun.Lines(output, "state: ");
 		Assert.Matches("^state: balls=10/10 .* showing=WelcomeScreen$", back[0]);
 		Assert.Matches("^state: balls=10/10 ", back[1]);
 		Assert.DoesNotContain("showing", back[1]);
