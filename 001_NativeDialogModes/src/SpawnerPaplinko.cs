@@ -734,15 +734,7 @@ public class SpawnerPaplinko : SpawnerBase
 				}
 				else
 				{
-					miss.stop_idle_animation();
-					miss.play_miss_destroyed_animation();
-					
-					destroy_object_and_clear_bucket(obj, false);
-					
-					//update visuals
-					GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
-					if (gameObj != null)
-						gameObj.miss_destroyed();
+					melt_slime(obj, miss);
 				}
 			}
 		}
