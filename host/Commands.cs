@@ -327,7 +327,8 @@ public static class Commands
 	}
 
 	// What the current panel (other than the main one, whose counts the state line gives), the
-	// screens and the event pop-ups up say: " AchievementPanel: Title=\"Level 2\" ...; ...".
+	// screens and the event pop-ups up say (a text whose renderer is off shows nothing):
+	// " AchievementPanel: Title=\"Level 2\" ...; ...".
 	private static string texts(UIPanelBase panel)
 	{
 		List<GameObject> up = screens();
@@ -348,7 +349,7 @@ public static class Commands
 			List<string> lines = new List<string>();
 			foreach (TextMesh text in screen.GetComponentsInChildren<TextMesh>())
 			{
-				if (!string.IsNullOrEmpty(text.text))
+				if (!string.IsNullOrEmpty(text.text) && (!text.renderer || text.renderer.enabled))
 					lines.Add(text.name + "=\"" + text.text.Replace('\n', ' ') + "\"");
 			}
 			if (lines.Count > 0)

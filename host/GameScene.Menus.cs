@@ -91,7 +91,8 @@ public static partial class GameScene
 		return screen;
 	}
 
-	// Facebook: the friends screen on the social panel, the sign-in dialog (shown instead of the
+	// Facebook: the friends screen on the social panel (a list of friend rows: name and score, a tap
+	// invites; a text for each list when it is empty), the sign-in dialog (shown instead of the
 	// friends while signed out), the way in from the pop-out menu; the sign-in service's object for
 	// the score post.
 	private static SocialScreen build_social(GameObject menu_panel)
@@ -100,14 +101,18 @@ public static partial class GameScene
 		GameObject social = panel("SocialPanel");
 		GameObject row = prefab("FriendRow");
 		add<UIListItemContainer>(row);
+		SocialComponent friend = add<SocialComponent>(row, new { m_name = text("Name", row, ""), m_description_one = text("Description", row, "") });
+		add<UIButton>(row, new { scriptWithMethodToInvoke = friend, methodToInvoke = "button_press" });
 		GameObject dialog = hidden("FacebookDialog", s_ui_manager.gameObject);
 		SocialScreen screen = add<SocialScreen>(social, new
 		{
-			m_social_component_prefab = add<SocialComponent>(row),
+			m_social_component_prefab = friend,
 			m_social_scroll_list = comp<UIScrollList>("Friends", social),
 			m_social_component_pool = add<GameObjectPool>(social),
 			m_pooled_component_parent = obj("FriendRows", social).transform,
 			m_facebook_dialog = dialog,
+			m_no_installed_friends_text = text("NoPlayingFriends", social, "No friends playing yet."),
+			m_no_invite_friends_text = text("NoInviteFriends", social, "No friends to invite."),
 		});
 		set(screen, new
 		{
@@ -119,6 +124,14 @@ public static partial class GameScene
 		button("NotNow", dialog, screen, "hide_facebook_dialog");
 		button("SocialButton", menu_panel, screen, "display_panel");
 		return screen;
+	}
+
+	// A text that shows only while its renderer is on.
+	private static TextMesh text(string name, GameObject parent, string said)
+	{
+		TextMesh text = comp<TextMesh>(name, parent, new { m_text = said });
+		add<MeshRenderer>(text.gameObject);
+		return text;
 	}
 
 	// The help panel: a menu page whose buttons (each marked new until read) lead to the pages of a

@@ -67,17 +67,29 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Facebook_sign_in_fails_and_the_screens_stay_signed_out()
+	public void Facebook_sign_in_lists_friends_shares_invites_and_logout_clears_the_lists()
 	{
-		string output = new HostRun().Play(HostRun.FirstRun(
-			"menu", "tap SocialButton", "tap Login", "tap Login", "state",
-			"menu", "menu", "tap OptionsButton", "tap FacebookLogout", "tap FacebookLogin", "wait 1"));
-		Assert.Equal(2, output.Split("[Facebook] login (publish_actions): failed").Length - 1);
-		Assert.Contains("nothing to touch at Login", output);
-		Assert.Contains("panel=MainPanel", HostRun.Lines(output, "state: ")[0]);
-		Assert.DoesNotContain("[Facebook] logout", output);
-		Assert.Contains("[Flurry] logEvent Social::FacebookLogin {Source=PopUp}", output);
-		Assert.Contains("[Flurry] logEvent Social::FacebookLogin {Source=Options}", output);
+		HostRun run = new HostRun();
+		run.Env["GAME_FACEBOOK_FRIENDS"] = "Pat Lee=300, Ann Moss=500, Bob Ray=900, Cy Dunn+, Di Fox";
+		string first = run.Play(HostRun.FirstRun(
+			"menu", "tap SocialButton", "tap Login", "wait 2", "state", "tap InviteFriends", "state", "tap Cy_Dunn", "tap Share"));
+		// A later start is still signed in; after logout the panel waits for a new sign-in, then
+		// shows no friends until they come.
+		string second = run.Play(AGAIN.Concat(new[] { "wait 2", "menu", "tap SocialButton", "state", "back",
+			"menu", "tap OptionsButton", "tap FacebookLogout", "wait 1", "tap Close",
+			"menu", "tap SocialButton", "tap Login", "frames 2", "state", "wait 2", "state" }).ToArray());
+		string[] t = HostRun.Lines(first, "texts: ").Concat(HostRun.Lines(second, "texts: ")).ToArray();
+		string playing = "SocialPanel: Name=\"Bob Ray\" Description=\"Got a high score of 900\" Name=\"Ann Moss\" Description=\"Got a high score of 500\" Name=\"Pat Lee\" Description=\"Got a high score of 300\"";
+		Assert.Contains(playing, t[0]);
+		Assert.Contains("SocialPanel: Name=\"Cy Dunn\" Description=\"Invite to play now!\" Name=\"Di Fox\" Description=\"Invite to play now!\"", t[1]);
+		Assert.Contains("[Facebook] showDialog apprequests {title=Invite a Friend, message=Try to beat my high score in Paplinko!, to=4}", first);
+		Assert.Contains("[Facebook] showDialog feed {link=", first);
+		Assert.Contains("[Facebook] graphRequest DELETE request4", first);
+		Assert.DoesNotContain("DELETE", second);
+		Assert.Contains(playing, t[2]);
+		Assert.Contains("[Facebook] logout", second);
+		Assert.Contains("SocialPanel: NoPlayingFriends=", t[3]);
+		Assert.Contains(playing, t[4]);
 	}
 
 	[Fact]
