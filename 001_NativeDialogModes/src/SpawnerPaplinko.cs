@@ -491,7 +491,15 @@ public class SpawnerPaplinko : SpawnerBase
 							//if it is supposed to destroy the slime on collection, do it
 							if (consumable.does_destroy_slime())
 							{
-								melt_slime(item, miss);
+								miss.stop_idle_animation();
+								miss.play_miss_destroyed_animation();
+								
+								destroy_object_and_clear_bucket(item, false);
+								
+								//update visuals
+								GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
+								if (gameObj != null)
+									gameObj.miss_destroyed();
 							}
 							else
 							{
@@ -734,7 +742,15 @@ public class SpawnerPaplinko : SpawnerBase
 				}
 				else
 				{
-					melt_slime(obj, miss);
+					miss.stop_idle_animation();
+					miss.play_miss_destroyed_animation();
+					
+					destroy_object_and_clear_bucket(obj, false);
+					
+					//update visuals
+					GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
+					if (gameObj != null)
+						gameObj.miss_destroyed();
 				}
 			}
 		}
@@ -752,23 +768,17 @@ public class SpawnerPaplinko : SpawnerBase
 			BonusItemMiss miss = obj ? obj.GetComponent<BonusItemMiss>() : null;
 			if (miss != null)
 			{
-				melt_slime(obj, miss);
+				miss.stop_idle_animation();
+				miss.play_miss_destroyed_animation();
+				
+				destroy_object_and_clear_bucket(obj, false);
+				
+				//update visuals
+				GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
+				if (gameObj != null)
+					gameObj.miss_destroyed();
 			}
 		}
-	}
-	
-	// A slime melts: its animation plays, its bucket is freed and the game is told (visuals).
-	private void melt_slime(ItemBase item, BonusItemMiss miss)
-	{
-		miss.stop_idle_animation();
-		miss.play_miss_destroyed_animation();
-		
-		destroy_object_and_clear_bucket(item, false);
-		
-		//update visuals
-		GamePaplinko gameObj = GamePaplinko.get_instance_paplinko();
-		if (gameObj != null)
-			gameObj.miss_destroyed();
 	}
 	
 	public void destroy_object_and_clear_bucket(ItemBase item, bool destroy)
