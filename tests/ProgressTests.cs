@@ -27,14 +27,15 @@ public class ProgressTests
 		return run;
 	}
 
-	// Days 1 and 2 of the daily bonus taken; the next run is day 3, whose 150 XP take level 1 to 6.
-	private static HostRun day_three()
+	// Days 1 and 2 of the daily bonus taken (day 2's run goes on with `day_two`); the next run is
+	// day 3, whose 150 XP take level 1 to 6.
+	private static HostRun day_three(params string[] day_two)
 	{
 		HostRun run = two_runs_today();
 		for (int day = 1; day <= 2; day++)
 		{
 			run.TimePasses("midnight", TimeSpan.FromDays(1));
-			run.Play("tap WelcomeClose");
+			run.Play(new[] { "tap WelcomeClose" }.Concat(day == 2 ? day_two : new string[0]).ToArray());
 		}
 		run.TimePasses("midnight", TimeSpan.FromDays(1));
 		return run;
@@ -59,7 +60,8 @@ public class ProgressTests
 
 	// One gain crossing levels 1 to 5 grants each level's reward in turn (coins, balls, max balls,
 	// bucks); when the star's level-up reaches level 3 the shop item unlocked there pops up, and its
-	// button opens the shop. The level is saved.
+	// button opens the shop. The level is saved. Past the six levels of the table each level costs
+	// 10 XP more than the one before: from level 12 (120 XP), day 3's 150 XP reach level 13.
 	[Fact]
 	public void A_gain_across_levels_grants_each_reward_and_pops_up_the_shop_unlock()
 	{
@@ -74,6 +76,8 @@ public class ProgressTests
 		Assert.Contains("Shop::BallCharacterUnlocked {Character=Gold Ball}", output);
 		Assert.Contains("panel=ShopPanel", states[2]);
 		Assert.Contains("level=6 ", run.Play("state"));
+		run = day_three(new[] { "tap CloseDailyBonusButton", "tap CheatMenu" }.Concat(Enumerable.Repeat("tap Level_Up", 11)).ToArray());
+		Assert.Contains("xp=30 level=13 ", run.Play("tap WelcomeClose", "state"));
 	}
 
 	// Day 3's run up to the missions: level 6, the level-up pop-ups over, the mission screen opened
@@ -140,16 +144,19 @@ public class ProgressTests
 	}
 
 	// Every second mission point is a buck, and then the mission screen opens by itself; the
-	// mission reached and the points are saved, so the peg mission goes on after a restart.
+	// mission reached and the points are saved, so the peg mission goes on after a restart. The
+	// coin mission's skip, after the walls were done, skips no gimmick: the next is the mission peg.
 	[Fact]
 	public void Two_missions_make_a_buck_and_missions_resume_after_a_restart()
 	{
 		HostRun run = day_three();
 		Assert.Contains("bucks=2 ", HostRun.Lines(run.Play(s_missions_started.Concat(s_first_mission).ToArray()), "state:")[2]);
-		string output = run.Play("tap WelcomeClose", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wait 1", "state");
+		string output = run.Play("tap WelcomeClose", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wait 1", "state",
+			"tap CloseMissionButton", "hit Peg", "hit Peg", "hit Peg", "bucket 0", "wait 1", "state");
 		Assert.Contains("Mission::MissionCompleted {MissionType=Peg}", output);
 		Assert.Contains("bucks=3 ", HostRun.Lines(output, "state:")[0]);
 		Assert.Contains("showing=MissionScreen", HostRun.Lines(output, "state:")[0]);
+		Assert.Contains("Description=\"Break the mission peg\"", HostRun.Lines(output, "texts: MissionScreen: ").Last());
 	}
 
 	// J18: each kind of achievement unlocks as play counts it: levels, a mission, coins, the high
@@ -184,7 +191,7 @@ public class ProgressTests
 	}
 
 	// J19: the next day, dismissing the welcome screen grants day 1's coins and shows the daily
-	// bonus screen until its close button is tapped.
+	// bonus screen, with the amounts of days 1 and 2, until its close button is tapped.
 	[Fact]
 	public void Daily_bonus_grants_the_days_reward_and_shows_its_screen()
 	{
@@ -194,6 +201,7 @@ public class ProgressTests
 		Assert.Contains("DailyBonus::ConsecutiveDay {DayNumber=1, Type=Currency 25}", output);
 		Assert.Contains("coins=55 ", output);
 		Assert.Single(HostRun.Lines(output, "state:"), l => l.Contains("showing=DailyBonus"));
+		Assert.Contains("texts: DailyBonus: Day=\"1 Day\" Amount=\"25\" Day=\"2\" Amount=\"10\"", output);
 	}
 
 	// Only consecutive days count: the same day again gives nothing, a missed day breaks the
@@ -220,5 +228,30 @@ public class ProgressTests
 		}
 		run.TimePasses("midnight", TimeSpan.FromDays(1));
 		Assert.Contains("{DayNumber=7, Type=Consumables 20}", run.Play("tap WelcomeClose", "wait 5"));
+	}
+
+	// A pause across midnight pays the day's bonus on return and shows its screen, once: the next
+	// pause and return pay nothing. A finished puzzle's unlock pop-up goes when its button opens the
+	// shop, so on the way back the achievement pop-up waiting behind it comes up.
+	[Fact]
+	public void A_return_after_midnight_shows_the_daily_bonus_and_an_unlock_pop_up_goes_with_its_button()
+	{
+		string output = two_runs_today().Session(s =>
+		{
+			s.Type("tap WelcomeClose", "pause");
+			long midnight = ((long)(int)s.Invoke("SaveSystem", "GetInt", "midnight_top", 0) << 32) | (uint)(int)s.Invoke("SaveSystem", "GetInt", "midnight_bot", 0);
+			midnight -= TimeSpan.FromDays(1).Ticks;
+			s.Invoke("SaveSystem", "SetInt", "midnight_top", (int)(midnight >> 32));
+			s.Invoke("SaveSystem", "SetInt", "midnight_bot", (int)(uint)midnight);
+			s.Type("resume", "wait 1", "state", "pause", "resume", "wait 1", "state");
+		});
+		string[] states = HostRun.Lines(output, "state:");
+		Assert.Contains("coins=55 ", states[0]);
+		Assert.Contains("showing=DailyBonus", states[0]);
+		Assert.Contains("coins=55 ", states[1]);
+
+		output = new HostRun().Play(HostRun.FirstRun("tap CheatMenu", "tap Finish_Curr_Puzzle", "tap CheatMenu", "wait 5", "tap PuzzlePanel/CloseButton",
+			"wait 3", "tap ItemUnlockPopUp(Clone)/Button", "wait 1", "tap ShopBackButton", "wait 1", "state"));
+		Assert.Contains("texts: AchievementPopUp: Title=\"Puzzler\"", output.Substring(output.LastIndexOf("state:")));
 	}
 }

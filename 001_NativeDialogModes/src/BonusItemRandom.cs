@@ -147,10 +147,7 @@ public class BonusItemRandom : BonusItem
             {
                 summed_chances += m_bonus_instances[i].m_percent_chance;
             }
-            // Range(int,int) excludes the max, so values run 0 to sum-2 and the last weight unit
-            // can never hit. Example: weights 50 and 50 give 0..98, so the second prize wins on
-            // 50..98.
-            int random_value = UnityEngine.Random.Range(0, summed_chances - 1);
+            int random_value = UnityEngine.Random.Range(0, summed_chances);
             int running_total = 0;
             for (int i = 0; i < m_bonus_instances.Length; ++i)
             {

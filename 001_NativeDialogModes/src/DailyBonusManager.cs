@@ -318,6 +318,7 @@ public class DailyBonusManager : MonoBehaviour
 		{
 			if (m_daily_bonus_icons.Length > 0)
 			{
+				gameObject.SetActiveRecursively(true);
 				if (m_next_rewarded_item != null && m_next_bonus_position != null)
 				{
 					int icon_index = get_icon_index_by_type(m_next_rewarded_item.bonus_type);
@@ -333,7 +334,6 @@ public class DailyBonusManager : MonoBehaviour
 					int icon_index = get_icon_index_by_type(m_current_rewarded_item.bonus_type);
 					display_bonus_item(m_current_bonus_position, icon_index, m_current_rewarded_item.amount_of_bonus);
 
-					gameObject.SetActiveRecursively(true);
 					// On day 1 there is no previous item, so its position is hidden again after
 					// the recursive activation above.
 					if (m_previous_rewarded_item == null)

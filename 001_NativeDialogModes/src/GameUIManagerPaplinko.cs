@@ -613,7 +613,7 @@ public class GameUIManagerPaplinko : GameUIManager
 				{
 					gpaplinko.unpause_game();
 				}
-				m_daily_bonus_manager.init();
+				display_daily_bonus_screen();
 			}
 			return;
 		}

@@ -133,8 +133,7 @@ public class LevelManager : MonoBehaviour
 
 	/// <summary>
 	/// Beyond the chart the cost grows from the last entry. With 50 entries, a last cost of 100 and
-	/// an increase of 1, level 55 costs 100 + (55 % 50) * 1 = 105; it drops back at level 100
-	/// because of the modulo.
+	/// an increase of 1, level 55 costs 100 + (55 - 50) * 1 = 105.
 	/// </summary>
 	public float get_xp_to_next(int current_level)
 	{
@@ -144,7 +143,7 @@ public class LevelManager : MonoBehaviour
 			return -1f;
 		}
 		else if (current_level > m_level_up_info.Length)
-			return m_level_up_info[m_level_up_info.Length-1].xp_to_next_level + ((current_level % m_level_up_info.Length) * m_continuous_xp_to_next_increase);
+			return m_level_up_info[m_level_up_info.Length-1].xp_to_next_level + ((current_level - m_level_up_info.Length) * m_continuous_xp_to_next_increase);
 		else
 			return m_level_up_info[current_level - 1].xp_to_next_level;
 	}

@@ -164,7 +164,7 @@ public abstract class MissionSystemBase : MonoBehaviour
 				return;
 			}
 			// The gimmick skip is added to the skip delegate here and cleared after one skip
-			// invocation, so each started gimmick is skipped at most once.
+			// invocation or when the gimmick ends, so each started gimmick is skipped at most once.
 			m_skipped_mission_behavior_delegate += m_gimmick_missions.skip_current_mission;
 		}
 		else
@@ -305,6 +305,7 @@ public abstract class MissionSystemBase : MonoBehaviour
 			m_mission_descriptions_sorted[(int) m_mission_loop[m_current_mission_index]].save_instance_data(GameBase.get_scene_number_static());
 		}
 
+		m_skipped_mission_behavior_delegate -= m_gimmick_missions.skip_current_mission;
 		m_missions_since_skip++;
 		SoundManager.play_sound_static(SoundItem.SoundEnum.SOUND_MISSION_COMPLETE);
 		if (null != m_mission_ended_delegate)

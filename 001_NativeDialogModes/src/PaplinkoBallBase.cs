@@ -197,6 +197,7 @@ public class PaplinkoBallBase : MonoBehaviour
 		m_paplinko_ball_score = 0f;
 
 		m_is_affected_by_miss = true;
+		m_destroy_slime = false;
 		m_has_been_redeemed = false;
 		m_has_dropped = false;
 

@@ -72,6 +72,7 @@ public class ShopItemPuzzleLock : ShopItemUnlockable
 							}
 							
 							GameObject popupobj = gameui.popup_event(PopUpManager.PopUpEvent.Item_Unlock, m_icon_prefab.GetComponent<PackedSprite>());
+							m_active_popup = popupobj;
 							UIActionBtn play_game_btn = null;
 							foreach (Transform child in popupobj.transform)
 							{
