@@ -37,7 +37,7 @@ public static class Commands
 			case "press": touch(w, POINTER_INFO.INPUT_EVENT.PRESS, true); break;
 			case "drag": touch(w, POINTER_INFO.INPUT_EVENT.DRAG, false); break;
 			case "release": touch(w, POINTER_INFO.INPUT_EVENT.RELEASE, false); break;
-			case "hit": contact(w.Length > 1 ? find_active(w[1]) : null, line); break;
+			case "hit": contact(w.Length > 1 ? find_active(w[1], newest_ball()) : null, line); break;
 			case "wall": contact(find_active("Wall"), line); break;
 			case "bucket": bucket(w.Length > 1 ? w[1] : ""); break;
 			case "back": key(KeyCode.Escape); break;
@@ -204,13 +204,13 @@ public static class Commands
 		return null;
 	}
 
-	// The first active scene object of that name or path; a clone answers to its prefab's name too
-	// ("Peg" finds "Peg(Clone)").
-	private static GameObject find_active(string name)
+	// The first active scene object of that name or path, other than `self` (a ball is never its own
+	// contact); a clone answers to its prefab's name too ("Peg" finds "Peg(Clone)").
+	private static GameObject find_active(string name, Component self = null)
 	{
 		foreach (GameObject g in EngineHost.SceneObjects)
 		{
-			if (!g.activeInHierarchy)
+			if (!g.activeInHierarchy || (self && g == self.gameObject))
 				continue;
 			string path = g.name;
 			for (Transform t = g.transform.parent; t; t = t.parent)
@@ -241,7 +241,8 @@ public static class Commands
 	}
 
 	// The newest ball falls into bucket N (from 0, left to right), or into the bucket holding the
-	// named item, and rests there until the game collects it. A stopper over the bucket keeps it out.
+	// named item ("_" for a space: `bucket Extra_Balls_01`), and rests there until the game collects
+	// it. A stopper over the bucket keeps it out.
 	private static void bucket(string which)
 	{
 		PaplinkoBallBase ball = newest_ball();
@@ -250,7 +251,7 @@ public static class Commands
 		for (int i = 0; spawner && i < spawner.get_max_number_of_spawns(); i++)
 		{
 			ItemBase item = spawner.get_bucket(i).get_item();
-			if (which == i.ToString() || (item && item.name.Replace("(Clone)", "") == which))
+			if (which == i.ToString() || (item && item.name.Replace("(Clone)", "") == which.Replace('_', ' ')))
 				target = spawner.get_bucket(i);
 		}
 		Collider trigger = target ? target.GetComponent<Collider>() : null;
@@ -396,8 +397,8 @@ public static class Commands
 		return shown.Count > 0 ? " timers=" + string.Join(",", shown) : "";
 	}
 
-	// What each bucket holds, from bucket 0: the item's name, or "-" for an empty bucket; "+Stopper"
-	// when a stopper covers it.
+	// What each bucket holds, from bucket 0: the item's name as `bucket` takes it ("_" for a space),
+	// or "-" for an empty bucket; "+Stopper" when a stopper covers it.
 	private static string buckets()
 	{
 		SpawnerPaplinko spawner = SpawnerPaplinko.get_instance_paplinko();
@@ -405,7 +406,7 @@ public static class Commands
 		for (int i = 0; spawner && i < spawner.get_max_number_of_spawns(); i++)
 		{
 			ItemBase item = spawner.get_bucket(i).get_item();
-			items.Add((item ? item.name.Replace("(Clone)", "") : "-") + (spawner.get_bucket(i).GetComponentInChildren<Stopper>() ? "+Stopper" : ""));
+			items.Add((item ? item.name.Replace("(Clone)", "").Replace(' ', '_') : "-") + (spawner.get_bucket(i).GetComponentInChildren<Stopper>() ? "+Stopper" : ""));
 		}
 		return string.Join(",", items);
 	}

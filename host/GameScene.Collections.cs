@@ -10,7 +10,7 @@ using static SceneBuild;
 
 public static partial class GameScene
 {
-	private const int PUZZLE_PIECES = 4;
+	private const int PUZZLE_PIECES = 100;
 	// The last line is the Amazon build's own (PrizesScreen adds it on that store).
 	private static readonly string[] PRIZE_LINES = { "Gems", "Fossils", "Shells" };
 	private const int AMAZON_LINE = 2;
@@ -33,17 +33,18 @@ public static partial class GameScene
 		build_puzzle_screens();
 
 		List<PopUpManager.EventPopUp> rows = new List<PopUpManager.EventPopUp>((PopUpManager.EventPopUp[])get(s_ui_manager, "m_event_pop_ups"));
-		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Prize_Line_Complete, "PrizeLineComplete"));
-		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Puzzle_Complete, "PuzzleComplete"));
+		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Prize_Line_Complete, "PrizeLineComplete", "PrizeLineButton"));
+		rows.Add(col_event_pop_up(PopUpManager.PopUpEvent.Puzzle_Complete, "PuzzleComplete", "Button"));
 		set(s_ui_manager, new { m_event_pop_ups = rows.ToArray() });
 	}
 
-	// An event pop-up prefab whose "Button" child the game hooks up when it shows it.
-	private static PopUpManager.EventPopUp col_event_pop_up(PopUpManager.PopUpEvent popup_event, string name)
+	// An event pop-up prefab whose button child (named with "Button") the game hooks up when it shows
+	// it.
+	private static PopUpManager.EventPopUp col_event_pop_up(PopUpManager.PopUpEvent popup_event, string name, string button)
 	{
 		GameObject popup = prefab(name);
 		add<MeshRenderer>(popup);
-		add<UIActionBtn>(obj("Button", popup));
+		add<UIActionBtn>(obj(button, popup));
 		return new PopUpManager.EventPopUp { popup_event = popup_event, popup_prefab = popup };
 	}
 

@@ -189,7 +189,8 @@ public static partial class GameScene
 		});
 	}
 
-	// The items that appear in the buckets: coins, XP, the power-ups and the two slimes (misses).
+	// The items that appear in the buckets: coins, XP, extra balls, the power-ups and the two slimes
+	// (misses).
 	private static void build_items()
 	{
 		ItemPaplinko coin10 = item("Coin10", ItemBase.ItemType.ITEM_CURRENCY, 10, 60, PopUpDescriptions.DestinationLocations.CURRENCY);
@@ -204,9 +205,18 @@ public static partial class GameScene
 		ItemPaplinko ball_spill = item("BallSpill", ItemBase.ItemType.ITEM_BONUS, 2, 30, PopUpDescriptions.DestinationLocations.CONSUMABLES);
 		add<BonusItemBallSpill>(ball_spill.gameObject, new { m_name = "Ball Spill", m_number_of_balls_to_spill = 3, m_spawn_position = new Vector3(0f, 7f, 0f) });
 
-		// The slimes never come by chance: the game spawns them itself, one at a time.
-		ItemPaplinko green_slime = miss("GreenSlime", 4, BonusItemMiss.MissType.RESET_SCORE);
-		ItemPaplinko purple_slime = miss("PurpleSlime", 5, BonusItemMiss.MissType.RESET_MULTIPLIER);
+		// The slimes never come by chance: the game spawns them itself, one at a time. The metrics
+		// manager counts them by name ("MissScore", "MissMultiplier").
+		ItemPaplinko green_slime = miss("GreenSlimeMissScore", 4, BonusItemMiss.MissType.RESET_SCORE);
+		ItemPaplinko purple_slime = miss("PurpleSlimeMissMultiplier", 5, BonusItemMiss.MissType.RESET_MULTIPLIER);
+
+		// Balls in a bucket: 1, 2 or 3, each named as the reward and the metrics read it.
+		ItemPaplinko[] extra_balls = new ItemPaplinko[3];
+		for (int i = 0; i < extra_balls.Length; i++)
+		{
+			extra_balls[i] = item("Extra Balls 0" + (i + 1), ItemBase.ItemType.ITEM_BONUS, 21 + i, 30, PopUpDescriptions.DestinationLocations.CONSUMABLES);
+			add<BonusItemWithGenericReward>(extra_balls[i].gameObject, new { m_name = "Extra Balls", m_reward_tiers = new object[] { new { m_consumable_amount = i + 1, m_spawn_item_type = ItemBase.ItemType.ITEM_NONE } } });
+		}
 
 		ItemPaplinko multiplier_bonus = item("MultiplierBonus", ItemBase.ItemType.ITEM_BONUS, 3, 30, PopUpDescriptions.DestinationLocations.MULTIPLIER);
 		add<BonusItemMultiplierBonus>(multiplier_bonus.gameObject, new { m_name = "Multiplier Bonus" });
@@ -242,6 +252,7 @@ public static partial class GameScene
 			m_special_items = new[]
 			{
 				xp, score_lock, ball_spill, green_slime, purple_slime, multiplier_bonus, bonus_bonus, homing, random_box, random_box_next,
+				extra_balls[0], extra_balls[1], extra_balls[2],
 				lasting<BonusItemPointBoost>("PointBoost", 6, new { m_name = "Point Boost", m_point_boost_duration = 30f, m_destroy_if_active = true }),
 				lasting<BonusItemPegExplosion>("PegExplosion", 7, new { m_name = "Peg Explosion", m_destroy_if_active = true }),
 				lasting<BonusItemStopper>("StopperBonus", 9, new { m_name = "Stopper", m_stopper_prefab = s_stopper }),
@@ -366,7 +377,7 @@ public static partial class GameScene
 		{
 			m_main_panel_manager = s_ui_manager,
 			m_respawn_timer = comp<TextMesh>("RespawnTimer", oh_no),
-			m_free_consumables_button = button("FreeBalls", oh_no, null, null),
+			m_free_consumables_button = button("RespawnFreeBallsButton", oh_no, null, null),
 			m_go_to_shop_button = button("BuyBalls", oh_no, null, null),
 		});
 		set(respawn, new { m_like_us_button = button("LikeUs", oh_no, respawn, "like_us_button") });

@@ -155,7 +155,7 @@ public static partial class GameScene
 		{
 			m_scroll_list_arrow_script = arrows,
 			m_page_buttons = page_buttons,
-			m_menu_button = comp<UIButton>("HelpMenu", help),
+			m_menu_button = comp<UIButton>("HelpMenuButton", help),
 			m_time_for_switch = 0.5f,
 		});
 	}

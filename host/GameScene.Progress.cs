@@ -22,13 +22,14 @@ public static partial class GameScene
 		return add<PackedSprite>(prefab(name), new { animations = new[] { new UVAnimation { name = name } } });
 	}
 
-	// A pop-up prefab whose child "Button" (a UIButton of type T) the game hooks up when it is
-	// shown, with text children; each part renders, as the pop-up manager hides them by renderer.
-	private static GameObject popup<T>(string name, params string[] texts) where T : UIButton
+	// A pop-up prefab whose button child (a UIButton of type T, named with "Button", which the game
+	// hooks up when it is shown and the metrics manager logs by name), with text children; each part
+	// renders, as the pop-up manager hides them by renderer.
+	private static GameObject popup<T>(string name, string button, params string[] texts) where T : UIButton
 	{
 		GameObject popup = prefab(name);
 		add<MeshRenderer>(popup);
-		add<T>(obj("Button", popup));
+		add<T>(obj(button, popup));
 		foreach (string text in texts)
 		{
 			GameObject label = obj(text, popup);
@@ -92,7 +93,7 @@ public static partial class GameScene
 		});
 		set(s_ui_manager, new { m_level_up_hud = comp<LevelUpHUD>("LevelUpHUD", panel("MainPanel")) });
 		// A shop item unlocked at the new level pops up once the star's level-up animation ends.
-		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Item_Unlock, popup_prefab = popup<UIActionBtn>("ItemUnlockPopUp") });
+		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Item_Unlock, popup_prefab = popup<UIActionBtn>("ItemUnlockPopUp", "ItemButton") });
 	}
 
 	// The messages a reward shows, centred on the board.
@@ -225,10 +226,10 @@ public static partial class GameScene
 		{
 			m_top_menu_achievement_button = button("ContextButtonAchievements", panel("MainPanel"), achievements, "go_to_latest_achievement_and_open_panel_prefab"),
 		});
-		GameObject high_score = popup<UIButton>("HighScorePopUp", "Title");
+		GameObject high_score = popup<UIButton>("HighScorePopUp", "Button", "Title");
 		high_score.transform.Find("Title").GetComponent<TextMesh>().text = "New high score!";
 		add_event_pop_ups(
-			new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Achievement_Unlock, popup_prefab = popup<UIButton>("AchievementPopUp", "Title") },
+			new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Achievement_Unlock, popup_prefab = popup<UIButton>("AchievementPopUp", "AchievementButton", "Title") },
 			new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.High_Score, popup_prefab = high_score });
 	}
 
@@ -302,12 +303,12 @@ public static partial class GameScene
 			m_total_missions_text_mesh = comp<TextMesh>("Completed", screen),
 			m_times_missions_completed_text_meshes = types.Select(type => new { mission_text_mesh = comp<TextMesh>(type + "Done", screen), mission_type = type }).ToArray(),
 			m_skip_button = add<UIButton>(obj("SkipMissionButton", screen)),
-			m_mission_button = button("MissionButton", panel("MainPanel"), mission_screen, "open_mission_screen").gameObject,
+			m_mission_button = button("Mission", panel("MainPanel"), mission_screen, "open_mission_screen").gameObject,
 		});
 		button("CloseMissionButton", screen, mission_screen, "close_mission_screen");
 		screen.SetActive(false);
 		set(s_ui_manager, new { m_mission_screen = mission_screen });
-		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Mission_Completed, popup_prefab = popup<UIButton>("MissionPopUp") });
+		add_event_pop_ups(new PopUpManager.EventPopUp { popup_event = PopUpManager.PopUpEvent.Mission_Completed, popup_prefab = popup<UIButton>("MissionPopUp", "MissionButton") });
 	}
 
 	// A mission type's text and its target: the first, and the step each completion adds (ten

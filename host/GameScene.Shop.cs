@@ -179,13 +179,15 @@ public static partial class GameScene
 		});
 	}
 
-	// An unlockable item's prefabs: "Buy<name>" to buy it (with the icon its pop-ups show) and
+	// An unlockable item's prefabs: "Buy<name>" to buy it (with the icon its pop-ups show, named as
+	// the metrics manager reads its kind: "<name>BallIcon" or "<name>BackgroundIcon") and
 	// "Equip<name>" to equip it once owned.
 	// `id` is its bit in the saved unlocks, `index` the ball or backboard it equips.
 	private static object unlockable<T>(string name, UnlockedShopItem.UnlockTypes type, int id, int index, object values, bool is_default = false) where T : ShopItemUnlockable
 	{
 		T item = shop_item<T>(prefab("Buy" + name), values);
-		set(item, new { m_icon_prefab = add<PackedSprite>(prefab(name + "ShopIcon")).gameObject });
+		string icon = type == UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND ? "BackgroundIcon" : "BallIcon";
+		set(item, new { m_icon_prefab = add<PackedSprite>(prefab(name + icon)).gameObject });
 		UnlockedShopItemPaplinko equip = add<UnlockedShopItemPaplinko>(prefab("Equip" + name), new
 		{
 			m_shop_item_id = id,

@@ -42,7 +42,7 @@ public class CollectionTests
 	// turn behind other pop-ups), then `then`.
 	private static string[] OnLineComplete(params string[] then)
 	{
-		string tap = "tap PrizeLineComplete(Clone)/Button";
+		string tap = "tap PrizeLineComplete(Clone)/PrizeLineButton";
 		return new[] { "wait 1", tap, "wait 2", tap, "wait 4", tap }.Concat(then).ToArray();
 	}
 
@@ -57,14 +57,22 @@ public class CollectionTests
 	[Fact]
 	public void J20_prizes_from_buckets_fill_a_line_whose_pop_up_opens_the_prizes_screen()
 	{
-		string[] shown = On(new HostRun().Play(Rounds(98, OnLineComplete("state"))), "PrizesPanel");
+		string output = new HostRun().Play(Rounds(98, OnLineComplete("state")));
+		string[] shown = On(output, "PrizesPanel");
 		Assert.Single(shown);
 		Assert.Matches(" Gems=[1-9]\\d*/[1-9]\\d*/[1-9]\\d*/[1-9]\\d* rank=Novice level=0,", shown[0]);
+		Assert.Contains("[Flurry] logEvent Prize::PrizelineCompletePopupInteraction", output);
 	}
 
 	private static int Coins(string shown)
 	{
 		return int.Parse(Regex.Match(shown, "coins=(\\d+)").Groups[1].Value);
+	}
+
+	// The Gems line's counts, by rarity.
+	private static int[] Gems(string shown)
+	{
+		return Regex.Match(shown, " Gems=([\\d/]+)").Groups[1].Value.Split('/').Select(int.Parse).ToArray();
 	}
 
 	// From the start the prizes screen (through the menu) refuses the locked line's prizes with the
@@ -74,7 +82,7 @@ public class CollectionTests
 	public void J21_a_prize_trades_for_coins_after_a_confirmation_for_the_last_copy_and_a_locked_line_refuses()
 	{
 		string[] trade = { "tap PrizeTradeIn/TradeInButton", "state" };
-		string[] shown = On(new HostRun().Play(Rounds(98, new[] { "menu", "tap PrizesButton", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton", "tap PrizesPanel/CloseButton" },
+		string[] shown = On(new HostRun().Play(Rounds(59, new[] { "menu", "tap PrizesButton", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton", "tap PrizesPanel/CloseButton" },
 			OnLineComplete(new[] { "tap Slot0" }.Concat(trade).Concat(trade).Concat(trade).Concat(new[] { "tap PrizeTradeInConfirm/YesButton", "state" }).ToArray()))),
 			"PrizesPanel");
 		Assert.EndsWith(" locked rank=Novice level=0, puzzle=Puzzle 1-1 0% done=0 shown=Puzzle 1-1 up=PrizelineLockedPopup", shown[0]);
@@ -91,24 +99,27 @@ public class CollectionTests
 	public void J22_a_complete_line_trades_for_its_bonus_and_the_rank_is_kept()
 	{
 		HostRun run = new HostRun();
-		string[] shown = On(run.Play(Rounds(98, OnLineComplete("state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
+		string[] shown = On(run.Play(Rounds(59, OnLineComplete("state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
 			"tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state", "tap PrizelineTradeIn/CloseButton"))), "PrizesPanel");
 		Assert.Equal(3, shown.Length);
 		Assert.Equal(Coins(shown[0]) + 50, Coins(shown[1]));
-		Assert.Contains(" Gems=0/", shown[1]);
+		Assert.Equal(Gems(shown[0]).Select(n => n - 1), Gems(shown[1]));
 		Assert.Contains(" rank=Collector level=1,", shown[1]);
 		Assert.Equal(shown[1] + " up=PrizelineTradeIn", shown[2]);
 		Assert.Contains(" rank=Collector level=1, Fossils", run.Play("state"));
 	}
 
-	// Puzzle 1-1's four pieces finish it: its pop-up opens the puzzle screen, and the next puzzle,
-	// locked until then, is the one being played; the progress is saved.
+	// The cheat fills puzzle 1-1 (a hundred pieces) to 99%, before the rounds.
+	private static readonly string[] NINETY_NINE = { "tap CheatMenu", "tap 99%_Puzzle", "tap CheatMenu" };
+
+	// A piece from a bucket finishes puzzle 1-1: its pop-up opens the puzzle screen, and the next
+	// puzzle, locked until then, is the one being played; the progress is saved.
 	[Fact]
 	public void J23_puzzle_pieces_from_buckets_complete_a_puzzle_and_the_next_one_starts()
 	{
 		HostRun run = new HostRun();
-		string output = run.Play(Rounds(16, "wait 15", "state"));
-		Assert.Contains("puzzle=Puzzle 1-1 75% done=0 ", output);
+		string output = run.Play(Rounds(2, NINETY_NINE, new[] { "wait 15", "state" }));
+		Assert.Contains("puzzle=Puzzle 1-1 99% done=0 ", output);
 		string[] shown = On(output, "PuzzlePanel");
 		Assert.Single(shown);
 		Assert.Contains(" puzzle=Puzzle 1-2 0% done=0 ", shown[0]);
@@ -122,8 +133,8 @@ public class CollectionTests
 	public void J24_puzzles_are_browsed_viewed_reset_and_selected()
 	{
 		HostRun run = new HostRun();
-		string[] shown = On(run.Play(Rounds(16, "wait 15", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
-			"tap PuzzlePanel/ResetButton", "state", "tap PuzzleResetPopup/YesButton", "tap PuzzlePanel/SelectButton", "state")), "Puzzle");
+		string[] shown = On(run.Play(Rounds(2, NINETY_NINE, new[] { "wait 15", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",
+			"tap PuzzlePanel/ResetButton", "state", "tap PuzzleResetPopup/YesButton", "tap PuzzlePanel/SelectButton", "state" })), "Puzzle");
 		Assert.Equal(4, shown.Length);
 		Assert.Contains(" shown=Puzzle 1-2", shown[0]);
 		Assert.EndsWith(" shown=Puzzle 1-1", shown[1]);

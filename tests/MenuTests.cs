@@ -55,10 +55,11 @@ public class MenuTests
 	public void Help_pages_open_from_the_menu_and_tips_show_where_the_star_is_tapped()
 	{
 		string output = new HostRun().Play(HostRun.FirstRun(
-			"menu", "tap HelpButton", "tap Pg_Pegs", "tap HelpMenu", "tap HelpPanel/Back", "wait 1",
+			"menu", "tap HelpButton", "tap Pg_Pegs", "tap HelpMenuButton", "tap HelpPanel/Back", "wait 1",
 			"state", "tap StarButton", "state", "tap MULTIPLIER_PEG/Dismiss", "tap TREASURE_PEG/Dismiss", "state"));
 		Assert.Contains("[Flurry] logEvent UI::HelpButtonPressed", output);
 		Assert.Contains("[Flurry] logEvent UI::HelpPageRead {PageName=Pg_Pegs}", output);
+		Assert.Contains("[Flurry] logEvent UI::HelpMenuButtonPressed", output);
 		// A special peg's tip waits for the star, shows when it is tapped, and goes when dismissed.
 		string[] s = HostRun.Lines(output, "state: ");
 		Assert.DoesNotContain("_PEG", s[0]);
@@ -141,12 +142,16 @@ public class MenuTests
 		Assert.Contains("showing=StartupTutorial", HostRun.Lines(run.Play("state"), "state: ")[0]);
 	}
 
-	// A shop tab disables itself when chosen: its press is logged, a second tap is refused.
+	// A shop tab disables itself when chosen: its press is logged, a second tap is refused. The main
+	// panel's mission button logs its own press, not the mission pop-up's.
 	[Fact]
 	public void Analytics_events_go_to_flurry_and_counters_to_a_file()
 	{
 		HostRun run = new HostRun();
-		string output = run.Play(HostRun.FirstRun("menu", "tap PrizesButton", "back", "tap Shop", "tap Tab_07Effects", "tap Tab_07Effects", "pause", "resume", "wait 1"));
+		string output = run.Play(HostRun.FirstRun("tap Mission", "tap CloseMissionButton", "menu", "tap PrizesButton", "back", "tap Shop", "tap Tab_07Effects", "tap Tab_07Effects",
+			"pause", "resume", "wait 1"));
+		Assert.Contains("[Flurry] logEvent UI::MissionButtonPressed", output);
+		Assert.DoesNotContain("Mission::PopupInteraction", output);
 		Assert.Contains("[Flurry] logEvent UI::PrizeButtonPressed", output);
 		Assert.Single(output.Split('\n'), l => l.Contains("UI::PowerButtonPressed"));
 		Assert.Single(output.Split('\n'), l => l == "nothing to touch at Tab_07Effects");

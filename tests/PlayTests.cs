@@ -30,12 +30,14 @@ public class PlayTests
 		Assert.Contains("balls=9/10 in-play=0", output);
 	}
 
+	// A ball never hits itself.
 	[Fact]
 	public void A_tap_below_the_drop_area_places_a_bubble_peg_that_pops_when_hit()
 	{
-		string output = Play(new HostRun(), "tap DropArea 0 0", "state", "tap DropArea", "hit Bubble", "hit Bubble");
+		string output = Play(new HostRun(), "tap DropArea 0 0", "state", "tap DropArea", "hit Ball", "hit Bubble", "hit Bubble");
 		Assert.Contains("balls=10/10 in-play=0", output);
 		Assert.Single(output.Split('\n'), l => l.StartsWith("nothing to hit: hit Bubble"));
+		Assert.Contains("nothing to hit: hit Ball", output);
 	}
 
 	// Each hit adds 0.25 to the multiplier and scores 100 (200 on the hit that breaks the peg) times
@@ -81,7 +83,7 @@ public class PlayTests
 	public void A_slime_halves_the_score_and_the_next_high_score_pops_up()
 	{
 		string output = Play(new HostRun(), "wait 81", "tap DropArea", "hit Peg", "hit Peg", "bucket Coin10", "state",
-			"wait 15", "state", "tap DropArea", "hit Peg", "bucket GreenSlime", "state", "tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 8", "state");
+			"wait 15", "state", "tap DropArea", "hit Peg", "bucket GreenSlimeMissScore", "state", "tap DropArea", "hit Peg", "hit Peg", "bucket 3", "wait 8", "state");
 		string[] states = HostRun.Lines(output, "state: ");
 		Assert.Contains("score=425 high=425", states[0]);
 		Assert.Contains("GreenSlime", states[1]);
@@ -97,7 +99,7 @@ public class PlayTests
 	public void A_shielded_ball_melts_a_slime_and_keeps_the_score()
 	{
 		string[] states = HostRun.Lines(Play(new HostRun(), "wait 81", "tap DropArea", "bucket XPOrb", "wait 15", "tap DropArea", "hit ShieldPeg",
-			"bucket GreenSlime", "state"), "state: ");
+			"bucket GreenSlimeMissScore", "state"), "state: ");
 		Assert.Contains("score=250 high=250 multiplier=1 ", states[0]);
 		Assert.Contains("level=2 ", states[0]);
 		Assert.DoesNotContain("GreenSlime", states[0]);
@@ -136,15 +138,17 @@ public class PlayTests
 	};
 
 	// Twenty minutes of play: every 15 s a ball lands on what the game's own spawns brought
-	// (a power-up first; never the puzzle piece), and every minute the player buys balls with coins
-	// in the shop, whose visit also brings in the power-ups that wait for the main panel.
+	// (extra balls or a power-up first; never the puzzle piece), and every minute the player buys
+	// balls with coins in the shop, whose visit also brings in the power-ups that wait for the main
+	// panel. Extra balls add theirs (1 to 3) to the count.
 	[Fact]
 	public void Power_ups_that_come_to_the_buckets_show_their_effects()
 	{
-		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin10", "Coin25", "Coin50", "GreenSlime", "PurpleSlime", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
+		string[] extra_balls = { "Extra_Balls_01", "Extra_Balls_02", "Extra_Balls_03" };
+		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin10", "Coin25", "Coin50", "GreenSlimeMissScore", "PurpleSlimeMissMultiplier", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
 		string[] shop = { "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "tap CannotAffordOkButton", "back" };
 		string output = Play(new HostRun(), Enumerable.Range(0, 80).SelectMany(i => new[] { "wait 15", "tap DropArea", "state" }
-			.Concat(PowerUps.Keys.Select(p => "bucket " + p)).Append("state").Concat(others.Select(o => "bucket " + o))
+			.Concat(extra_balls.Concat(PowerUps.Keys).Select(p => "bucket " + p)).Append("state").Concat(others.Select(o => "bucket " + o))
 			.Concat(i % 4 == 3 ? shop : new string[0])).ToArray());
 		HashSet<string> landed = new HashSet<string>();
 		foreach (Match m in Regex.Matches(output, "> bucket (\\w+)\\n(?!no |a stopper)"))
@@ -153,6 +157,10 @@ public class PlayTests
 				Assert.Matches(PowerUps[m.Groups[1].Value], output.Substring(m.Index));
 		}
 		Assert.True(landed.Count >= 3, string.Join(",", landed));
+		MatchCollection added = Regex.Matches(output, "balls=(\\d+)/(?:(?!state: ).*\\n)*?> bucket Extra_Balls_0(\\d)\\n(?!no |a stopper)(?:(?!state: ).*\\n)*?state: balls=(\\d+)");
+		Assert.NotEmpty(added);
+		foreach (Match m in added)
+			Assert.Equal(int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value));
 	}
 
 	// Out of balls (the last one collected), "oh no" comes up until a ball comes back; its buttons
@@ -163,7 +171,7 @@ public class PlayTests
 	{
 		string[] run_out = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap DropArea", "bucket 1" }).ToArray();
 		string output = Play(new HostRun(), run_out.Concat(new[] { "state", "tap DropArea", "wait 30", "state", "tap DropArea",
-			"bucket 1", "state", "tap FreeBalls", "state" }).ToArray());
+			"bucket 1", "state", "tap RespawnFreeBallsButton", "state", "wait 1" }).ToArray());
 		string[] states = HostRun.Lines(output, "state: ");
 		Assert.Contains("balls=0/10 in-play=0", states[0]);
 		Assert.EndsWith("showing=OhNo", states[0].Trim());
@@ -171,6 +179,7 @@ public class PlayTests
 		Assert.DoesNotContain("OhNo", states[1]);
 		Assert.EndsWith("showing=OhNo", states[2].Trim());
 		Assert.Contains("[Tapjoy] showOffers", output);
+		Assert.Contains("[Flurry] logEvent UI::FreeBallsButtonPressed {Type=OhNoScreen}", output);
 		Assert.DoesNotContain("OhNo", states[3]);
 		Assert.DoesNotContain("interstitial_ad", output);
 		foreach (string store in new[] { "google", "amazon" })

@@ -65,13 +65,14 @@ public class ProgressTests
 	{
 		HostRun run = day_three();
 		string output = run.Play("state", "tap WelcomeClose", "state", "tap CloseDailyBonusButton", "wait 12.5",
-			"tap ItemUnlockPopUp(Clone)/Button", "state", "wait 1");
+			"tap ItemUnlockPopUp(Clone)/ItemButton", "state", "wait 1");
 		string[] states = HostRun.Lines(output, "state:");
 		Assert.Contains("balls=20/10 ", states[0]);
 		Assert.Contains("coins=55 bucks=0 xp=0 level=1 ", states[0]);
 		Assert.Contains("balls=30/15 ", states[1]);
 		Assert.Contains("coins=105 bucks=2 xp=0 level=6 ", states[1]);
 		Assert.Contains("Shop::BallCharacterUnlocked {Character=Gold Ball}", output);
+		Assert.Contains("[Flurry] logEvent Shop::BallCharacterPopupInteraction", output);
 		Assert.Contains("panel=ShopPanel", states[2]);
 		Assert.Contains("level=6 ", run.Play("state"));
 	}
@@ -80,7 +81,7 @@ public class ProgressTests
 	// and closed before any mission is done (its skip button hidden).
 	private static readonly string[] s_missions_started =
 	{
-		"tap WelcomeClose", "tap CloseDailyBonusButton", "tap MissionButton", "tap SkipMissionButton", "state",
+		"tap WelcomeClose", "tap CloseDailyBonusButton", "tap Mission", "tap SkipMissionButton", "state",
 		"tap CloseMissionButton", "wait 30",
 	};
 
@@ -88,7 +89,7 @@ public class ProgressTests
 	// the mission screen, whose skip button now skips the coin mission.
 	private static readonly string[] s_first_mission =
 	{
-		"tap DropArea", "wall", "wall", "wall", "wait 4", "tap MissionPopUp(Clone)/Button", "state", "tap SkipMissionButton",
+		"tap DropArea", "wall", "wall", "wall", "wait 4", "tap MissionPopUp(Clone)/MissionButton", "state", "tap SkipMissionButton",
 		"wait 1", "tap CloseMissionButton", "state",
 	};
 
@@ -103,7 +104,7 @@ public class ProgressTests
 	{
 		string[] play =
 		{
-			"tap DropArea", "wall", "wall", "wall", "wait 4", "tap MissionPopUp(Clone)/Button", "state", "tap CloseMissionButton",
+			"tap DropArea", "wall", "wall", "wall", "wait 4", "tap MissionPopUp(Clone)/MissionButton", "state", "tap CloseMissionButton",
 			"hit ChopPeg", "wait 1", "hit TreasurePeg", "wait 1", "state", "tap CloseMissionButton",
 			"hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wait 1", "hit Peg", "hit Peg", "hit Peg", "wait 1", "state", "tap CloseMissionButton",
 			"bucket 0", "tap DropArea", "hit MissionPeg", "hit MissionPeg", "wait 1", "state", "tap CloseMissionButton", "bucket 0",
@@ -111,11 +112,12 @@ public class ProgressTests
 			"tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket 0", "tap DropArea", "bucket GemsNormal", "wait 1", "state", "tap CloseMissionButton",
 			"tap DropArea", "hit Peg", "hit Peg", "bucket 0", "wait 1", "tap DropArea", "tap DropArea", "hit Ball", "hit Ball", "wait 1", "state",
 			"tap CloseMissionButton", "bucket 0", "bucket 0", "tap DropArea", "tap DropArea", "tap DropArea", "wait 1",
-			"tap MissionButton", "tap SkipMissionButton", "wait 1", "state",
+			"tap Mission", "tap SkipMissionButton", "wait 1", "state",
 		};
 		string output = day_three().Play(s_missions_started.Concat(play).ToArray());
 		Assert.DoesNotContain("[Exception]", output);
 		Assert.Contains("HelperStar::MissionButtonPoint", output);
+		Assert.Contains("[Flurry] logEvent Mission::PopupInteraction", output);
 		string[] done = HostRun.Lines(output, "[Log] [Flurry] logEvent Mission::MissionCompleted").Select(l => l.Split('=')[1].TrimEnd('}')).ToArray();
 		Assert.Equal(new[] { "Gimmick", "Coin", "Peg", "Multiplier", "Score", "Gimmick", "Gimmick", "Ball_Score", "Ball_Hit", "Prize", "Point", "Gimmick", "Gimmick" }, done);
 		string[] shown = HostRun.Lines(output, "texts: MissionScreen: ");
@@ -155,22 +157,25 @@ public class ProgressTests
 	// J18: each kind of achievement unlocks as play counts it: levels, a mission, coins, the high
 	// score and its value, the multiplier, drops, a fling, balls played, a treasure peg, a prize
 	// collected and traded, prize lines traded up to the top rank and a story's puzzles finished
-	// (from the cheat menu). The first pop-up's button opens the achievements panel, which shows
-	// each one's progress; the top menu's achievements button, up after the pop-ups, goes back to it
-	// with all unlocked. The unlocks are saved, so the next run does not unlock them again.
+	// (from the cheat menu, a visit to the puzzle screen bringing up the next one). The first
+	// pop-up's button opens the achievements panel, which shows each one's progress; the top menu's
+	// achievements button, up after the pop-ups, goes back to it with all unlocked. The unlocks are
+	// saved, so the next run does not unlock them again.
 	[Fact]
 	public void Achievements_of_each_kind_unlock_pop_up_and_stay_unlocked()
 	{
 		HostRun run = day_three();
-		string output = run.Play("tap WelcomeClose", "tap AchievementPopUp(Clone)/Button", "state", "back", "wait 30",
+		string output = run.Play("tap WelcomeClose", "tap AchievementPopUp(Clone)/AchievementButton", "state", "back", "wait 30",
 			"tap DropArea", "hit ChopPeg", "wait 1", "hit TreasurePeg",
 			"hit Peg", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "wall", "wall", "wall", "bucket GemsNormal",
 			"press DropArea 0 7", "drag DropArea 1 1", "drag DropArea 1 1", "release DropArea", "frames 30", "tap DropArea", "tap DropArea", "tap DropArea",
 			"menu", "tap PrizesButton", "tap Slot1", "tap PrizeTradeIn/TradeInButton", "tap PrizeTradeInConfirm/YesButton", "tap PrizesPanel/CloseButton",
 			"tap CheatMenu", "tap Trade_In_Prizeline_1", "tap Trade_In_Prizeline_1", "tap Trade_In_Prizeline_1",
-			"tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap Finish_Curr_Puzzle", "tap CheatMenu", "tap ContextButtonAchievements", "state");
+			"tap Finish_Curr_Puzzle", "menu", "tap PuzzleButton", "tap PuzzlePanel/CloseButton", "tap Finish_Curr_Puzzle", "menu", "tap PuzzleButton", "tap PuzzlePanel/CloseButton",
+			"tap Finish_Curr_Puzzle", "tap CheatMenu", "tap ContextButtonAchievements", "state");
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 2, Level=1}", output);
 		Assert.Contains("Achievement::Unlocked {AchievementName=Level 5, Level=4}", output);
+		Assert.Contains("[Flurry] logEvent Achievement::PopupInteraction", output);
 		string[] panel = HostRun.Lines(output, "texts: AchievementPanel: ");
 		Assert.Contains("Title=\"Level 2\" Description=\"Reached level 2\" Points=\"5\"", panel[0]);
 		Assert.Contains("Title=\"Coin Collector\" Description=\"Collect 200 coins\" Points=\"5\" Percent=\"52%\"", panel[0]);
