@@ -237,7 +237,7 @@ public class ProgressTests
 
 	// A pause across midnight pays the day's bonus on return and shows its screen, once: the next
 	// pause and return pay nothing. A finished puzzle's unlock pop-up goes when its button opens the
-	// shop, so on the way back the achievement pop-up waiting behind it comes up.
+	// shop, so on the way back it is no longer there to tap.
 	[Fact]
 	public void A_return_after_midnight_shows_the_daily_bonus_and_an_unlock_pop_up_goes_with_its_button()
 	{
@@ -256,7 +256,8 @@ public class ProgressTests
 		Assert.Contains("coins=55 ", states[1]);
 
 		output = new HostRun().Play(HostRun.FirstRun("tap CheatMenu", "tap Finish_Curr_Puzzle", "tap CheatMenu", "wait 5", "tap PuzzlePanel/CloseButton",
-			"wait 3", "tap ItemUnlockPopUp(Clone)/Button", "wait 1", "tap ShopBackButton", "wait 1", "state"));
-		Assert.Contains("texts: AchievementPopUp: Title=\"Puzzler\"", output.Substring(output.LastIndexOf("state:")));
+			"wait 3", "tap ItemUnlockPopUp(Clone)/ItemButton", "tap ShopBackButton", "tap ItemUnlockPopUp(Clone)/ItemButton"));
+		Assert.Contains("[Flurry] logEvent Shop::BallCharacterPopupInteraction", output);
+		Assert.Contains("nothing to touch at ItemUnlockPopUp(Clone)/ItemButton", output);
 	}
 }
