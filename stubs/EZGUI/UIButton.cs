@@ -20,8 +20,6 @@ public class UIButton : AutoSpriteControlBase
 
 	public AudioSource soundOnClick;
 
-	private CONTROL_STATE m_ctrlState = CONTROL_STATE.NORMAL;
-
 	public static void register_button_pressed_delegate(ButtonPressedDelegate del)
 	{
 		s_buttonPressedDelegate += del;
@@ -37,10 +35,9 @@ public class UIButton : AutoSpriteControlBase
 		}
 	}
 
-	// The state is the button's look; whether it takes input is controlIsEnabled.
+	// The state is only the button's look, with nothing drawn here; whether it takes input is controlIsEnabled.
 	public void SetControlState(CONTROL_STATE s)
 	{
-		m_ctrlState = s;
 	}
 
 	public override void OnInput(ref POINTER_INFO ptr)

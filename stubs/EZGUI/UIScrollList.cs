@@ -45,7 +45,6 @@ public class UIScrollList : MonoBehaviour
 	private List<IUIListObject> m_items = new List<IUIListObject>();
 	private float m_scrollPos;
 	private IUIListObject m_snappedItem;
-	private IUIListObject m_selectedItem;
 	private ItemSnappedDelegate m_itemSnappedDelegate;
 
 	public int Count
@@ -110,10 +109,6 @@ public class UIScrollList : MonoBehaviour
 		{
 			m_snappedItem = null;
 		}
-		if (m_selectedItem == item)
-		{
-			m_selectedItem = null;
-		}
 		if (destroy)
 		{
 			Destroy(item.gameObject);
@@ -154,9 +149,9 @@ public class UIScrollList : MonoBehaviour
 		}
 	}
 
+	// A selection only shows; nothing reads it here.
 	public void SetSelectedItem(int index)
 	{
-		m_selectedItem = GetItem(index);
 	}
 
 	public void AddItemSnappedDelegate(ItemSnappedDelegate del)

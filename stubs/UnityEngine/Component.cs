@@ -46,7 +46,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value) { return EngineHost.start_coroutine(this, methodName, value); }
 		public void StopCoroutine(string methodName) { EngineHost.stop_coroutines(this, c => c.m_method == methodName); }
-		public void StopCoroutine(IEnumerator routine) { EngineHost.stop_coroutines(this, c => c.m_routine == routine); }
 		public void StopAllCoroutines() { EngineHost.stop_coroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { EngineHost.add_invoke(this, methodName, time, 0f); }

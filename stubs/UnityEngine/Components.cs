@@ -223,10 +223,8 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		[SerializeField] bool m_enabled = true;
 		[SerializeField] bool m_is_trigger;
 
-		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public bool isTrigger { get { return m_is_trigger; } set { m_is_trigger = value; } }
 	}
 

@@ -40,7 +40,7 @@ namespace UnityEngine
 
 		public static float FrameStep { get { return 1f / 30f; } }
 		public static bool QuitRequested { get; internal set; }
-		public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability Reachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
 

@@ -129,8 +129,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public void SendMessage(string methodName) { send_message(methodName, new object[0]); }
-
 		public void SendMessage(string methodName, object value) { send_message(methodName, new object[] { value }); }
 
 		// Calls the method of that name (with the value, or without arguments) on every script here.

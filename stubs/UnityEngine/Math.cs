@@ -218,6 +218,5 @@ namespace UnityEngine
 		// Max exclusive, as Unity's int form.
 		public static int Range(int min, int max) { return max > min ? EngineHost.s_random.Next(min, max) : min; }
 		public static float Range(float min, float max) { return min + (max - min) * (float)EngineHost.s_random.NextDouble(); }
-		public static float value { get { return (float)EngineHost.s_random.NextDouble(); } }
 	}
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return Time.s_frame > m_frame; } }
 		public string error { get { return isDone ? "No network: the stand-in sends nothing" : null; } }
-		public string text { get { return ""; } }
 
 		// No image came: the texture becomes Unity's 8x8 error texture.
 		public void LoadImageIntoTexture(Texture2D tex) { tex.m_width = tex.m_height = 8; }
@@ -38,7 +37,6 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return true; } }
-		public int time { get { return -1; } }
 	}
 
 	public class AndroidJavaObject : IDisposable
