@@ -1,6 +1,6 @@
 // The host's input: each typed line stands in for the device (touches on EZ GUI controls, the Android
-// keys, pause and resume) or for the physics engine (a ball's contact with a peg, a wall or a bucket),
-// or runs frames; `state` prints the player's state.
+// keys, pause and resume) or for the physics engine (a ball's contact with a peg, a wall, a stopper,
+// another ball or a bucket), or runs frames; `state` prints the player's state.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

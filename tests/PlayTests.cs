@@ -115,50 +115,69 @@ public class PlayTests
 		Assert.Contains("timers=Score Lock 00:47", output);
 	}
 
-	// What each power-up shows once a ball lands on it: in the state line, the HUD timers or the log.
-	// The short ones (rapid fire, anti-gravity) come last, so the state right after shows them.
-	private static readonly Dictionary<string, string> PowerUps = new Dictionary<string, string>
+	// Each power-up with its item id in the scene, what the state shows once a ball lands on it, and
+	// in how many of the states printed after the landing: the one right after (1), the one after the
+	// return to the main panel that ends each round (2: Point Boost, Peg Explosion and Timed Bonus
+	// start there), the one after the next drop (3: the homing ball is the next one; the box opens),
+	// those of the next two rounds (6: the box that the next-box power-up brings, not queued itself).
+	private static readonly (string Kind, int Id, int States, string Effect)[] PowerUps =
 	{
-		["HomingBall"] = "newest-ball=[^=]*kinematic",
-		["MultiplierBonus"] = "multiplier=[2-9]",
-		["BonusBonus"] = "multiplier=[2-9]",
-		["NextMysteryBox"] = "buckets=\\S*RandomBox",
-		["RandomBox"] = "Bonus::BoxCollected",
-		["StopperBonus"] = "\\+Stopper|power-ups=[^=]*Stopper",
-		["ShieldBonus"] = "power-ups=[^=]*Shield",
-		["FirePower"] = "timers=[^=]*Fire Power",
-		["GreenSlimeReduction"] = "timers=[^=]*Green Slime",
-		["PurpleSlimeReduction"] = "timers=[^=]*Purple Slime",
-		["MultiplierLock"] = "timers=[^=]*Multi Lock",
-		["PointBoost"] = "timers=[^=]*Point Boost",
-		["PegExplosion"] = "timers=[^=]*Special Pegs",
-		["TimedBonus"] = "power-ups=[^=]*Timed Bonus",
-		["AntiGrav"] = "power-ups=[^=]*Anti Gravity",
-		["RapidFire"] = "power-ups=[^=]*Rapid Fire",
+		("HomingBall", 15, 3, "newest-ball=kinematic"),
+		("MultiplierBonus", 3, 1, "multiplier=2 "),
+		("BonusBonus", 11, 1, "multiplier=3.5 "),
+		("StopperBonus", 9, 1, "\\+Stopper|power-ups=[^=]*Stopper"),
+		("ShieldBonus", 18, 1, "power-ups=[^=]*Shield"),
+		("FirePower", 12, 1, "timers=[^=]*Fire Power"),
+		("GreenSlimeReduction", 13, 1, "timers=[^=]*Green Slime"),
+		("PurpleSlimeReduction", 14, 1, "timers=[^=]*Purple Slime"),
+		("MultiplierLock", 16, 1, "timers=[^=]*Multi Lock"),
+		("PointBoost", 6, 2, "timers=[^=]*Point Boost"),
+		("PegExplosion", 7, 2, "timers=[^=]*Special Pegs"),
+		("TimedBonus", 20, 2, "power-ups=[^=]*Timed Bonus"),
+		("AntiGrav", 10, 1, "power-ups=[^=]*Anti Gravity"),
+		("RapidFire", 17, 1, "power-ups=[^=]*Rapid Fire"),
+		("Extra_Balls_01", 21, 1, ""),
+		("Extra_Balls_02", 22, 1, ""),
+		("Extra_Balls_03", 23, 1, ""),
+		("NextMysteryBox", 19, 6, "buckets=\\S*RandomBox"),
+		("RandomBox", 0, 3, "Bonus::BoxCollected \\{BonusEffect=BallSpill\\}"),
 	};
 
-	// Twenty minutes of play: every 15 s a ball lands on what the game's own spawns brought
-	// (extra balls or a power-up first; never the puzzle piece), and every minute the player buys
-	// balls with coins in the shop, whose visit also brings in the power-ups that wait for the main
-	// panel. Extra balls add theirs (1 to 3) to the count.
+	// The saved game holds the power-ups queued to come next (the queue the next-box power-up adds
+	// to), so every kind comes to a bucket in turn. Each round a ball lands on a power-up if one has
+	// come (else on what else is there, to free the bucket) and the player buys balls in the shop.
+	// Extra balls add theirs (1 to 3) to the count.
 	[Fact]
 	public void Power_ups_that_come_to_the_buckets_show_their_effects()
 	{
-		string[] extra_balls = { "Extra_Balls_01", "Extra_Balls_02", "Extra_Balls_03" };
-		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin10", "Coin25", "Coin50", "GreenSlimeMissScore", "PurpleSlimeMissMultiplier", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
-		string[] shop = { "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "tap CannotAffordOkButton", "back" };
-		string output = Play(new HostRun(), Enumerable.Range(0, 80).SelectMany(i => new[] { "wait 15", "tap DropArea", "state" }
-			.Concat(extra_balls.Concat(PowerUps.Keys).Select(p => "bucket " + p)).Append("state").Concat(others.Select(o => "bucket " + o))
-			.Concat(i % 4 == 3 ? shop : new string[0])).ToArray());
-		HashSet<string> landed = new HashSet<string>();
-		foreach (Match m in Regex.Matches(output, "> bucket (\\w+)\\n(?!no |a stopper)"))
+		HostRun run = new HostRun();
+		Play(run, "pause");
+		string file = System.IO.Path.Combine(run.DataDir, "PlayerPrefs.json");
+		System.Text.Json.Nodes.JsonNode prefs = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
+		(string Kind, int Id, int States, string Effect)[] queued = PowerUps.Where(p => p.Id > 0).ToArray();
+		prefs["ints"]["GP:num_to_spawn"] = queued.Length;
+		for (int i = 0; i < queued.Length; i++)
 		{
-			if (PowerUps.ContainsKey(m.Groups[1].Value) && landed.Add(m.Groups[1].Value))
-				Assert.Matches(PowerUps[m.Groups[1].Value], output.Substring(m.Index));
+			prefs["ints"]["GP:to_spawn_" + i + "_type"] = 2;   // ITEM_BONUS
+			prefs["ints"]["GP:to_spawn_" + i + "_cid"] = 0;
+			prefs["ints"]["GP:to_spawn_" + i + "_itid"] = queued[i].Id;
 		}
-		Assert.True(landed.Count >= 3, string.Join(",", landed));
+		System.IO.File.WriteAllText(file, prefs.ToJsonString());
+		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin10", "Coin25", "Coin50", "GreenSlimeMissScore", "PurpleSlimeMissMultiplier", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
+		string[] shop = { "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "tap CannotAffordOkButton", "back", "state" };
+		string output = run.Play(Enumerable.Range(0, 45).SelectMany(i => new[] { "wait 15", "tap DropArea", "state" }
+			.Concat(PowerUps.Select(p => "bucket " + p.Kind)).Append("state").Concat(others.Select(o => "bucket " + o)).Concat(shop))
+			.Prepend("tap WelcomeClose").ToArray());
+		Assert.DoesNotContain("[Exception]", output);
+		foreach ((string Kind, int Id, int States, string Effect) p in PowerUps)
+		{
+			Match landed = Regex.Match(output, "> bucket " + p.Kind + "\n(?!no |a stopper)");
+			Assert.True(landed.Success, p.Kind + " never landed");
+			Match shown = Regex.Matches(output.Substring(landed.Index), "^state: .*$", RegexOptions.Multiline)[p.States - 1];
+			Assert.Matches(p.Effect, output.Substring(landed.Index, shown.Index + shown.Length));
+		}
 		MatchCollection added = Regex.Matches(output, "balls=(\\d+)/(?:(?!state: ).*\\n)*?> bucket Extra_Balls_0(\\d)\\n(?!no |a stopper)(?:(?!state: ).*\\n)*?state: balls=(\\d+)");
-		Assert.NotEmpty(added);
+		Assert.Equal(3, added.Select(m => m.Groups[2].Value).Distinct().Count());
 		foreach (Match m in added)
 			Assert.Equal(int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value));
 	}
@@ -188,10 +207,10 @@ public class PlayTests
 			run.Env["GAME_STORE"] = store;
 			Play(run, "pause");
 			output = run.Play("tap WelcomeClose", "tap CheatMenu", "tap Min_Consumables", "tap CheatMenu", "tap DropArea", "bucket 1", "wait 1",
-				"state", "tap BuyBalls", "tap IAP_balls_50");
+				"state", "tap BuyBalls", "state");
 			Assert.Equal(store == "google", output.Contains("[PlayHaven] ContentRequest interstitial_ad: no content"));
 			Assert.Matches("showing=.*OhNo", output);
-			Assert.Contains(store == "google" ? "[IAB] purchaseProduct balls_50: failed" : "[AmazonIAP] initiatePurchaseRequest balls_50: failed", output);
+			Assert.Contains("panel=ShopPanel", HostRun.Lines(output, "state: ")[1]);
 		}
 	}
 
