@@ -34,13 +34,24 @@ public sealed class HostRun
 	// The device's clock moves on: a time the game saved (as `key`_top and `key`_bot) is moved back.
 	public void TimePasses(string key, TimeSpan time)
 	{
+		EditSavedInts(ints => MoveBack(k => (int)ints[k], (k, v) => ints[k] = v, key, time));
+	}
+
+	// A saved time (`key`_top and `key`_bot, read and written through `get` and `set`) moved back.
+	public static void MoveBack(Func<string, int> get, Action<string, int> set, string key, TimeSpan time)
+	{
+		long saved = ((long)get(key + "_top") << 32) | (uint)get(key + "_bot");
+		saved -= time.Ticks;
+		set(key + "_top", (int)(saved >> 32));
+		set(key + "_bot", (int)(uint)saved);
+	}
+
+	// Between two runs, `edit` changes the whole numbers the game saved (PlayerPrefs' ints).
+	public void EditSavedInts(Action<JsonNode> edit)
+	{
 		string file = Path.Combine(DataDir, "PlayerPrefs.json");
 		JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
-		JsonNode ints = prefs["ints"];
-		long saved = ((long)(int)ints[key + "_top"] << 32) | (uint)(int)ints[key + "_bot"];
-		saved -= time.Ticks;
-		ints[key + "_top"] = (int)(saved >> 32);
-		ints[key + "_bot"] = (int)(uint)saved;
+		edit(prefs["ints"]);
 		File.WriteAllText(file, prefs.ToJsonString());
 	}
 

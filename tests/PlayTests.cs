@@ -152,17 +152,17 @@ public class PlayTests
 	{
 		HostRun run = new HostRun();
 		Play(run, "pause");
-		string file = System.IO.Path.Combine(run.DataDir, "PlayerPrefs.json");
-		System.Text.Json.Nodes.JsonNode prefs = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
 		(string Kind, int Id, int States, string Effect)[] queued = PowerUps.Where(p => p.Id > 0).ToArray();
-		prefs["ints"]["GP:num_to_spawn"] = queued.Length;
-		for (int i = 0; i < queued.Length; i++)
+		run.EditSavedInts(ints =>
 		{
-			prefs["ints"]["GP:to_spawn_" + i + "_type"] = 2;   // ITEM_BONUS
-			prefs["ints"]["GP:to_spawn_" + i + "_cid"] = 0;
-			prefs["ints"]["GP:to_spawn_" + i + "_itid"] = queued[i].Id;
-		}
-		System.IO.File.WriteAllText(file, prefs.ToJsonString());
+			ints["GP:num_to_spawn"] = queued.Length;
+			for (int i = 0; i < queued.Length; i++)
+			{
+				ints["GP:to_spawn_" + i + "_type"] = 2;   // ITEM_BONUS
+				ints["GP:to_spawn_" + i + "_cid"] = 0;
+				ints["GP:to_spawn_" + i + "_itid"] = queued[i].Id;
+			}
+		});
 		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin10", "Coin25", "Coin50", "GreenSlimeMissScore", "PurpleSlimeMissMultiplier", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
 		string[] shop = { "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "tap CannotAffordOkButton", "back", "state" };
 		string output = run.Play(Enumerable.Range(0, 45).SelectMany(i => new[] { "wait 15", "tap DropArea", "state" }

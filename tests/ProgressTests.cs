@@ -244,10 +244,7 @@ public class ProgressTests
 		string output = two_runs_today().Session(s =>
 		{
 			s.Type("tap WelcomeClose", "pause");
-			long midnight = ((long)(int)s.Invoke("SaveSystem", "GetInt", "midnight_top", 0) << 32) | (uint)(int)s.Invoke("SaveSystem", "GetInt", "midnight_bot", 0);
-			midnight -= TimeSpan.FromDays(1).Ticks;
-			s.Invoke("SaveSystem", "SetInt", "midnight_top", (int)(midnight >> 32));
-			s.Invoke("SaveSystem", "SetInt", "midnight_bot", (int)(uint)midnight);
+			HostRun.MoveBack(k => (int)s.Invoke("SaveSystem", "GetInt", k, 0), (k, v) => s.Invoke("SaveSystem", "SetInt", k, v), "midnight", TimeSpan.FromDays(1));
 			s.Type("resume", "wait 1", "state", "pause", "resume", "wait 1", "state");
 		});
 		string[] states = HostRun.Lines(output, "state:");
