@@ -306,6 +306,9 @@ public static class Commands
 			Console.WriteLine("texts:" + said);
 	}
 
+	// The pop-ups, known by name, that are screens too: no script of their own shows them.
+	private static readonly string[] s_named_screens = { "NoInternetPopup(Clone)", "FacebookDialog", "ItemUnlockPopUp(Clone)" };
+
 	// The screens up over the board, in scene order.
 	private static List<GameObject> screens()
 	{
@@ -314,7 +317,8 @@ public static class Commands
 		{
 			if (g.activeInHierarchy && (g.GetComponent<WelcomeScreen>() || g.GetComponent<StartupTutorialPopUp>() || g.GetComponent<RespawnPopupScreen>()
 				|| g.GetComponent<DailyBonusManager>() || g.GetComponent<MissionScreen>()
-				|| g.GetComponent<ExitPopup>() || g.GetComponent<OptionsScreen>() || g.GetComponent<HelpTipItem>()))
+				|| g.GetComponent<ExitPopup>() || g.GetComponent<OptionsScreen>() || g.GetComponent<HelpTipItem>()
+				|| System.Array.IndexOf(s_named_screens, g.name) >= 0))
 				shown.Add(g);
 		}
 		return shown;
@@ -340,7 +344,7 @@ public static class Commands
 		{
 			foreach (GameObject g in EngineHost.SceneObjects)
 			{
-				if (g.activeInHierarchy && g.name == row.popup_prefab.name + "(Clone)")
+				if (g.activeInHierarchy && g.name == row.popup_prefab.name + "(Clone)" && !up.Contains(g))
 					up.Add(g);
 			}
 		}

@@ -193,9 +193,9 @@ public static partial class GameScene
 	// (misses).
 	private static void build_items()
 	{
-		ItemPaplinko coin10 = item("Coin10", ItemBase.ItemType.ITEM_CURRENCY, 10, 60, PopUpDescriptions.DestinationLocations.CURRENCY);
-		ItemPaplinko coin25 = item("Coin25", ItemBase.ItemType.ITEM_CURRENCY, 25, 30, PopUpDescriptions.DestinationLocations.CURRENCY);
-		ItemPaplinko coin50 = item("Coin50", ItemBase.ItemType.ITEM_CURRENCY, 50, 10, PopUpDescriptions.DestinationLocations.CURRENCY);
+		ItemPaplinko coin5 = item("Coin5", ItemBase.ItemType.ITEM_CURRENCY, 5, 60, PopUpDescriptions.DestinationLocations.CURRENCY);
+		ItemPaplinko coin10 = item("Coin10", ItemBase.ItemType.ITEM_CURRENCY, 10, 30, PopUpDescriptions.DestinationLocations.CURRENCY);
+		ItemPaplinko coin25 = item("Coin25", ItemBase.ItemType.ITEM_CURRENCY, 25, 10, PopUpDescriptions.DestinationLocations.CURRENCY);
 
 		ItemPaplinko xp = item("XPOrb", ItemBase.ItemType.ITEM_BONUS, 0, 40, PopUpDescriptions.DestinationLocations.XP_BAR);
 		add<BonusItemWithGenericReward>(xp.gameObject, new { m_name = "XP", m_reward_tiers = new object[] { new { m_xp_amount = 25f, m_spawn_item_type = ItemBase.ItemType.ITEM_NONE } } });
@@ -236,7 +236,7 @@ public static partial class GameScene
 			m_possible_bonuses = new object[]
 			{
 				new { m_bonus = ball_spill, m_percent_chance = 40 },
-				new { m_bonus = coin50, m_percent_chance = 30 },
+				new { m_bonus = coin25, m_percent_chance = 30 },
 				new { m_bonus = xp, m_percent_chance = 30 },
 			},
 		});
@@ -248,7 +248,7 @@ public static partial class GameScene
 		add<Stopper>(s_stopper);
 		set(manager<SpawnerPaplinko>(), new
 		{
-			m_currency_normal = new[] { coin10, coin25, coin50 },
+			m_currency_normal = new[] { coin5, coin10, coin25 },
 			m_special_items = new[]
 			{
 				xp, score_lock, ball_spill, green_slime, purple_slime, multiplier_bonus, bonus_bonus, homing, random_box, random_box_next,
@@ -365,6 +365,7 @@ public static partial class GameScene
 			m_text_consumable_regen_rate_online_display = comp<TextMesh>("OnlineRefill", welcome.gameObject),
 		});
 		button("WelcomeClose", welcome.gameObject, welcome, "dismiss_welcome_screen");
+		set(welcome, new { m_facebook_login_button = button("FacebookLogin", welcome.gameObject, welcome, "facebook_login") });
 		welcome.gameObject.SetActive(false);
 
 		GameObject tutorial = prefab("StartupTutorial");
@@ -383,8 +384,15 @@ public static partial class GameScene
 		set(respawn, new { m_like_us_button = button("LikeUs", oh_no, respawn, "like_us_button") });
 		button("Wait", oh_no, respawn, "dismiss_respawn_popup");
 
+		// The no-internet notice: its OK button calls the UI manager's method, which the game hooks
+		// up when it shows the notice.
+		GameObject no_internet = prefab("NoInternetPopup");
+		text("Message", no_internet, "No internet connection.");
+		button("NoInternetOk", no_internet, null, "hide_no_internet_connection_message");
+
 		set(s_ui_manager, new
 		{
+			m_no_internet_connection_popup_prefab = no_internet,
 			m_welcome_screen = welcome,
 			m_start_up_tutorial_prefab = tutorial.GetComponent<StartupTutorialPopUp>(),
 			m_respawn_screen = respawn,

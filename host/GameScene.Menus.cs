@@ -56,7 +56,7 @@ public static partial class GameScene
 			if (button && !button.panelManager)
 				button.panelManager = s_ui_manager;
 		}
-		UIButton menu_button = comp<UIButton>("Menu", main);
+		UIButton menu_button = comp<UIButton>("Menu", main, new { whenToInvoke = POINTER_INFO.INPUT_EVENT.RELEASE });
 		GameObject menu = obj("PopOutMenu", main);
 		add<UIPanelManager>(menu);
 		menu_panel = add<UIPanel>(obj("PopoutMenuPanel", menu)).gameObject;

@@ -2,6 +2,7 @@
 // panel with its tabs (balls, ball characters, backboards, powers, in-app store), its items and
 // pop-ups, the extra balls and backboards the shop sells, the power-up of the effects tab, the
 // product prices, the in-house ad banner and the "more games" button.
+using System.Linq;
 using UnityEngine;
 using static SceneBuild;
 
@@ -47,18 +48,20 @@ public static partial class GameScene
 			m_amazon_shop_panel_items = new[] { unlockable<ShopItemUnlockable>("SilverBall", UnlockedShopItem.UnlockTypes.UNLOCK_CONSUMABLE, 4, balls + 3, new { m_product_name = "Silver Ball", m_currency_cost = 20 }) },
 		});
 
-		// Backboards: none (the default), one for coins, one locked by a prize line, one for bucks.
-		GameObject[] boards = { prefab("NightBackboard"), prefab("PrizeBackboard"), prefab("BucksBackboard") };
+		// Backboards: none (the default), one for coins, one locked by a prize line, one for bucks,
+		// one locked by level.
+		GameObject[] boards = { prefab("NightBackboard"), prefab("PrizeBackboard"), prefab("BucksBackboard"), prefab("StarBackboard") };
 		set(manager<BackgroundManager>(), new
 		{
-			m_backgrounds = new object[] { new { background_prefabs = new[] { boards[0] } }, new { background_prefabs = new[] { boards[1] } }, new { background_prefabs = new[] { boards[2] } } },
+			m_backgrounds = boards.Select(board => new { background_prefabs = new[] { board } }).ToArray(),
 		});
 		CollectionSet prize_line = manager<CollectionSetManager>().GetComponentInChildren<CollectionSet>();
 		shop_tab(pages[2], "BackboardList",
 			unlockable<ShopItemUnlockable>("NoBackboard", UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND, 0, -1, new { m_product_name = "Plain Backboard" }, true),
 			unlockable<ShopItemUnlockable>("NightBackboard", UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND, 1, 0, new { m_product_name = "Night Backboard", m_currency_cost = 10 }),
 			unlockable<ShopItemCollectionSet>("PrizeBackboard", UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND, 2, 1, new { m_product_name = "Prize Backboard", m_currency_cost = 30, m_collection_set_to_check_trade_in_level_of = prize_line }),
-			unlockable<ShopItemUnlockable>("BucksBackboard", UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND, 3, 2, new { m_product_name = "Bucks Backboard", m_currency_cost = 5, m_currency_type = ShopItemBase.CurrencyType.PREMIUM_CURRENCY }));
+			unlockable<ShopItemUnlockable>("BucksBackboard", UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND, 3, 2, new { m_product_name = "Bucks Backboard", m_currency_cost = 5, m_currency_type = ShopItemBase.CurrencyType.PREMIUM_CURRENCY }),
+			unlockable<ShopItemUnlockable>("StarBackboard", UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND, 4, 3, new { m_product_name = "Star Backboard", m_currency_cost = 50, m_level_item_unlocks = 4 }));
 
 		// The power-up bought with bucks: a live bonus of the bonus manager, so the effects tab
 		// shows its own cooldown.

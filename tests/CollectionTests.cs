@@ -86,7 +86,7 @@ public class CollectionTests
 			OnLineComplete(new[] { "tap Slot0" }.Concat(trade).Concat(trade).Concat(trade).Concat(new[] { "tap PrizeTradeInConfirm/YesButton", "state" }).ToArray()))),
 			"PrizesPanel");
 		Assert.EndsWith(" locked rank=Novice level=0, puzzle=Puzzle 1-1 0% done=0 shown=Puzzle 1-1 up=PrizelineLockedPopup", shown[0]);
-		int confirm = System.Array.FindIndex(shown, l => l.EndsWith(" up=PrizeTradeIn,PrizeTradeInConfirm"));
+		int confirm = System.Array.FindLastIndex(shown, l => l.EndsWith(" up=PrizeTradeIn,PrizeTradeInConfirm"));
 		Assert.Contains(" Gems=1/", shown[confirm]);
 		Assert.Contains(" Gems=0/", shown[shown.Length - 1]);
 		Assert.Equal(Coins(shown[confirm]) + 1, Coins(shown[shown.Length - 1]));

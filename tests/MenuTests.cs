@@ -24,7 +24,7 @@ public class MenuTests
 			"menu", "tap PuzzleButton", "state", "tap PuzzleHelp(Clone)/Dismiss", "back",
 			"menu", "tap PrizesButton", "state", "back",
 			"press Menu", "release Menu", "tap HelpButton", "state", "tap HelpPanel/Back",
-			"tap DropArea", "state"));
+			"tap DropArea", "state", "wait 1"));
 		string[] s = HostRun.Lines(output, "state: ");
 		Assert.Contains("in-play=0", s[0]);
 		Assert.Contains("panel=AchievementPanel", s[1]);
@@ -33,6 +33,7 @@ public class MenuTests
 		Assert.DoesNotContain("nothing to touch at PuzzleHelp", output);
 		Assert.Contains("panel=PrizesPanel", s[4]);
 		Assert.Contains("panel=HelpPanel", s[5]);
+		Assert.Single(output.Split('\n'), l => l.Contains("UI::MenuButtonPressed"));
 		Assert.Contains("in-play=1", s[6]);
 		Assert.Contains("panel=MainPanel", s[6]);
 	}
@@ -74,12 +75,12 @@ public class MenuTests
 		run.Env["GAME_FACEBOOK_FRIENDS"] = "Pat Lee=300, Ann Moss=500, Bob Ray=900, Cy Dunn+, Di Fox";
 		string first = run.Play(HostRun.FirstRun(
 			"menu", "tap SocialButton", "tap Login", "wait 2", "state", "tap InviteFriends", "state", "tap Cy_Dunn", "tap Share"));
-		// A later start is still signed in; after logout the panel waits for a new sign-in, then
-		// shows no friends until they come.
+		// A later start is still signed in; after logout the next start's welcome screen signs in
+		// again, and the panel shows no friends until they come.
 		string second = run.Play(AGAIN.Concat(new[] { "wait 2", "menu", "tap SocialButton", "state", "back",
-			"menu", "tap OptionsButton", "tap FacebookLogout", "wait 1", "tap Close",
-			"menu", "tap SocialButton", "tap Login", "frames 2", "state", "wait 2", "state" }).ToArray());
-		string[] t = HostRun.Lines(first, "texts: ").Concat(HostRun.Lines(second, "texts: ")).ToArray();
+			"menu", "tap OptionsButton", "tap FacebookLogout", "wait 1", "tap Close" }).ToArray());
+		string third = run.Play(new[] { "tap FacebookLogin", "frames 2" }.Concat(AGAIN).Concat(new[] { "menu", "tap SocialButton", "state", "wait 2", "state" }).ToArray());
+		string[] t = new[] { first, second, third }.SelectMany(output => HostRun.Lines(output, "texts: ")).Where(line => line.Contains("SocialPanel")).ToArray();
 		string playing = "SocialPanel: Name=\"Bob Ray\" Description=\"Got a high score of 900\" Name=\"Ann Moss\" Description=\"Got a high score of 500\" Name=\"Pat Lee\" Description=\"Got a high score of 300\"";
 		Assert.Contains(playing, t[0]);
 		Assert.Contains("SocialPanel: Name=\"Cy Dunn\" Description=\"Invite to play now!\" Name=\"Di Fox\" Description=\"Invite to play now!\"", t[1]);
@@ -89,6 +90,7 @@ public class MenuTests
 		Assert.DoesNotContain("DELETE", second);
 		Assert.Contains(playing, t[2]);
 		Assert.Contains("[Facebook] logout", second);
+		Assert.Contains("Social::FacebookLogin {Source=WelcomeBack}", third);
 		Assert.Contains("SocialPanel: NoPlayingFriends=", t[3]);
 		Assert.Contains(playing, t[4]);
 	}

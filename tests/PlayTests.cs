@@ -163,7 +163,7 @@ public class PlayTests
 				ints["GP:to_spawn_" + i + "_itid"] = queued[i].Id;
 			}
 		});
-		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin10", "Coin25", "Coin50", "GreenSlimeMissScore", "PurpleSlimeMissMultiplier", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
+		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin5", "Coin10", "Coin25", "GreenSlimeMissScore", "PurpleSlimeMissMultiplier", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
 		string[] shop = { "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "tap CannotAffordOkButton", "back", "state" };
 		string output = run.Play(Enumerable.Range(0, 45).SelectMany(i => new[] { "wait 15", "tap DropArea", "state" }
 			.Concat(PowerUps.Select(p => "bucket " + p.Kind)).Append("state").Concat(others.Select(o => "bucket " + o)).Concat(shop))
@@ -180,6 +180,10 @@ public class PlayTests
 		Assert.Equal(3, added.Select(m => m.Groups[2].Value).Distinct().Count());
 		foreach (Match m in added)
 			Assert.Equal(int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value));
+		// The coins that come are counted by their kind (5, 10 or 25) among the spawns.
+		string counts = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataDir, "AggregateMetrics.dat"));
+		foreach (string coins in new[] { "Coins5", "Coins10", "Coins25" })
+			Assert.Contains("Bucket::BucketSpawn10," + coins + ",", counts);
 	}
 
 	// Out of balls (the last one collected), "oh no" comes up until a ball comes back; its buttons

@@ -60,14 +60,15 @@ public class ProgressTests
 
 	// One gain crossing levels 1 to 5 grants each level's reward in turn (coins, balls, max balls,
 	// bucks); when the star's level-up reaches level 3 the shop item unlocked there pops up, and its
-	// button opens the shop. The level is saved. Past the six levels of the table each level costs
-	// 10 XP more than the one before: from level 12 (120 XP), day 3's 150 XP reach level 13.
+	// button opens the shop; back from the shop, level 4's backboard pops up. The level is saved.
+	// Past the six levels of the table each level costs 10 XP more than the one before: from level
+	// 12 (120 XP), day 3's 150 XP reach level 13.
 	[Fact]
 	public void A_gain_across_levels_grants_each_reward_and_pops_up_the_shop_unlock()
 	{
 		HostRun run = day_three();
 		string output = run.Play("state", "tap WelcomeClose", "state", "tap CloseDailyBonusButton", "wait 12.5",
-			"tap ItemUnlockPopUp(Clone)/ItemButton", "state", "wait 1");
+			"tap ItemUnlockPopUp(Clone)/ItemButton", "state", "wait 1", "tap ShopBackButton", "wait 4.5", "state", "tap ItemUnlockPopUp(Clone)/ItemButton", "wait 1");
 		string[] states = HostRun.Lines(output, "state:");
 		Assert.Contains("balls=20/10 ", states[0]);
 		Assert.Contains("coins=55 bucks=0 xp=0 level=1 ", states[0]);
@@ -76,6 +77,9 @@ public class ProgressTests
 		Assert.Contains("Shop::BallCharacterUnlocked {Character=Gold Ball}", output);
 		Assert.Contains("[Flurry] logEvent Shop::BallCharacterPopupInteraction", output);
 		Assert.Contains("panel=ShopPanel", states[2]);
+		Assert.Contains("showing=ItemUnlockPopUp", states[3]);
+		Assert.Contains("Shop::BackgroundUnlocked {Background=Star Backboard}", output);
+		Assert.Contains("[Flurry] logEvent Shop::BackgroundPopupInteraction", output);
 		Assert.Contains("level=6 ", run.Play("state"));
 		run = day_three(new[] { "tap CloseDailyBonusButton", "tap CheatMenu" }.Concat(Enumerable.Repeat("tap Level_Up", 11)).ToArray());
 		Assert.Contains("xp=30 level=13 ", run.Play("tap WelcomeClose", "state"));

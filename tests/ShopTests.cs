@@ -114,6 +114,24 @@ public class ShopTests
 		Assert.Contains("bucks=0 ", output);
 	}
 
+	// Offline, the in-app store and the free balls show the no-internet notice instead of asking
+	// billing or the offer wall; its OK button or the back key closes it, and the next check shows
+	// it again.
+	[Fact]
+	public void Offline_the_store_and_free_balls_show_the_no_internet_notice()
+	{
+		HostRun run = new HostRun();
+		run.Env["GAME_OFFLINE"] = "1";
+		string output = run.Play(HostRun.FirstRun("tap Shop", "tap Tab_08IAP", "tap IAP_bucks_10", "state", "tap NoInternetOk", "state",
+			"tap Tab_01Balls", "tap FREEConsumables", "state", "back", "state", "tap FREEConsumables", "state"));
+		string[] states = HostRun.Lines(output, "state: ");
+		foreach (int i in new[] { 0, 2, 4 })
+			Assert.EndsWith("showing=NoInternetPopup", states[i].Trim());
+		Assert.DoesNotContain("showing", states[1] + states[3]);
+		Assert.DoesNotContain("purchaseProduct", output);
+		Assert.DoesNotContain("showOffers", output);
+	}
+
 	// J28: each approved purchase grants its reward once and is logged as spent.
 	[Fact]
 	public void Approved_purchases_grant_coins_bucks_and_balls()

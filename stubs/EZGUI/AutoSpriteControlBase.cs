@@ -15,7 +15,7 @@ public abstract class AutoSpriteControlBase : SpriteBase, IUIObject
 
 	private EZInputDelegate m_inputDelegate;
 
-	public virtual bool controlIsEnabled
+	public bool controlIsEnabled
 	{
 		get { return m_controlIsEnabled; }
 		set { m_controlIsEnabled = value; }

@@ -25,16 +25,6 @@ public class UIButton : AutoSpriteControlBase
 		s_buttonPressedDelegate += del;
 	}
 
-	public override bool controlIsEnabled
-	{
-		get { return m_controlIsEnabled; }
-		set
-		{
-			m_controlIsEnabled = value;
-			SetControlState(value ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED);
-		}
-	}
-
 	// The state is only the button's look, with nothing drawn here; whether it takes input is controlIsEnabled.
 	public void SetControlState(CONTROL_STATE s)
 	{

@@ -36,7 +36,7 @@ public static class FacebookAndroid
 		Debug.Log("[Facebook] login (" + string.Join(",", permissions) + ")");
 		SdkCallbacks.later(() =>
 		{
-			File.WriteAllText(session_file, string.Join(",", permissions));
+			File.WriteAllText(session_file, "");
 			FacebookManager.login_succeeded();
 		});
 	}

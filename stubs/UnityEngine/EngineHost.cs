@@ -40,7 +40,9 @@ namespace UnityEngine
 
 		public static float FrameStep { get { return 1f / 30f; } }
 		public static bool QuitRequested { get; internal set; }
-		public static NetworkReachability Reachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		// GAME_OFFLINE set: the device has no network; unset: it is on a local network.
+		public static NetworkReachability Reachability { get; } = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_OFFLINE"))
+			? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 
 		public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
 
