@@ -79,7 +79,7 @@ public class MenuTests
 		// again, and the panel shows no friends until they come.
 		string second = run.Play(AGAIN.Concat(new[] { "wait 2", "menu", "tap SocialButton", "state", "back",
 			"menu", "tap OptionsButton", "tap FacebookLogout", "wait 1", "tap Close" }).ToArray());
-		string third = run.Play(new[] { "tap FacebookLogin", "frames 2" }.Concat(AGAIN).Concat(new[] { "menu", "tap SocialButton", "state", "wait 2", "state" }).ToArray());
+		string third = run.Play(new[] { "tap WelcomeScreen/FacebookLogin", "frames 2" }.Concat(AGAIN).Concat(new[] { "menu", "tap SocialButton", "state", "wait 2", "state" }).ToArray());
 		string[] t = new[] { first, second, third }.SelectMany(output => HostRun.Lines(output, "texts: ")).Where(line => line.Contains("SocialPanel")).ToArray();
 		string playing = "SocialPanel: Name=\"Bob Ray\" Description=\"Got a high score of 900\" Name=\"Ann Moss\" Description=\"Got a high score of 500\" Name=\"Pat Lee\" Description=\"Got a high score of 300\"";
 		Assert.Contains(playing, t[0]);
