@@ -530,7 +530,7 @@ public class AchievementSystem : MonoBehaviour
             bool[] new_achievements_unlocked = new bool[m_achievement_descriptions.Length];
             int i = 0;
             int j = 0;
-            for (; i < m_achievement_descriptions.Length; ++i)
+            for (; i < m_achievement_descriptions.Length + 1; ++i)
             {
                 //skip the bonus chips 2 item
                 if (i != 2)
