@@ -27,7 +27,7 @@ public class AnimatedBackgroundHelper : MonoBehaviour
 	{
 		m_animated_obj = gameObject.GetComponent<PackedSprite>();
 		
-		if(m_animations.Length > 0 && m_animated_obj)
+		if(m_animations.Length > 0)
 			play_animation(m_start_animation_index);
 	}
 	
