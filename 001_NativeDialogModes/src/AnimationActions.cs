@@ -70,12 +70,12 @@ public class AnimationActions : MonoBehaviour
 	// 703		Stop a looped particle system by duplicating the prefab name.
 	public void stop_particle_system_looped( GameObject game_object )
 	{
-		for( int i = 0; i < m_looped_particle_system_list.Count; ++i )
+		for( int i = m_looped_particle_system_list.Count - 1; i >= 0; --i )
 		{
 			if( m_looped_particle_system_list[i].gameObject.name == game_object.name + "(Clone)" )
 			{
 				Destroy( m_looped_particle_system_list[i].gameObject );
-				m_looped_particle_system_list.Remove( m_looped_particle_system_list[i] );
+				m_looped_particle_system_list.RemoveAt( i );
 			}
 		}
 	}
