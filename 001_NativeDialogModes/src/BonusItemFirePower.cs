@@ -112,6 +112,10 @@ public class BonusItemFirePower : BonusItem
             {
                 GameUIManagerPaplinko.get_instance_paplinko().addTimer(get_remaining_time, "Fire Power");
             }
+            if (SpawnerPaplinko.get_instance_paplinko() != null)
+            {
+                SpawnerPaplinko.get_instance_paplinko().register_delegate_consumable_spawned(add_shield_to_ball);
+            }
 
             StartCoroutine(active_bonus_coroutine());
         }
