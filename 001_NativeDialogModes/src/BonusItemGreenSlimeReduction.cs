@@ -8,6 +8,8 @@ public class BonusItemGreenSlimeReduction : BonusItem
 {
     private float m_timer = 0;
     private float m_previous_score_to_keep = 0;
+    private static int s_active_count = 0;
+    private static float s_original_score_to_keep = 0;
     [SerializeField] private float m_total_score_reduction = 0.25f;
     [SerializeField] private float m_duration = 3 * 60;
 
@@ -27,9 +29,14 @@ public class BonusItemGreenSlimeReduction : BonusItem
         GamePaplinko paplinko_game = GamePaplinko.get_instance_paplinko();
         if(paplinko_game != null)
         {
-            // The earlier share is captured before it is overwritten, so that expiry can restore
-            // it.
-            m_previous_score_to_keep = paplinko_game.get_score_to_keep_after_a_miss();
+            // The earlier share is captured by the first active pickup before it is overwritten, so
+            // that expiry can restore it.
+            if(s_active_count == 0)
+            {
+                s_original_score_to_keep = paplinko_game.get_score_to_keep_after_a_miss();
+            }
+            s_active_count++;
+            m_previous_score_to_keep = s_original_score_to_keep;
             // With the default 0.25 reduction, 1 - 0.25 = 0.75 of the score is kept after a miss.
             // The clamp keeps the share within 0..1 for any serialized value.
             float current_score_to_keep = Mathf.Clamp(1 - m_total_score_reduction, 0f, 1f);
@@ -62,8 +69,14 @@ public class BonusItemGreenSlimeReduction : BonusItem
                 GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
                 if(game_paplinko != null)
                 {
-                    // Restores the share captured at activation, not a fixed default.
-                    game_paplinko.set_score_to_keep_after_a_miss(m_previous_score_to_keep);
+                    // Restores the share captured at activation, not a fixed default, once the last
+                    // active pickup expires.
+                    s_active_count--;
+                    if(s_active_count <= 0)
+                    {
+                        s_active_count = 0;
+                        game_paplinko.set_score_to_keep_after_a_miss(m_previous_score_to_keep);
+                    }
                 }
             }
 
