@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// Raises the minimum score multiplier to a percentage of the current multiplier for a fixed time.
@@ -10,6 +11,8 @@ public class BonusItemMultiplierLock : BonusItem
     private float m_timer = 0;
     private float m_current_minimum_multiplier = 0;
     private float m_previous_minimum_multiplier = 0;
+    // Locks currently holding the minimum, in the order they were applied.
+    private static List<BonusItemMultiplierLock> s_active_locks = new List<BonusItemMultiplierLock>();
     [SerializeField] private float m_minimum_current_multiplier_percentage = 100f;
     [SerializeField] private float m_duration = 3 * 60;
 
@@ -44,6 +47,7 @@ public class BonusItemMultiplierLock : BonusItem
             }
 
             paplinko_game.set_minimum_score_multiplier(m_current_minimum_multiplier);
+            s_active_locks.Add(this);
 
             send_metrics(current_multiplier);
         }
@@ -74,8 +78,18 @@ public class BonusItemMultiplierLock : BonusItem
                 if (game_paplinko != null)
                 {
                     // This restores the value captured at activation, or the value loaded from the
-                    // save.
-                    game_paplinko.set_minimum_score_multiplier(m_previous_minimum_multiplier);
+                    // save, unless a later lock is still active; that lock then inherits the value.
+                    s_active_locks.RemoveAll(l => l == null);
+                    int index = s_active_locks.IndexOf(this);
+                    if (index >= 0 && index < s_active_locks.Count - 1)
+                    {
+                        s_active_locks[index + 1].m_previous_minimum_multiplier = m_previous_minimum_multiplier;
+                    }
+                    else
+                    {
+                        game_paplinko.set_minimum_score_multiplier(m_previous_minimum_multiplier);
+                    }
+                    s_active_locks.Remove(this);
                 }
             }
 
@@ -123,6 +137,7 @@ public class BonusItemMultiplierLock : BonusItem
             // The saved minimum is reapplied as stored. It is not recomputed from the current
             // multiplier.
             paplinko_game.set_minimum_score_multiplier(m_current_minimum_multiplier);
+            s_active_locks.Add(this);
         }
 
 
