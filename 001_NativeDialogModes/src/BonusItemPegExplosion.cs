@@ -12,6 +12,7 @@ public class BonusItemPegExplosion : BonusItem
     private int m_initial_special_pegs = 0;
     [SerializeField] private float m_duration = 30f;
     static private float s_timer = 0;
+    static private BonusItemPegExplosion s_active_owner = null;
 	private int m_times_to_give_bonus = 0;
 
 	protected override void activate_bonus_logic()
@@ -46,6 +47,28 @@ public class BonusItemPegExplosion : BonusItem
 			GameUIManager.get_instance().unregister_panel_change_delegate(give_bonus_to_player,GameUIManager.PanelChange.PANEL_MAIN);
 		}
 
+        if (s_active_owner != null)
+        {
+            s_timer += m_duration * m_times_to_give_bonus;
+            m_times_to_give_bonus = 0;
+            if (m_destroy_if_active)
+            {
+                Object.Destroy(this.gameObject);
+            }
+            else
+            {
+                renderer.enabled = false;
+                foreach (Transform child in transform)
+                {
+                    if (child != null)
+                    {
+                        child.gameObject.active = false;
+                    }
+                }
+            }
+            return;
+        }
+
         m_bonus_active = true;
         renderer.enabled = false;
 
@@ -76,6 +99,7 @@ public class BonusItemPegExplosion : BonusItem
             GameUIManagerPaplinko.get_instance_paplinko().addTimer(get_remaining_time, "Special Pegs");
         }
 
+        s_active_owner = this;
         StartCoroutine(active_bonus_coroutine());
 	}
 
@@ -88,6 +112,10 @@ public class BonusItemPegExplosion : BonusItem
 			if (s_timer <= 0)
 			{
 				m_bonus_active = false;
+				if (s_active_owner == this)
+				{
+					s_active_owner = null;
+				}
 
 				PeggleManager peggle_manager = PeggleManager.get_instance();
 				if (peggle_manager != null)
@@ -113,6 +141,10 @@ public class BonusItemPegExplosion : BonusItem
     public override void load_instance_data(int scene)
     {
         base.load_instance_data(scene);
+        if (s_active_owner != null && s_active_owner != this)
+        {
+            return;
+        }
         string saveKey = "s" + scene + "::" + "bi_pe" + "::";
         s_timer = SaveSystem.GetFloat(saveKey + "timer", s_timer);
 		// This defaults to 0 when no key was saved.
@@ -152,6 +184,7 @@ public class BonusItemPegExplosion : BonusItem
                 GameUIManagerPaplinko.get_instance_paplinko().addTimer(get_remaining_time, "Special Pegs");
             }
 
+            s_active_owner = this;
             StartCoroutine(active_bonus_coroutine());
         }
     }
