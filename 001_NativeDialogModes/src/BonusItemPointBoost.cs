@@ -63,6 +63,30 @@ public class BonusItemPointBoost : BonusItem
 			ui_mgr.unregister_panel_change_delegate(give_bonus_to_player, GameUIManager.PanelChange.PANEL_MAIN);
 		}
 
+		// Another instance already runs the boost, so only extend the shared timer.
+		if(s_point_boost_timer > 0)
+		{
+			s_point_boost_timer += m_point_boost_duration * m_times_to_give_bonus;
+			m_times_to_give_bonus = 0;
+			if(m_destroy_if_active)
+			{
+				Destroy(gameObject);
+			}
+			else
+			{
+				renderer.enabled = false;
+				foreach(Transform child in transform)
+				{
+					if(child != null)
+					{
+						child.gameObject.active = false;
+					}
+				}
+			}
+
+			return;
+		}
+
 		m_bonus_active = true;
 
 		// Hide the bonus object.
