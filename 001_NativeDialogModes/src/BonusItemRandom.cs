@@ -116,8 +116,8 @@ public class BonusItemRandom : BonusItem
 
             for (int i = 0; i < m_bonus_instances.Length; ++i)
             {
-                // Null entries leave a null slot; the weight sum and cycling below read every slot
-                // and expect none.
+                // Null entries leave a null slot, which the weight sum, cycling and clean-up below
+                // skip.
                 if (m_possible_bonuses[i] != null && m_possible_bonuses[i].m_bonus != null)
                 {
                     m_bonus_instances[i] = new BonusWithChance();
@@ -125,6 +125,8 @@ public class BonusItemRandom : BonusItem
                     m_bonus_instances[i].m_bonus.transform.parent = m_spinner.transform;
                     m_bonus_instances[i].m_bonus.transform.localPosition = transform.localPosition;
                     m_bonus_instances[i].m_percent_chance = m_possible_bonuses[i].m_percent_chance;
+                    if (m_bonus_instances[m_final_index] == null)
+                        m_final_index = i;
                 }
             }
 
@@ -145,12 +147,15 @@ public class BonusItemRandom : BonusItem
             int summed_chances = 0;
             for (int i = 0; i < m_bonus_instances.Length; ++i)
             {
-                summed_chances += m_bonus_instances[i].m_percent_chance;
+                if (m_bonus_instances[i] != null)
+                    summed_chances += m_bonus_instances[i].m_percent_chance;
             }
             int random_value = UnityEngine.Random.Range(0, summed_chances);
             int running_total = 0;
             for (int i = 0; i < m_bonus_instances.Length; ++i)
             {
+                if (m_bonus_instances[i] == null)
+                    continue;
                 // With a zero total the draw is 0 and no range contains it, so m_final_index keeps
                 // its previous value.
                 if (random_value >= running_total && random_value < running_total + m_bonus_instances[i].m_percent_chance)
@@ -170,7 +175,7 @@ public class BonusItemRandom : BonusItem
                 // check if we've got a ball spill, if so it has to be this one
                 for (int i = 0; i < m_bonus_instances.Length; ++i)
                 {
-                    if (m_bonus_instances[i].m_bonus.GetComponent<BonusItemBallSpill>())
+                    if (m_bonus_instances[i] != null && m_bonus_instances[i].m_bonus.GetComponent<BonusItemBallSpill>())
                     {
                         m_final_index = i;
                         break;
@@ -251,7 +256,8 @@ public class BonusItemRandom : BonusItem
         }
 
         // Snaps the spinner to the chosen prize regardless of where cycling stopped.
-        m_bonus_instances[m_current_index].m_bonus.gameObject.SetActiveRecursively(false);
+        if (m_bonus_instances[m_current_index] != null)
+            m_bonus_instances[m_current_index].m_bonus.gameObject.SetActiveRecursively(false);
         m_current_index = m_final_index;
         m_bonus_instances[m_current_index].m_bonus.gameObject.SetActiveRecursively(true);
 
@@ -310,14 +316,21 @@ public class BonusItemRandom : BonusItem
 
     private void change_active()
     {
-        m_bonus_instances[m_current_index].m_bonus.gameObject.SetActiveRecursively(false);
+        if (m_bonus_instances[m_current_index] != null)
+            m_bonus_instances[m_current_index].m_bonus.gameObject.SetActiveRecursively(false);
 
-        if (++m_current_index >= m_bonus_instances.Length)
+        for (int tries = 0; tries < m_bonus_instances.Length; ++tries)
         {
-            m_current_index = 0;
+            if (++m_current_index >= m_bonus_instances.Length)
+            {
+                m_current_index = 0;
+            }
+            if (m_bonus_instances[m_current_index] != null)
+                break;
         }
         
-        m_bonus_instances[m_current_index].m_bonus.gameObject.SetActiveRecursively(true);
+        if (m_bonus_instances[m_current_index] != null)
+            m_bonus_instances[m_current_index].m_bonus.gameObject.SetActiveRecursively(true);
     }
 
     private bool popup_destroyed(GameObject popup)
@@ -372,7 +385,7 @@ public class BonusItemRandom : BonusItem
         // the spinner is destroyed.
         for (int i = 0; i < m_bonus_instances.Length; ++i)
         {
-            if (i != m_current_index)
+            if (i != m_current_index && m_bonus_instances[i] != null)
                 Destroy(m_bonus_instances[i].m_bonus.gameObject);
         }
 
