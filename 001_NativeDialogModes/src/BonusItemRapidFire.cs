@@ -8,6 +8,7 @@ using System.Collections;
 public class BonusItemRapidFire : BonusItem 
 {
     private static float s_rapid_fire_timer = 0;
+    private static BonusItemRapidFire s_active_instance = null;
 
     [SerializeField]
     private float m_rapid_fire_duration = 5.0f;
@@ -16,7 +17,7 @@ public class BonusItemRapidFire : BonusItem
     {
         // A second pickup during rapid fire only extends the shared timer and removes itself,
         // leaving the first instance to count down.
-        if (s_rapid_fire_timer > 0)
+        if (s_rapid_fire_timer > 0 && s_active_instance != null)
         {
             // If you get a second rapid fire while you're already in one, just increase the duration
             s_rapid_fire_timer += m_rapid_fire_duration;
@@ -37,6 +38,7 @@ public class BonusItemRapidFire : BonusItem
             }
 
             s_rapid_fire_timer = m_rapid_fire_duration;
+            s_active_instance = this;
 
             if (GameBase.get_instance() != null)
             {
