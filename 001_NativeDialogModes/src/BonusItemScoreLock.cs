@@ -30,7 +30,8 @@ public class BonusItemScoreLock : BonusItem
         if (paplinko_game != null)
         {
             // The previous minimum is kept so that expiry returns to it.
-            m_previous_minimum = paplinko_game.get_minimum_score();
+            BonusItemScoreLock other_lock = find_other_active_lock();
+            m_previous_minimum = other_lock != null ? other_lock.m_previous_minimum : paplinko_game.get_minimum_score();
             float current_score = paplinko_game.get_current_score();
             // With the default 100 percent and a current score of 40000, the minimum becomes
             // 40000. At 50 percent it becomes 20000. No lower floor is applied here.
@@ -62,7 +63,7 @@ public class BonusItemScoreLock : BonusItem
             {
                 m_bonus_active = false;
                 GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
-                if (game_paplinko != null)
+                if (game_paplinko != null && find_other_active_lock() == null)
                 {
                     // This restores the minimum captured at activation, or the one loaded from the
                     // save.
@@ -77,6 +78,18 @@ public class BonusItemScoreLock : BonusItem
     private float get_remaining_time()
     {
         return m_timer;
+    }
+
+    private BonusItemScoreLock find_other_active_lock()
+    {
+        foreach (BonusItemScoreLock other in FindObjectsOfType(typeof(BonusItemScoreLock)))
+        {
+            if (other != this && other.m_bonus_active)
+            {
+                return other;
+            }
+        }
+        return null;
     }
 
     /// <summary>

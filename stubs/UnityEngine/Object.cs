@@ -2,6 +2,7 @@
 // null semantics (a destroyed object equals null and converts to false), Instantiate, Destroy
 // (deferred to the end of the frame) and DontDestroyOnLoad; and the attributes the scripts use.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -43,6 +44,16 @@ namespace UnityEngine
 		}
 
 		public static void Destroy(Object obj) { EngineHost.destroy_later(obj); }
+
+		// Every component of the type on an active scene object.
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = new List<Object>();
+			foreach (GameObject g in EngineHost.SceneObjects)
+				if (g.activeInHierarchy)
+					found.AddRange(g.m_components.FindAll(c => type.IsInstanceOfType(c) && alive(c)));
+			return found.ToArray();
+		}
 
 		public static void DontDestroyOnLoad(Object target)
 		{
