@@ -13,6 +13,8 @@ public class BonusItemStopper : BonusItem
     /// </summary>
     private static int m_num_stored_stoppers = 0;
 
+    private static BonusItemStopper m_holder = null;
+
     [SerializeField]
     private GameObject m_stopper_prefab = null;
     
@@ -36,8 +38,9 @@ public class BonusItemStopper : BonusItem
             {
                 // Later pickups only increase the count and are destroyed, since the living
                 // instance's loop drains it.
-                if (m_num_stored_stoppers <= 0)
+                if (m_num_stored_stoppers <= 0 || m_holder == null)
                 {
+                    m_holder = this;
                     m_bonus_active = true;
 
                     renderer.enabled = false;
