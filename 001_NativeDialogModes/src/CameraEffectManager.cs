@@ -139,7 +139,8 @@ public class CameraEffectManager : MonoBehaviour
 
             m_time_to_zoom_out = time_to_zoom_out;
 
-            StartCoroutine(lerp_camera_to_destination());
+            StopCoroutine("lerp_camera_to_destination");
+            StartCoroutine("lerp_camera_to_destination");
         }
     }
 
@@ -206,6 +207,8 @@ public class CameraEffectManager : MonoBehaviour
         // Set before the lerp starts so that the duration timer at the end of the earlier lerp
         // does not reset the zoom a second time.
         m_zoom_complete = true;
+        m_zoom_duration = 0.0f;
+        StopCoroutine("lerp_camera_to_destination");
 
         if (m_followed_object != null)
         {
@@ -213,16 +216,15 @@ public class CameraEffectManager : MonoBehaviour
             m_followed_object = null;
         }
 
-        // The way back starts from the last destination, not from where the camera actually is
-        // right now.
-        m_camera_lerp_origin = m_current_camera_destination;
+        // The way back starts from where the camera actually is right now.
+        m_camera_lerp_origin = m_current_camera_position;
         m_current_camera_destination = m_original_camera_position;
 
         if (m_time_to_zoom_out == 0.0f)
             m_time_to_zoom_out = m_time_to_zoom_out_default;
         m_lerp_step_value = 1.0f / m_time_to_zoom_out;
 
-        StartCoroutine(lerp_camera_to_destination());
+        StartCoroutine("lerp_camera_to_destination");
     }
 
     //overloads using default values
@@ -295,8 +297,7 @@ public class CameraEffectManager : MonoBehaviour
     {
         while (true)
         {
-            // Only takes over after the zoom-in lerp; its last pass sets m_current_t to the final
-            // t below 1, so this equality holds only if a later lerp sets it to exactly 1.
+            // Only takes over after the zoom-in lerp; its final pass sets m_current_t to exactly 1.
             if (m_current_t == 1.0f)
             {
                 Vector3 object_position = m_followed_object.transform.position;
@@ -349,6 +350,7 @@ public class CameraEffectManager : MonoBehaviour
         }
         // A final pass at t = 1 lands exactly on the destination, because the loop stops before t
         // reaches 1.
+        m_current_t = 1.0f;
         m_current_camera_position = Vector3.Lerp(m_camera_lerp_origin, m_current_camera_destination, 1.0f);
         m_current_camera_position = clamp_position_to_frustum(m_current_camera_position);
 
@@ -364,11 +366,12 @@ public class CameraEffectManager : MonoBehaviour
 
         if (m_zoom_duration > 0.0f)
         {
-            yield return new WaitForSeconds(m_zoom_duration);
+            float duration = m_zoom_duration;
             m_zoom_duration = 0.0f;
+            yield return new WaitForSeconds(duration);
 
-            // A reset_zoom or a new zoom started during the wait changes this flag or the
-            // duration, which cancels this automatic reset.
+            // A reset_zoom or a new zoom started during the wait stops this coroutine, which
+            // cancels this automatic reset.
             if (m_zoom_complete)
                 reset_zoom();
         }
