@@ -458,6 +458,12 @@ public class GCFacebook : MonoBehaviour
 			}
 		}
 		
+		lock (m_friends_lock)
+		{
+			m_installed_friends.Clear();
+			m_invite_friends.Clear();
+		}
+		
 		for (int i=0; i<m_friends.Count; ++i)
 		{
 			if (m_friends[i].installed)
