@@ -95,10 +95,9 @@ public abstract class GameBase : MonoBehaviour
 
 	public virtual void init(int scene_number)
 	{
-		// These keys read s_scene_number before it is assigned on the next line. They therefore
-		// use the previous scene number, or 0 on the first init.
-		m_online_regen_rate = SaveSystem.GetFloat("scene_" + get_scene_number_static() + "::consumable_online_regen_rate", get_default_online_time_per_consumable());
-		m_offline_regen_rate = SaveSystem.GetFloat("scene_" + get_scene_number_static() + "::consumable_offline_regen_rate", get_default_offline_time_per_consumable());
+		// These keys use the scene number passed in to this init.
+		m_online_regen_rate = SaveSystem.GetFloat("scene_" + scene_number + "::consumable_online_regen_rate", get_default_online_time_per_consumable());
+		m_offline_regen_rate = SaveSystem.GetFloat("scene_" + scene_number + "::consumable_offline_regen_rate", get_default_offline_time_per_consumable());
 		s_scene_number = scene_number;
 		
 		// The online timer period depends on the regen rate just loaded. The default is 60
