@@ -141,10 +141,13 @@ public class GameObjectPool : MonoBehaviour {
 	{
 		lock (m_pool_lock)
 		{
-			// Stops at the first null entry, so destroyed objects left in the stack may leave
-			// entries behind.
-			while (m_pool.Count > 0 && m_pool.Peek() != null)
-				Destroy (m_pool.Pop());
+			// Empties the whole stack; entries already destroyed elsewhere are simply dropped.
+			while (m_pool.Count > 0)
+			{
+				GameObject tmp = m_pool.Pop();
+				if (tmp != null)
+					Destroy (tmp);
+			}
 		}
 	}
 }
