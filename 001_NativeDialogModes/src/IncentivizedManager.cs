@@ -43,12 +43,18 @@ public class IncentivizedManager : MonoBehaviour
     private GameObject m_popup = null;
 
     /// <summary>
-    /// Subscribes to both reward sources; nothing here ever unsubscribes.
+    /// Subscribes to both reward sources; OnDestroy unsubscribes.
     /// </summary>
     private void Start()
     {
         TapjoyAdapter.OnTapjoyPointsAwardedEvent += tapjoy_offer_wall_reward_listener;
         AdSystem.OnRewardGrantedEvent += video_ad_reward_listener;
+    }
+
+    private void OnDestroy()
+    {
+        TapjoyAdapter.OnTapjoyPointsAwardedEvent -= tapjoy_offer_wall_reward_listener;
+        AdSystem.OnRewardGrantedEvent -= video_ad_reward_listener;
     }
 
     private void tapjoy_offer_wall_reward_listener(int points_available)
