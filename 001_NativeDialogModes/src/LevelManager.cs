@@ -112,7 +112,7 @@ public class LevelManager : MonoBehaviour
 
 	/// <summary>
 	/// Maps a level to an index into m_level_up_info. With 50 entries and repeat index 39 the cycle
-	/// is 11: level 55 gives 39 + ((54 % 39) % 11) = 39 + 4 = 43.
+	/// is 11: level 55 gives 39 + ((54 - 39) % 11) = 39 + 4 = 43.
 	/// </summary>
 	public int convert_level_to_repeat_index(int current_level)
 	{
@@ -126,7 +126,7 @@ public class LevelManager : MonoBehaviour
 			return -1;
 		}
 		else if (current_level > m_level_up_info.Length)
-			return m_continuous_repeat_level_index + (((current_level - 1) % m_continuous_repeat_level_index) % level_display_cycle_length);
+			return m_continuous_repeat_level_index + ((current_level - 1 - m_continuous_repeat_level_index) % level_display_cycle_length);
 		else //return current level minus 1 if still within the reward chart
 			return current_level - 1; 
 	}
