@@ -80,8 +80,11 @@ public class LevelUpHUD : MonoBehaviour
 
         if ( m_xp_text_mesh )
         {
-            // Unlike the checks above, this reads level_manager without a null check.
-            m_xp_text_mesh.text = m_current_xp_progress + "/" + level_manager.get_xp_to_next( player_level );
+            // Like the checks above, this reads level_manager only when it is set.
+            if ( level_manager )
+            {
+                m_xp_text_mesh.text = m_current_xp_progress + "/" + level_manager.get_xp_to_next( player_level );
+            }
         }
         
         if ( level_manager && m_bonus_amount_text )
@@ -130,8 +133,8 @@ public class LevelUpHUD : MonoBehaviour
         m_current_xp_progress += xp_gained;
         
         // Rolls over leftover experience, e.g. 30 into a level needing 100 with 150 gained gives
-        // two levels and 80 left; a zero requirement never ends this loop.
-        while( m_current_xp_progress >= level_mgr.get_xp_to_next( current_level ))
+        // two levels and 80 left; a zero requirement stops the rollover.
+        while( level_mgr.get_xp_to_next( current_level ) > 0 && m_current_xp_progress >= level_mgr.get_xp_to_next( current_level ))
         {
             m_levels_gained++;    
             m_current_xp_progress = m_current_xp_progress - level_mgr.get_xp_to_next( current_level );
@@ -153,10 +156,12 @@ public class LevelUpHUD : MonoBehaviour
         m_level_up_delegate( next_level );
         m_next_sprite = level_mgr.get_bonus_icon( next_level );
 
-        // Returning here leaves m_leveled_up true, so the bar stops updating.
+        // Without a next sprite the bar is reset here so it keeps updating.
         if (m_next_sprite == null)
         {
             Debug.LogWarning("LevelUpHUD: can't get PackedSprite Component from game objects");
+            m_progress_bar.Value = 0;
+            m_leveled_up = false;
             return;
         }
 
