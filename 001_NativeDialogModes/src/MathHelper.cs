@@ -142,6 +142,10 @@ public static class MathHelper
 		// % keeps the dividend's sign. A non-negative input lands in [-180, 180): 270 gives -90,
 		// 180 gives -180.
 		float temp = in_angle % 360.0f;
+		if (temp < -180.0f)
+		{
+			temp += 360.0f;
+		}
 		return (temp < 180.0f) ? (temp) : (temp - 360.0f);
 	}
 
