@@ -7,10 +7,11 @@ public class MissionDestroySpecificPeg : MissionGimmickBase
 
 	public override bool start_or_resume_mission(GameBase.NoArgumentDelegate end_mission_callback, GameBase.NoArgumentDelegate update_mission_callback, GameBase.GetBoolDelegate can_update_mission_delegate)
 	{
+		bool initialised = init_mission();
 		base.start_or_resume_mission(end_mission_callback, update_mission_callback, can_update_mission_delegate);
 		// Progress resets on every start, including a resume.
 		reset_mission();
-		return init_mission();
+		return initialised;
 	}
 
 	private bool init_mission()
