@@ -200,7 +200,12 @@ public abstract class MissionSystemBase : MonoBehaviour
 		{
 			MissionDescription description = m_mission_descriptions_sorted[(int) m_mission_loop[m_current_mission_index]];
 			// Unlike start_mission, current_amount is kept, so loaded progress survives a resume;
-			// this branch also assumes the description is not null.
+			// a loop entry with no matching description is passed over as in start_mission.
+			if (null == description)
+			{
+				go_to_next_mission();
+				return;
+			}
 			set_mission_completion_amount(description);
 			if (null != description.set_up_mission_callbacks_delegate)
 			{
