@@ -244,6 +244,7 @@ public class MysteryRewardPopup : MonoBehaviour
 		if (m_secondary_bonus != null)
 		{
 			handle_bonus(m_secondary_bonus);
+			m_secondary_bonus = null;
 			dismiss_count = 0;
 		}
 		else
