@@ -329,11 +329,17 @@ public class PeggleManager : MonoBehaviour
 			PeggleBase[] peggle_array = m_current_peggle_board.get_peggle_list();
 			int random_index = UnityEngine.Random.Range(0, peggle_array.Length);
 			// Probes forward from a random index, wrapping around. If no slot holds a normal
-			// destructible peg this never ends.
-			while(peggle_array[random_index] == null || peggle_array[random_index].GetType() != m_default_peggle_prefab.GetType() || !peggle_array[random_index].is_destructible_peggle())
+			// destructible peg nothing is replaced and null is returned.
+			int probes = 0;
+			while(probes < peggle_array.Length && (peggle_array[random_index] == null || peggle_array[random_index].GetType() != m_default_peggle_prefab.GetType() || !peggle_array[random_index].is_destructible_peggle()))
 			{
 				//if the Peggle we picked it null, or not a destructible normal Peggle, try the next one
 				random_index = (random_index + 1) % peggle_array.Length;
+				++probes;
+			}
+			if(probes >= peggle_array.Length)
+			{
+				return null;
 			}
 
 			//create the new Peggle and replace the random existing one
