@@ -417,7 +417,7 @@ public class Player : MonoBehaviour
 
 		// Loops so one large gain can cross several levels; with 100 XP needed per level and 250
 		// held, two levels are gained and 50 XP carries over.
-		while (m_current_xp >= current_xp_needed)
+		while (current_xp_needed > 0f && m_current_xp >= current_xp_needed)
 		{
 			//apply effect.
 			m_level_manager.activate_level_effect(this, m_current_level);
