@@ -65,9 +65,9 @@ public class PluginManager : MonoBehaviour
 			Debug.LogWarning("m_tapjoy not hooked up");
 		}
 		
-		m_ad_mob.init();
-		m_chart_boost.init();
-		m_tapjoy.init();
+		if (m_ad_mob != null) m_ad_mob.init();
+		if (m_chart_boost != null) m_chart_boost.init();
+		if (m_tapjoy != null) m_tapjoy.init();
 		
 		Flurry.init();
 		
