@@ -126,8 +126,8 @@ public abstract class PopUpDescriptions
 
         /// <summary>
         /// With a fixed displacement the first result is cached and reused; otherwise details are
-        /// rebuilt from the current displacement each call. LINEAR returns null, which its
-        /// evaluator ignores.
+        /// rebuilt from the current displacement each call. Each motion type captures the
+        /// displacement in its details.
         /// </summary>
         public CurveDetails init()
         {
@@ -139,6 +139,11 @@ public abstract class PopUpDescriptions
             CurveDetails curve_details = null;
             switch (m_motion_type)
             {
+                case MotionType.LINEAR:
+                    curve_details = new CurveDetails();
+                    m_curve_details = curve_details;
+                    curve_details.displacement = m_displacement;
+                    break;
                 case MotionType.QUADRATIC:
                     curve_details = new CurveDetails();
                     m_curve_details = curve_details;
@@ -185,7 +190,7 @@ public abstract class PopUpDescriptions
 
         private Vector3 linear_get_position_at_parameter(float t, CurveDetails curve_details)
         {
-            return Vector3.Lerp(Vector3.zero, m_displacement, t);
+            return Vector3.Lerp(Vector3.zero, curve_details != null ? curve_details.displacement : m_displacement, t);
         }
 
         private Vector3 quad_get_position_at_parameter(float t, CurveDetails curve_details)
