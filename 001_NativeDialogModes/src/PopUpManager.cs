@@ -519,6 +519,7 @@ public class PopUpManager : MonoBehaviour
         if (popup != null && m_active_popup_object == popup)
         {
             Destroy(m_active_popup_object);
+            m_active_popup_object = null;
             check_popup_queue();
         }
     }
