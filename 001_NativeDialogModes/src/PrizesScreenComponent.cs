@@ -430,7 +430,7 @@ public class PrizesScreenComponent : MonoBehaviour
                         {
                             // The icon passed here came from init; a slot with no item has a null
                             // m_item_icon.
-                            m_prize_trade_in_screen.show_screen(m_collection_set, m_collection_set.get_prize_script_by_index((int)description.m_prize_rarity), description.m_item_icon.gameObject);
+                            m_prize_trade_in_screen.show_screen(m_collection_set, m_collection_set.get_prize_script_by_index((int)description.m_prize_rarity), description.m_item_icon != null ? description.m_item_icon.gameObject : null);
                         }
                         else if (m_prizeline_trade_in_locked_screen)
                         {
