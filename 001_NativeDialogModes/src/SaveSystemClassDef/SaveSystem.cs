@@ -204,6 +204,7 @@ public class SaveSystem : MonoBehaviour {
 			string ret_string = UnityHelper.gc_rc4_encrypt(variable_name, ENCRYPTION_PASSWORD);
 			
 			string load_str = s_save_file + "?tag=" + ret_string;
+			force_save_queue();
 			try
 			{
 				if (ES2.Exists(load_str, s_save_settings))
@@ -234,6 +235,7 @@ public class SaveSystem : MonoBehaviour {
 			string ret_string = UnityHelper.gc_rc4_encrypt(variable_name, ENCRYPTION_PASSWORD);
 			string load_str = s_save_file + "?tag=" + ret_string;
 			
+			force_save_queue();
 			try
 			{
 				if (ES2.Exists(load_str, s_save_settings))
@@ -264,6 +266,7 @@ public class SaveSystem : MonoBehaviour {
 			string ret_string = UnityHelper.gc_rc4_encrypt(variable_name, ENCRYPTION_PASSWORD);
 			string load_str = s_save_file + "?tag=" + ret_string;
 			
+			force_save_queue();
 			try
 			{
 				if (ES2.Exists(load_str, s_save_settings))
