@@ -92,6 +92,11 @@ public class ShopArrows : MonoBehaviour
         }
     }
 
+    private void OnDisable()
+    {
+        m_scroll_to_position_lerped_locked = false;
+    }
+
     private IEnumerator scroll_to_position_lerped(float amount_of_time, float scroll_to_pos)
     {
         // Only one scroll animation runs at a time. Taps made during a scroll are dropped with a
@@ -128,8 +133,7 @@ public class ShopArrows : MonoBehaviour
         {
             if (m_scroll_list.ScrollPosition >= m_scroll_locations[i])
             {
-                if (i < m_scroll_locations.Length - 1)
-                    new_scroll_position = m_scroll_locations[i+1];
+                new_scroll_position = (i < m_scroll_locations.Length - 1) ? m_scroll_locations[i+1] : 0f;
             }
         }
 
@@ -138,16 +142,15 @@ public class ShopArrows : MonoBehaviour
 
     public void move_list_up()
     {
-        // The loop stops before index 0, so at or before the first stop the list wraps to the last
+        // At or before the first stop, index 0 matches last, so the list wraps to the last
         // stop. Otherwise the result is the stop before the lowest stop at or past the current
         // position.
         float new_scroll_position = m_scroll_locations[m_scroll_locations.Length - 1];
-        for ( int i = m_scroll_locations.Length-1; i > 0; i-- )
+        for ( int i = m_scroll_locations.Length-1; i >= 0; i-- )
         {
             if (m_scroll_list.ScrollPosition <= m_scroll_locations[i])
             {
-                if (i > 0)
-                    new_scroll_position = m_scroll_locations[i-1];
+                new_scroll_position = (i > 0) ? m_scroll_locations[i-1] : m_scroll_locations[m_scroll_locations.Length - 1];
             }
         }
 
