@@ -140,8 +140,8 @@ public class ShopItemPuzzleLock : ShopItemUnlockable
 	//=========================================================
 	protected override bool check_unlocked_at_start()
 	{
-		// A puzzle-lock item with no puzzle assigned is never unlocked at start.
-		return (base.check_unlocked_at_start() && m_puzzle_to_check_for_lock != null);
+		// A puzzle-lock item with a puzzle assigned is never unlocked at start.
+		return (base.check_unlocked_at_start() && m_puzzle_to_check_for_lock == null);
 	}
 	
 	//=========================================================
