@@ -405,7 +405,7 @@ public abstract class SpawnerBase : MonoBehaviour
 					bin_file.Write(item.get_collection_identifier());
 				bin_file.Write(item.get_item_identifier());
 				
-				// World position is saved but is used as a local position on load, through
+				// World position is saved and is reapplied as a world position on load, after
 				// create_object.
 				bin_file.Write(item.transform.position.x);
 				bin_file.Write(item.transform.position.y);
@@ -474,7 +474,10 @@ public abstract class SpawnerBase : MonoBehaviour
 							ItemBase new_item = this.create_object(item, object_pos, false);
 							
 							if (new_item)
+							{
+								new_item.transform.position = object_pos;
 								new_item.load_game_specific_data(bin_file);
+							}
 							else
 								Debug.LogError ("Couldn't find ItemBase Script on object just created");
 							break;
