@@ -804,7 +804,7 @@ public class SpawnerPaplinko : SpawnerBase
 	private void clear_bucket(int index)
 	{
 		// Reports a prize before the bucket is emptied, then offers the bucket again for spawning
-		// and notifies listeners. Nothing prevents the same index from being added twice.
+		// and notifies listeners. An index already in the free list is not added again.
 		ItemBase item = m_spawning_locations[index].get_item();
 		//if item has been collected and it is a prize the delegate is added to deliver
 		if (item && item.get_item_type() == ItemBase.ItemType.ITEM_PRIZE && m_prize_collected_delegate != null)
@@ -813,7 +813,10 @@ public class SpawnerPaplinko : SpawnerBase
 		}
 		
 		m_spawning_locations[index].update_item(null);
-		m_available_spawning_indexes.Add(index);
+		if (!m_available_spawning_indexes.Contains(index))
+		{
+			m_available_spawning_indexes.Add(index);
+		}
 
 		if (m_bucket_cleared_delegate != null)
 		{
