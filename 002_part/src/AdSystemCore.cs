@@ -1031,7 +1031,10 @@ public class AdSystemCore : MonoBehaviour
                 if (sdk.get_identity() != m_interstitial_provider.m_provider)
                     continue;
 
-                (sdk as IInterstitial).show(m_interstitial_provider.m_placement_id);
+                if (m_interstitial_is_active)
+                    (sdk as IInterstitial).show(m_interstitial_provider.m_placement_id);
+                else
+                    (sdk as IInterstitial).cache(m_interstitial_provider.m_placement_id);
 				return true;
 			}
 		}
