@@ -495,9 +495,9 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
 
 	private int get_spendable_points(int points)
 	{
-		// With no saved total, the first balance becomes the baseline, so under MethodTwo points
+		// Under MethodTwo with no saved total, the first balance becomes the baseline, so points
 		// already held are not awarded again.
-		if (!PlayerPrefs.HasKey(this.m_lifetime_tapjoy_points_save_key))
+		if (s_reward_method == Method.MethodTwo && !PlayerPrefs.HasKey(this.m_lifetime_tapjoy_points_save_key))
 		{
 			this.LifeTimeTapjoyPoints = points;
 		}
