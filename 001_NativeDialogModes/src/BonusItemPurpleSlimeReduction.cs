@@ -9,6 +9,8 @@ public class BonusItemPurpleSlimeReduction : BonusItem
 {
     private float m_timer = 0;
     private float m_previous_ultiplier_to_keep = 0;
+    private static int s_active_count = 0;
+    private static float s_original_multiplier_to_keep = 0;
     [SerializeField] private float m_total_multiplier_reduction = 0.5f;
     [SerializeField] private float m_duration = 3 * 60;
 
@@ -28,8 +30,14 @@ public class BonusItemPurpleSlimeReduction : BonusItem
         GamePaplinko paplinko_game = GamePaplinko.get_instance_paplinko();
         if (paplinko_game != null)
         {
-            // Captured before it is overwritten, so that expiry can restore it.
-            m_previous_ultiplier_to_keep = paplinko_game.get_multiplier_to_keep_after_a_miss();
+            // Captured by the first active pickup before it is overwritten, so that expiry can
+            // restore it.
+            if (s_active_count == 0)
+            {
+                s_original_multiplier_to_keep = paplinko_game.get_multiplier_to_keep_after_a_miss();
+            }
+            s_active_count++;
+            m_previous_ultiplier_to_keep = s_original_multiplier_to_keep;
             // With the default 0.5 reduction, half of the multiplier is kept after a miss. The
             // clamp keeps the share within 0..1.
             float current_multiplier_to_keep = Mathf.Clamp(1 - m_total_multiplier_reduction, 0f, 1f);
@@ -61,8 +69,14 @@ public class BonusItemPurpleSlimeReduction : BonusItem
                 GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
                 if (game_paplinko != null)
                 {
-                    // Restores the share captured at activation.
-                    game_paplinko.set_multiplier_to_keep_after_a_miss(m_previous_ultiplier_to_keep);
+                    // Restores the share captured at activation, once the last active pickup
+                    // expires.
+                    s_active_count--;
+                    if (s_active_count <= 0)
+                    {
+                        s_active_count = 0;
+                        game_paplinko.set_multiplier_to_keep_after_a_miss(m_previous_ultiplier_to_keep);
+                    }
                 }
             }
 
