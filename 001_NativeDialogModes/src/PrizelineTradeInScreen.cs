@@ -55,6 +55,8 @@ public class PrizelineTradeInScreen : MonoBehaviour
                 m_prize_icons = new GameObject[prize_icons.Length];
                 for (int i = 0; i < prize_icons.Length && i < m_prize_icon_locations.Length; ++i)
                 {
+                    if (prize_icons[i] == null)
+                        continue;
                     m_prize_icons[i] = (GameObject)GameObject.Instantiate(prize_icons[i].gameObject);
                     m_prize_icons[i].transform.parent = m_prize_icon_locations[i].transform;
                     m_prize_icons[i].transform.localPosition = Vector3.back*0.5f;
@@ -116,7 +118,7 @@ public class PrizelineTradeInScreen : MonoBehaviour
             {
                 // This indexes m_prize_icons by the set's prize order, so the prize_icons passed
                 // in must follow the same order.
-                if (prizes[i].get_num_collected() < 1)
+                if (prizes[i].get_num_collected() < 1 && m_prize_icons[i] != null)
                 {
                     GameObject cross = (GameObject)GameObject.Instantiate(m_missing_prize_prefab);
                     cross.transform.parent = m_prize_icons[i].transform;
