@@ -10,6 +10,7 @@ public class BonusItemAntiGrav : BonusItem
     /// timer and destroys itself (4 s left plus 10 gives 14), while the first item keeps running.
     /// </summary>
     static private float s_anti_grav_timer = 0;
+    static private BonusItemAntiGrav s_active_instance = null;
 
     [SerializeField]
     private Vector3 m_tap_spawn_force = Vector3.zero;
@@ -24,7 +25,7 @@ public class BonusItemAntiGrav : BonusItem
 
     protected override void activate_bonus_logic()
     {
-        if(s_anti_grav_timer > 0)
+        if(s_anti_grav_timer > 0 && s_active_instance != null)
         {
             s_anti_grav_timer += m_anti_grav_duration;
             Destroy(gameObject);
@@ -48,6 +49,7 @@ public class BonusItemAntiGrav : BonusItem
             set_gravity(false);
 
             s_anti_grav_timer = m_anti_grav_duration;
+            s_active_instance = this;
             StartCoroutine(active_bonus_coroutine());
         }
     }
