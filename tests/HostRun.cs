@@ -49,9 +49,15 @@ public sealed class HostRun
 	// Between two runs, `edit` changes the whole numbers the game saved (PlayerPrefs' ints).
 	public void EditSavedInts(Action<JsonNode> edit)
 	{
+		EditSaved("ints", edit);
+	}
+
+	// Between two runs, `edit` changes the saved values of one kind ("ints", "floats", "strings").
+	public void EditSaved(string kind, Action<JsonNode> edit)
+	{
 		string file = Path.Combine(DataDir, "PlayerPrefs.json");
 		JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
-		edit(prefs["ints"]);
+		edit(prefs[kind]);
 		File.WriteAllText(file, prefs.ToJsonString());
 	}
 

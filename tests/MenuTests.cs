@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -142,10 +143,13 @@ public class MenuTests
 	public void Cheats_do_what_they_say()
 	{
 		HostRun run = new HostRun();
-		string[] s = HostRun.Lines(run.Play(HostRun.FirstRun(
-			"tap CheatMenu", "tap Add_1000_Coins", "tap Add_5_Paplinko_Bucks", "tap Increase_Multiplier", "tap Min_Consumables", "state",
+		string output = run.Play(HostRun.FirstRun(Enumerable.Repeat("tap Spawn_Rare_Prize", 7).Prepend("tap CheatMenu").Concat(new[] {
+			"tap Add_1000_Coins", "tap Add_5_Paplinko_Bucks", "tap Increase_Multiplier", "tap Min_Consumables", "state",
 			"tap Ball_Spill", "tap Point_Boost", "tap Peg_Explosion", "menu", "tap PrizesButton", "back", "state",
-			"tap Max_Consumables", "tap Level_Up", "tap Fake_Save_Corrupt", "state", "tap CheatMenu", "tap Level_Up", "state")), "state: ");
+			"tap Max_Consumables", "tap Level_Up", "tap Fake_Save_Corrupt", "state", "tap CheatMenu", "tap Level_Up", "state" }).ToArray()));
+		string[] s = HostRun.Lines(output, "state: ");
+		// Each rare prize spawned (once a bucket, full or empty, is collected) is kept: in a bucket or collected.
+		Assert.Equal(7, s[0].Split("GemsVeryRare").Length - 1 + int.Parse(Regex.Match(output, "collections: Gems=\\d+/\\d+/\\d+/(\\d+)").Groups[1].Value));
 		Assert.Contains("balls=1/10", s[0]);
 		Assert.Contains("multiplier=2 coins=1030 bucks=5", s[0]);
 		Assert.Contains("in-play=5", s[1]);

@@ -153,16 +153,7 @@ public class PlayTests
 		HostRun run = new HostRun();
 		Play(run, "pause");
 		(string Kind, int Id, int States, string Effect)[] queued = PowerUps.Where(p => p.Id > 0).ToArray();
-		run.EditSavedInts(ints =>
-		{
-			ints["GP:num_to_spawn"] = queued.Length;
-			for (int i = 0; i < queued.Length; i++)
-			{
-				ints["GP:to_spawn_" + i + "_type"] = 2;   // ITEM_BONUS
-				ints["GP:to_spawn_" + i + "_cid"] = 0;
-				ints["GP:to_spawn_" + i + "_itid"] = queued[i].Id;
-			}
-		});
+		Queue(run, queued.Select(p => p.Id).ToArray());
 		string[] others = { "XPOrb", "ScoreLock", "BallSpill", "Coin5", "Coin10", "Coin25", "GreenSlimeMissScore", "PurpleSlimeMissMultiplier", "GemsCommon", "GemsNormal", "GemsRare", "GemsVeryRare" };
 		string[] shop = { "tap Shop", "tap PaplinkoBalls10", "tap ConfirmPurchaseButton", "tap CannotAffordOkButton", "back", "state" };
 		string output = run.Play(Enumerable.Range(0, 45).SelectMany(i => new[] { "wait 15", "tap DropArea", "state" }
@@ -184,6 +175,55 @@ public class PlayTests
 		string counts = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataDir, "AggregateMetrics.dat"));
 		foreach (string coins in new[] { "Coins5", "Coins10", "Coins25" })
 			Assert.Contains("Bucket::BucketSpawn10," + coins + ",", counts);
+	}
+
+	// The saved queue of power-ups to come next holds these, by item id.
+	private static void Queue(HostRun run, params int[] ids)
+	{
+		run.EditSavedInts(ints =>
+		{
+			ints["GP:num_to_spawn"] = ids.Length;
+			for (int i = 0; i < ids.Length; i++)
+			{
+				ints["GP:to_spawn_" + i + "_type"] = 2;   // ITEM_BONUS
+				ints["GP:to_spawn_" + i + "_cid"] = 0;
+				ints["GP:to_spawn_" + i + "_itid"] = ids[i];
+			}
+		});
+	}
+
+	// Two power-ups of one kind at work at once (the queued ones come after the scripted items, from
+	// 76 s): each counts, and what they change comes back only when the last one ends. Two multiplier
+	// locks (at 1.75, then 2.75) leave no floor: the purple slime takes the multiplier back to 1; two
+	// green slime reductions leave the green slime halving the score (600) again; two score locks (a
+	// scripted one and a queued one, at 1000) leave no floor; two peg explosions (from the queue, before
+	// the return to the main panel) last 30 s each; a stopper collected after the cheat menu's (stored,
+	// no slime yet) is placed over the next slime.
+	[Fact]
+	public void Two_power_ups_of_one_kind_at_once_each_count_and_end_with_the_last()
+	{
+		(int[] Queued, string[] Lines, string Shown)[] cases =
+		{
+			(new[] { 16, 16 }, new[] { "wait 76", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket MultiplierLock", "tap DropArea", "bucket Coin10", "wait 30",
+				"tap DropArea", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "bucket MultiplierLock", "wait 185", "tap DropArea", "bucket PurpleSlimeMissMultiplier" }, "multiplier=1 "),
+			(new[] { 13, 13 }, new[] { "wait 76", "tap DropArea", "bucket GreenSlimeReduction", "tap DropArea", "bucket Coin10", "wait 30", "tap DropArea",
+				"bucket GreenSlimeReduction", "wait 185", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "bucket PuzzlePiece", "tap DropArea", "bucket GreenSlimeMissScore" }, "score=300 "),
+			(new[] { 1 }, new[] { "wait 75", "tap DropArea", "hit Peg", "hit Peg", "hit Peg", "hit Peg", "bucket Coin10", "tap DropArea", "bucket ScoreLock",
+				"tap DropArea", "bucket ScoreLock", "wait 70", "tap DropArea", "bucket GreenSlimeMissScore" }, "score=500 "),
+			(new[] { 7, 7 }, new[] { "wait 76", "tap DropArea", "bucket PegExplosion", "tap DropArea", "bucket Coin10", "tap DropArea", "bucket XPOrb", "wait 32",
+				"tap DropArea", "bucket PegExplosion", "tap Shop", "wait 1", "tap ShopBackButton", "wait 20" }, "timers=[^=]*Special Pegs"),
+			(new[] { 9 }, new[] { "tap CheatMenu", "tap Stopper", "tap CheatMenu", "wait 76", "tap DropArea", "bucket StopperBonus", "wait 20" },
+				"GreenSlimeMissScore\\+Stopper"),
+		};
+		foreach ((int[] Queued, string[] Lines, string Shown) c in cases)
+		{
+			HostRun run = new HostRun();
+			Play(run, "pause");
+			Queue(run, c.Queued);
+			string output = run.Play(c.Lines.Prepend("tap WelcomeClose").Append("state").ToArray());
+			Assert.DoesNotContain("[Exception]", output);
+			Assert.Matches(c.Shown, HostRun.Lines(output, "state: ").Last());
+		}
 	}
 
 	// Out of balls (the last one collected), "oh no" comes up until a ball comes back; its buttons

@@ -197,6 +197,13 @@ public class ProgressTests
 		string again = run.Play("wait 1", "state");
 		Assert.Contains("level=6 ", again);
 		Assert.DoesNotContain("Achievement::Unlocked", again);
+		// A save of the first version (no version saved, an extra entry at 2) keeps its unlocks, the last one too.
+		HostRun old = new HostRun();
+		old.Play(HostRun.FirstRun("pause"));
+		old.EditSaved("floats", floats => floats.AsObject().Remove("Achvmnt::version"));
+		old.EditSavedInts(ints => { ints["Achvmnt::len"] = 18; ints["Achvmnt::00"] = 1 << 17; });
+		string story = HostRun.Lines(old.Play("tap WelcomeClose", "press Menu", "release Menu", "tap PopoutMenuPanel/Achievements", "state"), "texts: AchievementPanel: ")[0];
+		Assert.Contains("Title=\"Storyteller\" Description=\"Finished a story\"", story);
 	}
 
 	// J19: the next day, dismissing the welcome screen grants day 1's coins and shows the daily
