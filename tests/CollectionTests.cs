@@ -1,4 +1,4 @@
-// Collections (J20-J24), played through the host: prizes and puzzle pieces land in buckets, the
+// Collections, played through the host: prizes and puzzle pieces land in buckets, the
 // prize lines and puzzles fill, and the prizes and puzzle screens trade, browse and reset them.
 using System.Collections.Generic;
 using System.Linq;
@@ -55,7 +55,7 @@ public class CollectionTests
 	}
 
 	[Fact]
-	public void J20_prizes_from_buckets_fill_a_line_whose_pop_up_opens_the_prizes_screen()
+	public void Prizes_from_buckets_fill_a_line_whose_pop_up_opens_the_prizes_screen()
 	{
 		string output = new HostRun().Play(Rounds(98, OnLineComplete("state")));
 		string[] shown = On(output, "PrizesPanel");
@@ -79,7 +79,7 @@ public class CollectionTests
 	// locked screen. Once a line is full, its first prize is traded copy by copy: the last copy
 	// waits for a confirmation, then trades for its value and the screen closes.
 	[Fact]
-	public void J21_a_prize_trades_for_coins_after_a_confirmation_for_the_last_copy_and_a_locked_line_refuses()
+	public void A_prize_trades_for_coins_after_a_confirmation_for_the_last_copy_and_a_locked_line_refuses()
 	{
 		string[] trade = { "tap PrizeTradeIn/TradeInButton", "state" };
 		string[] shown = On(new HostRun().Play(Rounds(59, new[] { "menu", "tap PrizesButton", "tap Slot0#2", "state", "tap PrizelineLockedPopup/CloseButton", "tap PrizesPanel/CloseButton" },
@@ -96,7 +96,7 @@ public class CollectionTests
 	// A full line trades for its first bonus tier, takes one of each prize and moves up a rank;
 	// without a full line the trade button does nothing; the rank and level are saved.
 	[Fact]
-	public void J22_a_complete_line_trades_for_its_bonus_and_the_rank_is_kept()
+	public void A_complete_line_trades_for_its_bonus_and_the_rank_is_kept()
 	{
 		HostRun run = new HostRun();
 		string[] shown = On(run.Play(Rounds(59, OnLineComplete("state", "tap TradeButton", "tap PrizelineTradeIn/TradeInButton", "state",
@@ -115,7 +115,7 @@ public class CollectionTests
 	// A piece from a bucket finishes puzzle 1-1: its pop-up opens the puzzle screen, and the next
 	// puzzle, locked until then, is the one being played; the progress is saved.
 	[Fact]
-	public void J23_puzzle_pieces_from_buckets_complete_a_puzzle_and_the_next_one_starts()
+	public void Puzzle_pieces_from_buckets_complete_a_puzzle_and_the_next_one_starts()
 	{
 		HostRun run = new HostRun();
 		string output = run.Play(Rounds(2, NINETY_NINE, new[] { "wait 15", "state" }));
@@ -130,7 +130,7 @@ public class CollectionTests
 	// selected. On the next run the puzzle screen opens on it and its finished picture is viewed and
 	// put away; in the puzzle menu the locked puzzle 1-3 cannot be chosen and puzzle 1-2 can.
 	[Fact]
-	public void J24_puzzles_are_browsed_viewed_reset_and_selected()
+	public void Puzzles_are_browsed_viewed_reset_and_selected()
 	{
 		HostRun run = new HostRun();
 		string[] shown = On(run.Play(Rounds(2, NINETY_NINE, new[] { "wait 15", "state", "press PuzzlePanel/Background 0 0", "release PuzzlePanel/Background 4 0", "state",

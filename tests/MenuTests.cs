@@ -1,5 +1,5 @@
 // Panels and menus, options, help, Facebook, rate-us, the back key, cheats, analytics, device and
-// store variants (J31-J40), played through the host as a player would.
+// store variants, played through the host as a player would.
 using System;
 using System.IO;
 using System.Linq;

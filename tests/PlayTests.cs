@@ -1,4 +1,4 @@
-// Core play (J6-J15, J48), driven through the host as a player would: taps on the drop area, a
+// Core play, driven through the host as a player would: taps on the drop area, a
 // ball's contacts with pegs and walls, its fall into a bucket, and time.
 using System.Collections.Generic;
 using System.Linq;

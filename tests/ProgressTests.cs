@@ -41,7 +41,7 @@ public class ProgressTests
 		return run;
 	}
 
-	// J16: the XP orb from a bucket (25 XP) fills level 1 (10 XP): level 2, with level 1's coins.
+	// The XP orb from a bucket (25 XP) fills level 1 (10 XP): level 2, with level 1's coins.
 	// The items stay in their buckets when the game starts again.
 	[Fact]
 	public void Xp_from_a_bucket_levels_up_and_grants_the_levels_reward()
@@ -101,7 +101,7 @@ public class ProgressTests
 		"wait 1", "tap CloseMissionButton", "state",
 	};
 
-	// J17: at level 5 the missions start and come in turn, each type and gimmick once, the mission
+	// At level 5 the missions start and come in turn, each type and gimmick once, the mission
 	// screen showing the current one: walls, a treasure peg's coins (it comes when a chop peg breaks),
 	// pegs, the multiplier, the score, the mission peg, two special pegs with one ball, a ball's
 	// score, a ball's pegs, a prize, points, balls bouncing off each other, drops. The first one's
@@ -165,7 +165,7 @@ public class ProgressTests
 		Assert.Contains("Description=\"Break the mission peg\"", HostRun.Lines(output, "texts: MissionScreen: ").Last());
 	}
 
-	// J18: each kind of achievement unlocks as play counts it: levels, a mission, coins, the high
+	// Each kind of achievement unlocks as play counts it: levels, a mission, coins, the high
 	// score and its value, the multiplier, drops, a fling, balls played, a treasure peg, a prize
 	// collected and traded, prize lines traded up to the top rank and a story's puzzles finished
 	// (from the cheat menu, a visit to the puzzle screen bringing up the next one). The first
@@ -206,7 +206,7 @@ public class ProgressTests
 		Assert.Contains("Title=\"Storyteller\" Description=\"Finished a story\"", story);
 	}
 
-	// J19: the next day, dismissing the welcome screen grants day 1's coins and shows the daily
+	// The next day, dismissing the welcome screen grants day 1's coins and shows the daily
 	// bonus screen, with the amounts of days 1 and 2, until its close button is tapped.
 	[Fact]
 	public void Daily_bonus_grants_the_days_reward_and_shows_its_screen()

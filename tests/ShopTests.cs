@@ -1,4 +1,4 @@
-// The shop and monetisation jobs (J25-J30), played through the host as a player would; purchases
+// The shop and monetisation jobs, played through the host as a player would; purchases
 // and offer-wall points that only a test may grant go through HostRun.Session.
 using Xunit;
 
@@ -29,7 +29,7 @@ public class ShopTests
 		return taps;
 	}
 
-	// J25: the confirm pop-up charges the coins and unlocks the item; the unlock outlives a restart.
+	// The confirm pop-up charges the coins and unlocks the item; the unlock outlives a restart.
 	[Fact]
 	public void Buys_a_ball_character_with_coins_and_the_unlock_is_saved()
 	{
@@ -44,7 +44,7 @@ public class ShopTests
 		Assert.Contains("Shop::BallCharacterEquipped {Character=Red Ball}", again);
 	}
 
-	// J25: level, puzzle and prize-line locks, too few coins and a cancelled purchase all leave the
+	// Level, puzzle and prize-line locks, too few coins and a cancelled purchase all leave the
 	// coins alone, each with its own pop-up.
 	[Fact]
 	public void Locked_unaffordable_and_cancelled_items_are_not_bought()
@@ -63,7 +63,7 @@ public class ShopTests
 		Assert.Contains("coins=30 ", output);
 	}
 
-	// J25: balls bought with coins through the shop's button hookups.
+	// Balls bought with coins through the shop's button hookups.
 	[Fact]
 	public void Buys_balls_with_coins()
 	{
@@ -72,7 +72,7 @@ public class ShopTests
 		Assert.Contains("coins=10 ", output);
 	}
 
-	// J26: an owned ball or backboard is equipped by its button; the choice is saved.
+	// An owned ball or backboard is equipped by its button; the choice is saved.
 	[Fact]
 	public void Equips_owned_balls_and_backboards_and_keeps_the_choice()
 	{
@@ -86,7 +86,7 @@ public class ShopTests
 		Assert.Contains("ball=RedBall backboard=0", run.Play("state"));
 	}
 
-	// J27: a power-up costs bucks and starts its cooldown, which runs in game time (not in the shop);
+	// A power-up costs bucks and starts its cooldown, which runs in game time (not in the shop);
 	// a cooling or unaffordable power shows the locked pop-up instead.
 	[Fact]
 	public void Buys_a_power_up_with_bucks_and_waits_out_its_cooldown()
@@ -103,7 +103,7 @@ public class ShopTests
 		Assert.Matches(@"Shop::PowerPurchased \{Power=Prize Next\}[\s\S]*bucks=5 [\s\S]*bucks=5 [\s\S]*bucks=0 ", output);
 	}
 
-	// J28: billing answers unpaid and the shop takes the next tap again; its can't-afford pop-up
+	// Billing answers unpaid and the shop takes the next tap again; its can't-afford pop-up
 	// leads to the in-app store.
 	[Fact]
 	public void An_in_app_purchase_is_refused_by_billing()
@@ -132,7 +132,7 @@ public class ShopTests
 		Assert.DoesNotContain("showOffers", output);
 	}
 
-	// J28: each approved purchase grants its reward once and is logged as spent.
+	// Each approved purchase grants its reward once and is logged as spent.
 	[Fact]
 	public void Approved_purchases_grant_coins_bucks_and_balls()
 	{
@@ -152,7 +152,7 @@ public class ShopTests
 		Assert.Contains("purchaseProduct bucks_10: failed, not paid", output);
 	}
 
-	// J28 and J30: removing ads keeps the banner away, in this session and after a restart.
+	// Removing ads keeps the banner away, in this session and after a restart.
 	[Fact]
 	public void Remove_ads_keeps_the_banner_away_for_good()
 	{
@@ -176,7 +176,7 @@ public class ShopTests
 		Assert.Equal("xx", Refusals(again, "InHouseAd"));
 	}
 
-	// J29: the offer wall opens from the shop; its points become balls when the game comes back,
+	// The offer wall opens from the shop; its points become balls when the game comes back,
 	// and zero points grant nothing.
 	[Fact]
 	public void Offer_wall_points_become_free_balls()
@@ -193,7 +193,7 @@ public class ShopTests
 		Assert.Equal(balls[0] + 5, balls[2]);
 	}
 
-	// J30: the banner is shown on the main panel (AdMob has no fill, so the in-house banner, whose
+	// The banner is shown on the main panel (AdMob has no fill, so the in-house banner, whose
 	// ads take turns) and hidden on the others; "more games" asks PlayHaven.
 	[Fact]
 	public void Banner_follows_the_panels_and_the_in_house_ads_take_turns()

@@ -1,4 +1,4 @@
-// The start (J1-J5): boot, restoring saved progress, pause and resume, ball refill, the first run.
+// The start: boot, restoring saved progress, pause and resume, ball refill, the first run.
 using System;
 using Xunit;
 
