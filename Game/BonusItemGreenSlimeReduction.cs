@@ -7,9 +7,8 @@ using System.Collections;
 public class BonusItemGreenSlimeReduction : BonusItem
 {
     private float m_timer = 0;
-    private float m_previous_score_to_keep = 0;
+    private static float m_previous_score_to_keep = 0;
     private static int s_active_count = 0;
-    private static float s_original_score_to_keep = 0;
     [SerializeField] private float m_total_score_reduction = 0.25f;
     [SerializeField] private float m_duration = 3 * 60;
 
@@ -33,10 +32,9 @@ public class BonusItemGreenSlimeReduction : BonusItem
             // that expiry can restore it.
             if(s_active_count == 0)
             {
-                s_original_score_to_keep = paplinko_game.get_score_to_keep_after_a_miss();
+                m_previous_score_to_keep = paplinko_game.get_score_to_keep_after_a_miss();
             }
             s_active_count++;
-            m_previous_score_to_keep = s_original_score_to_keep;
             // With the default 0.25 reduction, 1 - 0.25 = 0.75 of the score is kept after a miss.
             // The clamp keeps the share within 0..1 for any serialized value.
             float current_score_to_keep = Mathf.Clamp(1 - m_total_score_reduction, 0f, 1f);

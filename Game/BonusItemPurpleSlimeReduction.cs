@@ -8,9 +8,8 @@ using System.Collections;
 public class BonusItemPurpleSlimeReduction : BonusItem
 {
     private float m_timer = 0;
-    private float m_previous_ultiplier_to_keep = 0;
+    private static float m_previous_ultiplier_to_keep = 0;
     private static int s_active_count = 0;
-    private static float s_original_multiplier_to_keep = 0;
     [SerializeField] private float m_total_multiplier_reduction = 0.5f;
     [SerializeField] private float m_duration = 3 * 60;
 
@@ -34,10 +33,9 @@ public class BonusItemPurpleSlimeReduction : BonusItem
             // restore it.
             if (s_active_count == 0)
             {
-                s_original_multiplier_to_keep = paplinko_game.get_multiplier_to_keep_after_a_miss();
+                m_previous_ultiplier_to_keep = paplinko_game.get_multiplier_to_keep_after_a_miss();
             }
             s_active_count++;
-            m_previous_ultiplier_to_keep = s_original_multiplier_to_keep;
             // With the default 0.5 reduction, half of the multiplier is kept after a miss. The
             // clamp keeps the share within 0..1.
             float current_multiplier_to_keep = Mathf.Clamp(1 - m_total_multiplier_reduction, 0f, 1f);
