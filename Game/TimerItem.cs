@@ -126,6 +126,11 @@ public class TimerItem : MonoBehaviour
 		}
 	}
 	
+	public bool is_sliding_out()
+	{
+		return m_sliding_out;
+	}
+	
 	public void add_time(float time)
 	{
 		m_lifetime += time;

@@ -39,8 +39,9 @@ public class TimerSystem : MonoBehaviour
 	{
 		for(int i=0; i<m_timer_items.Count; i++)
 		{
-			// A timer with the same title gets the extra time instead of a second copy.
-			if(m_timer_items[i].name == title)
+			// A timer with the same title gets the extra time instead of a second copy, unless it has
+			// run out and is sliding away.
+			if(m_timer_items[i].name == title && !m_timer_items[i].is_sliding_out())
 			{
 				m_timer_items[i].add_time (timer_time);
 				return m_timer_items[i];
@@ -65,8 +66,8 @@ public class TimerSystem : MonoBehaviour
 		for(int i=0; i<m_timer_items.Count; i++)
 		{
 			// Unlike the float overload, a matching title keeps its own delegate and the new one
-			// is ignored.
-			if(m_timer_items[i].name == title)
+			// is ignored; a timer sliding away is not matched.
+			if(m_timer_items[i].name == title && !m_timer_items[i].is_sliding_out())
 			{
 				return m_timer_items[i];
 			}

@@ -198,7 +198,8 @@ public class PlayTests
 	// green slime reductions leave the green slime halving the score (600) again; two score locks (a
 	// scripted one and a queued one, at 1000) leave no floor; two peg explosions (from the queue, before
 	// the return to the main panel) last 30 s each; a stopper collected after the cheat menu's (stored,
-	// no slime yet) is placed over the next slime.
+	// no slime yet) is placed over the next slime; a score lock collected as the last one's timer slides
+	// away gets a timer of its own.
 	[Fact]
 	public void Two_power_ups_of_one_kind_at_once_each_count_and_end_with_the_last()
 	{
@@ -214,6 +215,8 @@ public class PlayTests
 				"tap DropArea", "bucket PegExplosion", "tap Shop", "wait 1", "tap ShopBackButton", "wait 20" }, "timers=[^=]*Special Pegs"),
 			(new[] { 9 }, new[] { "tap CheatMenu", "tap Stopper", "tap CheatMenu", "wait 76", "tap DropArea", "bucket StopperBonus", "wait 20" },
 				"GreenSlimeMissScore\\+Stopper"),
+			(new[] { 1 }, new[] { "wait 75", "tap DropArea", "bucket ScoreLock", "wait 58.5", "tap DropArea", "bucket ScoreLock", "wait 3" },
+				"timers=[^=]*Score Lock 00:5"),
 		};
 		foreach ((int[] Queued, string[] Lines, string Shown) c in cases)
 		{
