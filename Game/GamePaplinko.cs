@@ -1464,8 +1464,8 @@ public class GamePaplinko : GameBase
 		while ( true )
 		{
 			float delta = m_multiplier_target_val - m_display_multiplier;
-			if ( ( Mathf.Sign(delta) < 0f && Mathf.FloorToInt(m_display_multiplier) == m_multiplier_target_val ) ||
-				( Mathf.Sign(delta) > 0f && Mathf.CeilToInt(m_display_multiplier) == m_multiplier_target_val ) )
+			if ( ( Mathf.Sign(delta) < 0f && Mathf.FloorToInt(m_display_multiplier) == Mathf.FloorToInt(m_multiplier_target_val) ) ||
+				( Mathf.Sign(delta) > 0f && Mathf.CeilToInt(m_display_multiplier) == Mathf.CeilToInt(m_multiplier_target_val) ) )
 			{
 				break;
 			}
