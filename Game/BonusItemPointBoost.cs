@@ -175,6 +175,16 @@ public class BonusItemPointBoost : BonusItem
 	{
 		base.load_instance_data(scene);
 
+		// The timer is shared: once an instance loaded earlier runs the boost, this one restores
+		// nothing, so it neither hides itself nor drains the timer a second time.
+		foreach(BonusItemPointBoost other in FindObjectsOfType(typeof(BonusItemPointBoost)))
+		{
+			if(other.m_bonus_active)
+			{
+				return;
+			}
+		}
+
 		string base_key = "s" + scene + "::bi_pb::";
 		// The saved timer overrides the current static value. The current value is used only when
 		// no saved value exists.
