@@ -72,6 +72,7 @@ public class OptionsScreen : MonoBehaviour
     }
 
     public void toggle_notifications_on_off() {
+        NotificationsManager.toggle_notifications();
         m_notifcations_switch.renderer.enabled = !m_notifcations_switch.renderer.enabled;
         // The logged value is the negation of the renderer state just set.
         MetricsManager.log_event_with_parameters("Options::Notifications","Activated","" + !m_notifcations_switch.renderer.enabled);

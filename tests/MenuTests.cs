@@ -45,6 +45,7 @@ public class MenuTests
 		HostRun run = new HostRun();
 		string[] toggle = { "menu", "tap OptionsButton", "tap SoundSwitch", "tap HelpSwitch", "tap NotificationsSwitch", "tap Close", "wait 1" };
 		string first = run.Play(HostRun.FirstRun(toggle));
+		run.EditSavedInts(ints => Assert.Equal(0, (int)ints["NotificationsManager::notifications_enabled"]));
 		string second = run.Play(AGAIN.Concat(toggle).ToArray());
 		Assert.Contains("[Flurry] logEvent Options::Sounds {Activated=False}", first);
 		Assert.Contains("[Flurry] logEvent Options::HelperStar {Activated=False}", first);
